@@ -1,0 +1,168 @@
+using System;
+using ManagedSteam;
+using ManagedSteam.SteamTypes;
+using UnityEngine;
+
+public class LobbyPacketHandler
+{
+	private SteamID latestPacketSender;
+
+	private Steam steamSDK;
+
+	public LobbyPacketHandler()
+	{
+		this.steamSDK = Steam.Instance;
+	}
+
+	public void HandlePacket(ELobbyPacketType code, string data, SteamID senderID)
+	{
+		this.latestPacketSender = senderID;
+		switch (code)
+		{
+		case ELobbyPacketType.RemoveJoinManager:
+		{
+			int joinCharacter = NetworkHQ.instance.ActiveJoinManager.JoinCharacter[NetworkHQ.NetworkPlayerIndex];
+			if (joinCharacter > 5)
+			{
+				CommunityItem cItem = ResourcesManager.RequestCommunityItem(joinCharacter - 6);
+				NetworkHQ.instance.SendWorkshopPacketToHost(cItem);
+			}
+			global::UnityEngine.Object.Destroy(NetworkHQ.instance.ActiveJoinManager.gameObject);
+			break;
+		}
+		case ELobbyPacketType.PrepareWorkshopTransmission:
+			NetworkHQ.instance.PrepareWorkshopFiles(data.Split(new char[] { NetworkHQ.PacketDelimiter }));
+			break;
+		case ELobbyPacketType.NoWorkshopFile:
+			NetworkHQ.instance.WorkshopFilesCompleteForUser();
+			break;
+		case ELobbyPacketType.FirstCommChat:
+			global::UnityEngine.Debug.LogError("First contact made by client...");
+			NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.InitialCommunication, new object[0]);
+			break;
+		case ELobbyPacketType.InitialCommunication:
+			this.ConfirmJoinCommunication(data, senderID);
+			break;
+		case ELobbyPacketType.SetNetworkID:
+			NetworkHQ.NetworkPlayerIndex = int.Parse(data);
+			break;
+		case ELobbyPacketType.ClientConfirmHostConnect:
+			global::UnityEngine.Debug.LogError("Received confirmation from Client");
+			if (NetworkHQ.GameStarted)
+			{
+				NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.HostSyncGameID, new object[]
+				{
+					NetworkHQ.CurrentGameID
+				});
+				GameDirector.instance.BroadcastOnlinePlayerJoin(senderID);
+			}
+			else
+			{
+				NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.HostSyncGameID, new object[]
+				{
+					NetworkHQ.CurrentGameID
+				});
+				NetworkSteamLobby.instance.ConfirmJoin(senderID);
+			}
+			break;
+		case ELobbyPacketType.HostSyncGameID:
+			this.OnSyncGameID(data);
+			break;
+		case ELobbyPacketType.SignalCharacterSelection:
+			this.OnSignalCharSelection();
+			break;
+		case ELobbyPacketType.SignalStartGame:
+			this.LobbyStartGame();
+			break;
+		case ELobbyPacketType.CancelStartGame:
+			break;
+		case ELobbyPacketType.SelectionChoiceChanged:
+			this.OnJoinManagerChoiceChanged(data);
+			break;
+		case ELobbyPacketType.ReportSelectionChoiceChanged:
+			this.OnReportJoinManagerChoiceChanged(data);
+			break;
+		}
+	}
+
+	private void OnSignalCharSelection()
+	{
+	}
+
+	private void OnJoinStartCountdown()
+	{
+		NetworkHQ.instance.ActiveJoinManager.StartCountdown();
+	}
+
+	private void OnSyncGameID(string packetParams)
+	{
+		string[] array = packetParams.Split(new char[] { NetworkHQ.PacketDelimiter });
+		NetworkHQ.CurrentGameID = array[0];
+		global::UnityEngine.Debug.LogError("Received GameID: " + NetworkHQ.CurrentGameID);
+	}
+
+	private void OnJoinManagerChoiceChanged(string packetParams)
+	{
+		string[] array = packetParams.Split(new char[] { NetworkHQ.PacketDelimiter });
+		int num = int.Parse(array[0]);
+		if (num == NetworkHQ.NetworkPlayerIndex)
+		{
+			return;
+		}
+		string input = array[1];
+		int index = int.Parse(array[2]);
+		NetworkHQ.instance.ActiveJoinManager.NetworkChangeSelection(num, input, index);
+	}
+
+	private void OnReportJoinManagerChoiceChanged(string packetParams)
+	{
+		string[] array = packetParams.Split(new char[] { NetworkHQ.PacketDelimiter });
+		int num = int.Parse(array[0]);
+		string input = array[1];
+		int index = int.Parse(array[2]);
+		NetworkHQ.instance.ActiveJoinManager.NetworkChangeSelection(num, input, index);
+		NetworkHQ.instance.SendToClients(ELobbyPacketType.SelectionChoiceChanged, new object[]
+		{
+			num,
+			input,
+			index
+		});
+	}
+
+	private void ConfirmHotJoin()
+	{
+	}
+
+	private void ConfirmJoinCommunication(string packetParams, SteamID sender)
+	{
+		if (NetworkHQ.IsJoiningGame && !NetworkHQ.GameStarted)
+		{
+			NetworkHQ.IsJoiningGame = false;
+			NetworkHQ.GameStarted = (CentralHQ.ActiveTFHostData.OnlineLobbyState == "InGame");
+			NetworkHQ.instance.SetHost(sender);
+			NetworkHQ.instance.SendToHost(ELobbyPacketType.ClientConfirmHostConnect, new object[]
+			{
+				this.steamSDK.User.GetSteamID()
+			});
+			NetworkLobbyController networkLobbyController = (NetworkLobbyController)global::UnityEngine.Object.FindObjectOfType(typeof(NetworkLobbyController));
+			if (networkLobbyController != null)
+			{
+				if (NetworkHQ.GameStarted)
+				{
+					networkLobbyController.CleanupAndGotoLevel("NetworkGame");
+				}
+				else
+				{
+					networkLobbyController.CleanupAndGotoLevel("NetworkLobby");
+				}
+			}
+		}
+	}
+
+	private void LobbyStartGame()
+	{
+		NetworkHQ.NetworkSteamLobby.Cleanup();
+		NetworkHQ.instance.SoftReset();
+		global::UnityEngine.Application.LoadLevel("NetworkGame");
+	}
+}

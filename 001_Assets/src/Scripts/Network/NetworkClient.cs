@@ -1,0 +1,7 @@
+using ManagedSteam;
+using ManagedSteam.SteamTypes;
+using UnityEngine;
+
+public class NetworkClient : NetworkManager
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PathFinderV2 : MonoBehaviour
+{
+    public PathFinderV2()
+    {
+    }
+}
