@@ -1,3 +1,3 @@
 // Stands in for ManagedSteam's namespaces until the Steam stand-in fills them.
-namespace ManagedSteam.SteamTypes { }
-namespace ManagedSteam.CallbackStructures { }
+namespace ManagedSteam.SteamTypes { public struct SteamID { } }
+namespace ManagedSteam.CallbackStructures { public struct LobbyEnter { } }

@@ -1,2 +1,2 @@
 // Stands in for MasterAudio's namespace until the MasterAudio stand-in fills it.
-namespace DarkTonic.MasterAudio { }
+namespace DarkTonic.MasterAudio { public class MasterAudio { } }
