@@ -1,0 +1,11 @@
+// Stands in for UnityEngine (Unity engine runtime): Rigidbody (velocity moves the transform each fixed step; no gravity, no collisions).
+namespace UnityEngine {
+	public class Rigidbody : Component {
+		public Vector3 velocity;
+		public bool isKinematic;
+		public bool useGravity;
+		public float mass = 1f;
+		public void MovePosition(Vector3 position) { transform.position = position; }
+		public void AddForce(Vector3 force) { velocity += force / mass; }
+	}
+}

@@ -1,0 +1,9 @@
+// Stands in for UnityEngine (Unity engine runtime): Vector4.
+namespace UnityEngine {
+	public struct Vector4 {
+		public float x, y, z, w;
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static Vector4 zero { get { return new Vector4(0, 0, 0, 0); } }
+		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
+	}
+}
