@@ -70,6 +70,7 @@ namespace UnityEngine {
 		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
 		public void SendMessage(string method, object value, SendMessageOptions options) {
+			if (!Live) return;
 			bool got = false;
 			foreach (var c in components.ToArray()) if (c is MonoBehaviour mb) got |= Messages.Send(mb, method, value);
 			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");

@@ -98,7 +98,9 @@ namespace UnityEngine {
 		internal static IEnumerable<FieldInfo> Fields(Type t) {
 			for (; t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					#pragma warning disable SYSLIB0050
 					if (!f.IsNotSerialized) yield return f;
+#pragma warning restore SYSLIB0050
 		}
 
 		static void CopyFields(Component from, Component to, Dictionary<Object, Object> map) {

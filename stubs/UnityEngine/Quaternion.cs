@@ -55,7 +55,7 @@ namespace UnityEngine {
 			}
 			set { this = Euler(value); }
 		}
-		static float Wrap(float a) { a %= 360f; return a < 0 ? a + 360f : a; }
+		static float Wrap(float a) { a = a % 360f + 0f; return a < 0 ? a + 360f : a; }
 
 		public static Quaternion operator *(Quaternion a, Quaternion b) {
 			return new Quaternion(
