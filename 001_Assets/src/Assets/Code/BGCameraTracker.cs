@@ -16,7 +16,7 @@ public class BGCameraTracker : MonoBehaviour
     {
         if (GameDirector.GameActive)
         {
-            if (CentralHQ.WorldTheme == WorldTheme.Normal)
+            if (CentralHQ.WorldTheme == ETheme.Coastal)
             {
                 if (!gameObject.activeInHierarchy)
                 {

@@ -309,7 +309,7 @@ public class IntervalManager : MonoBehaviour
 
     public void StartIntervalManager()
     {
-        if (CentralHQ.WorldTheme == EWorldTheme.Shopping && CentralHQ.WorldStage == EWorldStage.StageBoss)
+        if (CentralHQ.WorldTheme == ETheme.Gameshow && CentralHQ.WorldStage == EWorldStage.StageBoss)
         {
             return;
         }

@@ -745,7 +745,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 
 	private IEnumerator GenerateLevel()
 	{
-		if (CentralHQ.WorldStage == EWorldStage.Stage0)
+		if (CentralHQ.WorldStage == EWorldStage.StageOne)
 		{
 			GameDirector.uniqueRoomsUsedInThisWorld = new List<int>();
 		}

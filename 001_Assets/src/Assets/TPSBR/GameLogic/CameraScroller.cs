@@ -813,7 +813,7 @@ public class CameraScroller : MonoBehaviour
 
 			case ETheme.Jungle:
 
-				if ( GameDirector.DayState == EDayState.Day && key != "rain")
+				if ( GameDirector.DayState == ELightingMode.Day && key != "rain")
 				{
 					_bonusEffect = ( GameObject ) Instantiate( ParticleManager.ParticleLibrary[ "Env_Godrays" ] );
 					_bonusEffect.transform.parent        = transform;
@@ -902,7 +902,7 @@ public class CameraScroller : MonoBehaviour
 
 			case ETheme.Jungle:
 
-				if ( GameDirector.DayState == EDayState.Day && key != "rain" )
+				if ( GameDirector.DayState == ELightingMode.Day && key != "rain" )
 				{
 					_bonusEffect = ( GameObject ) Instantiate( ParticleManager.ParticleLibrary[ "Env_Godrays" ] );
 					_bonusEffect.transform.parent        = transform;

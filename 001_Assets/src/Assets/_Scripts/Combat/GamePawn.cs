@@ -1427,7 +1427,7 @@ public abstract class GamePawn : MonoBehaviour
 	
 	protected virtual void TakeDamage( DamageData damageData ) {
 		if ( bParachuteStage || GameDirector.ConvManager.bPlayingConversation ) return;
-		if ( bIsPlayer && CentralHQ.WorldStage == EStage.Campaign01 ) {
+		if ( bIsPlayer && CentralHQ.WorldStage == EWorldStage.StageOne ) {
 			GameSettings.Achievements.bTrackingForCheevo12Healing = true;
 		}
 		bool bResolve;

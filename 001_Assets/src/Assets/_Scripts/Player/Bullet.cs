@@ -831,7 +831,7 @@ public class Bullet : MonoBehaviour
                     }
                 }
 
-                if (CentralHQ.WorldTheme == EWorldTheme.Grass && tag == "Boundary")
+                if (CentralHQ.WorldTheme == ETheme.Jungle && tag == "Boundary")
                 {
                     this.collider.enabled = true;
                     bActive = true;

@@ -1,0 +1,9 @@
+public enum EBossAttackPhase {
+	Dormanet,
+	Intro,
+	Movement,
+	Attacking,
+	Recovery,
+	Death,
+	None
+}

@@ -1,0 +1,9 @@
+public enum ETargetMethod {
+	Nearest,
+	LeastHealth,
+	MostHealth,
+	ShootingMost,
+	HurtingMost,
+	Furthest,
+	RandomTarget
+}

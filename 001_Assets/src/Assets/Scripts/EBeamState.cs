@@ -1,0 +1,4 @@
+public enum EBeamState {
+	Idle,
+	Active
+}

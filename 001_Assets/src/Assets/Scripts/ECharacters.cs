@@ -1,0 +1,8 @@
+public enum ECharacters {
+	JohnStrong,
+	MacMillan,
+	Miller,
+	BionicCop,
+	Conchita,
+	DrHenk
+}

@@ -1,0 +1,4 @@
+public enum EGameConnection {
+	Offline = 0,
+	Online
+}

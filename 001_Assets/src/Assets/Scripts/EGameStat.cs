@@ -1,0 +1,5 @@
+public enum EGameStat {
+	TimePlayed,
+	TotalKills,
+	Weapon
+}

@@ -1,0 +1,5 @@
+public enum EGhostType {
+	A,
+	B,
+	C
+}

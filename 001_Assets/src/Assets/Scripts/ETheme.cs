@@ -1,0 +1,7 @@
+public enum ETheme {
+	Coastal = 0,
+	Jungle,
+	Gameshow,
+	Ghosts,
+	Foundry = 4
+}

@@ -1,0 +1,6 @@
+public enum EWorldStage {
+	StageOne = 0,
+	StageTwo,
+	StageThree,
+	StageBoss = 3
+}

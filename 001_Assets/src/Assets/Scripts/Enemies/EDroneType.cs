@@ -1,0 +1,5 @@
+public enum EDroneType {
+	A,
+	B,
+	C
+}

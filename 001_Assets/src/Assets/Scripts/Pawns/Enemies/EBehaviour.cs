@@ -1,0 +1,6 @@
+public enum EBehaviour {
+	Attack,
+	Defend,
+	StandOff,
+	FindCover
+}

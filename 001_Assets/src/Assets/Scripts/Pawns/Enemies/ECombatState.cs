@@ -1,0 +1,5 @@
+public enum ECombatState {
+	Idle,
+	Alert,
+	Searching
+}

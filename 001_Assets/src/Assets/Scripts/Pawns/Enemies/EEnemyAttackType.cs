@@ -1,0 +1,4 @@
+public enum EEnemyAttackType {
+	Melee,
+	Ranged
+}

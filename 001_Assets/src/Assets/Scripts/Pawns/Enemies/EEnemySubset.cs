@@ -1,0 +1,7 @@
+public enum EEnemySubset {
+	Normal = 0,
+	Champion,
+	Medic,
+	Supply,
+	Cash
+}

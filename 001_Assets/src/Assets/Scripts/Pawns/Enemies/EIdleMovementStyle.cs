@@ -1,0 +1,5 @@
+public enum EIdleMovementStyle {
+	Stationary,
+	Roam,
+	Patrol
+}

@@ -1,0 +1,5 @@
+public enum EPickupType {
+	PickupHealth,
+	PickupAmmo,
+	PickupCash
+}

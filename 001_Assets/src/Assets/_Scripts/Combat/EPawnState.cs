@@ -1,0 +1,6 @@
+public enum EPawnState {
+	Alive = 0,
+	Dying,
+	Dead,
+	Normal
+}

@@ -1,0 +1,5 @@
+public enum EDestroyedEffect {
+	None,
+	Explosion,
+	Cluster
+}

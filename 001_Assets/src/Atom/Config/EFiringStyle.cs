@@ -1,0 +1,4 @@
+public enum EFiringStyle {
+	Standard,
+	Melee
+}

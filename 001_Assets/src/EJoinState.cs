@@ -1,0 +1,6 @@
+public enum EJoinState {
+	Inactive = 0,
+	CharacterSelect,
+	WeaponSelect,
+	LockedIn
+}

@@ -1,0 +1,6 @@
+public enum EBossNetworkSpawnObject {
+	YatchaGloopHazardous,
+	YatchaGloopSafe,
+	RamiHealBall,
+	RamiSpawnBall
+}

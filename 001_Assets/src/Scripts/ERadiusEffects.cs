@@ -1,0 +1,4 @@
+public enum ERadiusEffects {
+	HoverDrone = 22,
+	ZombieA = 43
+}

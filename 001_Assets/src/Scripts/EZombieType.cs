@@ -1,0 +1,5 @@
+public enum EZombieType {
+	A,
+	B,
+	C
+}

@@ -1,0 +1,4 @@
+public enum ETileObjectiveType {
+	None,
+	RadioTower
+}

@@ -1,0 +1,6 @@
+public enum ELanguageCategory {
+	Achievements,
+	Menu,
+	Story,
+	Credits
+}

@@ -1,0 +1,7 @@
+public enum EWeaponStat {
+	ShotsFired,
+	ShotsHit,
+	DamageDealt,
+	CriticalHits,
+	KillCount
+}

@@ -1,0 +1,4 @@
+public enum EObjectiveType {
+	Random,
+	TargetBuilding
+}

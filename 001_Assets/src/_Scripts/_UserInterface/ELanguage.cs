@@ -1,0 +1,6 @@
+public enum ELanguage {
+	English = 0,
+	French,
+	German,
+	Russian = 3
+}
