@@ -101,7 +101,7 @@ public class Weapon : MonoBehaviour
         renderer.enabled = false;
     }
 
-    public void Init(GamePawn owner, int weaponConfig, int startingAmmo = -1)
+    public void Init(GamePawn owner, int weaponConfig = 0, int startingAmmo = -1)
     {
         WeaponOwner = owner;
         InitWeapon(startingAmmo);

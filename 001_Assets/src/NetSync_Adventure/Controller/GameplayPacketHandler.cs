@@ -348,7 +348,7 @@ public class GameplayPacketHandler
     Vector3 position = new Vector3(float.Parse(strArray[0]), float.Parse(strArray[1]), 0.0f);
     position.z = position.y * 0.05f - 0.05f;
     ParticleManager.SpawnParticle(strArray[2]).transform.position = position;
-    LightingManager.AddLightSource(position, strArray[2], (ParticleSystem) null);
+    LightingManager.AddLightSource(position, strArray[2], (Transform) null);
   }
 
   private void OnReceiveMissionResults(string packetParams)

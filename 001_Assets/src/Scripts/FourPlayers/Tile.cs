@@ -13,6 +13,7 @@ using Random = UnityEngine.Random;
 /// </summary>
 public class Tile : MonoBehaviour
 {
+    public const float TILE_SIZE = 0.64f;
     // Inspector assigned
     public bool bImmune;
     public bool bIgnoreBullets;

@@ -21,6 +21,7 @@ public class BossGordon : EnemyBoss
     
     float _chargeTimer = 0.0f;
     float _swipeTimer = 0.0f;
+    Vector3 _threatVector;
     
 	WeaponConfig weaponConfig;
 	WeaponConfig meleeConfig;
