@@ -1,0 +1,210 @@
+// Stands in for Spine runtime (spine-csharp, spine-unity, spine-tk2d): Skeleton, Bone, AnimationState, TrackEntry, SkeletonJson, SkeletonRenderer, SkeletonAnimation, SkeletonDataAsset, SpriteCollectionAttachmentLoader. Records skins and animations set; bones have positions; draws nothing.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Spine {
+	public class Animation {
+		public string name;
+		public float duration = 1f;
+	}
+
+	public class SkeletonData {
+		public string name;
+		public readonly List<Animation> animations = new List<Animation>();
+		public readonly List<string> skins = new List<string>();
+
+		public Animation FindAnimation(string animationName) {
+			return animations.Find(a => a.name == animationName);
+		}
+	}
+
+	public class AnimationStateData {
+		public SkeletonData SkeletonData;
+		public AnimationStateData(SkeletonData skeletonData) { SkeletonData = skeletonData; }
+	}
+
+	public class Bone {
+		public string name;
+		public float x, y, rotation, scaleX = 1f, scaleY = 1f;
+		public float worldX { get { return x; } }
+		public float worldY { get { return y; } }
+		public float WorldX { get { return x; } }
+		public float WorldY { get { return y; } }
+	}
+
+	public class Skin {
+		public string name;
+		public Skin(string name) { this.name = name; }
+	}
+
+	public class Skeleton {
+		public readonly SkeletonData Data;
+		public Skin Skin;
+		public readonly List<Bone> bones = new List<Bone>();
+		public readonly List<string> skinsSet = new List<string>();
+		public int setupPoseCount;
+
+		public Skeleton(SkeletonData data) { Data = data; }
+
+		public void SetSkin(string skinName) {
+			Skin = skinName == null ? null : new Skin(skinName);
+			skinsSet.Add(skinName);
+		}
+
+		public void SetToSetupPose() {
+			setupPoseCount++;
+		}
+
+		public Bone FindBone(string boneName) {
+			Bone b = bones.Find(x => x.name == boneName);
+			if (b == null) bones.Add(b = new Bone { name = boneName });
+			return b;
+		}
+	}
+
+	public class TrackEntry {
+		public int TrackIndex;
+		public Animation Animation;
+		public bool Loop;
+		public float Time;
+		public float TimeScale = 1f;
+		public int loopCount;
+		public TrackEntry next;
+	}
+
+	public class AnimationState {
+		public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
+		public delegate void StartEndDelegate(AnimationState state, int trackIndex);
+
+		public readonly AnimationStateData Data;
+		public float TimeScale = 1f;
+		public event CompleteDelegate Complete;
+		public event StartEndDelegate Start;
+		public event StartEndDelegate End;
+		readonly List<TrackEntry> _tracks = new List<TrackEntry>();
+		public readonly List<string> history = new List<string>();
+
+		public AnimationState(AnimationStateData data) { Data = data; }
+
+		public TrackEntry GetCurrent(int trackIndex) {
+			return trackIndex < _tracks.Count ? _tracks[trackIndex] : null;
+		}
+
+		Animation Find(string animationName) {
+			Animation a = Data.SkeletonData.FindAnimation(animationName);
+			if (a == null) Data.SkeletonData.animations.Add(a = new Animation { name = animationName });
+			return a;
+		}
+
+		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop) {
+			while (_tracks.Count <= trackIndex) _tracks.Add(null);
+			TrackEntry old = _tracks[trackIndex];
+			if (old != null && End != null) End(this, trackIndex);
+			TrackEntry e = new TrackEntry { TrackIndex = trackIndex, Animation = Find(animationName), Loop = loop };
+			_tracks[trackIndex] = e;
+			history.Add(animationName);
+			if (Start != null) Start(this, trackIndex);
+			return e;
+		}
+
+		public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay) {
+			TrackEntry last = GetCurrent(trackIndex);
+			if (last == null) return SetAnimation(trackIndex, animationName, loop);
+			while (last.next != null) last = last.next;
+			return last.next = new TrackEntry { TrackIndex = trackIndex, Animation = Find(animationName), Loop = loop };
+		}
+
+		public void ClearTracks() {
+			_tracks.Clear();
+		}
+
+		public void ClearTrack(int trackIndex) {
+			if (trackIndex < _tracks.Count) _tracks[trackIndex] = null;
+		}
+
+		public void Update(float delta) {
+			delta *= TimeScale;
+			if (delta <= 0f) return;
+			for (int i = 0; i < _tracks.Count; i++) {
+				TrackEntry e = _tracks[i];
+				if (e == null) continue;
+				e.Time += delta * e.TimeScale;
+				if (e.Loop ? e.Time < e.Animation.duration * (e.loopCount + 1) : e.loopCount > 0) continue;
+				e.loopCount++;
+				if (Complete != null) Complete(this, i, e.loopCount);
+				if (!e.Loop && e.next != null && i < _tracks.Count && _tracks[i] == e) {
+					_tracks[i] = e.next;
+					history.Add(e.next.Animation.name);
+				}
+			}
+		}
+	}
+
+	public class SkeletonJson {
+		public readonly object attachmentLoader;
+		public SkeletonJson(object attachmentLoader) { this.attachmentLoader = attachmentLoader; }
+	}
+}
+
+namespace Spine.Unity {
+	public class SkeletonRenderer : MonoBehaviour {
+		public SkeletonDataAsset skeletonDataAsset;
+		public string initialSkinName;
+		[System.NonSerialized] public Spine.Skeleton skeleton;
+		[System.NonSerialized] public bool valid;
+
+		public bool Initialized { get { return valid; } }
+
+		public virtual void Awake() {
+			Initialize();
+		}
+
+		public virtual void Initialize() {
+			Spine.SkeletonData data = skeletonDataAsset != null ? skeletonDataAsset.GetSkeletonData() : new Spine.SkeletonData();
+			skeleton = new Spine.Skeleton(data);
+			if (!string.IsNullOrEmpty(initialSkinName) && initialSkinName != "default") skeleton.SetSkin(initialSkinName);
+			valid = true;
+		}
+	}
+}
+
+public class SkeletonAnimation : Spine.Unity.SkeletonRenderer {
+	public float timeScale = 1f;
+	[System.NonSerialized] public Spine.AnimationState state;
+
+	public override void Initialize() {
+		base.Initialize();
+		state = new Spine.AnimationState(new Spine.AnimationStateData(skeleton.Data));
+	}
+
+	public virtual void Update() {
+		if (valid) state.Update(Time.deltaTime * timeScale);
+	}
+}
+
+public class SkeletonDataAsset : ScriptableObject {
+	private tk2dSpriteCollectionData _spriteCollection;
+	private Spine.SkeletonData _data;
+
+	public tk2dSpriteCollectionData spriteCollection {
+		get {
+			if (!_spriteCollection) {
+				GameObject go = new GameObject(name);
+				DontDestroyOnLoad(go);
+				_spriteCollection = go.AddComponent<tk2dSpriteCollectionData>();
+			}
+			return _spriteCollection;
+		}
+		set { _spriteCollection = value; }
+	}
+
+	public Spine.SkeletonData GetSkeletonData() {
+		if (_data == null) _data = new Spine.SkeletonData { name = name };
+		return _data;
+	}
+}
+
+public class SpriteCollectionAttachmentLoader {
+	public readonly tk2dSpriteCollectionData spriteCollection;
+	public SpriteCollectionAttachmentLoader(tk2dSpriteCollectionData collection) { spriteCollection = collection; }
+}
