@@ -14,7 +14,9 @@ namespace Spine {
 		public readonly List<string> skins = new List<string>();
 
 		public Animation FindAnimation(string animationName) {
-			return animations.Find(a => a.name == animationName);
+			Animation a = animations.Find(x => x.name == animationName);
+			if (a == null) animations.Add(a = new Animation { name = animationName });
+			return a;
 		}
 	}
 
@@ -25,11 +27,9 @@ namespace Spine {
 
 	public class Bone {
 		public string name;
-		public float x, y, rotation, scaleX = 1f, scaleY = 1f;
+		public float x, y, rotation;
 		public float worldX { get { return x; } }
 		public float worldY { get { return y; } }
-		public float WorldX { get { return x; } }
-		public float WorldY { get { return y; } }
 	}
 
 	public class Skin {
@@ -74,13 +74,10 @@ namespace Spine {
 
 	public class AnimationState {
 		public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
-		public delegate void StartEndDelegate(AnimationState state, int trackIndex);
 
 		public readonly AnimationStateData Data;
 		public float TimeScale = 1f;
 		public event CompleteDelegate Complete;
-		public event StartEndDelegate Start;
-		public event StartEndDelegate End;
 		readonly List<TrackEntry> _tracks = new List<TrackEntry>();
 		public readonly List<string> history = new List<string>();
 
@@ -90,20 +87,11 @@ namespace Spine {
 			return trackIndex < _tracks.Count ? _tracks[trackIndex] : null;
 		}
 
-		Animation Find(string animationName) {
-			Animation a = Data.SkeletonData.FindAnimation(animationName);
-			if (a == null) Data.SkeletonData.animations.Add(a = new Animation { name = animationName });
-			return a;
-		}
-
 		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop) {
 			while (_tracks.Count <= trackIndex) _tracks.Add(null);
-			TrackEntry old = _tracks[trackIndex];
-			if (old != null && End != null) End(this, trackIndex);
-			TrackEntry e = new TrackEntry { TrackIndex = trackIndex, Animation = Find(animationName), Loop = loop };
+			TrackEntry e = new TrackEntry { TrackIndex = trackIndex, Animation = Data.SkeletonData.FindAnimation(animationName), Loop = loop };
 			_tracks[trackIndex] = e;
 			history.Add(animationName);
-			if (Start != null) Start(this, trackIndex);
 			return e;
 		}
 
@@ -111,15 +99,11 @@ namespace Spine {
 			TrackEntry last = GetCurrent(trackIndex);
 			if (last == null) return SetAnimation(trackIndex, animationName, loop);
 			while (last.next != null) last = last.next;
-			return last.next = new TrackEntry { TrackIndex = trackIndex, Animation = Find(animationName), Loop = loop };
+			return last.next = new TrackEntry { TrackIndex = trackIndex, Animation = Data.SkeletonData.FindAnimation(animationName), Loop = loop };
 		}
 
 		public void ClearTracks() {
 			_tracks.Clear();
-		}
-
-		public void ClearTrack(int trackIndex) {
-			if (trackIndex < _tracks.Count) _tracks[trackIndex] = null;
 		}
 
 		public void Update(float delta) {

@@ -1,13 +1,9 @@
-// Stands in for 2D Toolkit (tk2d) sprite animation: tk2dSpriteAnimator, tk2dSpriteAnimation, tk2dSpriteAnimationClip. Keeps the clip played and its play state; draws nothing.
+// Stands in for 2D Toolkit (tk2d) sprite animation: tk2dSpriteAnimator, tk2dSpriteAnimation, tk2dSpriteAnimationClip. Keeps the clip played and its play state (frames are not stepped); draws nothing.
 using System;
 using UnityEngine;
 
 public class tk2dSpriteAnimationClip {
-	public enum WrapMode { Loop, Once }
 	public string name;
-	public float fps = 30f;
-	public int frameCount = 1;
-	public WrapMode wrapMode = WrapMode.Loop;
 }
 
 public class tk2dSpriteAnimation : MonoBehaviour {
@@ -21,19 +17,12 @@ public class tk2dSpriteAnimation : MonoBehaviour {
 public class tk2dSpriteAnimator : MonoBehaviour {
 	public tk2dSpriteAnimation Library;
 	public tk2dSpriteAnimationClip DefaultClip;
-	public bool playAutomatically;
 	public tk2dSpriteAnimationClip CurrentClip;
 	public bool Playing;
 	public bool Paused;
-	public float ClipTime;
-	public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
 
 	public bool IsPlaying(string name) {
 		return Playing && CurrentClip != null && CurrentClip.name == name;
-	}
-
-	void Start() {
-		if (playAutomatically && DefaultClip != null) Play(DefaultClip);
 	}
 
 	public int GetClipIdByName(string name) {
@@ -52,7 +41,6 @@ public class tk2dSpriteAnimator : MonoBehaviour {
 	public void Play(tk2dSpriteAnimationClip clip) {
 		if (clip == null) return;
 		CurrentClip = clip;
-		ClipTime = 0f;
 		Playing = true;
 		Paused = false;
 	}
@@ -68,14 +56,5 @@ public class tk2dSpriteAnimator : MonoBehaviour {
 
 	public void Resume() {
 		Paused = false;
-	}
-
-	void Update() {
-		if (!Playing || Paused || CurrentClip == null) return;
-		ClipTime += Time.deltaTime;
-		if (CurrentClip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once && ClipTime * CurrentClip.fps >= CurrentClip.frameCount) {
-			Playing = false;
-			if (AnimationCompleted != null) AnimationCompleted(this, CurrentClip);
-		}
 	}
 }
