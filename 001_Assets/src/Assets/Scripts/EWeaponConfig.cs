@@ -19,8 +19,8 @@ public enum EWeaponConfig {
 	DrFrosty = 28,
 	Shocker = 29,
 	MarkandHamill = 30,
-	BurnerMini = 32,
-	DrFrostyMini = 33,
-	MarkandHamillMini = 34,
-	TheShockerMini = 35
+	BurnerMini = 31,
+	DrFrostyMini = 32,
+	MarkandHamillMini = 33,
+	TheShockerMini = 34
 }
