@@ -1,2 +1,6 @@
 public enum EPlayerAction {
+	SwapWeapon,
+	Reload,
+	ThrowGrenade,
+	Melee
 }
