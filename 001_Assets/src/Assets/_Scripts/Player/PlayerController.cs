@@ -223,6 +223,7 @@ public class PlayerController : GamePawn {
 	}
 
 	protected override void UpdatePawn() {
+		if ( _hero == null ) return;
 		if ( _radioTile != null ) {
 			_radioTimer -= Time.deltaTime;
 			if ( _radioTimer <= 0 ) DeActivateRadioOptions();
