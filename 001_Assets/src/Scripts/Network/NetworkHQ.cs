@@ -33,7 +33,7 @@ public class NetworkHQ : MonoBehaviour {
 	public PlayerJoinManager ActiveJoinManager;
 
 	private static NetworkHQ _instance;
-	private Steam steamSDK;
+	private Steam steamSDK { get { return Steam.Instance; } }
 	private LobbyPacketHandler lobbyHandler;
 	private GameplayPacketHandler gameplayHandler;
 	private SteamID hostUser = SteamID.Invalid;
@@ -67,7 +67,6 @@ public class NetworkHQ : MonoBehaviour {
 		}
 		_instance = this;
 		DontDestroyOnLoad(gameObject);
-		steamSDK = Steam.Instance;
 		lobbyHandler = new LobbyPacketHandler();
 		gameplayHandler = new GameplayPacketHandler();
 	}
@@ -75,6 +74,10 @@ public class NetworkHQ : MonoBehaviour {
 	void OnDestroy() {
 		if (_instance == this) {
 			_instance = null;
+			IsHost = false;
+			InLobby = false;
+			GameStarted = false;
+			IsJoiningGame = false;
 		}
 	}
 

@@ -8,12 +8,11 @@ public class NetworkSteamLobby : MonoBehaviour {
 
 	public tk2dTextMesh StatusLabel;
 
-	private Steam steamSDK;
+	private Steam steamSDK { get { return Steam.Instance; } }
 	private List<SteamID> confirmedUsers = new List<SteamID>();
 
 	void Awake() {
 		instance = this;
-		steamSDK = Steam.Instance;
 	}
 
 	void OnDestroy() {
