@@ -47,13 +47,10 @@ public class GameSettings : MonoBehaviour {
 			return;
 		}
 		instance = this;
-		SteamEnabled = Steam.Initialize();
-		string[] args = Environment.GetCommandLineArgs();
-		for (int i = 0; i < args.Length - 1; i++) {
-			if (args[i] == "+connect_lobby") {
-				InviteSteamID = new SteamID(ulong.Parse(args[i + 1]));
-				StartupGameInvite = true;
-			}
+		SteamEnabled = Steam.Initialize() != null;
+		if (SteamWorld.StartupInvite != SteamID.Invalid) {
+			InviteSteamID = SteamWorld.StartupInvite;
+			StartupGameInvite = true;
 		}
 		Languages = new LanguageManager();
 		LoadSettings();
