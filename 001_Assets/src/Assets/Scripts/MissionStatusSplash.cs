@@ -57,7 +57,6 @@ public class MissionStatusSplash : MonoBehaviour {
 		_bChosen = false;
 		lblTitle.text = bComplete ? GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1200) : "MISSION FAILED";
 		lblTime.text = "TIME " + time;
-		lblScore.text = (GameDirector.RunningScoreTotal + " POINTS  " + decades + " DECADES OF RELEVANCE");
 		if (!CentralHQ.IsOnlineGame || NetworkHQ.IsHost) {
 			lblOptions.text = bComplete ? "CONTINUE / BACK: MAIN MENU" : "RESTART / BACK: MAIN MENU";
 		} else {
@@ -77,6 +76,11 @@ public class MissionStatusSplash : MonoBehaviour {
 			}
 			stats.Add(s);
 		}
+		int total = 0;
+		for (int i = 0; i < stats.Count; i++) {
+			total += stats[i][5];
+		}
+		lblScore.text = total + " POINTS  " + decades + " DECADES OF RELEVANCE";
 		List<int[]> ranked = new List<int[]>(stats);
 		ranked.Sort((a, b) => b[5].CompareTo(a[5]));
 		for (int i = 0; i < stats.Count && i < ResultGroups.Length; i++) {
