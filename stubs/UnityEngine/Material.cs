@@ -19,6 +19,7 @@ namespace UnityEngine {
 		public void SetColor(string property, Color v) { values[property] = v; }
 		public void SetVector(string property, Vector4 v) { values[property] = v; }
 		public void SetTexture(string property, Texture v) { values[property] = v; }
+		public Texture GetTexture(string property) { return values.TryGetValue(property, out var v) ? v as Texture : property == "_MainTex" ? mainTexture : null; }
 		public float GetFloat(string property) { return values.TryGetValue(property, out var v) && v is float f ? f : 0f; }
 		public Color GetColor(string property) { return values.TryGetValue(property, out var v) && v is Color c ? c : Color.white; }
 		public Vector4 GetVector(string property) { return values.TryGetValue(property, out var v) && v is Vector4 c ? c : Vector4.zero; }

@@ -22,7 +22,7 @@ public class TFPackager
 			Directory.CreateDirectory(Application.dataPath+"/Workshop/Uploads");
 		}
 
-        ZipConstants.DefaultCodePage = Encoding.UTF8.CodePage;
+        ZipStrings.CodePage = Encoding.UTF8.CodePage;
 		
 		FileStream fsOut = File.Create(outPathname);
 		
@@ -44,7 +44,7 @@ public class TFPackager
     {
         ZipFile zf = null;
 
-        ZipConstants.DefaultCodePage = Encoding.UTF8.CodePage;
+        ZipStrings.CodePage = Encoding.UTF8.CodePage;
 
         try
         {
