@@ -81,6 +81,7 @@ public class MissionStatusSplash : MonoBehaviour {
 			total += stats[i][5];
 		}
 		lblScore.text = total + " POINTS  " + decades + " DECADES OF RELEVANCE";
+		LeaderboardController.instance.UploadScore(total, stats.Count > 1 ? "Coop" + stats.Count : "SinglePlayer");
 		List<int[]> ranked = new List<int[]>(stats);
 		ranked.Sort((a, b) => b[5].CompareTo(a[5]));
 		for (int i = 0; i < stats.Count && i < ResultGroups.Length; i++) {

@@ -53,7 +53,7 @@ public class ShopItem : MonoBehaviour
 	
 	public string PriceDisplay
 	{
-		get{ return weaponConfig.ShopPriceDisplay; }
+		get{ return config.Purchased ? config.PriceDisplay : weaponConfig.ShopPriceDisplay; }
 	}
 
     public string ClipSize
