@@ -5,9 +5,11 @@ using ManagedSteam;
 using UnityEngine;
 
 public static class Game {
-	public static void Boot(string root, string saveFolder) {
+	public static void Boot(string root, string saveFolder, params string[] args) {
 		PlayerLoop.Reset();
 		SteamWorld.Reset();
+		int invite = Array.IndexOf(args, "+connect_lobby");
+		if (invite >= 0) SteamWorld.StartupInvite = new ManagedSteam.SteamTypes.SteamID(ulong.Parse(args[invite + 1]));
 		Resources.root = Path.Combine(root, "001_Assets", "Resources");
 		Application.dataPath = Path.Combine(root, "001_Assets");
 		Application.persistentDataPath = saveFolder;
@@ -21,10 +23,23 @@ public static class Game {
 	public static void Type(string line) {
 		var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		KeyCode key;
+		if (words.Length == 2 && words[0] == "click") {
+			Click(words[1]);
+			return;
+		}
 		if (words.All(w => Enum.TryParse(w, out key) && !int.TryParse(w, out _)))
 			Input.Press(words.Select(w => Enum.Parse<KeyCode>(w)).ToArray());
 		else
 			Input.inputString = line;
+	}
+
+	public static void Click(string name) {
+		var go = GameObject.Find(name);
+		if (go == null) {
+			Debug.Log("nothing to click: " + name);
+			return;
+		}
+		foreach (var m in new[] { "OnMouseEnter", "OnMouseDown", "OnMouseUp" }) go.SendMessage(m, SendMessageOptions.DontRequireReceiver);
 	}
 
 	public static void Frames(int count) {

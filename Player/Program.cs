@@ -9,7 +9,7 @@ using UnityEngine;
 public static class Program {
 	public static void Main(string[] args) {
 		string root = FindRoot();
-		Game.Boot(root, Path.Combine(root, "Player", "save"));
+		Game.Boot(root, Path.Combine(root, "Player", "save"), args);
 		var lines = new BlockingCollection<string>();
 		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
 		bool paced = !Console.IsInputRedirected;

@@ -57,17 +57,45 @@ public static class Scenes {
 		hq.AddComponent<AudioSource>();
 		hq.AddComponent<CentralHQ>();
 		hq.AddComponent<GameStats>();
+		var settings = hq.GetComponent<GameSettings>();
+		settings.RussianFontObject = Resources.Load<tk2dFontData>("Fonts/Russian data");
+		settings.RussianUIFontObject = Resources.Load<tk2dFontData>("Fonts/RussianUI data");
 		var splash = Add<SplashController>("SplashController");
 		splash._logoSheen = Add<tk2dSpriteAnimator>("LogoSheen", splash.transform);
 		splash._mainBG = Add<tk2dSprite>("MainBG", splash.transform);
 	}
 
+	static MouseUI Mouse(GameObject go, GameObject linked, int index, string action = null) {
+		go.AddComponent<BoxCollider>();
+		var ui = go.AddComponent<MouseUI>();
+		ui.LinkedObject = linked;
+		ui.ItemIndex = index;
+		ui.ItemAction = action;
+		return ui;
+	}
+
+	static void Gutter() {
+		Add<GutterBack>("GutterBack");
+	}
+
+	static TFLabel Label(string name, Transform parent, int key, ELanguageCategory category = ELanguageCategory.Menu) {
+		var label = Add<tk2dTextMesh>(name, parent).gameObject.AddComponent<TFLabel>();
+		label.LanguageCategory = category;
+		label.LanguageKeyIndex = key;
+		return label;
+	}
+
 	static void MainMenuScene() {
 		Camera();
 		var menu = Obj("MainMenu");
-		var options = Many<tk2dSprite>("MenuOption", 8, menu.transform);
+		var names = new[] { "SinglePlayer", "LocalCoop", "Online", "Workshop", "GunShop", "Leaderboard", "Settings", "Quit" };
 		var m = menu.AddComponent<MainMenu>();
-		m.MenuOptions = options;
+		m.MenuOptions = new tk2dSprite[names.Length];
+		for (int i = 0; i < names.Length; i++) {
+			m.MenuOptions[i] = Add<tk2dSprite>(names[i], menu.transform);
+			m.MenuOptions[i].SetSprite("2_TF_MainMenu_Splash_inactive");
+			Mouse(m.MenuOptions[i].gameObject, menu, i);
+		}
 		m.menuMarkerObj = Obj("MenuMarker", menu.transform).transform;
 		m.QuitPrompt = Obj("QuitPrompt", menu.transform, false);
 		m.QuitConfirm = Obj("QuitConfirm", menu.transform, false);
@@ -93,9 +121,49 @@ public static class Scenes {
 	}
 
 	static void GameSettingsScene() {
+		Camera();
+		Gutter();
+		new GameObject("GamePrompter").AddComponent<GamePrompter>();
+		var root = Obj("SettingsMenu");
+		var c = root.AddComponent<SettingsMenuController>();
+		c.SettingsParent = Obj("Settings", root.transform);
+		c.BindingsParent = Obj("Bindings", root.transform, false);
+		c.lblRecommend = Add<Renderer>("Recommend", c.BindingsParent.transform);
+		var names = new[] { "Resolution", "FullScreen", "VSync", "Music", "Effects", "Language", "Credits", "Controls", "Apply" };
+		c.MenuOptions = new MouseUI[names.Length];
+		for (int i = 0; i < names.Length; i++) {
+			var option = Add<tk2dSprite>(names[i], c.SettingsParent.transform);
+			option.SetSprite("5_TF_Settings_option_" + (i == 0 ? "active" : "inactive"));
+			c.MenuOptions[i] = Mouse(option.gameObject, root, i, i == 6 || i == 7 || i == 8 ? names[i] : "ChangeDirPlus");
+			c.MenuOptions[i].AllowMenuHighlight = true;
+			c.MenuOptions[i]._arrows = Obj(names[i] + "Arrows", option.transform, false);
+		}
+		c.lblResolution = Add<tk2dTextMesh>("ResolutionValue", c.SettingsParent.transform);
+		c.lblFullScreen = Add<tk2dTextMesh>("FullScreenValue", c.SettingsParent.transform);
+		c.lblVSync = Add<tk2dTextMesh>("VSyncValue", c.SettingsParent.transform);
+		c.lblMusic = Add<tk2dTextMesh>("MusicValue", c.SettingsParent.transform);
+		c.lblSFX = Add<tk2dTextMesh>("EffectsValue", c.SettingsParent.transform);
+		c.lblLanguage = Label("LanguageValue", c.SettingsParent.transform, 622);
+		var manager = c.BindingsParent.AddComponent<BindingsManager>();
+		var actions = new[] { 25, 15, 23, 26, 16, 37, 24 };
+		var keys = new[] { 700, 701, 710, 720, 730, 740, 750 };
+		for (int pad = 0; pad < 2; pad++)
+			for (int i = 0; i < actions.Length; i++) {
+				var b = Obj((pad == 1 ? "Pad" : "Key") + "Binding" + actions[i], c.BindingsParent.transform);
+				Add<tk2dSprite>("Key", b.transform);
+				b.AddComponent<BoxCollider>();
+				var binding = b.AddComponent<SettingBinding>();
+				binding.manager = manager;
+				binding.bGamepad = pad == 1;
+				binding.ActionMapIndex = pad == 1 && actions[i] == 16 ? 14 : actions[i];
+				binding.myLabel = Label(b.name + "Label", b.transform, keys[i]);
+			}
 	}
 
 	static void Credits() {
+		Camera();
+		Gutter();
+		Label("CreditsText", null, -1, ELanguageCategory.Credits);
 	}
 
 	static void NetworkEntryPointScene() {

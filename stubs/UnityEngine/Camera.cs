@@ -1,4 +1,4 @@
-// Stands in for UnityEngine (Unity engine runtime): Camera (orthographic mapping only), Screen, RenderSettings, Resolution.
+// Stands in for UnityEngine (Unity engine runtime): Camera (orthographic mapping only), Screen, QualitySettings, RenderSettings, Resolution.
 using System.Linq;
 
 namespace UnityEngine {
@@ -41,6 +41,10 @@ namespace UnityEngine {
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static Resolution[] resolutions = { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+	}
+
+	public static class QualitySettings {
+		public static int vSyncCount = 1;
 	}
 
 	public static class RenderSettings {

@@ -75,6 +75,7 @@ public class CentralHQ : MonoBehaviour {
 	}
 
 	void Start() {
+		if(hqInstance != this) return;
 		bMusicActive = true;
 
 		_weaponConfig = new List<WeaponConfig>();

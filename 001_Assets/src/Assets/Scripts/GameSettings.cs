@@ -78,6 +78,7 @@ public class GameSettings : MonoBehaviour {
 		SFXVolume = sfx;
 		TextureQuality = textureQuality;
 		Screen.SetResolution(resX, resY, fullScreen);
+		QualitySettings.vSyncCount = vSync ? 1 : 0;
 		MasterAudio.PlaylistMasterVolume = music;
 		MasterAudio.MasterVolumeLevel = sfx;
 		if (bSave) {

@@ -58,8 +58,8 @@ public class MainMenu : MonoBehaviour
 		if (menuIndex != index)
 		{
 			menuIndex = index;
-			MenuOptions[menuIndex].SetSprite("2_TF_MainMenu_Splash_active");
 			MenuOptions[oldMenuIndex].SetSprite("2_TF_MainMenu_Splash_inactive");
+			MenuOptions[menuIndex].SetSprite("2_TF_MainMenu_Splash_active");
 			oldMenuIndex = menuIndex;
 
             MasterAudio.PlaySound("menu_move");

@@ -99,6 +99,8 @@ public class SettingBinding : MonoBehaviour {
 
     public void ForceUpdateDisplay()
     {
+        InputManager.instance.LoadAllMaps();
+        OnEnable();
 
     }
 
