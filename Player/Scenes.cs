@@ -150,7 +150,7 @@ public static class Scenes {
 		for (int pad = 0; pad < 2; pad++)
 			for (int i = 0; i < actions.Length; i++) {
 				var b = Obj((pad == 1 ? "Pad" : "Key") + "Binding" + actions[i], c.BindingsParent.transform);
-				Add<tk2dSprite>("Key", b.transform);
+				Add<tk2dSprite>(b.name + "Key", b.transform);
 				b.AddComponent<BoxCollider>();
 				var binding = b.AddComponent<SettingBinding>();
 				binding.manager = manager;
