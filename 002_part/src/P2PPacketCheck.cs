@@ -8,7 +8,7 @@ namespace P2PPacketSniffer
 {
 	public class P2PPacketCheck : MonoBehaviour
 	{
-		public P2PPacketCheck()
+		private void Start()
 		{
 			steamSDK = ManagedSteam.Steam.Instance;
 			bCheckingPackets = true;

@@ -1,0 +1,119 @@
+using DarkTonic.MasterAudio;
+using System.Linq;
+using System.Text;
+using ManagedSteam;
+using ManagedSteam.SteamTypes;
+using UnityEngine;
+using Xunit;
+
+public class ClassTests {
+	[Fact]
+	public void SettingsAreSavedAndReadBackAtStart() {
+		string save = Run.Boot();
+		GameSettings.instance.ApplyNewSettings(true, 1920, 1080, false, false, 0.25f, 0.5f, 2);
+		GameSettings.resolutionX = 1; GameSettings.MusicVolume = GameSettings.SFXVolume = 1f; GameSettings.bVSync = true;
+		Run.Boot(save);
+		Assert.Equal((1920, 1080, false, false, 0.25f, 0.5f, 2), (GameSettings.resolutionX, GameSettings.resolutionY, GameSettings.bFullScreen, GameSettings.bVSync, GameSettings.MusicVolume, GameSettings.SFXVolume, GameSettings.TextureQuality));
+		Assert.Equal(0.5f, MasterAudio.MasterVolumeLevel);
+	}
+
+	[Fact]
+	public void StorePurchaseAndUnlockAreSaved() {
+		string save = Run.Boot();
+		GameSettings.CashTotal = 5000;
+		var item = new GameObject("ShopItem").AddComponent<ShopItem>();
+		item.globalIndex = EWeapons.SawnOff;
+		Game.Frames(1);
+		Assert.False(item.Purchased);
+		item.ItemPurchased();
+		GameSettings.UnlockWeapon(EWeapons.Chainsaw);
+		Assert.Contains("menu_buy", MasterAudio.played);
+		GameSettings.StoreItemData = null; GameSettings.CashTotal = 0;
+		Run.Boot(save);
+		Assert.Equal(5000 - item.Price, GameSettings.CashTotal);
+		Assert.True(GameSettings.StoreItemData[(int)EWeapons.SawnOff].Purchased);
+		Assert.True(GameSettings.StoreItemData[(int)EWeapons.Chainsaw].Unlocked);
+		GameSettings.ResetWeapons();
+		Assert.False(GameSettings.StoreItemData[(int)EWeapons.SawnOff].Purchased);
+	}
+
+	[Fact]
+	public void ConversationTypesOutLinesAndSelectSkipsThrough() {
+		Run.Boot();
+		Object.Destroy(Object.FindObjectOfType<SplashController>());
+		var cm = new GameObject("Conversation").AddComponent<ConversationManager>();
+		cm.ExtLoadConversation("Conversation/Scene/Coastal_StageOne_INTRO1", false);
+		Assert.True(cm.bPlayingConversation && cm.ConversationBox.activeSelf);
+		Assert.Equal("Colonel Tango", cm.NameLabel.text);
+		Game.Frames(20);
+		Assert.Equal("Wake up", cm.TextLabel.text.Substring(0, 7));
+		Assert.NotEqual("Wake up, soldier. We have a situation.", cm.TextLabel.text);
+		Game.Press(KeyCode.Return);
+		Assert.Equal("Wake up, soldier. We have a situation.", cm.TextLabel.text);
+		Game.Press(KeyCode.Return);
+		Assert.Equal(("John Strong", "CHARACTERS_JOHNSTRONG_portrait"), (cm.NameLabel.text, cm.Portrait.spriteName));
+		Game.Press(KeyCode.Return);
+		Game.Press(KeyCode.Return);
+		Assert.False(cm.bPlayingConversation || cm.ConversationBox.activeSelf);
+		Assert.True(cm.BGFade.activeSelf);
+		cm.ExtLoadConversation("Conversation/Scene/Coastal_StageOne_INTRO1", false);
+		cm.ForceStop();
+		Assert.False(cm.bPlayingConversation || cm.BGFade.activeSelf);
+		cm.ExtLoadConversation("Conversation/Scene/Missing", false);
+		Assert.False(cm.bPlayingConversation);
+	}
+
+	[Fact]
+	public void ObjectiveCompletesAtItsTarget() {
+		var o = new Objective(EObjectiveType.TargetBuilding, 3);
+		o.Increment(1); o.Increment(1);
+		Assert.False(o.ObjectiveComplete);
+		o.Increment(5);
+		Assert.True(o.ObjectiveComplete);
+		Assert.Equal(3f, o.Progress);
+	}
+
+	[Fact]
+	public void NetworkHQSendsToLobbyPeersAndHandlesTheirPackets() {
+		Run.Boot();
+		var peer = SteamWorld.AddUser(9001, "Peer");
+		var lobby = SteamWorld.CreateLobby(SteamWorld.LocalUser, LobbyType.Public, 4);
+		SteamWorld.JoinLobby(peer, lobby);
+		CentralHQ.SteamActiveLobby = lobby;
+		NetworkHQ.instance.LobbyJoined();
+		Assert.True(NetworkHQ.IsHost && NetworkHQ.NetworkPlayerIndex == 0);
+		NetworkHQ.instance.SendToClients(ELobbyPacketType.SetNetworkID, 1);
+		Assert.Equal(new[] { "L" + (int)ELobbyPacketType.SetNetworkID + "^1" }, Taken(peer));
+		SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes("L" + (int)ELobbyPacketType.FirstCommChat + "^"));
+		SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes("L" + (int)ELobbyPacketType.SetNetworkID + "^2"));
+		Game.Frames(2);
+		Assert.Equal(2, NetworkHQ.NetworkPlayerIndex);
+		Assert.Equal(new[] { "L" + (int)ELobbyPacketType.InitialCommunication + "^" }, Taken(peer));
+	}
+
+	static string[] Taken(SteamID user) {
+		return SteamWorld.TakeP2P(user).Select(p => Encoding.UTF8.GetString(p.Data)).ToArray();
+	}
+
+	[Fact]
+	public void GameplayStructureFollowsThemeAndStage() {
+		var gm = new GameplayManager();
+		gm.Load();
+		CentralHQ.WorldTheme = ETheme.Coastal;
+		CentralHQ.WorldStage = EWorldStage.StageTwo;
+		var s = gm.GetStructureForCurrentLevel();
+		Assert.Equal(new[] { 11, 15, 19, 23 }, s.EnemyCaps);
+		Assert.Equal(new[] { 2, 1, 1 }, s.ObjectiveCaps);
+		Assert.Equal((4, 3), (s.MaxEnemyLockons, s.MaxObjectives));
+		Assert.Equal(new[] { 0, 1, 2, 3 }, s.EnemyPermissions.Where(p => p.EnemyAllowedInLevel).Select(p => p.EnemyConfigID));
+		Assert.Equal(0.55f, s.NightColour.a);
+		var looped = gm.GetStructureForCurrentLevel(true);
+		Assert.Equal(7, looped.EnemyPermissions.Single(p => p.EnemyConfigID == 0).EnemyTypeSpawnCap);
+		Assert.DoesNotContain(looped.EnemyPermissions, p => !p.EnemyAllowedInLevel);
+		foreach (ETheme t in System.Enum.GetValues(typeof(ETheme)))
+			foreach (EWorldStage st in System.Enum.GetValues(typeof(EWorldStage))) {
+				CentralHQ.WorldTheme = t; CentralHQ.WorldStage = st;
+				Assert.True(gm.GetStructureForCurrentLevel().EnemyPermissions.Any(p => p.EnemyAllowedInLevel), t + " " + st);
+			}
+	}
+}

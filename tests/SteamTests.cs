@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ManagedSteam;
+using ManagedSteam.SteamTypes;
+using P2PPacketSniffer;
+using UnityEngine;
+using Xunit;
+
+public class SteamTests {
+	[Fact]
+	public void HostDataReadsTheLobbyAHostAdvertises() {
+		Run.Boot();
+		var host = SteamWorld.AddUser(7001, "Rival");
+		var lobby = SteamWorld.CreateLobby(host, LobbyType.Public, 4);
+		var data = new Dictionary<string, string> { { "GameName", "Fiesta" }, { "HostName", "Rival" }, { "HasPassword", "True" }, { "Password", "pw" },
+			{ "LevelTheme", "1" }, { "LevelStage", "2" }, { "LobbyType", "2" }, { "CurrentLobbyState", "InLobby" }, { "OpenSlots", "3" } };
+		foreach (var kv in data) SteamWorld.SetLobbyData(host, lobby, kv.Key, kv.Value);
+		SteamWorld.JoinLobby(SteamWorld.LocalUser, lobby);
+		var thd = new TFHostData(lobby);
+		Assert.Equal(("Fiesta", "Rival", true, "pw", 3, 2), (thd.GameName, thd.HostName, thd.bPassword, thd.HostPassword, thd.OpenSlots, thd.ConnectedPlayers));
+		Assert.Equal("Jungle\nStageThree", thd.LevelName);
+		SteamWorld.SetLobbyData(host, lobby, "CurrentLobbyState", "InGame");
+		thd.Update();
+		Assert.Equal("InGame", thd.OnlineLobbyState);
+	}
+
+	[Fact]
+	public void PacketCheckHandsOnPeerPacketsUntilStopped() {
+		Run.Boot();
+		var peer = SteamWorld.AddUser(7002, "Peer");
+		var got = new List<string>();
+		var check = new GameObject("Sniffer").AddComponent<P2PPacketCheck>();
+		check.OnP2PPacketReceived += (from, msg, ch) => got.Add(from.AsUInt64 + ":" + Encoding.UTF8.GetString(msg));
+		SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes("hello"));
+		Game.Frames(2);
+		Assert.Equal(new[] { "7002:hello" }, got);
+		check.CheckForPackets = false;
+		SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes("late"));
+		Game.Frames(2);
+		Assert.Single(got);
+	}
+
+	[Fact]
+	public void AchievementIsSetOnSteamAndRestoredFromTheSaveFile() {
+		string save = Run.Boot();
+		GameSettings.Achievements.SetAchievement(eAchievementID.THE_PRICE);
+		bool done;
+		Steam.Instance.Stats.GetAchievement("NEW_ACHIEVEMENT_1_2", out done);
+		Assert.True(done && GameSettings.Achievements.GetAchievement(eAchievementID.THE_PRICE));
+		Assert.False(GameSettings.Achievements.GetAchievement(eAchievementID.GROOVY));
+		Run.Boot(save);
+		Assert.True(GameSettings.Achievements.GetAchievement(eAchievementID.THE_PRICE));
+		Assert.False(GameSettings.Achievements.GetAchievement(eAchievementID.GROOVY));
+	}
+
+	[Fact]
+	public void WeaponStatsGoToCloudEncryptedAndLoadBack() {
+		string save = Run.Boot();
+		GameStats.UpdateStatistic(EGameStat.Weapon, EWeapons.SawnOff, EWeaponStat.KillCount, 5);
+		GameStats.UpdateStatistic(EGameStat.Weapon, EWeapons.SawnOff, EWeaponStat.KillCount, 2);
+		Game.Press(KeyCode.Return);
+		Run.ToScene("MainMenu");
+		string file = Path.Combine(save, "cloud", "wstaprog.cfg");
+		Assert.DoesNotContain("KillCount", Encoding.UTF8.GetString(File.ReadAllBytes(file)));
+		Run.Boot(save);
+		Assert.Equal(7, GameStats.GetWeaponStats(EWeapons.SawnOff).TotalKills);
+		File.WriteAllBytes(file, new byte[48]);
+		Run.Boot(save);
+		Assert.Equal(0, GameStats.GetWeaponStats(EWeapons.SawnOff).TotalKills);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void LeaderboardPagesThroughScoresInRankOrder() {
+		Run.Boot();
+		Object.Destroy(Object.FindObjectOfType<SplashController>());
+		var board = SteamWorld.FindOrCreateLeaderboard("SinglePlayer");
+		for (int i = 1; i <= 25; i++) SteamWorld.UploadScore(SteamWorld.AddUser(8000UL + (ulong)i, "P" + i), board, LeaderboardUploadScoreMethod.KeepBest, i * 100, new[] { 0 });
+		foreach (var n in new[] { "lblLeaderHeader", "lblStatus", "lblPageStatus" }) {
+			var go = new GameObject(n);
+			go.AddComponent<tk2dTextMesh>();
+			go.AddComponent<Renderer>();
+		}
+		new GameObject("Leaderboard").AddComponent<LeaderboardController>();
+		Application.loadedLevelName = "Leaderboard";
+		Game.Frames(1);
+		LeaderboardController.instance.SendMessage("OnLevelWasLoaded", 0);
+		Game.Frames(3);
+		Assert.Equal(new[] { "2500", "2400" }, Scores().Take(2));
+		Assert.Equal(10, Scores().Length);
+		Game.Press(KeyCode.PageDown);
+		Assert.Equal("1500", Scores()[0]);
+		Game.Press(KeyCode.PageDown);
+		Assert.Equal(new[] { "500", "400", "300", "200", "100" }, Scores());
+		Game.Press(KeyCode.PageDown);
+		Assert.Equal(5, Scores().Length);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	static string[] Scores() {
+		return Object.FindObjectsOfType<LBEntry>().OrderBy(e => int.Parse(e.lblRank.text)).Select(e => e.lblScore.text).ToArray();
+	}
+}
