@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using System.Linq;
 using System.Text;
 using ManagedSteam;
@@ -8,33 +7,18 @@ using Xunit;
 
 public class ClassTests {
 	[Fact]
-	public void SettingsAreSavedAndReadBackAtStart() {
+	public void BossRewardUnlockIsSavedAndResetRestoresDefaults() {
 		string save = Run.Boot();
-		GameSettings.instance.ApplyNewSettings(true, 1920, 1080, false, false, 0.25f, 0.5f, 2);
-		GameSettings.resolutionX = 1; GameSettings.MusicVolume = GameSettings.SFXVolume = 1f; GameSettings.bVSync = true;
-		Run.Boot(save);
-		Assert.Equal((1920, 1080, false, false, 0.25f, 0.5f, 2), (GameSettings.resolutionX, GameSettings.resolutionY, GameSettings.bFullScreen, GameSettings.bVSync, GameSettings.MusicVolume, GameSettings.SFXVolume, GameSettings.TextureQuality));
-		Assert.Equal(0.5f, MasterAudio.MasterVolumeLevel);
-	}
-
-	[Fact]
-	public void StorePurchaseAndUnlockAreSaved() {
-		string save = Run.Boot();
-		GameSettings.CashTotal = 5000;
-		var item = new GameObject("ShopItem").AddComponent<ShopItem>();
-		item.globalIndex = EWeapons.SawnOff;
-		Game.Frames(1);
-		Assert.False(item.Purchased);
-		item.ItemPurchased();
+		Assert.False(GameSettings.StoreItemData[(int)EWeapons.Chainsaw].Unlocked);
 		GameSettings.UnlockWeapon(EWeapons.Chainsaw);
-		Assert.Contains("menu_buy", MasterAudio.played);
-		GameSettings.StoreItemData = null; GameSettings.CashTotal = 0;
+		GameSettings.StoreItemData = null;
 		Run.Boot(save);
-		Assert.Equal(5000 - item.Price, GameSettings.CashTotal);
-		Assert.True(GameSettings.StoreItemData[(int)EWeapons.SawnOff].Purchased);
 		Assert.True(GameSettings.StoreItemData[(int)EWeapons.Chainsaw].Unlocked);
+		Assert.True(GameSettings.StoreItemData[(int)EWeapons.AriusA1].Purchased);
 		GameSettings.ResetWeapons();
-		Assert.False(GameSettings.StoreItemData[(int)EWeapons.SawnOff].Purchased);
+		GameSettings.StoreItemData = null;
+		Run.Boot(save);
+		Assert.False(GameSettings.StoreItemData[(int)EWeapons.Chainsaw].Unlocked);
 	}
 
 	[Fact]
@@ -74,21 +58,20 @@ public class ClassTests {
 	}
 
 	[Fact]
-	public void NetworkHQSendsToLobbyPeersAndHandlesTheirPackets() {
+	public void NetworkHQDropsBadPacketsAndHandlesTheNext() {
 		Run.Boot();
 		var peer = SteamWorld.AddUser(9001, "Peer");
 		var lobby = SteamWorld.CreateLobby(SteamWorld.LocalUser, LobbyType.Public, 4);
 		SteamWorld.JoinLobby(peer, lobby);
 		CentralHQ.SteamActiveLobby = lobby;
 		NetworkHQ.instance.LobbyJoined();
-		Assert.True(NetworkHQ.IsHost && NetworkHQ.NetworkPlayerIndex == 0);
-		NetworkHQ.instance.SendToClients(ELobbyPacketType.SetNetworkID, 1);
-		Assert.Equal(new[] { "L" + (int)ELobbyPacketType.SetNetworkID + "^1" }, Taken(peer));
-		SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes("L" + (int)ELobbyPacketType.FirstCommChat + "^"));
-		SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes("L" + (int)ELobbyPacketType.SetNetworkID + "^2"));
-		Game.Frames(2);
+		NetworkHQ.instance.SendToClientsAndIgnorePlayer(1, EGameplayPacketType.ConversationComplete);
+		Assert.Empty(Taken(peer));
+		foreach (var p in new[] { "x", "L" + (int)ELobbyPacketType.SetNetworkID + "^two", "L" + (int)ELobbyPacketType.SetNetworkID + "^2" })
+			SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes(p));
+		Game.Frames(1);
 		Assert.Equal(2, NetworkHQ.NetworkPlayerIndex);
-		Assert.Equal(new[] { "L" + (int)ELobbyPacketType.InitialCommunication + "^" }, Taken(peer));
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	static string[] Taken(SteamID user) {

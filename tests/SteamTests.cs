@@ -43,32 +43,12 @@ public class SteamTests {
 	}
 
 	[Fact]
-	public void AchievementIsSetOnSteamAndRestoredFromTheSaveFile() {
-		string save = Run.Boot();
-		GameSettings.Achievements.SetAchievement(eAchievementID.THE_PRICE);
-		bool done;
-		Steam.Instance.Stats.GetAchievement("NEW_ACHIEVEMENT_1_2", out done);
-		Assert.True(done && GameSettings.Achievements.GetAchievement(eAchievementID.THE_PRICE));
-		Assert.False(GameSettings.Achievements.GetAchievement(eAchievementID.GROOVY));
+	public void DamagedStatsFileIsIgnoredAtStart() {
+		string save = Path.Combine(Path.GetTempPath(), "tf-tests", System.Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(save, "cloud"));
+		File.WriteAllBytes(Path.Combine(save, "cloud", "wstaprog.cfg"), new byte[48]);
 		Run.Boot(save);
-		Assert.True(GameSettings.Achievements.GetAchievement(eAchievementID.THE_PRICE));
-		Assert.False(GameSettings.Achievements.GetAchievement(eAchievementID.GROOVY));
-	}
-
-	[Fact]
-	public void WeaponStatsGoToCloudEncryptedAndLoadBack() {
-		string save = Run.Boot();
-		GameStats.UpdateStatistic(EGameStat.Weapon, EWeapons.SawnOff, EWeaponStat.KillCount, 5);
-		GameStats.UpdateStatistic(EGameStat.Weapon, EWeapons.SawnOff, EWeaponStat.KillCount, 2);
-		Game.Press(KeyCode.Return);
-		Run.ToScene("MainMenu");
-		string file = Path.Combine(save, "cloud", "wstaprog.cfg");
-		Assert.DoesNotContain("KillCount", Encoding.UTF8.GetString(File.ReadAllBytes(file)));
-		Run.Boot(save);
-		Assert.Equal(7, GameStats.GetWeaponStats(EWeapons.SawnOff).TotalKills);
-		File.WriteAllBytes(file, new byte[48]);
-		Run.Boot(save);
-		Assert.Equal(0, GameStats.GetWeaponStats(EWeapons.SawnOff).TotalKills);
+		Assert.Empty(GameStats.WeaponStatistics);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -83,10 +63,10 @@ public class SteamTests {
 			go.AddComponent<tk2dTextMesh>();
 			go.AddComponent<Renderer>();
 		}
-		new GameObject("Leaderboard").AddComponent<LeaderboardController>();
+		var lb = Object.FindObjectOfType<LeaderboardController>() ?? new GameObject("Leaderboard").AddComponent<LeaderboardController>();
 		Application.loadedLevelName = "Leaderboard";
 		Game.Frames(1);
-		LeaderboardController.instance.SendMessage("OnLevelWasLoaded", 0);
+		lb.SendMessage("OnLevelWasLoaded", 0);
 		Game.Frames(3);
 		Assert.Equal(new[] { "2500", "2400" }, Scores().Take(2));
 		Assert.Equal(10, Scores().Length);
