@@ -87,6 +87,50 @@ public static class Scenes {
 	}
 
 	static void Workshop() {
+		Camera();
+		Add<ResourcesManager>("ResourcesManager");
+		var manager = Add<WorkshopManager>("WorkshopManager");
+		manager._subscribed = Add<Renderer>("Subscribed", manager.transform);
+		manager._unsubscribed = Add<Renderer>("Unsubscribed", manager.transform);
+		var ui = Add<WorkshopUIManager>("WorkshopUI");
+		var root = ui.transform;
+		ui._menuParent = Obj("Menu", root).transform;
+		ui._pickParent = Obj("HeroPick", root).transform;
+		ui._uploadParent = Obj("Upload", root).transform;
+		ui._uploadSelection = Obj("UploadSelection", root).transform;
+		ui.MenuOptions = Many<MouseUI>("MenuOption", 3, ui._menuParent);
+		ui._messagePrompt = Obj("MessagePrompt", root, false);
+		ui._messageHeader = Add<tk2dTextMesh>("Header", ui._messagePrompt.transform);
+		ui._messageMessage = Add<tk2dTextMesh>("Message", ui._messagePrompt.transform);
+		ui._messageButtons = Obj("Buttons", ui._messagePrompt.transform);
+		ui._heroPickerSprite = Add<tk2dClippedSprite>("HeroPicker", ui._pickParent);
+		ui._createButton = Add<MouseUI>("Create", ui._pickParent);
+		ui.renderTexture = new RenderTexture(256, 256, 24);
+		ui._hudIcon = new Texture2D(64, 64);
+		ui._charSelectImage = new Texture2D(256, 256);
+		ui._pubAtlasA = Atlas(); ui._pubAtlasB = Atlas(); ui._pubAtlasC = Atlas();
+		ui._pubAtlasD = Atlas(); ui._pubAtlasE = Atlas(); ui._pubAtlasF = Atlas();
+		var up = ui._uploadParent;
+		ui._skelAnimBack = Add<SkeletonAnimation>("Back", up);
+		ui._skelAnimSide = Add<SkeletonAnimation>("Side", up);
+		ui._skelAnimFront = Add<SkeletonAnimation>("Front", up);
+		ui._feetAnimBack = Add<SkeletonAnimation>("FeetBack", up);
+		ui._feetAnimSide = Add<SkeletonAnimation>("FeetSide", up);
+		ui._feetAnimFront = Add<SkeletonAnimation>("FeetFront", up);
+		ui._heroName = Add<tk2dTextMesh>("HeroName", up);
+		ui._heroDescription = Add<tk2dTextMesh>("HeroDescription", up);
+		ui._previewCharSelect = Add<SpriteRenderer>("PreviewCharSelect", up);
+		ui._previewHUD = Add<SpriteRenderer>("PreviewHUD", up);
+		ui._previewWorkshopImage = Add<SpriteRenderer>("PreviewWorkshop", up);
+		ui.UploadOptions = Many<MouseUI>("UploadOption", 2, up);
+		ui._workshopTable = Add<WorkshopTable>("Table", ui._uploadSelection);
+		ui._workshopTable.WorkshopPrefab = Resources.Load<WorkshopItem>("Prefabs/UI/WorkshopItem");
+		ui._workshopTable.baseY = 2f;
+		ui._workshopTable.spacingY = 0.5f;
+	}
+
+	static Texture2D[] Atlas() {
+		return new[] { new Texture2D(1024, 1024), new Texture2D(1024, 1024), new Texture2D(1024, 1024) };
 	}
 
 	static void Leaderboard() {

@@ -25,7 +25,7 @@ public class CommunityItem {
 
 	public CommunityItem(string root, bool isUploadVerification = false) {
 		communityRoot = root + "/";
-		loadingRoot = root + "\\";
+		loadingRoot = root + "/";
 
 		int filecount = 0;
 

@@ -33,6 +33,7 @@ public class ResourcesManager : MonoBehaviour
     void Start()
     {
         instance = this;
+        Initialise();
     }
 
     public static void RegisterSkeletonJson(string loader, SkeletonJson json)

@@ -6,7 +6,7 @@ public class GamePrompter : MonoBehaviour {
 	private static GamePrompt _activePrompt;
 	
 	// Use this for initialization
-	void Start () 
+	static GamePrompter () 
 	{
 		_promptPrefab = (GamePrompt)Resources.Load("Prefabs/UI/GameMessagePrompt", typeof(GamePrompt));
 	}

@@ -191,9 +191,9 @@ public class WorkshopManager : MonoBehaviour
         }
         bUploading = true;
         string fileName = "workshopUpload_" + uploadItem.WorkshopID + ".tfpackage";
-        string previewFile = Application.dataPath + "/Workshop/My Heroes/New Character";
+        string previewFile = uploadItem.communityRoot.TrimEnd('/');
         string packageFile = Application.dataPath + "/Workshop/Upload/" + fileName;
-        TFPackager.CreateSample(packageFile, null, Application.dataPath + "/Workshop/My Heroes/New Character");
+        TFPackager.CreateSample(packageFile, null, previewFile);
         this.callback = callback;
         Debug.Log("Preparing Files");
         byte[] contents = File.ReadAllBytes(packageFile);

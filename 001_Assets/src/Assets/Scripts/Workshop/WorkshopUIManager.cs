@@ -201,6 +201,7 @@ public class WorkshopUIManager : MonoBehaviour
 			break;
 		case EWorkshopState.Download:
 			steamSDK.Friends.ActivateGameOverlayToWebPage("http://steamcommunity.com/app/STEAM_APP_ID/workshop/");
+			_workshopManager.CheckSubscriptions();
 			break;
 		default:
 			break;
@@ -489,7 +490,7 @@ public class WorkshopUIManager : MonoBehaviour
 		
 		// CREATING MANIFEST:
 		String datapack  = NetworkHQ.Md5Sum((steamSDK.User.GetSteamID().ToString() + "SALT_PLACEHOLDER" + DateTime.Now.Ticks));
-		String rawPacket = "MANIFEST_KEY_PLACEHOLDER" + _heroIndex + ";" + steamSDK.User.GetSteamID() + ";" + datapack;
+		String rawPacket = "MANIFEST_KEY_PLACEHOLDER[][][][][][]" + _heroIndex + ";" + steamSDK.User.GetSteamID() + ";" + datapack;
 		byte[] encryptedDataPack = EncryptionManager.EncryptData(rawPacket);
 
 		//	Save packet to manifest file
