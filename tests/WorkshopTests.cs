@@ -4,8 +4,8 @@ using ManagedSteam;
 using UnityEngine;
 using Xunit;
 
-public class WorkshopTests {
-	static string ToWorkshop() {
+public static class WorkshopFlow {
+	public static string ToWorkshop() {
 		var data = Path.Combine(Run.Boot(), "data");
 		Application.dataPath = data;
 		Game.Press(KeyCode.Return);
@@ -17,12 +17,12 @@ public class WorkshopTests {
 		return data;
 	}
 
-	static string Prompt() {
+	public static string Prompt() {
 		var ui = Object.FindObjectOfType<WorkshopUIManager>();
 		return ui._messagePrompt.activeSelf ? ui._messageHeader.text + "|" + ui._messageMessage.text : null;
 	}
 
-	static void CreateHero(params KeyCode[] pick) {
+	public static void CreateHero(params KeyCode[] pick) {
 		Game.Press(KeyCode.Return);
 		foreach (var key in pick) Game.Press(key);
 		Game.Press(KeyCode.DownArrow);
@@ -31,13 +31,16 @@ public class WorkshopTests {
 		Game.Press(KeyCode.Return);
 	}
 
+}
+
+public class WorkshopTests {
 	[Fact]
 	public void CreatePreviewPublishAndDownloadAHero() {
-		var data = ToWorkshop();
+		var data = WorkshopFlow.ToWorkshop();
 		var hero = Path.Combine(data, "Workshop", "My Heroes", "New Character");
-		CreateHero(KeyCode.RightArrow);
+		WorkshopFlow.CreateHero(KeyCode.RightArrow);
 		Assert.Equal(8, Directory.GetFiles(hero).Length);
-		Assert.Null(Prompt());
+		Assert.Null(WorkshopFlow.Prompt());
 
 		Game.Press(KeyCode.DownArrow);
 		Game.Press(KeyCode.Return);
@@ -53,7 +56,7 @@ public class WorkshopTests {
 		Game.Press(KeyCode.RightArrow);
 		Game.Press(KeyCode.Return);
 		Game.Frames(3);
-		Assert.Equal("Workshop Upload|Upload complete!", Prompt());
+		Assert.Equal("Workshop Upload|Upload complete!", WorkshopFlow.Prompt());
 		var id = SteamWorld.PublishedBy(SteamWorld.LocalUser).Single();
 
 		SteamWorld.Subscribe(SteamWorld.LocalUser, id);
@@ -72,6 +75,32 @@ public class WorkshopTests {
 		var item = ResourcesManager.RequestCommunityItem(0);
 		Assert.Equal(ECharacters.MacMillan, item.CharacterBase);
 		Assert.Equal("Workshop items are ready", Object.FindObjectOfType<GamePrompt>().TextLabel.text);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+}
+
+public class WorkshopRuleTests {
+	[Fact]
+	public void HeroFoldersWithMissingFilesOrNoNameAreFlaggedAndNotUploaded() {
+		var data = WorkshopFlow.ToWorkshop();
+		WorkshopFlow.CreateHero();
+		var heroes = Path.Combine(data, "Workshop", "My Heroes");
+		File.WriteAllLines(Path.Combine(heroes, "New Character", "Description.txt"), new[] { "Character Name=", "Character Description" });
+		Directory.CreateDirectory(Path.Combine(heroes, "Broken"));
+		File.Copy(Path.Combine(heroes, "New Character", "Description.txt"), Path.Combine(heroes, "Broken", "Description.txt"));
+		Game.Press(KeyCode.DownArrow);
+		Game.Press(KeyCode.Return);
+		Game.Frames(5);
+		var rows = Object.FindObjectsOfType<WorkshopItem>();
+		Assert.Equal(new[] { "ERROR: NAME NOT FOUND", "Untitled item" }, rows.OrderBy(r => r.CommItem.IsValid ? 0 : 1).Select(r => r.WorkshopTitle.text));
+		var broken = rows.Single(r => !r.CommItem.IsValid);
+		Assert.True(broken.WorkshopWarningIcons.activeSelf);
+		for (int i = 0; i < broken.uiObject.ItemIndex; i++) Game.Press(KeyCode.DownArrow);
+		Game.Press(KeyCode.Return);
+		Game.Frames(5);
+		Assert.Equal("Workshop Upload|Invalid number of files", WorkshopFlow.Prompt());
+		Assert.Equal(WorkshopUIManager.EWorkshopState.MainMenu, Object.FindObjectOfType<WorkshopUIManager>()._workshopState);
+		Assert.Empty(SteamWorld.PublishedBy(SteamWorld.LocalUser));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }

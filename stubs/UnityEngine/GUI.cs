@@ -1,4 +1,4 @@
-// Stands in for UnityEngine (Unity engine runtime): immediate-mode GUI, GUILayout, GUIStyle (no-ops returning defaults; nothing drawn).
+// Stands in for UnityEngine (Unity engine runtime): immediate-mode GUI, GUILayout, GUIStyle (nothing drawn; GUI.Label texts of the frame's OnGUI kept in GUI.labels).
 namespace UnityEngine {
 	public class GUIStyle {
 		public int fontSize;
@@ -10,9 +10,10 @@ namespace UnityEngine {
 
 	public static class GUI {
 		public static Color color = Color.white;
+		public static readonly System.Collections.Generic.List<string> labels = new System.Collections.Generic.List<string>();
 		public static void Box(Rect position, string text) { }
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
+		public static void Label(Rect position, string text) { labels.Add(text); }
+		public static void Label(Rect position, string text, GUIStyle style) { labels.Add(text); }
 		public static bool Button(Rect position, string text) { return false; }
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
 		public static void EndScrollView() { }

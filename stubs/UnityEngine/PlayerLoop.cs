@@ -59,6 +59,8 @@ namespace UnityEngine {
 			}
 			StepCoroutines(false);
 			Each("LateUpdate");
+			GUI.labels.Clear();
+			Each("OnGUI");
 			StepCoroutines(true);
 			EndOfFrame();
 		}

@@ -1,0 +1,74 @@
+using System.IO;
+using System.Linq;
+using DarkTonic.MasterAudio;
+using ManagedSteam;
+using ManagedSteam.SteamTypes;
+using UnityEngine;
+using Xunit;
+
+public class PromptTests {
+	[Fact]
+	public void PromptsTickerChangelogAnnouncerBarsAndBlurDoTheirPart() {
+		Run.Boot();
+		Game.Press(KeyCode.Return);
+		Run.ToScene("MainMenu");
+		GamePrompter.DisplayPrompt("Settings", "Resetting Bindings...", true, false, 2f);
+		var prompt = Object.FindObjectOfType<GamePrompt>();
+		Assert.Equal(("Settings", "Resetting Bindings...", true), (prompt.HeaderLabel.text, prompt.TextLabel.text, prompt.LoadingIcon.enabled));
+		Game.Frames(125);
+		Assert.False(prompt.gameObject.activeSelf);
+
+		new GameObject("Changelog").AddComponent<ChangelogViewer>();
+		var ticker = new GameObject("NewsTicker").AddComponent<NewsTicker>();
+		ticker.NewsLabel = ticker.gameObject.AddComponent<tk2dTextMesh>();
+		var blur = new GameObject("Blur");
+		blur.AddComponent<Renderer>();
+		var control = blur.AddComponent<BlurShaderControl>();
+		control.blurred = true;
+		GameDirector.GameCamera = Obj("Camera", false).AddComponent<CameraScroller>();
+		var announcer = new GameObject("Announcer").AddComponent<GameModeAnnouncer>();
+		Game.Frames(2);
+		Assert.StartsWith(File.ReadAllText(Path.Combine(Run.Root, "001_Assets", "changelog.log")), GUI.labels.Single());
+		NetworkHQ.instance.ShowTicker("Player 2 joined");
+		NetworkHQ.instance.ShowTicker("Player 3 joined");
+		Game.Frames(2);
+		Assert.Equal("Player 2 joined", ticker.NewsLabel.text);
+		Game.Frames(185);
+		Assert.Equal("Player 3 joined", ticker.NewsLabel.text);
+		Game.Frames(185);
+		Assert.Equal("", ticker.NewsLabel.text);
+		Assert.Equal(control.maxBlur, blur.renderer.material.GetFloat("_Size"), 0);
+		Assert.Equal(0.5f, announcer.transform.localScale.x);
+		Assert.Contains("rpg_explode", MasterAudio.played);
+
+		var bar = (ActionProgressBar)Object.Instantiate(Resources.Load("Prefabs/UI/ActionProgressBar", typeof(ActionProgressBar)));
+		bar.SetProgress(0.5f, true);
+		Assert.Equal((0.5f, "HEALTH_TOP_YELLOW"), (bar.progressBar.localScale.x, bar.barSprite.spriteName));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void WrongLobbyPasswordIsRefusedAndTheStatusClears() {
+		Run.Boot();
+		var host = SteamWorld.AddUser(76561197960265740UL, "Host");
+		var lobby = SteamWorld.CreateLobby(host, LobbyType.Public, 4);
+		SteamWorld.SetLobbyData(host, lobby, "HasPassword", "True");
+		SteamWorld.SetLobbyData(host, lobby, "Password", "tango");
+		var prompt = (PassswordPrompter)Object.Instantiate(Resources.Load("Prefabs/UI/PasswordPrompt", typeof(PassswordPrompter)));
+		prompt.Init(new TFHostData(lobby));
+		Game.Frames(20);
+		Game.Type("fiesta\n");
+		Game.Frames(2);
+		Assert.Equal(GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 2800), prompt.statusField.text);
+		Assert.True(prompt);
+		Game.Frames(100);
+		Assert.Equal("", prompt.statusField.text);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	static GameObject Obj(string name, bool active) {
+		var go = new GameObject(name);
+		go.SetActive(active);
+		return go;
+	}
+}
