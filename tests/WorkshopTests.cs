@@ -1,4 +1,5 @@
 using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
 using System.Linq;
 using ManagedSteam;
 using UnityEngine;
@@ -101,6 +102,37 @@ public class WorkshopRuleTests {
 		Assert.Equal("Workshop Upload|Invalid number of files", WorkshopFlow.Prompt());
 		Assert.Equal(WorkshopUIManager.EWorkshopState.MainMenu, Object.FindObjectOfType<WorkshopUIManager>()._workshopState);
 		Assert.Empty(SteamWorld.PublishedBy(SteamWorld.LocalUser));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void DownloadSkipsDamagedPackagesAndTitlesOrEntriesThatLeaveTheWorkshopFolder() {
+		var data = WorkshopFlow.ToWorkshop();
+		WorkshopFlow.CreateHero();
+		var hero = Path.Combine(data, "Workshop", "My Heroes", "New Character");
+		var package = Path.Combine(data, "hero.tfpackage");
+		using (var zip = new ZipOutputStream(File.Create(package)))
+			foreach (var file in Directory.GetFiles(hero).Append(Path.Combine(hero, "../../escape.txt"))) {
+				zip.PutNextEntry(new ZipEntry(file.EndsWith("escape.txt") ? "../../escape.txt" : Path.GetFileName(file)));
+				zip.Write(File.Exists(file) ? File.ReadAllBytes(file) : new byte[] { 1 });
+			}
+		Directory.Delete(hero, true);
+		var modder = SteamWorld.AddUser(76561197960265750UL, "Modder");
+		File.WriteAllText(Path.Combine(data, "damaged.tfpackage"), "not a zip");
+		SteamWorld.Subscribe(SteamWorld.LocalUser, SteamWorld.Publish(modder, Path.Combine(data, "damaged.tfpackage"), null, "Damaged", ""));
+		SteamWorld.Subscribe(SteamWorld.LocalUser, SteamWorld.Publish(modder, package, null, "../../Evil", ""));
+		SteamWorld.Subscribe(SteamWorld.LocalUser, SteamWorld.Publish(modder, package, null, "Rambo", ""));
+		Application.LoadLevel("Workshop");
+		Run.ToScene("Workshop");
+		Game.Press(KeyCode.UpArrow);
+		Game.Press(KeyCode.Return);
+		Game.Frames(60);
+		Assert.True(File.Exists(Path.Combine(data, "Workshop", "Downloaded", modder.ToString(), "Rambo", "manifest")));
+		Assert.Empty(Directory.GetFiles(data, "escape.txt", SearchOption.AllDirectories));
+		Assert.Equal(new[] { "Damaged.tfpackage", "Rambo.tfpackage" }, Directory.GetFiles(Path.Combine(data, "Workshop", "packages")).Select(Path.GetFileName).OrderBy(f => f));
+		Assert.Equal("New Character", ResourcesManager.RequestCommunityItem(0).WorkshopTitle);
+		Assert.Single(ResourcesManager.GetWorkshopCharacterNames());
+		Assert.Equal("Workshop items are ready", Object.FindObjectOfType<GamePrompt>().TextLabel.text);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }

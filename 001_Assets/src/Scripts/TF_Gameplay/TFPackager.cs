@@ -86,6 +86,10 @@ public class TFPackager
                 }
             }
         }
+        catch (ZipException e)
+        {
+            Debug.LogError("Damaged package " + archiveFilenameIn + ": " + e.Message);
+        }
         finally
         {
             if (zf != null)
