@@ -86,21 +86,35 @@ public class WorkshopRuleTests {
 		var data = WorkshopFlow.ToWorkshop();
 		WorkshopFlow.CreateHero();
 		var heroes = Path.Combine(data, "Workshop", "My Heroes");
+		foreach (var copy in new[] { "Hero B", "Hero C" }) {
+			Directory.CreateDirectory(Path.Combine(heroes, copy));
+			foreach (var file in Directory.GetFiles(Path.Combine(heroes, "New Character"))) File.Copy(file, Path.Combine(heroes, copy, Path.GetFileName(file)));
+		}
 		File.WriteAllLines(Path.Combine(heroes, "New Character", "Description.txt"), new[] { "Character Name=", "Character Description" });
 		Directory.CreateDirectory(Path.Combine(heroes, "Broken"));
 		File.Copy(Path.Combine(heroes, "New Character", "Description.txt"), Path.Combine(heroes, "Broken", "Description.txt"));
 		Game.Press(KeyCode.DownArrow);
 		Game.Press(KeyCode.Return);
-		Game.Frames(5);
+		Game.Frames(10);
 		var rows = Object.FindObjectsOfType<WorkshopItem>();
-		Assert.Equal(new[] { "ERROR: NAME NOT FOUND", "Untitled item" }, rows.OrderBy(r => r.CommItem.IsValid ? 0 : 1).Select(r => r.WorkshopTitle.text));
-		var broken = rows.Single(r => !r.CommItem.IsValid);
-		Assert.True(broken.WorkshopWarningIcons.activeSelf);
+		Assert.Equal(new[] { "ERROR: NAME NOT FOUND", "New Character", "New Character", "Untitled item" }, rows.Select(r => r.WorkshopTitle.text).OrderBy(t => t));
+		Assert.Equal(new[] { true, false, false, false }, rows.OrderBy(r => r.CommItem.IsValid).Select(r => r.WorkshopWarningIcons.activeSelf));
+		var last = rows.Where(r => r.CommItem.IsValid).Max(r => r.uiObject.ItemIndex);
+		for (int i = 0; i < last; i++) Game.Press(KeyCode.DownArrow);
+		Game.Press(KeyCode.Return);
+		Game.Frames(10);
+		var ui = Object.FindObjectOfType<WorkshopUIManager>();
+		Assert.Equal(WorkshopUIManager.EWorkshopState.Upload, ui._workshopState);
+		Game.Press(KeyCode.Escape);
+		Assert.Equal(WorkshopUIManager.EWorkshopState.MainMenu, ui._workshopState);
+		Game.Press(KeyCode.Return);
+		Game.Frames(10);
+		var broken = Object.FindObjectsOfType<WorkshopItem>().Single(r => !r.CommItem.IsValid);
 		for (int i = 0; i < broken.uiObject.ItemIndex; i++) Game.Press(KeyCode.DownArrow);
 		Game.Press(KeyCode.Return);
 		Game.Frames(5);
 		Assert.Equal("Workshop Upload|Invalid number of files", WorkshopFlow.Prompt());
-		Assert.Equal(WorkshopUIManager.EWorkshopState.MainMenu, Object.FindObjectOfType<WorkshopUIManager>()._workshopState);
+		Assert.Equal(WorkshopUIManager.EWorkshopState.MainMenu, ui._workshopState);
 		Assert.Empty(SteamWorld.PublishedBy(SteamWorld.LocalUser));
 		Assert.Empty(PlayerLoop.exceptions);
 	}

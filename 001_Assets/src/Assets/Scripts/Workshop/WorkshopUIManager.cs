@@ -681,6 +681,7 @@ public class WorkshopUIManager : MonoBehaviour
 		MasterAudio.PlaySound("menu_confirm");
 		Debug.Log("Proceeding with item");
 		importItem = workshopItem;
+		_selectionIndex = _oldSelectionIndex = 0;
 		StartCoroutine(VerifyAssets());
 	}
 }
