@@ -60,6 +60,7 @@ public static class Scenes {
 		var splash = Add<SplashController>("SplashController");
 		splash._logoSheen = Add<tk2dSpriteAnimator>("LogoSheen", splash.transform);
 		splash._mainBG = Add<tk2dSprite>("MainBG", splash.transform);
+		Add<ChangelogViewer>("ChangelogViewer");
 	}
 
 	static void MainMenuScene() {

@@ -10,6 +10,13 @@ public class PromptTests {
 	[Fact]
 	public void PromptsTickerChangelogAnnouncerBarsAndBlurDoTheirPart() {
 		Run.Boot();
+		var changelog = File.ReadAllText(Path.Combine(Run.Root, "001_Assets", "changelog.log"));
+		Assert.StartsWith(changelog, GUI.labels.Single());
+		Game.Frames(1250);
+		Assert.Empty(GUI.labels);
+		Game.Press(KeyCode.Return);
+		Assert.StartsWith(changelog, GUI.labels.Single());
+		Game.Frames(40);
 		Game.Press(KeyCode.Return);
 		Run.ToScene("MainMenu");
 		GamePrompter.DisplayPrompt("Settings", "Resetting Bindings...", true, false, 2f);
@@ -18,7 +25,6 @@ public class PromptTests {
 		Game.Frames(125);
 		Assert.False(prompt.gameObject.activeSelf);
 
-		new GameObject("Changelog").AddComponent<ChangelogViewer>();
 		var ticker = new GameObject("NewsTicker").AddComponent<NewsTicker>();
 		ticker.NewsLabel = ticker.gameObject.AddComponent<tk2dTextMesh>();
 		var blur = new GameObject("Blur");
@@ -28,7 +34,6 @@ public class PromptTests {
 		GameDirector.GameCamera = Obj("Camera", false).AddComponent<CameraScroller>();
 		var announcer = new GameObject("Announcer").AddComponent<GameModeAnnouncer>();
 		Game.Frames(2);
-		Assert.StartsWith(File.ReadAllText(Path.Combine(Run.Root, "001_Assets", "changelog.log")), GUI.labels.Single());
 		NetworkHQ.instance.ShowTicker("Player 2 joined");
 		NetworkHQ.instance.ShowTicker("Player 3 joined");
 		Game.Frames(2);
