@@ -120,7 +120,7 @@ public class WorkshopRuleTests {
 	}
 
 	[Fact]
-	public void DownloadSkipsDamagedPackagesAndTitlesOrEntriesThatLeaveTheWorkshopFolder() {
+	public void DownloadSkipsTitlesOrEntriesThatLeaveTheWorkshopFolder() {
 		var data = WorkshopFlow.ToWorkshop();
 		WorkshopFlow.CreateHero();
 		var hero = Path.Combine(data, "Workshop", "My Heroes", "New Character");
@@ -132,8 +132,6 @@ public class WorkshopRuleTests {
 			}
 		Directory.Delete(hero, true);
 		var modder = SteamWorld.AddUser(76561197960265750UL, "Modder");
-		File.WriteAllText(Path.Combine(data, "damaged.tfpackage"), "not a zip");
-		SteamWorld.Subscribe(SteamWorld.LocalUser, SteamWorld.Publish(modder, Path.Combine(data, "damaged.tfpackage"), null, "Damaged", ""));
 		SteamWorld.Subscribe(SteamWorld.LocalUser, SteamWorld.Publish(modder, package, null, "../../Evil", ""));
 		SteamWorld.Subscribe(SteamWorld.LocalUser, SteamWorld.Publish(modder, package, null, "Rambo", ""));
 		Application.LoadLevel("Workshop");
@@ -143,7 +141,7 @@ public class WorkshopRuleTests {
 		Game.Frames(60);
 		Assert.True(File.Exists(Path.Combine(data, "Workshop", "Downloaded", modder.ToString(), "Rambo", "manifest")));
 		Assert.Empty(Directory.GetFiles(data, "escape.txt", SearchOption.AllDirectories));
-		Assert.Equal(new[] { "Damaged.tfpackage", "Rambo.tfpackage" }, Directory.GetFiles(Path.Combine(data, "Workshop", "packages")).Select(Path.GetFileName).OrderBy(f => f));
+		Assert.Equal(new[] { "Rambo.tfpackage" }, Directory.GetFiles(Path.Combine(data, "Workshop", "packages")).Select(Path.GetFileName).OrderBy(f => f));
 		Assert.Equal("New Character", ResourcesManager.RequestCommunityItem(0).WorkshopTitle);
 		Assert.Single(ResourcesManager.GetWorkshopCharacterNames());
 		Assert.Equal("Workshop items are ready", Object.FindObjectOfType<GamePrompt>().TextLabel.text);

@@ -86,10 +86,6 @@ public class TFPackager
                 }
             }
         }
-        catch (ZipException e)
-        {
-            Debug.LogError("Damaged package " + archiveFilenameIn + ": " + e.Message);
-        }
         finally
         {
             if (zf != null)
