@@ -74,13 +74,145 @@ public static class Scenes {
 		m._offlinePrompt = Obj("OfflinePrompt", menu.transform, false);
 	}
 
+	static TFLabel Label(string name, Transform parent = null) {
+		var label = Add<TFLabel>(name, parent);
+		label.mainText = label.gameObject.AddComponent<tk2dTextMesh>();
+		return label;
+	}
+
 	static void PlayerSelectOffline() {
+		Camera();
+		var root = Obj("PlayerJoinManager");
+		var panels = Many<CharacterSelectPanel>("CharacterSelectPanel", 4, root.transform);
+		foreach (var p in panels) {
+			var t = p.transform;
+			p.JoinedObject = Obj("Joined", t, false);
+			p.NotJoinedObject = Obj("NotJoined", t);
+			p.SelectionDisplayName = Add<tk2dTextMesh>("Name", t);
+			p.workshopName = Add<tk2dTextMesh>("WorkshopName", t);
+			p.CharSelectionSprite = Add<tk2dClippedSprite>("Character", t);
+			p.WeaponSelectionSprite = Add<tk2dSprite>("Weapon", t);
+			p.WeaponDisplay = Obj("WeaponDisplay", t, false);
+			p._lockedIn = Obj("LockedIn", t, false);
+			p._weaponASprite = Add<tk2dSprite>("WeaponA", t);
+			p._weaponBSprite = Add<tk2dSprite>("WeaponB", t);
+			p._weaponThrownSprite = Add<tk2dSprite>("WeaponT", t);
+			p._wAArrow = Add<Renderer>("ArrowA", t);
+			p._wBArrow = Add<Renderer>("ArrowB", t);
+			p._wThrownArrow = Add<Renderer>("ArrowT", t);
+			p.bgSprite = Add<tk2dSprite>("Card", t);
+			p.JoinButtonIcon = Obj("JoinButton", t);
+			p.ConfirmCharButtons = Obj("ConfirmCharButtons", t);
+			p.ConfirmWeaponIcons = Obj("ConfirmWeaponIcons", t);
+			p.StartGameIcons = Obj("StartGameIcons", t, false);
+			p._customRenderer = Add<SpriteRenderer>("Workshop", t);
+			p.PressToJoinLabel = Obj("PressToJoin", t);
+		}
+		var m = root.AddComponent<PlayerJoinManager>();
+		m.Panels = panels;
+		m.GameModeLabel = Label("GameMode", root.transform);
+		m.LobbyStatus = Label("LobbyStatus", root.transform);
 	}
 
 	static void LevelSelect() {
+		Camera();
+		var root = Obj("LevelSelectManager");
+		var t = root.transform;
+		var tv = Add<Renderer>("TV", t);
+		tv.gameObject.AddComponent<AudioSource>();
+		var m = root.AddComponent<LevelSelectManager>();
+		m._tvScreenObject = tv.gameObject;
+		m._tvDisplaySprite = Add<tk2dSprite>("TVDisplay", t);
+		m._vhsDisplaySprite = Add<tk2dSprite>("VHS", t);
+		m._outOfStockDisplay = Add<Renderer>("OutOfStock", t);
+		m._outOfStockDisplay.gameObject.SetActive(false);
+		m._lockedDisplay = Add<Renderer>("Locked", t);
+		m._lockedDisplay.enabled = false;
+		m._staticDisplay = Add<Renderer>("Static", t);
+		m.DebugDisplay = Add<tk2dTextMesh>("LevelName", t);
+		m.TvMaterials = new Material[20];
+		for (int i = 0; i < 20; i++)
+			m.TvMaterials[i] = new Material((Shader)null) { mainTexture = Resources.Load<MovieTexture>("Movies/Level" + i) };
+	}
+
+	static PlayerUIHandler PlayerHud(int i, Transform parent) {
+		var ui = Add<PlayerUIHandler>("PlayerUI" + i, parent);
+		var t = ui.transform;
+		ui.playerIndex = i;
+		ui.hpBar = Add<tk2dSprite>("HP", t).transform;
+		ui.staminaBar = Obj("Stamina", t).transform;
+		ui.xpBar = Obj("XP", t).transform;
+		ui.damageBar = Add<tk2dSprite>("Damage", t).transform;
+		ui.profilePic = Add<tk2dSprite>("Portrait", t);
+		ui.workshopSpriteRenderer = Add<SpriteRenderer>("WorkshopPortrait", t);
+		ui.ammoBar = Add<tk2dTextMesh>("Ammo", t);
+		ui.cashBar = Add<tk2dTextMesh>("Cash", t);
+		ui.pointsBar = Add<tk2dTextMesh>("Points", t);
+		ui.ComboText = Add<tk2dTextMesh>("Combo", t);
+		ui.MultiplierText = Add<tk2dTextMesh>("Multiplier", t);
+		ui._grenadeText = Add<tk2dTextMesh>("Grenades", t);
+		ui.weaponShield = Add<tk2dSprite>("WeaponShield", t);
+		ui.weaponBG = Add<tk2dSprite>("WeaponBG", t);
+		ui._grenades = new GameObject[3];
+		for (int g = 0; g < 3; g++) ui._grenades[g] = Obj("Grenade" + g, t);
+		return ui;
 	}
 
 	static void GameCommando() {
+		var cam = Obj("GameCamera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		cam.AddComponent<tk2dCamera>();
+		var scroller = cam.AddComponent<CameraScroller>();
+		scroller._uiObject = Obj("UI", cam.transform);
+		scroller.LoadingPrompt = Obj("LoadingPrompt", cam.transform);
+		Add<tk2dTextMesh>("LoadingText", scroller.LoadingPrompt.transform);
+		var ui = scroller._uiObject.transform;
+		Add<tk2dTextMesh>("lblObjectivesHeader", ui);
+		Add<tk2dTextMesh>("objSlam", ui);
+		Obj("_UICamera");
+		var conv = Add<ConversationManager>("ConversationManager", cam.transform);
+		conv.ConversationBox = Obj("ConversationBox", conv.transform, false);
+		conv.BGFade = Obj("BGFade", conv.transform, false);
+		conv.NameLabel = Add<tk2dTextMesh>("ConvName", conv.ConversationBox.transform);
+		conv.TextLabel = Add<tk2dTextMesh>("ConvText", conv.ConversationBox.transform);
+		conv.Portrait = Add<tk2dSprite>("ConvPortrait", conv.ConversationBox.transform);
+		var systems = Obj("_Systems");
+		var path = systems.AddComponent<PathFinder>();
+		var im = systems.AddComponent<IntervalManager>();
+		im.MinimumIntervalTime = 2f;
+		im.MaximumIntervalTime = 4f;
+		im.BaseEnemyPrefab = Resources.Load<Enemy>("Prefabs/Enemies/_Enemy");
+		im.PredatorPrefab = Resources.Load<Enemy>("Prefabs/Enemies/_PredatorEnemy");
+		im.GhostPrefab = Resources.Load<Enemy>("Prefabs/Enemies/_GhostEnemy");
+		im.ZombiePrefab = Resources.Load<Enemy>("Prefabs/Enemies/_ZombieEnemy");
+		im.DronePrefab = Resources.Load<Enemy>("Prefabs/Enemies/_DroneEnemy");
+		systems.AddComponent<ObjectiveManager>();
+		var light = Add<LightingManager>("LightingManager", cam.transform);
+		light.gameObject.AddComponent<Renderer>();
+		light._nightMaterial = new Material((Shader)null);
+		var d = Obj("GameDirector").AddComponent<GameDirector>();
+		d._pathFinder = path;
+		d.PlayerPrefab = Resources.Load<PlayerController>("Prefabs/__Player");
+		d.PlayerUI = new PlayerUIHandler[4];
+		for (int i = 0; i < 4; i++) d.PlayerUI[i] = PlayerHud(i, ui);
+		d._startGameLabel = Add<tk2dTextMesh>("StartGameLabel", ui).gameObject;
+		d._objectiveUI = Obj("ObjectiveUI", ui);
+		d.ObjectiveText = Add<tk2dTextMesh>("ObjectiveText", d._objectiveUI.transform);
+		d.ScoreText = Add<tk2dTextMesh>("ScoreText", ui);
+		d._bossUI = Obj("BossUI", ui, false);
+		d._bossUIName = Add<tk2dTextMesh>("BossName", d._bossUI.transform);
+		d._bossUIHP = Obj("BossHP", d._bossUI.transform);
+		d._UICameraLink = GameObject.Find("_UICamera");
+		d._missionCompletePrefab = Resources.Load<GameObject>("Prefabs/UI/MissionStatusSplash");
+		d._missionFailedPrefab = d._missionCompletePrefab;
+		d.BulletPrefab = Resources.Load<Bullet>("Prefabs/Combat/Bullet");
+		d.BulletCasingPrefab = Resources.Load<BulletCasing>("Prefabs/Combat/BulletCasing");
+		d.PickupPrefab = Resources.Load<Pickup>("Prefabs/Combat/Pickup");
+		d.DeathHitPrefab = Resources.Load<GameObject>("Prefabs/Combat/DeathHit");
+		d.ScoreFloaterPrefab = Resources.Load<ScoreFloater>("Prefabs/UI/ScoreFloater");
+		d.eCollider = Resources.Load<ExplosionCollider>("Prefabs/Combat/ExplosionCollider");
+		d.DebrisPrefab = Resources.Load<tk2dSprite>("Prefabs/LevelGeneration/Debris");
 	}
 
 	static void GunShop() {
