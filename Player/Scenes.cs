@@ -158,12 +158,29 @@ public static class Scenes {
 		return ui;
 	}
 
+	static readonly string[] particleNames = { "AlienBlood_Hit_A", "Ambient_Dust_A", "BloatExplosion_A", "BushDestroy_A", "Critical_Hit_A", "ElectricGun_Hit_A",
+		"EnemyBloodDeath_A", "EnemyBlood_Hit_A", "EnemyDeathGhost_A", "EnemyDeathGhost_B", "EnemyDeathGhost_C", "Environment_Hit_A", "FireballGun_Hit_A",
+		"GhostHeal_A", "Gordon_Dash_A", "HumanBossDeath_A", "IceBall_Hit_A", "Landmine_A", "NeutronBall_Hit_A", "ObjectiveExplosion_A", "RadioSignal_A",
+		"RadioSuccess_A", "RadioObj_On_A", "RadioObj_Off_A", "Rain_A_Loop", "Slam_Hit_A", "Sparks_Source", "TF_Arbyter_DeathExplode", "TF_Arbyter_LimbDeath",
+		"TF_Poisoned", "Teleport_A", "Tile_Damage_Smoke", "WallDestroy_A", "Smoke_Black_A", "Smoke_Wind_Black_A", "Smoke_Red_A", "Smoke_Wind_Red_A",
+		"Env_Clouds", "Env_Godrays", "Env_Mist", "Env_Trash", "Explosion_A" };
+
+	static void Particles() {
+		var pm = Add<ParticleManager>("ParticleManager");
+		pm.particles = new GameObject[particleNames.Length];
+		for (int i = 0; i < particleNames.Length; i++) {
+			pm.particles[i] = Resources.Load<GameObject>("Prefabs/Particles/" + (particleNames[i].StartsWith("TF_") ? "" : "TF_GFX_") + particleNames[i]);
+			pm.particles[i].GetComponent<ParticleSystem>();
+		}
+	}
+
 	static void GameCommando() {
 		var cam = Obj("GameCamera");
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
 		cam.AddComponent<tk2dCamera>();
 		var scroller = cam.AddComponent<CameraScroller>();
+		scroller._markerPrefab = Resources.Load<tk2dSprite>("Prefabs/UI/ObjectiveMarker");
 		scroller._uiObject = Obj("UI", cam.transform);
 		scroller.LoadingPrompt = Obj("LoadingPrompt", cam.transform);
 		Add<tk2dTextMesh>("LoadingText", scroller.LoadingPrompt.transform);
@@ -177,6 +194,8 @@ public static class Scenes {
 		conv.NameLabel = Add<tk2dTextMesh>("ConvName", conv.ConversationBox.transform);
 		conv.TextLabel = Add<tk2dTextMesh>("ConvText", conv.ConversationBox.transform);
 		conv.Portrait = Add<tk2dSprite>("ConvPortrait", conv.ConversationBox.transform);
+		Add<ResourcesManager>("ResourcesManager");
+		Particles();
 		var systems = Obj("_Systems");
 		var path = systems.AddComponent<PathFinder>();
 		var im = systems.AddComponent<IntervalManager>();

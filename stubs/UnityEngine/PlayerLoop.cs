@@ -20,17 +20,21 @@ namespace UnityEngine {
 		static IEnumerable<MonoBehaviour> Behaviours() {
 			return objects.ToArray().Where(g => g.Live).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray());
 		}
-		static IEnumerable<MonoBehaviour> Running() { return Behaviours().Where(b => b.enabled && b.awoken && !b.destroyed && b.gameObject.Live); }
+		static IEnumerable<MonoBehaviour> Running() { return Running(b => true); }
+		static IEnumerable<MonoBehaviour> Running(Func<MonoBehaviour, bool> want) {
+			return objects.ToArray().SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray()).Where(want).Where(b => b.enabled && b.awoken && !b.destroyed && b.gameObject.Live);
+		}
 
 		static void Starts() {
-			for (var pending = Running().Where(b => !b.started).ToList(); pending.Count > 0; pending = Running().Where(b => !b.started).ToList())
+			for (var pending = Running(b => !b.started).ToList(); pending.Count > 0; pending = Running(b => !b.started).ToList())
 				foreach (var b in pending) if (!b.started && b.enabled && b.gameObject.Live) { b.started = true; Messages.Lifecycle(b, "Start"); }
 		}
 		static void Each(string message) {
-			foreach (var b in Running().ToList()) if (b.started && b.enabled && !b.destroyed && b.gameObject.Live) Messages.Lifecycle(b, message);
+			foreach (var b in Running(b => Messages.Find(b.GetType(), message, false) != null).ToList()) if (b.started && b.enabled && !b.destroyed && b.gameObject.Live) Messages.Lifecycle(b, message);
 		}
 		static void StepCoroutines(bool endOfFrame) {
-			foreach (var c in Behaviours().Where(b => !b.destroyed).SelectMany(b => b.coroutines).ToList()) if (c.Ready(endOfFrame) && c.owner.gameObject.Live) c.Step();
+			foreach (var c in objects.ToArray().SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray()).Where(b => b.coroutines.Count > 0 && !b.destroyed && b.gameObject.Live).SelectMany(b => b.coroutines).ToList())
+				if (c.Ready(endOfFrame) && c.owner.gameObject.Live) c.Step();
 		}
 
 		public static void Frame() {
@@ -46,7 +50,7 @@ namespace UnityEngine {
 				Time.fixedTime += Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
 				Each("FixedUpdate");
-				foreach (var rb in objects.ToArray().Where(g => g.Live).SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
+				foreach (var rb in objects.ToArray().SelectMany(g => g.components.OfType<Rigidbody>()).Where(rb => rb.gameObject.Live).ToList())
 					if (!rb.isKinematic) rb.transform.position += rb.velocity * Time.fixedDeltaTime;
 			}
 			Time.deltaTime = dt;
