@@ -22,6 +22,28 @@ public static class Run {
 		Game.Frames(2);
 	}
 
+	public static void ToMission(ETheme theme = ETheme.Coastal, EWorldStage stage = EWorldStage.StageOne) {
+		Boot();
+		Game.Press(KeyCode.Return);
+		ToScene("MainMenu");
+		Game.Press(KeyCode.Return);
+		ToScene("PlayerSelectOffline");
+		for (int i = 0; i < 5; i++) Game.Press(KeyCode.Return);
+		ToScene("LevelSelect");
+		CentralHQ.WorldTheme = theme;
+		CentralHQ.WorldStage = stage;
+		Application.LoadLevel("GameCommando");
+		ToScene("GameCommando");
+		Game.Frames(400);
+		Game.Press(KeyCode.Return);
+		for (int i = 0; i < 3; i++) { Game.Press(KeyCode.Escape); Game.Frames(10); }
+		Game.Press(KeyCode.Return);
+		Game.Frames(60);
+		Game.Press(KeyCode.Return);
+		for (int i = 0; i < 600 && !GameDirector.GameActive; i++) PlayerLoop.Frame();
+		Assert.True(GameDirector.GameActive);
+	}
+
 	static string FindRoot() {
 		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
 			if (Directory.Exists(Path.Combine(dir.FullName, "001_Assets", "Resources"))) return dir.FullName;
