@@ -99,15 +99,58 @@ public static class Scenes {
 	}
 
 	static void NetworkEntryPointScene() {
+		Camera();
+		var menu = Add<NetworkEntryPoint>("NetworkEntryPoint");
+		menu.MenuOptions = Many<MouseUI>("MenuOption", 3, menu.transform);
+		menu.menuMarkerObj = Obj("MenuMarker", menu.transform).transform;
+	}
+
+	static LobbyDisplayPrompt Prompt(Transform parent) {
+		var prompt = Add<LobbyDisplayPrompt>("JoinStatus", parent);
+		prompt.DisplayHeader = Add<tk2dTextMesh>("Header", prompt.transform);
+		prompt.DisplayMessage = Add<tk2dTextMesh>("Message", prompt.transform);
+		prompt.gameObject.SetActive(false);
+		return prompt;
+	}
+
+	static NameChanger Field(string name, Transform parent, bool active = true) {
+		var field = Add<NameChanger>(name, parent);
+		field.myLabel = field.gameObject.AddComponent<tk2dTextMesh>();
+		field.gameObject.SetActive(active);
+		return field;
 	}
 
 	static void NetworkHostGame() {
+		Camera();
+		var w = Add<HostGameWizard>("HostGameWizard");
+		var t = w.transform;
+		w._themeLabel = Add<tk2dTextMesh>("Theme", t);
+		w._stageLabel = Add<tk2dTextMesh>("Stage", t);
+		w._passwordLabel = Add<tk2dTextMesh>("Password", t);
+		w._errorLabel = Add<tk2dTextMesh>("Error", t);
+		w._pwLabelHeader = Add<tk2dTextMesh>("PasswordHeader", t);
+		w._pwLabelHeader.gameObject.SetActive(false);
+		w._gameName = Field("hdrGameName", t);
+		w._pwLabelInput = Field("PasswordInput", t, false);
+		w.stageChoices = new string[4];
+		w.MenuOptions = Many<MouseUI>("MenuOption", 6, t);
+		w.JoinStatusLabel = Prompt(t);
 	}
 
 	static void NetworkSearchGame() {
+		Camera();
+		var c = Add<NetworkLobbyController>("NetworkLobbyController");
+		c.refreshLabelRenderer = Add<tk2dTextMesh>("Refresh", c.transform);
+		c.giPrefab = Resources.Load<GameLobbyInfo>("Prefabs/Network/GameLobbyInfo");
+		c.pwPromptPrefab = Resources.Load<PassswordPrompter>("Prefabs/Network/PasswordPrompt");
+		c.JoinStatusLabel = Prompt(c.transform);
+		c.spacingY = 1f;
 	}
 
 	static void NetworkLobby() {
+		Camera();
+		var lobby = Add<NetworkSteamLobby>("NetworkSteamLobby");
+		lobby.StatusLabel = Add<tk2dTextMesh>("Status", lobby.transform);
 	}
 
 	static void NetworkGame() {

@@ -131,11 +131,14 @@ public class GameplayPacketHandler
       case EGameplayPacketType.ClientReportObjRadioTowerStop:
         this.OnClientReportRadioTowerStop(data);
         break;
+      case EGameplayPacketType.ClientReportObjRadioTowerComplete:
+        this.OnClientReportRadioTowerComplete(data);
+        break;
       case EGameplayPacketType.PlayerNeedRevive:
         this.OnPlayerNeedRevive(data);
         break;
       case EGameplayPacketType.PlayerRevived:
-        this.OnPlayerRevived(data);
+        this.OnPlayerReviveComplete(data);
         break;
       case EGameplayPacketType.ClientReportStartRevive:
         this.OnClientReportStartRevive(data);

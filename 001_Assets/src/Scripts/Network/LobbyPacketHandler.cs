@@ -76,6 +76,9 @@ public class LobbyPacketHandler
 			break;
 		case ELobbyPacketType.CancelStartGame:
 			break;
+		case ELobbyPacketType.StartJoinCountdown:
+			this.OnJoinStartCountdown();
+			break;
 		case ELobbyPacketType.SelectionChoiceChanged:
 			this.OnJoinManagerChoiceChanged(data);
 			break;

@@ -136,6 +136,7 @@ public class NetworkHQ : MonoBehaviour {
 	}
 
 	private void SendToMembers(string packet, int ignoreIndex) {
+		if (!IsHost) return;
 		int count = steamSDK.Matchmaking.GetNumLobbyMembers(ActiveLobbyRef);
 		for (int i = 0; i < count; i++) {
 			if (i != ignoreIndex) {

@@ -263,8 +263,15 @@ public class NetworkLobbyController : MonoBehaviour
             }
             if (oldSelectionIndex != selectionIndex)
             {
-                displayOptions[oldSelectionIndex].HideHighlight();
-                displayOptions[selectionIndex].Highlight();
+                if (selectionIndex / ResultsPerPage != _pageIndex)
+                {
+                    _pageIndex = selectionIndex / ResultsPerPage;
+                    ClearLobbyDisplay();
+                    PopulateLobbyDisplay(_pageIndex);
+                }
+                else
+                    displayOptions[oldSelectionIndex % ResultsPerPage].HideHighlight();
+                displayOptions[selectionIndex % ResultsPerPage].Highlight();
                 oldSelectionIndex = selectionIndex;
             }
         }
@@ -528,6 +535,7 @@ public class NetworkLobbyController : MonoBehaviour
 
 
         ResultsPerPage = 4;
+        _bFinalPage = (page + 1) * ResultsPerPage >= _tfHostData.Count;
         
         for (int i = (page * ResultsPerPage); i < _tfHostData.Count && i<(page*ResultsPerPage) + ResultsPerPage; i++)
         {

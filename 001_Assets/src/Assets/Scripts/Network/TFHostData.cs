@@ -52,6 +52,7 @@ public class TFHostData
         if (GameName != string.Empty)
         {
             HostName =         SteamSDK.Matchmaking.GetLobbyData(lobbyOrigin, "HostName");
+            HostSteamID = SteamSDK.Matchmaking.GetLobbyOwner(lobbyOrigin);
             bPassword =
                 bool.Parse(SteamSDK.Matchmaking.GetLobbyData(lobbyOrigin, "HasPassword"));
             HostPassword =
