@@ -63,4 +63,48 @@ public class NetworkTests {
 		Assert.True(NetworkHQ.IsHost && NetworkHQ.InLobby && CentralHQ.IsOnlineGame);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	static string L(ELobbyPacketType type, params object[] args) {
+		return "L" + (int)type + "^" + string.Join("^", args);
+	}
+
+	static GameLobbyInfo[] Rows() {
+		return Object.FindObjectsOfType<GameLobbyInfo>().Where(r => r.gameObject.activeInHierarchy).ToArray();
+	}
+
+	static void ToBrowser() {
+		ToNetworkMenu();
+		Keys(KeyCode.DownArrow, KeyCode.Return);
+		Run.ToScene("NetworkSearchGame");
+		Game.Frames(20);
+	}
+
+	[Fact]
+	public void FindGameAsksPasswordRefusesWrongOneAndJoinsHost() {
+		var host = SteamWorld.AddUser(2, "Remote");
+		ToBrowser();
+		var lobby = RemoteLobby(host, "Duel", "pw");
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		var row = Assert.Single(Rows());
+		Assert.Equal(new[] { "Duel", "Remote", "1/4", "Gameshow\nStageBoss" }, new[] { row._gameName, row._hostName, row._playerLabel, row._mapName }.Select(l => l.mainText.text));
+		Assert.True(row.lockSprite.activeSelf);
+		Keys(KeyCode.Return);
+		var prompt = Object.FindObjectOfType<PassswordPrompter>();
+		Text("nope");
+		Keys(KeyCode.Return);
+		Assert.Equal("Incorrect password", prompt.statusField.text);
+		Assert.Equal(1, Mm.GetNumLobbyMembers(lobby));
+		Text("\b\b\b\bpw");
+		Keys(KeyCode.Return);
+		Game.Frames(5);
+		Assert.Equal(2, Mm.GetNumLobbyMembers(lobby));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat), Taken(host));
+		Send(host, L(ELobbyPacketType.InitialCommunication));
+		Run.ToScene("NetworkLobby");
+		Assert.Equal(new[] { L(ELobbyPacketType.ClientConfirmHostConnect, SteamWorld.LocalUser) }, Taken(host).Where(p => p != L(ELobbyPacketType.FirstCommChat)));
+		Assert.Equal(host, NetworkHQ.instance.GetHost());
+		Assert.False(NetworkHQ.IsHost);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
