@@ -107,4 +107,61 @@ public class NetworkTests {
 		Assert.False(NetworkHQ.IsHost);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	static SteamID HostLobby() {
+		ToNetworkMenu();
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkHostGame");
+		Keys(KeyCode.Return);
+		Text("Fiesta");
+		Keys(KeyCode.Return, KeyCode.UpArrow, KeyCode.Return);
+		Run.ToScene("NetworkLobby");
+		return CentralHQ.SteamActiveLobby;
+	}
+
+	[Fact]
+	public void LobbyHandshakeGivesNetworkIdAndGameIdThenHostStartsGame() {
+		var client = SteamWorld.AddUser(3, "Client");
+		var lobby = HostLobby();
+		Assert.Equal(ChatRoomEnterResponse.Success, SteamWorld.JoinLobby(client, lobby));
+		Send(client, L(ELobbyPacketType.FirstCommChat));
+		Game.Frames(2);
+		Assert.Equal(new[] { L(ELobbyPacketType.InitialCommunication) }, Taken(client));
+		Send(client, L(ELobbyPacketType.ClientConfirmHostConnect, client));
+		Game.Frames(2);
+		Assert.Equal(new[] { L(ELobbyPacketType.HostSyncGameID, NetworkHQ.CurrentGameID), L(ELobbyPacketType.SetNetworkID, 1) }, Taken(client));
+		Assert.StartsWith(lobby.AsUInt64 + "-", NetworkHQ.CurrentGameID);
+		Assert.Equal("2/2 players ready", Object.FindObjectOfType<NetworkSteamLobby>().StatusLabel.text);
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkGame");
+		Assert.Equal(new[] { L(ELobbyPacketType.SignalStartGame) }, Taken(client));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void BrowserPagesPastFourLobbiesAndJoinsStartupInvite() {
+		var hosts = Enumerable.Range(0, 6).Select(i => SteamWorld.AddUser(10UL + (ulong)i, "Host" + i)).ToArray();
+		ToBrowser();
+		var lobbies = hosts.Select(h => RemoteLobby(h, "Game" + h.AsUInt64)).ToArray();
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		Assert.Equal(4, Rows().Length);
+		Keys(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow);
+		Assert.Equal(new[] { "Game14", "Game15" }, Rows().Select(r => r._gameName.mainText.text).OrderBy(n => n));
+		Keys(KeyCode.Return);
+		Game.Frames(5);
+		Assert.Equal(2, Mm.GetNumLobbyMembers(lobbies[5]));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat), Taken(hosts[5]));
+		Assert.Empty(PlayerLoop.exceptions);
+
+		ToNetworkMenu();
+		var invite = RemoteLobby(hosts[2], "Invite", "pw");
+		GameSettings.StartupGameInvite = true;
+		GameSettings.InviteSteamID = invite;
+		Keys(KeyCode.DownArrow, KeyCode.Return);
+		Run.ToScene("NetworkSearchGame");
+		Assert.Equal(2, Mm.GetNumLobbyMembers(invite));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat), Taken(hosts[2]));
+		Assert.False(GameSettings.StartupGameInvite);
+	}
 }

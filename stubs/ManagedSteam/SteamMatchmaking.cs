@@ -63,7 +63,7 @@ namespace ManagedSteam {
 		public void RequestLobbyList() {
 			lobbyList.Clear();
 			foreach (SteamWorld.Lobby l in SteamWorld.lobbies.Values)
-				if ((l.Type == LobbyType.Public || l.Type == LobbyType.Friends && SteamWorld.AreFriends(SteamWorld.LocalUser, l.Owner)) && l.MaxMembers - l.Members.Count >= slotsAvailableFilter) lobbyList.Add(l.Id);
+				if (l.Type == LobbyType.Public && l.MaxMembers - l.Members.Count >= slotsAvailableFilter) lobbyList.Add(l.Id);
 			slotsAvailableFilter = -1;
 			LobbyMatchList value = new LobbyMatchList { LobbiesMatching = (uint)lobbyList.Count };
 			Steam.Post(() => { if (LobbyMatchListResult != null) LobbyMatchListResult(value, false); });
