@@ -105,6 +105,13 @@ public class NetworkTests {
 		Assert.Equal(new[] { L(ELobbyPacketType.ClientConfirmHostConnect, SteamWorld.LocalUser) }, Taken(host).Where(p => p != L(ELobbyPacketType.FirstCommChat)));
 		Assert.Equal(host, NetworkHQ.instance.GetHost());
 		Assert.False(NetworkHQ.IsHost);
+		Send(host, "Lx^1");
+		Send(host, L(ELobbyPacketType.SetNetworkID, 1));
+		Send(host, L(ELobbyPacketType.HostSyncGameID, "g7"));
+		Send(host, L(ELobbyPacketType.SignalStartGame));
+		Run.ToScene("NetworkGame");
+		Assert.Equal(1, NetworkHQ.NetworkPlayerIndex);
+		Assert.Equal("g7", NetworkHQ.CurrentGameID);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 

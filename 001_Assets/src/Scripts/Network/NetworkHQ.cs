@@ -100,11 +100,11 @@ public class NetworkHQ : MonoBehaviour {
 
 	private void HandlePacket(string packet, SteamID sender) {
 		int split = packet.IndexOf(PacketDelimiter);
-		if (packet.Length < 2 || split < 2) {
+		int code;
+		if (packet.Length < 2 || split < 2 || !int.TryParse(packet.Substring(1, split - 1), out code)) {
 			Debug.LogError("Malformed packet from " + sender + ": " + packet);
 			return;
 		}
-		int code = int.Parse(packet.Substring(1, split - 1));
 		string data = packet.Substring(split + 1);
 		try {
 			if (packet[0] == 'L') {
