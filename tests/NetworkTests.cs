@@ -171,4 +171,46 @@ public class NetworkTests {
 		Assert.Contains(L(ELobbyPacketType.FirstCommChat), Taken(hosts[2]));
 		Assert.False(GameSettings.StartupGameInvite);
 	}
+
+	[Fact]
+	public void HostWizardRefusesMissingNameOrPassword() {
+		ToNetworkMenu();
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkHostGame");
+		var wizard = Object.FindObjectOfType<HostGameWizard>();
+		Keys(KeyCode.UpArrow, KeyCode.Return);
+		Assert.Equal("Please enter a game name\n", wizard._errorLabel.text);
+		Keys(KeyCode.UpArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
+		Keys(KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.Return);
+		Text("Solo");
+		Keys(KeyCode.Return, KeyCode.UpArrow, KeyCode.Return);
+		Assert.Equal("Error: Password enabled, but no password has been set", wizard._errorLabel.text);
+		Assert.Equal(SteamID.Invalid, CentralHQ.SteamActiveLobby);
+		Game.Frames(160);
+		Assert.False(wizard._errorLabel.renderer.enabled);
+		Assert.Equal("NetworkHostGame", Application.loadedLevelName);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void BrowserRefusesStartedClosedAndFullLobbies() {
+		var hosts = Enumerable.Range(0, 6).Select(i => SteamWorld.AddUser(20UL + (ulong)i, "Host" + i)).ToArray();
+		ToBrowser();
+		var lobbies = hosts.Take(3).Select(h => RemoteLobby(h, "Game" + h.AsUInt64)).ToArray();
+		SteamWorld.SetLobbyData(hosts[0], lobbies[0], "CurrentLobbyState", "InGame");
+		SteamWorld.SetLobbyData(hosts[1], lobbies[1], "OpenSlots", "0");
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		var status = Object.FindObjectOfType<NetworkLobbyController>().JoinStatusLabel;
+		Keys(KeyCode.Return);
+		Assert.Equal("Unable to join game as\nits already started", status.DisplayMessage.text);
+		Keys(KeyCode.DownArrow, KeyCode.Return);
+		Assert.Equal("There are no available slots in the game", status.DisplayMessage.text);
+		foreach (var h in hosts.Skip(3)) SteamWorld.JoinLobby(h, lobbies[2]);
+		Keys(KeyCode.DownArrow, KeyCode.Return);
+		Assert.Equal("Lobby is Full", status.DisplayMessage.text);
+		Assert.All(lobbies, l => Assert.DoesNotContain(SteamWorld.LocalUser, Enumerable.Range(0, 4).Select(i => Mm.GetLobbyMemberByIndex(l, i))));
+		Assert.Equal("NetworkSearchGame", Application.loadedLevelName);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
