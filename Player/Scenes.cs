@@ -154,5 +154,7 @@ public static class Scenes {
 	}
 
 	static void NetworkGame() {
+		GameCommando();
+		PlayerSelectOffline();
 	}
 }
