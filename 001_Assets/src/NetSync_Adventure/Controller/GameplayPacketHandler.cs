@@ -743,7 +743,7 @@ public class GameplayPacketHandler
     GamePawn gamePawn = (GamePawn) null;
     if (strArray[0] != "2")
       gamePawn = NetworkHQ.instance.FindPawn(int.Parse(strArray[0]), strArray[1]);
-    if ((Object) gamePawn == (Object) null)
+    if ((Object) gamePawn == (Object) null && strArray[0] != "2")
       return;
     Vector3 position = Vector3.zero;
     position.x = float.Parse(strArray[2]);
