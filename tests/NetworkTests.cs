@@ -213,4 +213,54 @@ public class NetworkTests {
 		Assert.Equal("NetworkSearchGame", Application.loadedLevelName);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+	static string G(EGameplayPacketType type, params object[] args) {
+		return "G" + (int)type + "^" + string.Join("^", args);
+	}
+
+	static bool Got(SteamID to, string packet, int frames = 600) {
+		for (int i = 0; i < frames; i++) {
+			if (Taken(to).Any(p => p.StartsWith(packet))) return true;
+			PlayerLoop.Frame();
+		}
+		return false;
+	}
+
+	[Fact]
+	public void InGameClientFollowsHostsMapPlayersEnemiesPickupsAndLeavesWithHost() {
+		var host = SteamWorld.AddUser(2, "Remote");
+		ToBrowser();
+		var lobby = RemoteLobby(host, "Coop");
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		Keys(KeyCode.Return);
+		Send(host, L(ELobbyPacketType.InitialCommunication));
+		Run.ToScene("NetworkLobby");
+		Send(host, L(ELobbyPacketType.SetNetworkID, 1));
+		Send(host, L(ELobbyPacketType.SignalStartGame));
+		Run.ToScene("NetworkGame");
+		Send(host, L(ELobbyPacketType.RemoveJoinManager));
+		Send(host, G(EGameplayPacketType.MapGenerationData, "4242#n89g43ig48g"));
+		Assert.True(Got(host, G(EGameplayPacketType.ClientMapLoaded)));
+		Send(host, G(EGameplayPacketType.SignalSpawnPlayers, "0,0,1,2@1,0,1,2"));
+		Assert.True(Got(host, G(EGameplayPacketType.PlayersSpawnedAndReady)));
+		Assert.Equal(2, NetworkHQ.NetworkPlayers.Count);
+		Assert.Same(NetworkHQ.NetworkPlayers[1], NetworkHQ.LocalPlayer);
+		Send(host, G(EGameplayPacketType.SignalStartGameplay));
+		Send(host, G(EGameplayPacketType.EnemySpawned, 3, 4, 0, "e1", 0, 0));
+		Send(host, G(EGameplayPacketType.PowerupSpawned, 1, 2, 0, 0, 0, 0, "p1"));
+		Game.Frames(3);
+		Assert.True(NetworkHQ.GameStarted);
+		var enemy = NetworkHQ.NetworkEnemies["e1"].transform.position;
+		Assert.Equal((3f, 4f), (enemy.x, enemy.y));
+		Assert.True(NetworkHQ.NetworkPickups["p1"].gameObject.activeSelf);
+		Assert.True(Got(host, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, "")));
+		Send(host, G(EGameplayPacketType.PowerupCollected, 0, "p1"));
+		Send(host, G(EGameplayPacketType.EnemyKilled, "e1", 1));
+		Game.Frames(3);
+		Assert.False(NetworkHQ.NetworkEnemies.ContainsKey("e1"));
+		Assert.False(NetworkHQ.NetworkPickups.ContainsKey("p1"));
+		SteamWorld.LeaveLobby(host, lobby);
+		Run.ToScene("NetworkSearchGame");
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
