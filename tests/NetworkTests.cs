@@ -217,12 +217,13 @@ public class NetworkTests {
 		return "G" + (int)type + "^" + string.Join("^", args);
 	}
 
-	static bool Got(SteamID to, string packet, int frames = 600) {
+	static string Got(SteamID to, string packet, int frames = 600) {
 		for (int i = 0; i < frames; i++) {
-			if (Taken(to).Any(p => p.StartsWith(packet))) return true;
+			var found = Taken(to).FirstOrDefault(p => p.StartsWith(packet));
+			if (found != null) return found;
 			PlayerLoop.Frame();
 		}
-		return false;
+		return null;
 	}
 
 	[Fact]
@@ -240,9 +241,9 @@ public class NetworkTests {
 		Run.ToScene("NetworkGame");
 		Send(host, L(ELobbyPacketType.RemoveJoinManager));
 		Send(host, G(EGameplayPacketType.MapGenerationData, "4242#n89g43ig48g"));
-		Assert.True(Got(host, G(EGameplayPacketType.ClientMapLoaded)));
+		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientMapLoaded)));
 		Send(host, G(EGameplayPacketType.SignalSpawnPlayers, "0,0,1,2@1,0,1,2"));
-		Assert.True(Got(host, G(EGameplayPacketType.PlayersSpawnedAndReady)));
+		Assert.NotNull(Got(host, G(EGameplayPacketType.PlayersSpawnedAndReady)));
 		Assert.Equal(2, NetworkHQ.NetworkPlayers.Count);
 		Assert.Same(NetworkHQ.NetworkPlayers[1], NetworkHQ.LocalPlayer);
 		Send(host, G(EGameplayPacketType.SignalStartGameplay));
@@ -253,7 +254,7 @@ public class NetworkTests {
 		var enemy = NetworkHQ.NetworkEnemies["e1"].transform.position;
 		Assert.Equal((3f, 4f), (enemy.x, enemy.y));
 		Assert.True(NetworkHQ.NetworkPickups["p1"].gameObject.activeSelf);
-		Assert.True(Got(host, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, "")));
+		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, "")));
 		Send(host, G(EGameplayPacketType.PowerupCollected, 0, "p1"));
 		Send(host, G(EGameplayPacketType.EnemyKilled, "e1", 1));
 		Game.Frames(3);
@@ -261,6 +262,38 @@ public class NetworkTests {
 		Assert.False(NetworkHQ.NetworkPickups.ContainsKey("p1"));
 		SteamWorld.LeaveLobby(host, lobby);
 		Run.ToScene("NetworkSearchGame");
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void InGameHostSyncsCharacterChoicesMapAndPlayersAndDropsLeavingClient() {
+		var client = SteamWorld.AddUser(3, "Client");
+		var lobby = HostLobby();
+		SteamWorld.JoinLobby(client, lobby);
+		Send(client, L(ELobbyPacketType.ClientConfirmHostConnect, client));
+		Game.Frames(2);
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkGame");
+		Game.Frames(10);
+		foreach (var choice in new[] { "CharConfirm^2", "AConfirm^0", "B^2", "BConfirm^0", "ConfirmWeaponChoices^-1" })
+			Send(client, L(ELobbyPacketType.ReportSelectionChoiceChanged, 1, choice));
+		Assert.NotNull(Got(client, L(ELobbyPacketType.SelectionChoiceChanged, 1, "CharConfirm", 2)));
+		for (int i = 0; i < 5; i++) Game.Press(KeyCode.Return);
+		Assert.NotNull(Got(client, L(ELobbyPacketType.StartJoinCountdown)));
+		Assert.NotNull(Got(client, G(EGameplayPacketType.MapGenerationData, "")));
+		Send(client, G(EGameplayPacketType.ClientMapLoaded));
+		Assert.Equal(G(EGameplayPacketType.SignalSpawnPlayers, "0,0,2,3@2,0,2,3"), Got(client, G(EGameplayPacketType.SignalSpawnPlayers, "")));
+		Assert.Equal(2, NetworkHQ.NetworkPlayers.Count);
+		Send(client, G(EGameplayPacketType.PlayersSpawnedAndReady));
+		Assert.NotNull(Got(client, G(EGameplayPacketType.SignalStartGameplay)));
+		Assert.Equal("InGame", Mm.GetLobbyData(lobby, "CurrentLobbyState"));
+		Send(client, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, 5, 6, 0));
+		Assert.NotNull(Got(client, G(EGameplayPacketType.PlayerPosRotUpdate, "")));
+		var remote = NetworkHQ.NetworkPlayers[1];
+		SteamWorld.LeaveLobby(client, lobby);
+		Game.Frames(3);
+		Assert.False(remote);
+		Assert.Null(GameDirector.PlayerList[1]);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
