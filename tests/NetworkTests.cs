@@ -290,6 +290,12 @@ public class NetworkTests {
 		Send(client, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, 5, 6, 0));
 		Assert.NotNull(Got(client, G(EGameplayPacketType.PlayerPosRotUpdate, "")));
 		var remote = NetworkHQ.NetworkPlayers[1];
+		var objective = NetworkHQ.NetworkObjectives.First();
+		Send(client, G(EGameplayPacketType.ClientReportObjRadioTowerComplete, objective.Key, 1));
+		Send(client, G(EGameplayPacketType.ClientBulletSpawned, 0, 1, 1, 2, false, 0, 0, 0, 0, 0));
+		Game.Frames(2);
+		Assert.Same(objective.Value.gameObject, ObjectiveManager.instance.LastObjectiveDestroyed);
+		Assert.Equal(1, remote.ShotsFired);
 		SteamWorld.LeaveLobby(client, lobby);
 		Game.Frames(3);
 		Assert.False(remote);
