@@ -255,6 +255,10 @@ public class NetworkTests {
 		Assert.Equal((3f, 4f), (enemy.x, enemy.y));
 		Assert.True(NetworkHQ.NetworkPickups["p1"].gameObject.activeSelf);
 		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, "")));
+		int bullets = Object.FindObjectsOfType<Bullet>().Length;
+		Send(host, G(EGameplayPacketType.BulletSpawned, 1, "e1", 3, 4, false, 0, 0, 0, -1, 0));
+		Game.Frames(3);
+		Assert.Equal(bullets + 1, Object.FindObjectsOfType<Bullet>().Length);
 		Send(host, G(EGameplayPacketType.PowerupCollected, 0, "p1"));
 		Send(host, G(EGameplayPacketType.EnemyKilled, "e1", 1));
 		Game.Frames(3);
