@@ -1,0 +1,309 @@
+using System.Linq;
+using System.Text;
+using ManagedSteam;
+using ManagedSteam.SteamTypes;
+using UnityEngine;
+using Xunit;
+
+public class NetworkTests {
+	static SteamMatchmaking Mm { get { return Steam.Instance.Matchmaking; } }
+
+	static void Keys(params KeyCode[] keys) {
+		foreach (var k in keys) Game.Press(k);
+	}
+
+	static void Text(string line) {
+		Game.Type(line);
+		Game.Frames(20);
+	}
+
+	static void ToNetworkMenu() {
+		Run.Boot();
+		Game.Press(KeyCode.Return);
+		Run.ToScene("MainMenu");
+		Keys(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return);
+		Run.ToScene("NetworkEntryPoint");
+	}
+
+	static void Send(SteamID from, string packet) {
+		SteamWorld.SendP2P(from, SteamWorld.LocalUser, Encoding.UTF8.GetBytes(packet));
+	}
+
+	static string[] Taken(SteamID to) {
+		return SteamWorld.TakeP2P(to).Select(p => Encoding.UTF8.GetString(p.Data)).ToArray();
+	}
+
+	static SteamID RemoteLobby(SteamID owner, string name, string password = "", LobbyType type = LobbyType.Public) {
+		var lobby = SteamWorld.CreateLobby(owner, type, 4);
+		string[] data = { "GameName", name, "HostName", "Remote", "LevelTheme", "2", "LevelStage", "3", "HasPassword", (password != "").ToString(),
+			"Password", password, "LobbyType", ((int)type).ToString(), "CurrentLobbyState", "InLobby", "OpenSlots", "3" };
+		for (int i = 0; i < data.Length; i += 2) SteamWorld.SetLobbyData(owner, lobby, data[i], data[i + 1]);
+		return lobby;
+	}
+
+	[Fact]
+	public void HostGameCreatesLobbyWithItsDataAndEntersLobbyScene() {
+		ToNetworkMenu();
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkHostGame");
+		Keys(KeyCode.Return);
+		Text("Fiesta");
+		Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
+		Keys(KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return);
+		Keys(KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
+		Keys(KeyCode.DownArrow, KeyCode.Return);
+		Text("secret");
+		Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.Return);
+		Run.ToScene("NetworkLobby");
+		var lobby = CentralHQ.SteamActiveLobby;
+		Assert.Equal("Fiesta", Mm.GetLobbyData(lobby, "GameName"));
+		Assert.Equal("Player", Mm.GetLobbyData(lobby, "HostName"));
+		Assert.Equal(new[] { "1", "2", "True", "secret", "2", "InLobby", "3" },
+			new[] { "LevelTheme", "LevelStage", "HasPassword", "Password", "LobbyType", "CurrentLobbyState", "OpenSlots" }.Select(k => Mm.GetLobbyData(lobby, k)));
+		Assert.True(NetworkHQ.IsHost && NetworkHQ.InLobby && CentralHQ.IsOnlineGame);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	static string L(ELobbyPacketType type, params object[] args) {
+		return "L" + (int)type + "^" + string.Join("^", args);
+	}
+
+	static GameLobbyInfo[] Rows() {
+		return Object.FindObjectsOfType<GameLobbyInfo>().Where(r => r.gameObject.activeInHierarchy).ToArray();
+	}
+
+	static void ToBrowser() {
+		ToNetworkMenu();
+		Keys(KeyCode.DownArrow, KeyCode.Return);
+		Run.ToScene("NetworkSearchGame");
+		Game.Frames(20);
+	}
+
+	[Fact]
+	public void FindGameAsksPasswordRefusesWrongOneAndJoinsHost() {
+		var host = SteamWorld.AddUser(2, "Remote");
+		ToBrowser();
+		var lobby = RemoteLobby(host, "Duel", "pw");
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		var row = Assert.Single(Rows());
+		Assert.Equal(new[] { "Duel", "Remote", "1/4", "Gameshow\nStageBoss" }, new[] { row._gameName, row._hostName, row._playerLabel, row._mapName }.Select(l => l.mainText.text));
+		Assert.True(row.lockSprite.activeSelf);
+		Keys(KeyCode.Return);
+		var prompt = Object.FindObjectOfType<PassswordPrompter>();
+		Text("nope");
+		Keys(KeyCode.Return);
+		Assert.Equal("Incorrect password", prompt.statusField.text);
+		Assert.Equal(1, Mm.GetNumLobbyMembers(lobby));
+		Text("\b\b\b\bpw");
+		Keys(KeyCode.Return);
+		Game.Frames(5);
+		Assert.Equal(2, Mm.GetNumLobbyMembers(lobby));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat), Taken(host));
+		Send(host, L(ELobbyPacketType.InitialCommunication));
+		Run.ToScene("NetworkLobby");
+		Assert.Equal(new[] { L(ELobbyPacketType.ClientConfirmHostConnect, SteamWorld.LocalUser) }, Taken(host).Where(p => p != L(ELobbyPacketType.FirstCommChat)));
+		Assert.Equal(host, NetworkHQ.instance.GetHost());
+		Assert.False(NetworkHQ.IsHost);
+		Send(host, "Lx^1");
+		Send(host, L(ELobbyPacketType.SetNetworkID, 1));
+		Send(host, L(ELobbyPacketType.HostSyncGameID, "g7"));
+		Send(host, L(ELobbyPacketType.SignalStartGame));
+		Run.ToScene("NetworkGame");
+		Assert.Equal(1, NetworkHQ.NetworkPlayerIndex);
+		Assert.Equal("g7", NetworkHQ.CurrentGameID);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	static SteamID HostLobby() {
+		ToNetworkMenu();
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkHostGame");
+		Keys(KeyCode.Return);
+		Text("Fiesta");
+		Keys(KeyCode.Return, KeyCode.UpArrow, KeyCode.Return);
+		Run.ToScene("NetworkLobby");
+		return CentralHQ.SteamActiveLobby;
+	}
+
+	[Fact]
+	public void LobbyHandshakeGivesNetworkIdAndGameIdThenHostStartsGame() {
+		var client = SteamWorld.AddUser(3, "Client");
+		var lobby = HostLobby();
+		Assert.Equal(ChatRoomEnterResponse.Success, SteamWorld.JoinLobby(client, lobby));
+		Send(client, L(ELobbyPacketType.FirstCommChat));
+		Game.Frames(2);
+		Assert.Equal(new[] { L(ELobbyPacketType.InitialCommunication) }, Taken(client));
+		Send(client, L(ELobbyPacketType.ClientConfirmHostConnect, client));
+		Game.Frames(2);
+		Assert.Equal(new[] { L(ELobbyPacketType.HostSyncGameID, NetworkHQ.CurrentGameID), L(ELobbyPacketType.SetNetworkID, 1) }, Taken(client));
+		Assert.StartsWith(lobby.AsUInt64 + "-", NetworkHQ.CurrentGameID);
+		Assert.Equal("2/2 players ready", Object.FindObjectOfType<NetworkSteamLobby>().StatusLabel.text);
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkGame");
+		Assert.Equal(new[] { L(ELobbyPacketType.SignalStartGame) }, Taken(client));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void BrowserPagesPastFourLobbiesAndJoinsStartupInvite() {
+		var hosts = Enumerable.Range(0, 6).Select(i => SteamWorld.AddUser(10UL + (ulong)i, "Host" + i)).ToArray();
+		ToBrowser();
+		var lobbies = hosts.Select(h => RemoteLobby(h, "Game" + h.AsUInt64)).ToArray();
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		Assert.Equal(4, Rows().Length);
+		Keys(KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow);
+		Assert.Equal(new[] { "Game14", "Game15" }, Rows().Select(r => r._gameName.mainText.text).OrderBy(n => n));
+		Keys(KeyCode.Return);
+		Game.Frames(5);
+		Assert.Equal(2, Mm.GetNumLobbyMembers(lobbies[5]));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat), Taken(hosts[5]));
+		Assert.Empty(PlayerLoop.exceptions);
+
+		ToNetworkMenu();
+		var invite = RemoteLobby(hosts[2], "Invite", "pw");
+		GameSettings.StartupGameInvite = true;
+		GameSettings.InviteSteamID = invite;
+		Keys(KeyCode.DownArrow, KeyCode.Return);
+		Run.ToScene("NetworkSearchGame");
+		Assert.Equal(2, Mm.GetNumLobbyMembers(invite));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat), Taken(hosts[2]));
+		Assert.False(GameSettings.StartupGameInvite);
+	}
+
+	[Fact]
+	public void HostWizardRefusesMissingNameOrPassword() {
+		ToNetworkMenu();
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkHostGame");
+		var wizard = Object.FindObjectOfType<HostGameWizard>();
+		Keys(KeyCode.UpArrow, KeyCode.Return);
+		Assert.Equal("Please enter a game name\n", wizard._errorLabel.text);
+		Keys(KeyCode.UpArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
+		Keys(KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.Return);
+		Text("Solo");
+		Keys(KeyCode.Return, KeyCode.UpArrow, KeyCode.Return);
+		Assert.Equal("Error: Password enabled, but no password has been set", wizard._errorLabel.text);
+		Assert.Equal(SteamID.Invalid, CentralHQ.SteamActiveLobby);
+		Game.Frames(160);
+		Assert.False(wizard._errorLabel.renderer.enabled);
+		Assert.Equal("NetworkHostGame", Application.loadedLevelName);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void BrowserRefusesStartedClosedAndFullLobbies() {
+		var hosts = Enumerable.Range(0, 6).Select(i => SteamWorld.AddUser(20UL + (ulong)i, "Host" + i)).ToArray();
+		ToBrowser();
+		var lobbies = hosts.Take(3).Select(h => RemoteLobby(h, "Game" + h.AsUInt64)).ToArray();
+		SteamWorld.SetLobbyData(hosts[0], lobbies[0], "CurrentLobbyState", "InGame");
+		SteamWorld.SetLobbyData(hosts[1], lobbies[1], "OpenSlots", "0");
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		var status = Object.FindObjectOfType<NetworkLobbyController>().JoinStatusLabel;
+		Keys(KeyCode.Return);
+		Assert.Equal("Unable to join game as\nits already started", status.DisplayMessage.text);
+		Keys(KeyCode.DownArrow, KeyCode.Return);
+		Assert.Equal("There are no available slots in the game", status.DisplayMessage.text);
+		foreach (var h in hosts.Skip(3)) SteamWorld.JoinLobby(h, lobbies[2]);
+		Keys(KeyCode.DownArrow, KeyCode.Return);
+		Assert.Equal("Lobby is Full", status.DisplayMessage.text);
+		Assert.All(lobbies, l => Assert.DoesNotContain(SteamWorld.LocalUser, Enumerable.Range(0, 4).Select(i => Mm.GetLobbyMemberByIndex(l, i))));
+		Assert.Equal("NetworkSearchGame", Application.loadedLevelName);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+	static string G(EGameplayPacketType type, params object[] args) {
+		return "G" + (int)type + "^" + string.Join("^", args);
+	}
+
+	static string Got(SteamID to, string packet, int frames = 600) {
+		for (int i = 0; i < frames; i++) {
+			var found = Taken(to).FirstOrDefault(p => p.StartsWith(packet));
+			if (found != null) return found;
+			PlayerLoop.Frame();
+		}
+		return null;
+	}
+
+	[Fact]
+	public void InGameClientFollowsHostsMapPlayersEnemiesPickupsAndLeavesWithHost() {
+		var host = SteamWorld.AddUser(2, "Remote");
+		ToBrowser();
+		var lobby = RemoteLobby(host, "Coop");
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		Keys(KeyCode.Return);
+		Send(host, L(ELobbyPacketType.InitialCommunication));
+		Run.ToScene("NetworkLobby");
+		Send(host, L(ELobbyPacketType.SetNetworkID, 1));
+		Send(host, L(ELobbyPacketType.SignalStartGame));
+		Run.ToScene("NetworkGame");
+		Send(host, L(ELobbyPacketType.RemoveJoinManager));
+		Send(host, G(EGameplayPacketType.MapGenerationData, "4242#n89g43ig48g"));
+		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientMapLoaded)));
+		Send(host, G(EGameplayPacketType.SignalSpawnPlayers, "0,0,1,2@1,0,1,2"));
+		Assert.NotNull(Got(host, G(EGameplayPacketType.PlayersSpawnedAndReady)));
+		Assert.Equal(2, NetworkHQ.NetworkPlayers.Count);
+		Assert.Same(NetworkHQ.NetworkPlayers[1], NetworkHQ.LocalPlayer);
+		Send(host, G(EGameplayPacketType.SignalStartGameplay));
+		Send(host, G(EGameplayPacketType.EnemySpawned, 3, 4, 0, "e1", 0, 0));
+		Send(host, G(EGameplayPacketType.PowerupSpawned, 1, 2, 0, 0, 0, 0, "p1"));
+		Game.Frames(3);
+		Assert.True(NetworkHQ.GameStarted);
+		var enemy = NetworkHQ.NetworkEnemies["e1"].transform.position;
+		Assert.Equal((3f, 4f), (enemy.x, enemy.y));
+		Assert.True(NetworkHQ.NetworkPickups["p1"].gameObject.activeSelf);
+		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, "")));
+		int bullets = Object.FindObjectsOfType<Bullet>().Length;
+		Send(host, G(EGameplayPacketType.BulletSpawned, 1, "e1", 3, 4, false, 0, 0, 0, -1, 0));
+		Game.Frames(3);
+		Assert.Equal(bullets + 1, Object.FindObjectsOfType<Bullet>().Length);
+		Send(host, G(EGameplayPacketType.PowerupCollected, 0, "p1"));
+		Send(host, G(EGameplayPacketType.EnemyKilled, "e1", 1));
+		Game.Frames(3);
+		Assert.False(NetworkHQ.NetworkEnemies.ContainsKey("e1"));
+		Assert.False(NetworkHQ.NetworkPickups.ContainsKey("p1"));
+		SteamWorld.LeaveLobby(host, lobby);
+		Run.ToScene("NetworkSearchGame");
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void InGameHostSyncsCharacterChoicesMapAndPlayersAndDropsLeavingClient() {
+		var client = SteamWorld.AddUser(3, "Client");
+		var lobby = HostLobby();
+		SteamWorld.JoinLobby(client, lobby);
+		Send(client, L(ELobbyPacketType.ClientConfirmHostConnect, client));
+		Game.Frames(2);
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkGame");
+		Game.Frames(10);
+		foreach (var choice in new[] { "CharConfirm^2", "AConfirm^0", "B^2", "BConfirm^0", "ConfirmWeaponChoices^-1" })
+			Send(client, L(ELobbyPacketType.ReportSelectionChoiceChanged, 1, choice));
+		Assert.NotNull(Got(client, L(ELobbyPacketType.SelectionChoiceChanged, 1, "CharConfirm", 2)));
+		for (int i = 0; i < 5; i++) Game.Press(KeyCode.Return);
+		Assert.NotNull(Got(client, L(ELobbyPacketType.StartJoinCountdown)));
+		Assert.NotNull(Got(client, G(EGameplayPacketType.MapGenerationData, "")));
+		Send(client, G(EGameplayPacketType.ClientMapLoaded));
+		Assert.Equal(G(EGameplayPacketType.SignalSpawnPlayers, "0,0,2,3@2,0,2,3"), Got(client, G(EGameplayPacketType.SignalSpawnPlayers, "")));
+		Assert.Equal(2, NetworkHQ.NetworkPlayers.Count);
+		Send(client, G(EGameplayPacketType.PlayersSpawnedAndReady));
+		Assert.NotNull(Got(client, G(EGameplayPacketType.SignalStartGameplay)));
+		Assert.Equal("InGame", Mm.GetLobbyData(lobby, "CurrentLobbyState"));
+		Send(client, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, 5, 6, 0));
+		Assert.NotNull(Got(client, G(EGameplayPacketType.PlayerPosRotUpdate, "")));
+		var remote = NetworkHQ.NetworkPlayers[1];
+		var objective = NetworkHQ.NetworkObjectives.First();
+		Send(client, G(EGameplayPacketType.ClientReportObjRadioTowerComplete, objective.Key, 1));
+		Send(client, G(EGameplayPacketType.ClientBulletSpawned, 0, 1, 1, 2, false, 0, 0, 0, 0, 0));
+		Game.Frames(2);
+		Assert.Same(objective.Value.gameObject, ObjectiveManager.instance.LastObjectiveDestroyed);
+		Assert.Equal(1, remote.ShotsFired);
+		SteamWorld.LeaveLobby(client, lobby);
+		Game.Frames(3);
+		Assert.False(remote);
+		Assert.Null(GameDirector.PlayerList[1]);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+}
