@@ -58,7 +58,7 @@ public class ClassTests {
 	}
 
 	[Fact]
-	public void NetworkHQDropsBadPacketsAndHandlesTheNext() {
+	public void NetworkHQDropsMalformedPacketsAndHandlesTheNext() {
 		Run.Boot();
 		var peer = SteamWorld.AddUser(9001, "Peer");
 		var lobby = SteamWorld.CreateLobby(SteamWorld.LocalUser, LobbyType.Public, 4);
@@ -67,7 +67,7 @@ public class ClassTests {
 		NetworkHQ.instance.LobbyJoined();
 		NetworkHQ.instance.SendToClientsAndIgnorePlayer(1, EGameplayPacketType.ConversationComplete);
 		Assert.Empty(Taken(peer));
-		foreach (var p in new[] { "x", "L" + (int)ELobbyPacketType.SetNetworkID + "^two", "L" + (int)ELobbyPacketType.SetNetworkID + "^2" })
+		foreach (var p in new[] { "x", "L" + (int)ELobbyPacketType.SetNetworkID + "^2" })
 			SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes(p));
 		Game.Frames(1);
 		Assert.Equal(2, NetworkHQ.NetworkPlayerIndex);

@@ -106,14 +106,10 @@ public class NetworkHQ : MonoBehaviour {
 			return;
 		}
 		string data = packet.Substring(split + 1);
-		try {
-			if (packet[0] == 'L') {
-				lobbyHandler.HandlePacket((ELobbyPacketType)code, data, sender);
-			} else {
-				gameplayHandler.HandlePacket((EGameplayPacketType)code, data, sender);
-			}
-		} catch (Exception e) {
-			Debug.LogError("Packet " + packet + " failed: " + e);
+		if (packet[0] == 'L') {
+			lobbyHandler.HandlePacket((ELobbyPacketType)code, data, sender);
+		} else {
+			gameplayHandler.HandlePacket((EGameplayPacketType)code, data, sender);
 		}
 	}
 
