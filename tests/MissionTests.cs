@@ -1,17 +1,101 @@
 using System.Linq;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
 public class MissionTests {
-	static void ToLevelSelect() {
+	static void Pad(int player, int button) {
+		Game.Press((KeyCode)System.Enum.Parse(typeof(KeyCode), "Joystick" + (player + 1) + "Button" + button));
+	}
+
+	static void ToPlayerSelect() {
 		Run.Boot();
 		Game.Press(KeyCode.Return);
 		Run.ToScene("MainMenu");
 		Game.Press(KeyCode.Return);
 		Run.ToScene("PlayerSelectOffline");
+	}
+
+	static void ToLevelSelect() {
+		ToPlayerSelect();
 		for (int i = 0; i < 5; i++) Game.Press(KeyCode.Return);
 		Run.ToScene("LevelSelect");
 		Game.Frames(80);
+	}
+
+	static string Map(int seed) {
+		Application.LoadLevel("GameCommando");
+		Game.Frames(3);
+		Random.seed = seed;
+		Game.Frames(300);
+		var map = GameObject.Find("MapParent").transform;
+		Assert.All(map.Cast<Transform>(), t => Assert.InRange(t.position.x, 0f, 568 * 0.64f));
+		Assert.Equal(GameDirector.GameplayMgr.GetStructureForCurrentLevel(false).MaxObjectives, GameDirector.GameCamera._objectives.Count);
+		return string.Join(";", map.Cast<Transform>().Select(t => t.name + t.position));
+	}
+
+	[Fact]
+	public void TwoPlayersJoinPickDifferentHeroesAndLockInToLevelSelect() {
+		ToPlayerSelect();
+		Pad(1, 0);
+		var panels = Object.FindObjectOfType<PlayerJoinManager>().Panels;
+		Assert.True(panels[1].JoinedObject.activeSelf);
+		for (int i = 0; i < 4; i++) Game.Press(KeyCode.Return);
+		Game.Press(KeyCode.Escape);
+		Pad(1, 14);
+		for (int i = 0; i < 4; i++) Pad(1, 0);
+		Game.Press(KeyCode.Return);
+		Game.Press(KeyCode.Return);
+		Run.ToScene("LevelSelect");
+		Assert.Equal(new[] { EJoinState.LockedIn, EJoinState.LockedIn }, CentralHQ.JoinStates.Take(2));
+		Assert.NotEqual(CentralHQ.CharacterChoices[0], CentralHQ.CharacterChoices[1]);
+		Game.Frames(80);
+		Game.Press(KeyCode.Escape);
+		Run.ToScene("PlayerSelectOffline");
+		Game.Press(KeyCode.Return);
+		Game.Press(KeyCode.Return);
+		Game.Frames(150);
+		Assert.Equal("PlayerSelectOffline", Application.loadedLevelName);
+		Pad(1, 0);
+		Game.Press(KeyCode.Return);
+		Run.ToScene("LevelSelect");
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void BackWithNobodyJoinedReturnsToMainMenu() {
+		ToPlayerSelect();
+		Game.Press(KeyCode.Escape);
+		Run.ToScene("MainMenu");
+	}
+
+	[Fact]
+	public void LevelSelectRefusesALockedStageAndStartsAnOpenOne() {
+		ToLevelSelect();
+		var lsm = Object.FindObjectOfType<LevelSelectManager>();
+		lsm.StopTVVideo();
+		Game.Press(KeyCode.RightArrow);
+		Game.Frames(60);
+		Assert.True(lsm._outOfStockDisplay.gameObject.activeSelf);
+		Game.Press(KeyCode.Return);
+		Game.Frames(5);
+		Assert.Equal("menu_cancel", MasterAudio.LastPlayed);
+		Game.Press(KeyCode.LeftArrow);
+		Game.Frames(60);
+		Assert.False(lsm._outOfStockDisplay.gameObject.activeSelf);
+		Game.Press(KeyCode.Return);
+		Run.ToScene("GameCommando");
+		Assert.Equal(ETheme.Coastal, CentralHQ.WorldTheme);
+		Assert.Equal(EWorldStage.StageOne, CentralHQ.WorldStage);
+	}
+
+	[Fact]
+	public void SameSeedGivesTheSameMap() {
+		ToLevelSelect();
+		string a = Map(1234), b = Map(1234), c = Map(99);
+		Assert.Equal(a, b);
+		Assert.NotEqual(a, c);
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	[Fact]

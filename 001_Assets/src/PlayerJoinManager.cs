@@ -87,7 +87,7 @@ public class PlayerJoinManager : MonoBehaviour
             this.JoinCharacter = CentralHQ.CharacterChoices;
             this._joinStates = CentralHQ.JoinStates;
             this._activeCount = this._joinStates.Where(p => p == EJoinState.LockedIn).ToArray().Length;
-            _lockedInCount = _activeCount;
+            _lockedInCount = 0;
             Debug.Log("Restoring Previous Choices...");
             for (int i = 0; i < 4; i++)
             {

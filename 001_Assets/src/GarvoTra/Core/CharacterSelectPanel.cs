@@ -454,6 +454,7 @@ public class CharacterSelectPanel : MonoBehaviour
     {
         bLockedIn = false;
         _joinManager.ReturnChoice(inputController, _characterIndex);
+        _joinManager.LockCharacter(inputController, _characterIndex);
 
         JoinedObject.SetActive(true);
         _lockedIn.gameObject.SetActive(false);

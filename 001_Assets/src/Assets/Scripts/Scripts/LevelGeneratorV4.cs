@@ -928,8 +928,8 @@ public class LevelGeneratorV4 : MonoBehaviour
 				_currentX += config.StepSize;
 				break;
 			}
-			_currentX = Mathf.Clamp(_currentX, 0, 568);
-			_currentY = Mathf.Clamp(_currentY, 0, 568);
+			_currentX = Mathf.Clamp(_currentX, 0, 500);
+			_currentY = Mathf.Clamp(_currentY, 0, 500);
 		}
 		for (int i = 1; i < _themeData.ThemeTiles.Count; i++)
 		{

@@ -265,9 +265,8 @@ public class LevelSelectManager : MonoBehaviour
 
             DebugDisplay.renderer.enabled = true;
             DebugDisplay.text = _levelNames[_currentWorldChoice, _currentLevelChoice];
-
-            bChangeDisplay = false;
         }
+        bChangeDisplay = false;
 
         _vhsDisplaySprite.SetSprite("TF_levelSelect_VHS_" + (ETheme)_currentWorldChoice);
         _lockedDisplay.renderer.enabled = false;
@@ -293,8 +292,9 @@ public class LevelSelectManager : MonoBehaviour
             DebugDisplay.renderer.enabled = false;
             _tvScreen.Stop();
             _tvScreenObject.audio.Stop();
-            StartCoroutine(UpdateTVDisplay());
         }
+        StopAllCoroutines();
+        StartCoroutine(UpdateTVDisplay());
 
 
     }
