@@ -616,6 +616,8 @@ public class Weapon : MonoBehaviour
     {
         if (_bReloading)
         {
+            _reloadTimer -= Time.deltaTime * timeDilation;
+            if (_reloadTimer <= 0.0f) ReloadWeapon();
             return;
         }
 

@@ -139,6 +139,8 @@ public class Bullet : MonoBehaviour
         bBossBullet = true;
         bIsCritical = bCritical;
         bossInstigator = instigator;
+        this.instigator = null;
+        _lifeSpan = 0;
         config = CentralHQ.AmmoData[aConfig];
 
         transform.rotation = Quaternion.identity;
@@ -855,7 +857,7 @@ public class Bullet : MonoBehaviour
             {
                 hitPawn = collider.gameObject.GetComponent<GamePawn>();
 
-                if (hitPawn != null && hitPawn.PawnState != EPawnState.Normal)
+                if (hitPawn != null && hitPawn.PawnState != EPawnState.Alive)
                 {
                     this.collider.enabled = true;
                     bActive = true;

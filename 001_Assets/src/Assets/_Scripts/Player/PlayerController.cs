@@ -22,7 +22,6 @@ public class PlayerController : GamePawn {
 	private Weapon _thrownWeapon;
 	private int _grenadeCount;
 	private float _stamina = 1f;
-	private float _reloadTimer;
 	private int _comboCount;
 	private float _comboTimer;
 	private Tile _radioTile;
@@ -242,13 +241,11 @@ public class PlayerController : GamePawn {
 			}
 		}
 
+		bool bWasReloading = _activeWeapon.Reloading;
 		_activeWeapon.UpdateWeapon( _deltaTimeModifier );
+		if ( bWasReloading && !_activeWeapon.Reloading ) FinishReload();
 		if ( _thrownWeapon != null ) _thrownWeapon.UpdateWeapon( _deltaTimeModifier );
 		if ( _meleeWeapon != null ) _meleeWeapon.UpdateWeapon( _deltaTimeModifier );
-		if ( _reloadTimer > 0 ) {
-			_reloadTimer -= Time.deltaTime;
-			if ( _reloadTimer <= 0 ) FinishReload();
-		}
 		if ( _comboCount > 0 ) {
 			_comboTimer -= Time.deltaTime;
 			if ( _comboTimer <= 0 ) EndCombo();
@@ -353,7 +350,6 @@ public class PlayerController : GamePawn {
 		if ( _activeWeapon.Reloading || _activeWeapon.IsBeamWeapon ) return;
 		_activeWeapon.StartReload();
 		if ( _activeWeapon.Reloading ) {
-			_reloadTimer = _activeWeapon.ReloadTime / ReloadScalar;
 			_activeWeapon.SetBoneTrackerToReload();
 			if ( UI != null ) UI.SetReloading();
 		}
@@ -371,8 +367,6 @@ public class PlayerController : GamePawn {
 	}
 
 	private void FinishReload() {
-		_reloadTimer = 0;
-		_activeWeapon.ReloadWeapon();
 		_bReloading = false;
 		_bFinishedReload = true;
 		UpdateWeaponUI();
@@ -380,7 +374,6 @@ public class PlayerController : GamePawn {
 
 	private void SwitchWeapon() {
 		if ( _bReloading ) {
-			_reloadTimer = 0;
 			_bReloading = false;
 			ReloadFinish();
 		}
@@ -559,7 +552,6 @@ public class PlayerController : GamePawn {
 		if ( _pawnState == EPawnState.Dead ) return;
 		_pawnState = EPawnState.Dying;
 		PersonalDeaths++;
-		_reloadTimer = 0;
 		bSprinting = false;
 		DeActivateRadioOptions();
 		StopYatchaDOT();

@@ -1,0 +1,57 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PlayerTests {
+	static Bullet[] Shots(GamePawn owner) {
+		return Object.FindObjectsOfType<Bullet>().Where(b => b.gameObject.activeSelf && b.instigator == owner).ToArray();
+	}
+
+	static void Hold(KeyCode key, int frames) {
+		Input.Hold(key, true);
+		Game.Frames(frames);
+		Input.Hold(key, false);
+		Game.Frames(1);
+	}
+
+	[Fact]
+	public void PlayerMovesSprintsFiresEmptiesTheClipReloadsSwitchesAndThrows() {
+		Run.ToMission();
+		var p = GameDirector.PlayerList[0];
+		var ui = GameDirector.instance.PlayerUI[0];
+		var gun = p.ActiveWeapon;
+		float x = p.transform.position.x;
+		Hold(KeyCode.D, 30);
+		float walked = p.transform.position.x - x;
+		Assert.True(walked > 0.5f);
+		Game.Frames(30);
+		x = p.transform.position.x;
+		Input.Hold(KeyCode.LeftShift, true);
+		Hold(KeyCode.D, 30);
+		Input.Hold(KeyCode.LeftShift, false);
+		Assert.True(p.transform.position.x - x > walked * 1.2f);
+
+		int clip = gun.CurrentClipCount, reserve = gun.ReloadableAmmo;
+		Game.Press(KeyCode.Space);
+		Assert.Equal(clip - 1, gun.CurrentClipCount);
+		Assert.NotEmpty(Shots(p));
+		Assert.StartsWith((clip - 1).ToString(), ui.ammoBar.text);
+		for (int i = 0; i < 600 && !gun.Reloading; i++) { Input.Hold(KeyCode.Space, i % 2 == 0); Game.Frames(1); }
+		Input.Hold(KeyCode.Space, false);
+		Assert.True(gun.Reloading);
+		Assert.Equal(0, gun.CurrentClipCount);
+		for (int i = 0; i < 600 && gun.Reloading; i++) Game.Frames(1);
+		Assert.Equal(clip, gun.CurrentClipCount);
+		Assert.Equal(reserve - clip, gun.ReloadableAmmo);
+
+		Game.Press(KeyCode.Q);
+		Assert.NotSame(gun, p.ActiveWeapon);
+		Assert.Contains(p.ActiveWeapon.CurrentClipCount.ToString(), ui.ammoBar.text);
+		Game.Press(KeyCode.Q);
+		Assert.Same(gun, p.ActiveWeapon);
+		int before = Shots(p).Length;
+		Game.Press(KeyCode.G);
+		Assert.True(Shots(p).Length > before);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+}
