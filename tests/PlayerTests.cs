@@ -55,3 +55,46 @@ public class PlayerTests {
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
+
+public class DamageTests {
+	[Fact]
+	public void ShotsDamageEnemiesNotAlliesAndKillsScoreWithCombosAndFloatersUntilThePlayerFalls() {
+		Run.ToMission();
+		var p = GameDirector.PlayerList[0];
+		var ui = GameDirector.instance.PlayerUI[0];
+		Enemy enemy = null;
+		for (int i = 0; i < 900 && enemy == null; i++, Game.Frames(1)) enemy = Object.FindObjectsOfType<Enemy>().FirstOrDefault(e => e.PawnState == EPawnState.Alive);
+		Assert.NotNull(enemy);
+		var hitBox = enemy.gameObject.AddComponent<BoxCollider>();
+		Game.Frames(30);
+		int clip = p.ActiveWeapon.CurrentClipCount;
+		Game.Press(KeyCode.Space);
+		Assert.Equal(clip - 1, p.ActiveWeapon.CurrentClipCount);
+		var shot = Object.FindObjectsOfType<Bullet>().First(b => b.gameObject.activeSelf && b.instigator == p);
+		float hp = enemy.Health;
+		Game.Frames(20);
+		shot.SendMessage("OnTriggerEnter", hitBox);
+		Assert.True(enemy.Health < hp);
+
+		int ammo = CentralHQ.AmmoData.ToList().FindIndex(a => a.BulletName != "Melee");
+		hp = enemy.Health;
+		enemy.SendMessage("TakeDamage", new DamageData(1, ammo, 0, enemy, enemy.transform.position, 0));
+		Assert.Equal(hp, enemy.Health);
+		enemy.SendMessage("TakeDamage", new DamageData(1, ammo, 0, p, enemy.transform.position, 0, true));
+		Assert.Equal(hp - 2, enemy.Health);
+		enemy.SendMessage("TakeDamage", new DamageData(10000, ammo, 0, p, enemy.transform.position, 0));
+		Assert.NotEqual(EPawnState.Alive, enemy.PawnState);
+		Assert.True(p.PersonalScore > 0);
+		Assert.Equal(p.PersonalScore.ToString(), ui.pointsBar.text);
+		Assert.Contains(Object.FindObjectsOfType<ScoreFloater>(), f => f.gameObject.activeSelf);
+
+		float php = p.Health;
+		p.SendMessage("TakeDamage", new DamageData(10, ammo, 0, p, p.transform.position, 0));
+		Assert.Equal(php, p.Health);
+		p.SendMessage("TakeDamage", new DamageData(10, ammo, 0, enemy, p.transform.position, 0));
+		Assert.Equal(php - 10, p.Health);
+		p.SendMessage("TakeDamage", new DamageData(10000, ammo, 0, enemy, p.transform.position, 0));
+		Assert.Equal(EPawnState.Dead, p.PawnState);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+}
