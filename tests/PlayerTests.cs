@@ -98,3 +98,35 @@ public class DamageTests {
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
+
+public class StatusTests {
+	static int Ammo(EAmmoBehaviour b) { return CentralHQ.AmmoData.ToList().FindIndex(a => a.ContainsBehaviour(b)); }
+
+	[Fact]
+	public void FreezeStopsThePlayerAndDoublesDamageWhilePoisonAndFireKeepHurting() {
+		Run.ToMission();
+		var p = GameDirector.PlayerList[0];
+		var from = p.transform.position + Vector3.right;
+		Enemy enemy = Object.FindObjectsOfType<Enemy>().FirstOrDefault();
+		p.SendMessage("TakeDamage", new DamageData(1, Ammo(EAmmoBehaviour.Freeze), 0, enemy, from, 0));
+		float hp = p.Health, x = p.transform.position.x;
+		Input.Hold(KeyCode.D, true);
+		Game.Frames(30);
+		Input.Hold(KeyCode.D, false);
+		Assert.Equal(x, p.transform.position.x, 2);
+		p.SendMessage("TakeDamage", new DamageData(3, Ammo(EAmmoBehaviour.Freeze), 0, enemy, from, 0));
+		Assert.Equal(hp - 6, p.Health);
+		Game.Frames(400);
+		Input.Hold(KeyCode.D, true);
+		Game.Frames(30);
+		Input.Hold(KeyCode.D, false);
+		Assert.True(p.transform.position.x > x + 0.5f);
+		foreach (var b in new[] { EAmmoBehaviour.Poison, EAmmoBehaviour.Ignite }) {
+			hp = p.Health;
+			p.SendMessage("TakeDamage", new DamageData(1, Ammo(b), 0, enemy, from, 0));
+			Game.Frames(240);
+			Assert.True(p.Health < hp - 1, b.ToString());
+		}
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+}
