@@ -95,6 +95,10 @@ public class DamageTests {
 		Assert.Equal(php - 10, p.Health);
 		p.SendMessage("TakeDamage", new DamageData(10000, ammo, 0, enemy, p.transform.position, 0));
 		Assert.Equal(EPawnState.Dead, p.PawnState);
+		var boss = new GameObject("Boss");
+		boss.SetActive(false);
+		shot.InitBullet(boss.AddComponent<EnemyBoss>(), 0, false, 0, ammo);
+		Assert.Null(shot.instigator);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
