@@ -224,7 +224,7 @@ public static class Scenes {
 		conv.NameLabel = Add<tk2dTextMesh>("ConvName", conv.ConversationBox.transform);
 		conv.TextLabel = Add<tk2dTextMesh>("ConvText", conv.ConversationBox.transform);
 		conv.Portrait = Add<tk2dSprite>("ConvPortrait", conv.ConversationBox.transform);
-		Add<ResourcesManager>("ResourcesManager");
+		Add<ResourcesManager>("ResourcesManager").PublicPrefab = Resources.LoadAll<GameObject>("Prefabs/Global");
 		Particles();
 		var systems = Obj("_Systems");
 		var path = systems.AddComponent<PathFinder>();
@@ -254,7 +254,7 @@ public static class Scenes {
 		d._bossUIHP = Obj("BossHP", d._bossUI.transform);
 		d._UICameraLink = GameObject.Find("_UICamera");
 		d._missionCompletePrefab = Resources.Load<GameObject>("Prefabs/UI/MissionStatusSplash");
-		d._missionFailedPrefab = d._missionCompletePrefab;
+		d._missionFailedPrefab = Resources.Load<GameObject>("Prefabs/UI/MissionFailedSplash");
 		d.BulletPrefab = Resources.Load<Bullet>("Prefabs/Combat/Bullet");
 		d.BulletCasingPrefab = Resources.Load<BulletCasing>("Prefabs/Combat/BulletCasing");
 		d.PickupPrefab = Resources.Load<Pickup>("Prefabs/Combat/Pickup");

@@ -866,7 +866,7 @@ public class GameDirector : MonoBehaviour
         
         MasterAudio.PlaySound("level_lose");
         StopAllMusic();
-        GameObject failed = (GameObject)Instantiate(_missionCompletePrefab);
+        GameObject failed = (GameObject)Instantiate(_missionFailedPrefab);
         _missionSplash = failed.GetComponent<MissionStatusSplash>();
     }
 
@@ -1965,6 +1965,7 @@ public class GameDirector : MonoBehaviour
         Destroy(_weaponSelect);
         //Update weapon choices
         weaponChoices = CentralHQ.WeaponChoices;
+        joinStates = CentralHQ.JoinStates;
 
 
         SpawnGenerator();

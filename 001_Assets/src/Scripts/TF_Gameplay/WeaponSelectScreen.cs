@@ -43,6 +43,7 @@ public class WeaponSelectScreen : MonoBehaviour
 
     public void CheckStatus()
     {
+        requiredCount--;
         bool flag = true;
         for (int i = 0; i < 4; i++)
         {

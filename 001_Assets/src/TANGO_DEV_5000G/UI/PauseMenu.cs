@@ -42,6 +42,8 @@ public class PauseMenu : MonoBehaviour
     public void SetupPause(ManagedSteam.SteamTypes.SteamID instigator)
     {
         _playerInput = CentralHQ.AllPlayerInputs[0];
+        _mySprite = GetComponent<tk2dSprite>();
+        MenuOwner = System.Array.Find(GameDirector.PlayerList, p => p != null && p.IsLocalPlayer);
     }
 
     //Entry point when game locale

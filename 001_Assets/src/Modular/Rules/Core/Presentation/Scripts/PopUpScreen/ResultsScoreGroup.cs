@@ -128,7 +128,7 @@ public class ResultsScoreGroup : MonoBehaviour {
             this.PlayerPictureSprite.SetSprite(ProfilePic(heroIndex));
         }
 
-        this.PlayerIndexSprite.SetSprite("P" + playerIndex);
+        this.PlayerIndexSprite.SetSprite("P" + this.playerIndex);
         this.PlayerPositionSprite.SetSprite(Rank(playerPos));
         }
 
