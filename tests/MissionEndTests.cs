@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using DarkTonic.MasterAudio;
 using Xunit;
 
 public class MissionEndTests {
@@ -46,7 +47,7 @@ public class MissionEndTests {
 		Game.Press(KeyCode.Return);
 		Assert.Equal(EWorldStage.StageTwo, CentralHQ.WorldStage);
 		Assert.Equal(1, GameDirector.LevelsComplete);
-		Until(() => GameDirector.CanStartGame, press: KeyCode.Return);
+		Until(() => GameDirector.GameActive, 6000, KeyCode.Return);
 		Assert.NotNull(GameDirector.PlayerList[0]);
 		Assert.Null(Splash());
 		Assert.Empty(PlayerLoop.exceptions);
@@ -66,5 +67,93 @@ public class MissionEndTests {
 		Game.Press(KeyCode.Escape);
 		Run.ToScene("MainMenu");
 		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void BossWinLeadsThroughTheWeaponRepickToTheNextWorldWithDifficultyUp() {
+		Run.ToMission(ETheme.Foundry, EWorldStage.StageBoss);
+		PauseTests.PadJoins(1);
+		float difficulty = GameDirector.DifficultyScalar;
+		GameDirector.instance.MissionComplete();
+		Until(() => Splash() != null, press: KeyCode.Return);
+		Game.Frames(30);
+		Game.Press(KeyCode.Return);
+		var screen = UnityEngine.Object.FindObjectOfType<WeaponSelectScreen>();
+		Assert.Equal(ETheme.Coastal, CentralHQ.WorldTheme);
+		Assert.Equal(EWorldStage.StageOne, CentralHQ.WorldStage);
+		Assert.Equal(difficulty + 0.2f, GameDirector.DifficultyScalar, 3);
+		Assert.True(screen._panels[1].IsEnabled);
+		Game.Press(KeyCode.Joystick2Button1);
+		Assert.False(screen._panels[1].IsEnabled);
+		for (int i = 0; i < 4; i++) Game.Press(KeyCode.Return);
+		Until(() => screen == null);
+		Until(() => GameDirector.GameActive, 6000, KeyCode.Return);
+		Assert.NotNull(GameDirector.PlayerList[0]);
+		Assert.True(GameDirector.PlayerList[1] == null);
+		Assert.Equal(1, GameDirector.PlayerCount);
+	}
+
+	[Fact]
+	public void EnemyWipeWaveMustBeKilledBeforeTheStageEnds() {
+		Run.ToMission();
+		CompleteObjectives(true);
+		Until(() => GameDirector.BonusModeActive && IntervalManager.instance.ActiveEnemyCount > 0);
+		Assert.Contains("announce_survival", MasterAudio.played);
+		Game.Frames(120);
+		Assert.Null(Splash());
+		foreach (var e in UnityEngine.Object.FindObjectsOfType<Enemy>()) if (e.PawnState == EPawnState.Alive) e.StartDeathSequence();
+		Until(() => Splash() != null, press: KeyCode.Return);
+		Assert.False(GameDirector.BonusModeActive);
+	}
+
+	[Theory]
+	[InlineData("FreeForAll")]
+	[InlineData("TraitorMode")]
+	public void FreeForAllAndDoubleCrossEndWhenTheirSideFalls(string mode) {
+		Run.ToMission();
+		PauseTests.PadJoins(1);
+		var om = ObjectiveManager.instance;
+		om.LastObjectiveDestroyed = GameDirector.PlayerList[0].gameObject;
+		while (om.ObjectivesRemaining > 1) om.UpdateObjectives(EObjectiveType.TargetBuilding, 1);
+		int seed = 0;
+		string pick;
+		do {
+			UnityEngine.Random.seed = ++seed;
+			var options = new System.Collections.Generic.List<string>();
+			if (UnityEngine.Random.Range(0, 100) < 5) options.Add("TraitorMode");
+			if (UnityEngine.Random.Range(0, 100) < 5) options.Add("FreeForAll");
+			if (UnityEngine.Random.Range(0, 100) < 50) options.Add("EnemyWipe");
+			pick = options.Count > 0 ? options[UnityEngine.Random.Range(0, options.Count)] : null;
+		} while (pick != mode);
+		UnityEngine.Random.seed = seed;
+		om.UpdateObjectives(EObjectiveType.TargetBuilding, 1);
+		Until(() => GameDirector.FriendlyFireEnabled);
+		Assert.Equal(mode == "FreeForAll", GameDirector.FreeForAllMode);
+		Assert.Equal(mode == "TraitorMode", GameDirector.DoubleCrossMode);
+		var loser = mode == "FreeForAll" ? GameDirector.PlayerList[1] : System.Array.Find(GameDirector.PlayerList, p => p != null && p.IsTraitor);
+		loser.StartDeathSequence();
+		Assert.Contains("announce_goodwin", MasterAudio.played);
+		Until(() => Splash() != null, press: KeyCode.Return);
+	}
+
+	[Fact]
+	public void NightLightingFadesMuzzleAndExplosionLightsAndKeepsTheHeroLight() {
+		Run.ToMission();
+		var light = LightingManager.Instance;
+		Assert.Equal(ELightingMode.Day, GameDirector.DayState);
+		Assert.False(light.renderer.enabled);
+		light.StartLighting(false);
+		light.NightMan();
+		Assert.Equal(ELightingMode.Night, GameDirector.DayState);
+		Assert.True(light.renderer.enabled);
+		var hero = GameDirector.PlayerList[0];
+		LightingManager.AddLightSource(hero.transform.position, ((ECharacters)hero.HeroIndex).ToString(), hero.transform);
+		LightingManager.AddLightSource(hero.transform.position, "TF_GFX_Explosion_A");
+		LightingManager.AddLightSource(hero.transform.position, "AriusA1");
+		Game.Frames(3);
+		Assert.NotEqual(Vector4.zero, light._nightMaterial.GetVector("_Parameters2"));
+		Game.Frames(120);
+		Assert.NotEqual(Vector4.zero, light._nightMaterial.GetVector("_Parameters0"));
+		Assert.Equal(Vector4.zero, light._nightMaterial.GetVector("_Parameters1"));
 	}
 }

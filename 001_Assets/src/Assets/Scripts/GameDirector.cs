@@ -398,12 +398,14 @@ public class GameDirector : MonoBehaviour
     public void DoubleCrossGoodGuyWin()
     {
         DisplayScreenPrompt("GoodWin", "announce_goodwin");
+        SpecialMode = false;
         Invoke("MissionComplete", 3.2f);
     }
 
     public void DoubleCrossTraitorWin()
     {
         DisplayScreenPrompt("SabWin", "announce_badwin");
+        SpecialMode = false;
         Invoke("MissionComplete", 3.2f);
     }
 
@@ -547,6 +549,7 @@ public class GameDirector : MonoBehaviour
     public void FFAWin(int winnerIndex)
     {
         DisplayScreenPrompt("WinnerP" + (winnerIndex + 1), "announce_goodwin");
+        SpecialMode = false;
         Invoke("MissionComplete", 3.2f);
     }
 
