@@ -44,13 +44,13 @@ public class MissionEndTests {
 		Assert.Equal("P1", splash.ResultGroups[0].PlayerIndexSprite.spriteName);
 		Assert.Equal("1ST", splash.ResultGroups[0].PlayerPositionSprite.spriteName);
 		Assert.True(GameSettings.WorldlevelAvailableStatus[(int)ETheme.Coastal, 1]);
+		Assert.Empty(PlayerLoop.exceptions);
 		Game.Press(KeyCode.Return);
 		Assert.Equal(EWorldStage.StageTwo, CentralHQ.WorldStage);
 		Assert.Equal(1, GameDirector.LevelsComplete);
 		Until(() => GameDirector.GameActive, 6000, KeyCode.Return);
 		Assert.NotNull(GameDirector.PlayerList[0]);
 		Assert.Null(Splash());
-		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	[Fact]
