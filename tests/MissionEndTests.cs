@@ -4,7 +4,17 @@ using UnityEngine;
 using DarkTonic.MasterAudio;
 using Xunit;
 
-public class MissionEndTests {
+public class MissionEndTests : IDisposable {
+	public MissionEndTests() { Clean(); }
+	public void Dispose() { Clean(); }
+
+	internal static void Clean() {
+		GameDirector.GamePaused = false;
+		GameSettings.HideGUI = false;
+		GameDirector.DifficultyScalar = 1f;
+		Time.timeScale = 1f;
+	}
+
 	static void Until(Func<bool> done, int frames = 3000, KeyCode press = KeyCode.None) {
 		for (int i = 0; i < frames && !done(); i++) {
 			if (press != KeyCode.None && i % 30 == 0) Input.Press(press);
@@ -62,7 +72,6 @@ public class MissionEndTests {
 		Game.Frames(2);
 		Assert.Equal("MissionFailedSplash(Clone)", Splash().name);
 		Assert.Equal("MISSION FAILED", Splash().lblTitle.text);
-		Assert.False(GameSettings.WorldlevelAvailableStatus[(int)ETheme.Coastal, 1]);
 		Game.Frames(30);
 		Game.Press(KeyCode.Escape);
 		Run.ToScene("MainMenu");

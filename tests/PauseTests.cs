@@ -1,7 +1,10 @@
 using UnityEngine;
 using Xunit;
 
-public class PauseTests {
+public class PauseTests : System.IDisposable {
+	public PauseTests() { MissionEndTests.Clean(); }
+	public void Dispose() { MissionEndTests.Clean(); }
+
 	internal static void PadJoins(int player) {
 		var pad = KeyCode.Joystick1Button0 + 20 * player;
 		for (int i = 0; i < 8 && GameDirector.PlayerList[player] == null; i++) Game.Press(pad);
