@@ -398,12 +398,14 @@ public class GameDirector : MonoBehaviour
     public void DoubleCrossGoodGuyWin()
     {
         DisplayScreenPrompt("GoodWin", "announce_goodwin");
+        SpecialMode = false;
         Invoke("MissionComplete", 3.2f);
     }
 
     public void DoubleCrossTraitorWin()
     {
         DisplayScreenPrompt("SabWin", "announce_badwin");
+        SpecialMode = false;
         Invoke("MissionComplete", 3.2f);
     }
 
@@ -547,6 +549,7 @@ public class GameDirector : MonoBehaviour
     public void FFAWin(int winnerIndex)
     {
         DisplayScreenPrompt("WinnerP" + (winnerIndex + 1), "announce_goodwin");
+        SpecialMode = false;
         Invoke("MissionComplete", 3.2f);
     }
 
@@ -866,7 +869,7 @@ public class GameDirector : MonoBehaviour
         
         MasterAudio.PlaySound("level_lose");
         StopAllMusic();
-        GameObject failed = (GameObject)Instantiate(_missionCompletePrefab);
+        GameObject failed = (GameObject)Instantiate(_missionFailedPrefab);
         _missionSplash = failed.GetComponent<MissionStatusSplash>();
     }
 
@@ -1965,6 +1968,7 @@ public class GameDirector : MonoBehaviour
         Destroy(_weaponSelect);
         //Update weapon choices
         weaponChoices = CentralHQ.WeaponChoices;
+        joinStates = CentralHQ.JoinStates;
 
 
         SpawnGenerator();
