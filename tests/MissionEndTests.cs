@@ -4,17 +4,7 @@ using UnityEngine;
 using DarkTonic.MasterAudio;
 using Xunit;
 
-public class MissionEndTests : IDisposable {
-	public MissionEndTests() { Clean(); }
-	public void Dispose() { Clean(); }
-
-	internal static void Clean() {
-		GameDirector.GamePaused = false;
-		GameSettings.HideGUI = false;
-		GameDirector.DifficultyScalar = 1f;
-		Time.timeScale = 1f;
-	}
-
+public class MissionEndTests {
 	static void Until(Func<bool> done, int frames = 3000, KeyCode press = KeyCode.None) {
 		for (int i = 0; i < frames && !done(); i++) {
 			if (press != KeyCode.None && i % 30 == 0) Input.Press(press);

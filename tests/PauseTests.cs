@@ -1,10 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class PauseTests : System.IDisposable {
-	public PauseTests() { MissionEndTests.Clean(); }
-	public void Dispose() { MissionEndTests.Clean(); }
-
+public class PauseTests {
 	internal static void PadJoins(int player) {
 		var pad = KeyCode.Joystick1Button0 + 20 * player;
 		for (int i = 0; i < 8 && GameDirector.PlayerList[player] == null; i++) Game.Press(pad);

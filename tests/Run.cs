@@ -10,6 +10,9 @@ public static class Run {
 
 	public static string Boot(string save = null) {
 		save = save ?? Path.Combine(Path.GetTempPath(), "tf-tests", Guid.NewGuid().ToString("N"));
+		GameDirector.GamePaused = false;
+		GameSettings.HideGUI = false;
+		GameDirector.DifficultyScalar = 1f;
 		Game.Boot(Root, save);
 		PlayerLoop.exceptions.Clear();
 		Game.Frames(3);
