@@ -1307,6 +1307,7 @@ public class EnemyBoss : MonoBehaviour
     {
         if (this.rigidbody == null)
         {
+            if (this._currentBossAttackStage == EBossAttackPhase.Death) this.ChildDeathSequence();
             return;
         }
         this._currentBossAttackStage = this._currentBossAttackStage;

@@ -586,11 +586,16 @@ public class BossGordon : EnemyBoss
                     {
                         RunningChargePhase(2);
                         _currentAttackPhase++;
-                        _currentAttackPhase++;
                     }
             break;
             
             case 3: 
+                _currentAttackTimer -= Time.deltaTime;
+                if(_currentAttackTimer <= 0.0f)
+                {
+                    RunningChargePhase(3);
+                    _currentAttackPhase++;
+                }
             break;
             
             case 4: 

@@ -23,7 +23,7 @@ public class ArbyterLimb : MonoBehaviour
 	private void Start()
 	{
 		limbSprite = GetComponent<tk2dSprite>();
-		_limbHealth = _bossReference.BossHealth / 5f;
+		_limbHealth = CentralHQ.BossList[_bossReference.bossConfigName].BaseHealth / 5f;
 		if (!FlameStateDependant)
 		{
 			FlameObject.Play();

@@ -145,7 +145,7 @@ public class BossStalkerFahrenheit : EnemyBoss
 		
 		Debug.Log("Firing");
 		MasterAudio.PlaySound("drf_attack");
-		StartCoroutine(FireWeaponStalker());
+		StartCoroutine("FireWeaponStalker");
 		MasterAudio.PlaySound3DAtTransform(_bossWeapon.SoundGroup, transform);
 
 		_currentBossAttackStage = EBossAttackPhase.Movement;

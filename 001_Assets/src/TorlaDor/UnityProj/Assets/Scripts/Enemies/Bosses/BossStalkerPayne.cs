@@ -145,7 +145,7 @@ public class BossStalkerPayne : EnemyBoss
         {
             MasterAudio.PlaySound3DAtVector3AndForget("payne_attack", transform.position);
             MasterAudio.PlaySound3DAtTransform(_bossWeapon.SoundGroup, transform);
-            StartCoroutine(FireWeaponStalker());
+            StartCoroutine("FireWeaponStalker");
         }
         _currentBossAttackStage = EBossAttackPhase.Movement;
         _timeUntilAttack = UnityEngine.Random.Range(3f, 5f);

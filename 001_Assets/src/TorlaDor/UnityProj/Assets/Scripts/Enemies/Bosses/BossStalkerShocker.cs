@@ -124,7 +124,7 @@ public class BossStalkerShocker : EnemyBoss
         FindHero(ETargetMethod.Nearest);
         SwitchToDirection(_targetPlayer, "potato", true);
         Debug.Log("Firing");
-        StartCoroutine(FireWeaponStalker());
+        StartCoroutine("FireWeaponStalker");
         _currentBossAttackStage = EBossAttackPhase.Movement;
         _timeUntilAttack = UnityEngine.Random.Range(3f, 5f);
     }

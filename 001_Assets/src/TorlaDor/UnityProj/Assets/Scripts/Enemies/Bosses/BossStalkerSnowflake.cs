@@ -127,7 +127,7 @@ public class BossStalkerSnowflake : EnemyBoss
         SwitchToDirection(_targetPlayer, "potato", true);
         Debug.Log("Firing");
         MasterAudio.PlaySound3DAtVector3AndForget("snow_flake_attack", transform.position);
-        StartCoroutine(FireWeaponStalker());
+        StartCoroutine("FireWeaponStalker");
         _currentBossAttackStage = EBossAttackPhase.Movement;
         _timeUntilAttack = UnityEngine.Random.Range(6f, 7f);
     }

@@ -1,0 +1,116 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class BossTests {
+	static void Hit(EnemyBoss boss, float dmg, int bullet = -1) {
+		boss.TakeDamage(new DamageData(dmg, bullet, 0f, GameDirector.PlayerList[0], boss.transform.position, 0));
+		Game.Frames(1);
+	}
+
+	static void Until(Func<bool> done, int frames = 900) {
+		for (int i = 0; i < frames && !done(); i++) PlayerLoop.Frame();
+		Assert.True(done());
+	}
+
+	static void Clean() {
+		Assert.True(PlayerLoop.exceptions.Count == 0, string.Join("\n", PlayerLoop.exceptions));
+	}
+
+	static void KillAndComplete(EnemyBoss boss) {
+		float score = GameDirector.instance.CurrentScore;
+		for (int i = 0; i < 2000 && boss.BossHealth > 0; i++) {
+			if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
+			Hit(boss, 250f);
+		}
+		Assert.Equal(EBossAttackPhase.Death, boss.AttackPhase);
+		Assert.Equal(score + boss.BossScoreValue, GameDirector.instance.CurrentScore);
+		Until(() => boss == null, 400);
+		Assert.True(GameDirector.ConvManager.bPlayingConversation);
+	}
+
+	[Fact]
+	public void GordonFightsThroughHisPhasesAndDies() {
+		Run.ToMission(ETheme.Coastal, EWorldStage.StageBoss);
+		var boss = Object.FindObjectOfType<BossGordon>();
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Until(() => boss.AttackPhase == EBossAttackPhase.Attacking);
+		Hit(boss, 1000f);
+		Assert.Equal(2750f, boss.BossHealth);
+		Assert.Equal(2750f / 3000f, GameDirector.instance._bossUIHP.transform.localScale.x, 3);
+		for (int i = 0; i < 4; i++) Hit(boss, 250f);
+		Assert.True(GameDirector.ConvManager.bPlayingConversation);
+		Game.Press(KeyCode.Escape);
+		Assert.False(GameDirector.ConvManager.bPlayingConversation);
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		KillAndComplete(boss);
+		Clean();
+	}
+
+	[Fact]
+	public void YatchaLeavesGloopAndFadesOutOnDeath() {
+		Run.ToMission(ETheme.Jungle, EWorldStage.StageBoss);
+		var boss = Object.FindObjectOfType<BossYatcha>();
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Until(() => Object.FindObjectsOfType<YatchaGloop>().Length > 0);
+		Assert.False(GameSettings.StoreItemData[(int)EWeapons.GhostTrap].Unlocked);
+		var sprite = boss.GetComponent<tk2dSprite>();
+		KillAndComplete(boss);
+		Assert.Equal(0f, sprite.color.a);
+		Clean();
+	}
+
+	[Fact]
+	public void OldRamisharWakesAtTheStartSendsSpawnerOrbsAndUnlocksTheGhostTrap() {
+		Run.ToMission(ETheme.Ghosts, EWorldStage.StageBoss);
+		var boss = Object.FindObjectOfType<BossOldRamishar>();
+		Assert.NotEqual(EBossAttackPhase.Dormanet, boss.AttackPhase);
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Until(() => { Hit(boss, 10f); return Object.FindObjectsOfType<RamisharEnemySpawner>().Length > 0; }, 300);
+		KillAndComplete(boss);
+		Assert.True(GameSettings.StoreItemData[(int)EWeapons.GhostTrap].Unlocked);
+		Clean();
+	}
+
+	[Fact]
+	public void ArbyterLosesHisLimbsWakesTheirTurretsThenDiesByTheTorso() {
+		Run.ToMission(ETheme.Foundry, EWorldStage.StageBoss);
+		var boss = Object.FindObjectOfType<BossArbyter>();
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		var limbs = boss.GetComponentsInChildren<ArbyterLimb>();
+		Assert.Equal(4, limbs.Length);
+		Assert.All(limbs, l => Assert.Equal(1600f, l._limbHealth));
+		foreach (var limb in limbs) {
+			if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
+			Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+			limb.SendMessage("TakeDamage", new DamageData(2000f, -1, 0f, GameDirector.PlayerList[0], limb.transform.position, 0));
+			Game.Frames(2);
+			Assert.False(limb.gameObject.activeSelf);
+		}
+		Assert.Equal(1600f, boss.BossHealth);
+		Assert.True(GameDirector.ConvManager.bPlayingConversation);
+		Game.Press(KeyCode.Escape);
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Assert.True(boss.GetComponentInChildren<SphereCollider>().enabled);
+		Game.Frames(200);
+		Assert.Contains(Object.FindObjectsOfType<Bullet>(), b => b.gameObject.activeSelf);
+		KillAndComplete(boss);
+		Assert.True(GameSettings.StoreItemData[(int)EWeapons.RocketLauncher].Unlocked);
+		Clean();
+	}
+
+	[Fact]
+	public void StalkersCompleteTheMissionWhenAllSpawnedAreKilled() {
+		Run.ToMission(ETheme.Gameshow, EWorldStage.StageBoss);
+		EnemyBoss boss = null;
+		Until(() => (boss = Object.FindObjectOfType<EnemyBoss>()) != null);
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Assert.True(GameDirector.ConvManager.bPlayingConversation);
+		Game.Press(KeyCode.Escape);
+		KillAndComplete(boss);
+		Assert.Equal(IntervalManager.StalkersSpawned, IntervalManager.StalkersKilled);
+		Clean();
+	}
+}
