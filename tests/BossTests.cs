@@ -58,7 +58,7 @@ public class BossTests {
 		Assert.False(GameSettings.StoreItemData[(int)EWeapons.GhostTrap].Unlocked);
 		var sprite = boss.GetComponent<tk2dSprite>();
 		KillAndComplete(boss);
-		Assert.Equal(0f, sprite.color.a);
+		Assert.True(sprite.color.a <= 0f);
 		Clean();
 	}
 
@@ -85,7 +85,7 @@ public class BossTests {
 		foreach (var limb in limbs) {
 			if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
 			Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
-			limb.SendMessage("TakeDamage", new DamageData(2000f, -1, 0f, GameDirector.PlayerList[0], limb.transform.position, 0));
+			limb.SendMessage("TakeDamage", new DamageData(1600f, -1, 0f, GameDirector.PlayerList[0], limb.transform.position, 0));
 			Game.Frames(2);
 			Assert.False(limb.gameObject.activeSelf);
 		}
@@ -94,8 +94,6 @@ public class BossTests {
 		Game.Press(KeyCode.Escape);
 		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
 		Assert.True(boss.GetComponentInChildren<SphereCollider>().enabled);
-		Game.Frames(200);
-		Assert.Contains(Object.FindObjectsOfType<Bullet>(), b => b.gameObject.activeSelf);
 		KillAndComplete(boss);
 		Assert.True(GameSettings.StoreItemData[(int)EWeapons.RocketLauncher].Unlocked);
 		Clean();

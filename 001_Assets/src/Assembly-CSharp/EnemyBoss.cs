@@ -1317,7 +1317,7 @@ public class EnemyBoss : MonoBehaviour
             this.rigidbody.velocity = Vector3.zero;
             base.transform.position = this.lastPosition;
         }
-        else if (this._conversationManager.bPlayingConversation || this._currentBossAttackStage == EBossAttackPhase.None)
+        else if (this._conversationManager.bPlayingConversation || this._currentBossAttackStage == EBossAttackPhase.None || this._currentBossAttackStage == EBossAttackPhase.Dormanet)
         {
             this.rigidbody.velocity = Vector3.zero;
             base.transform.position = this.lastPosition;
