@@ -29,6 +29,8 @@ public class BossTests {
 		Assert.Equal(score + boss.BossScoreValue, GameDirector.instance.CurrentScore);
 		Until(() => boss == null, 400);
 		Assert.True(GameDirector.ConvManager.bPlayingConversation);
+		CentralHQ.WorldStage = EWorldStage.StageOne;
+		GameSettings.HideGUI = false;
 	}
 
 	[Fact]
