@@ -59,7 +59,8 @@ namespace UnityEngine {
 				if (!invokes.Contains(i) || Time.time < i.at) continue;
 				if (!i.target) { invokes.Remove(i); continue; }
 				if (i.repeat < 0) invokes.Remove(i); else i.at += i.repeat > 0 ? i.repeat : step;
-				Messages.Send(i.target, i.method, null);
+				var m = Messages.Find(i.target.GetType(), i.method, false);
+				if (m != null && m.GetParameters().Length == 0) Messages.Call(i.target, m, null);
 			}
 			StepCoroutines(false);
 			Each("LateUpdate");

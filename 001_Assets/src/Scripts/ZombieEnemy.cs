@@ -24,7 +24,7 @@ public class ZombieEnemy : Enemy
     {
         _pawnConfigIndex = configIndex;
         config = CentralHQ.EnemyData[configIndex];
-        configIndex -= 14;
+        configIndex -= 17;
 
         bTorsoAnimOnly = true;
         _renderer = renderer;
@@ -53,6 +53,7 @@ public class ZombieEnemy : Enemy
                 _damagePrefix = "bloat_damage";
                 break;
             case EZombieType.C:
+                _activeWeapon = CentralHQ.AssignWeapon("ZombieMelee");
                 UpdateAlive = ZombieUpdate;
                 _damagePrefix = "ghoul_damage";
                 break;
@@ -300,7 +301,7 @@ public class ZombieEnemy : Enemy
 
     void ZombieUpdate()
     {
-        if (_health > config.Health && _enemySubsetType != EEnemySubset.Champion)
+        if (_health > config.Health * GameDirector.DifficultyScalar && _enemySubsetType != EEnemySubset.Champion)
         {
             _health = config.Health * 0.05f;
         }

@@ -127,7 +127,7 @@ public class GhostEnemy : Enemy
     {
         _deltaTime = UnityEngine.Time.deltaTime * _deltaTimeModifier;
 
-        if (_health > config.Health && _enemySubsetType != EEnemySubset.Champion)
+        if (_health > config.Health * GameDirector.DifficultyScalar && _enemySubsetType != EEnemySubset.Champion)
         {
             _health = config.Health * 0.05f;
         }

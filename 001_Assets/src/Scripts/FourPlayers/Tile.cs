@@ -1069,7 +1069,7 @@ public class Tile : MonoBehaviour
             NetworkHQ.instance.SendToClients(EGameplayPacketType.TileDestroyed, new object[] { UniqueID });
         }
 
-        if (name.Contains("Brain"))
+        if (name.Contains("brain"))
         {
             _mySprite.SetSprite("TF_Foundry_brain_destroyed");
             spriteAnimator.Stop();

@@ -164,6 +164,7 @@ public class DroneEnemy : Enemy {
 
 	public override void StartDeathSequence(bool bFromNetwork = false)
 	{
+		OnEnemyDeath(bFromNetwork);
 		ExplosionDeath(22);
 	}
 

@@ -549,7 +549,7 @@ public class Enemy : GamePawn {
 
                 UpdateAlive();            
 
-                if(_health > config.Health && _enemySubsetType != EEnemySubset.Champion)
+                if(_health > config.Health * GameDirector.DifficultyScalar && _enemySubsetType != EEnemySubset.Champion)
                 {
                     _health = config.Health * 0.05f;
                 }
@@ -1367,6 +1367,11 @@ public class Enemy : GamePawn {
     private void LaughAgain()
     {
         MasterAudio.PlaySound3DAtVector3AndForget("alien_die_laugh", transform.position);
+    }
+
+    private void ExplosionDeath()
+    {
+        ExplosionDeath(22);
     }
 
     protected void ExplosionDeath(int configIndex = 22)

@@ -1,0 +1,42 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EnemyTests {
+	static void Hit(GamePawn target, float damage) {
+		target.SendMessage("TakeDamage", new DamageData(damage, 0, 0, GameDirector.PlayerList[0], target.transform.position, 0));
+	}
+
+	[Fact]
+	public void EnemiesSpawnFightDieDropPickupsThatPlayersCollect() {
+		GameDirector.DifficultyScalar = 1.4f;
+		Run.ToMission();
+		GameDirector.DifficultyScalar = 1.4f;
+		var im = IntervalManager.instance;
+		var player = GameDirector.PlayerList[0];
+		var kinds = new[] { 0, 6, 7, 14, 15, 16, 17, 18, 19, 24, 25 }.Select(c => im.ForceSpawn(c)).ToArray();
+		Game.Frames(30);
+		Assert.Empty(PlayerLoop.exceptions);
+		Assert.All(kinds, e => Assert.True(e.Health > CentralHQ.EnemyData[e.ConfigIndex].Health, e.name));
+		var ghostB = kinds.First(e => e.ConfigIndex == 15);
+		float hp = ghostB.Health;
+		Hit(ghostB, 100000);
+		Assert.Equal(hp, ghostB.Health);
+		foreach (var e in kinds.Where(e => e != ghostB)) {
+			int count = im.ActiveEnemyCount;
+			Hit(e, 100000);
+			Assert.True(e.PawnState == EPawnState.Dying, e.name + e.ConfigIndex + e.PawnState);
+			Assert.Equal(count - 1, im.ActiveEnemyCount);
+		}
+		Game.Frames(300);
+		Assert.Empty(PlayerLoop.exceptions);
+		Assert.True(kinds[1] == null);
+		var pickups = Object.FindObjectsOfType<Pickup>().Where(p => p.gameObject.activeSelf).ToArray();
+		Assert.NotEmpty(pickups);
+		int cash = player.CashCollected;
+		foreach (var p in pickups) p.transform.position = player.transform.position;
+		Game.Frames(2);
+		Assert.True(player.CashCollected > cash);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+}
