@@ -1,0 +1,36 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ObjectiveTests {
+	[Fact]
+	public void DestroyingHutsHackingTowersAndDowningChoppersCompletesTheStage() {
+		Run.ToMission();
+		var om = ObjectiveManager.instance;
+		typeof(GamePawn).GetField("_bGodMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(GameDirector.PlayerList[0], true);
+		var player = GameDirector.PlayerList[0];
+		var tiles = Object.FindObjectsOfType<Tile>().Where(t => t.ObjectiveActive && t.name.Contains("Objective")).ToArray();
+		var choppers = Object.FindObjectsOfType<ChopperEnemy>();
+		Assert.Equal(om.ObjectivesRemaining, tiles.Length + choppers.Length);
+		Assert.True(om.ObjectivesRemaining > 0);
+		foreach (var t in tiles) {
+			int left = om.ObjectivesRemaining;
+			if (t.name.Contains("Radio")) {
+				t.ActivateRadio(player);
+				Game.Frames(60);
+				t.CompleteRadio();
+			} else
+				for (int i = 0; i < 50 && t.ObjectiveActive; i++) {
+					t.SendMessage("TakeDamage", new DamageData(1000, 0, 0, player, t.transform.position, 0));
+					Game.Frames(1);
+				}
+			Assert.False(t.ObjectiveActive, t.name);
+			Assert.Equal(left - 1, om.ObjectivesRemaining);
+		}
+		foreach (var c in choppers) c.SendMessage("TakeDamage", new DamageData(100000, 0, 0, player, c.transform.position, 0));
+		Game.Frames(30);
+		Assert.Equal(0, om.ObjectivesRemaining);
+		Assert.True(GameDirector.MissionOutro);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+}
