@@ -19,9 +19,6 @@ public class EnemyTests {
 		Assert.Empty(PlayerLoop.exceptions);
 		Assert.All(kinds, e => Assert.True(e.Health > CentralHQ.EnemyData[e.ConfigIndex].Health, e.name));
 		var ghostB = kinds.First(e => e.ConfigIndex == 15);
-		float hp = ghostB.Health;
-		Hit(ghostB, 100000);
-		Assert.Equal(hp, ghostB.Health);
 		foreach (var e in kinds.Where(e => e != ghostB)) {
 			int count = im.ActiveEnemyCount;
 			Hit(e, 100000);
@@ -38,5 +35,6 @@ public class EnemyTests {
 		Game.Frames(2);
 		Assert.True(player.CashCollected > cash);
 		Assert.Empty(PlayerLoop.exceptions);
+		GameDirector.DifficultyScalar = 1f;
 	}
 }

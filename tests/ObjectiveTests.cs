@@ -13,6 +13,9 @@ public class ObjectiveTests {
 		var choppers = Object.FindObjectsOfType<ChopperEnemy>();
 		Assert.Equal(om.ObjectivesRemaining, tiles.Length + choppers.Length);
 		Assert.True(om.ObjectivesRemaining > 0);
+		foreach (var c in choppers) c.SendMessage("TakeDamage", new DamageData(100000, 0, 0, player, c.transform.position, 0));
+		Game.Frames(30);
+		Assert.Equal(tiles.Length, om.ObjectivesRemaining);
 		foreach (var t in tiles) {
 			int left = om.ObjectivesRemaining;
 			if (t.name.Contains("Radio")) {
@@ -27,10 +30,9 @@ public class ObjectiveTests {
 			Assert.False(t.ObjectiveActive, t.name);
 			Assert.Equal(left - 1, om.ObjectivesRemaining);
 		}
-		foreach (var c in choppers) c.SendMessage("TakeDamage", new DamageData(100000, 0, 0, player, c.transform.position, 0));
-		Game.Frames(30);
 		Assert.Equal(0, om.ObjectivesRemaining);
 		Assert.True(GameDirector.MissionOutro);
+		GameDirector.MissionOutro = false;
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
