@@ -488,6 +488,8 @@ public class GameDirector : MonoBehaviour
         }
     }
 
+    void TraitorMode() { TraitorMode(false); }
+
     void TraitorMode(bool force = false)
     {
         if (PlayerCount > 1 || force)
@@ -552,6 +554,8 @@ public class GameDirector : MonoBehaviour
         SpecialMode = false;
         Invoke("MissionComplete", 3.2f);
     }
+
+    void FreeForAll() { FreeForAll(false); }
 
     void FreeForAll(bool force = false)
     {
