@@ -16,7 +16,7 @@ public class ConfigTests {
 		Assert.Equal(Lines("ammoConfig", 10).Length, CentralHQ.AmmoData.Count);
 		var w = CentralHQ.WeaponData[1];
 		Assert.Equal(("Shotgun 12 Gauge", 6f, 1.5f, 8, 64), (w.WeaponName, w.WeaponRange, w.ReloadTime, w.ClipSize, w.MaxAmmo));
-		Assert.Equal((6, true, 0.8f, false, "gun_shotgun", 33f, "4000"), (w.BulletsPerShot, w.SpreadShot, w.MaximumSpreadAngle, w.BurstFire, w.WeaponSoundGroup, w.BeamAmmoPerSecond, w.ShopPriceDisplay));
+		Assert.Equal((6, true, 0.8f, true, "gun_shotgun", 33f, "4000"), (w.BulletsPerShot, w.SpreadShot, w.MaximumSpreadAngle, w.BurstFire, w.WeaponSoundGroup, w.BeamAmmoPerSecond, w.ShopPriceDisplay));
 		var a = CentralHQ.AmmoData[w.BulletConfigIndex];
 		Assert.Equal(("Shotgun Pellet", 8, 5f, 0.5f, 16f, 2f), (a.BulletName, a.Damage, a.Range, a.Lifetime, a.Speed, a.EnemyKnockbackStrength));
 	}

@@ -1,0 +1,138 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class WeaponTests {
+	static Bullet[] Shots(GamePawn owner) {
+		return Object.FindObjectsOfType<Bullet>().Where(b => b.gameObject.activeSelf && b.instigator == owner).ToArray();
+	}
+
+	static Enemy[] AliveEnemies(int n) {
+		Enemy[] list = null;
+		for (int i = 0; i < 1800 && (list == null || list.Length < n); i++, Game.Frames(1)) list = Object.FindObjectsOfType<Enemy>().Where(e => e.PawnState == EPawnState.Alive).ToArray();
+		Assert.True(list.Length >= n);
+		return list;
+	}
+
+	static Enemy AliveEnemy() { return AliveEnemies(1)[0]; }
+
+	static int Ammo(System.Func<AmmoConfig, bool> match) { return CentralHQ.AmmoData.ToList().FindIndex(a => match(a)); }
+
+	static Collider Box(GamePawn pawn) { return pawn.GetComponent<BoxCollider>() ?? pawn.gameObject.AddComponent<BoxCollider>(); }
+
+	static float Hit(GamePawn target, Bullet shot) {
+		Game.Frames(20);
+		float hp = target.Health;
+		shot.SendMessage("OnTriggerEnter", Box(target));
+		return hp - target.Health;
+	}
+
+	[Fact]
+	public void SpreadBurstMeleeRocketAndBeamFireAsConfiguredAndAmmoBehavioursApply() {
+		Run.ToMission();
+		var p = GameDirector.PlayerList[0];
+		p.ApplyConfig(0, new[] { (int)EWeapons.Shotgun12Gauge, (int)EWeapons.HongKong84, (int)EWeapons.RocketLauncher }, false);
+		Game.Frames(30);
+		int n = Shots(p).Length, clip = p.ActiveWeapon.CurrentClipCount;
+		Game.Press(KeyCode.Space);
+		Assert.Equal(n + 6, Shots(p).Length);
+		Assert.Equal(clip - 1, p.ActiveWeapon.CurrentClipCount);
+		Game.Press(KeyCode.Q);
+		Game.Frames(30);
+		clip = p.ActiveWeapon.CurrentClipCount;
+		Game.Press(KeyCode.Space);
+		Game.Frames(60);
+		Assert.Equal(clip - 3, p.ActiveWeapon.CurrentClipCount);
+
+		var enemy = AliveEnemy();
+		Game.Press(KeyCode.F);
+		Assert.Equal(CentralHQ.AmmoData[Ammo(a => a.BulletName == "Melee")].Damage, Hit(enemy, Shots(p).Last()));
+		var targets = AliveEnemies(4);
+		Game.Press(KeyCode.G);
+		Assert.Equal(0, Hit(targets[3], Shots(p).Last()));
+		var exp = Object.FindObjectOfType<ExplosionCollider>();
+		var rocket = CentralHQ.AmmoData[CentralHQ.WeaponData[38].BulletConfigIndex];
+		for (int i = 0; i < 3; i++) {
+			float d = new[] { 0f, (rocket.InnerRadius + rocket.ExplosionRadius) / 2, rocket.ExplosionRadius * 2 }[i];
+			enemy = targets[i];
+			enemy.transform.position = exp.transform.position + Vector3.right * d;
+			float hp = enemy.Health;
+			exp.SendMessage("OnTriggerEnter", Box(enemy));
+			float full = d == 0 ? rocket.MaximumDamage : d > rocket.ExplosionRadius ? rocket.MinimumDamage : (rocket.MaximumDamage + rocket.MinimumDamage) / 2;
+			Assert.InRange(hp - enemy.Health, full - 1, full);
+		}
+
+		p.ApplyConfig(0, new[] { (int)EWeapons.Shocker, (int)EWeapons.HongKong84, (int)EWeapons.Grenade }, false);
+		Game.Frames(10);
+		Assert.True(p.ActiveWeapon.IsBeamWeapon);
+		enemy = AliveEnemy();
+		enemy.transform.position = p.transform.position + Vector3.right * 2;
+		float before = enemy.Health;
+		Input.Hold(KeyCode.Space, true);
+		Game.Frames(30);
+		Input.Hold(KeyCode.Space, false);
+		Assert.True(enemy.Health < before);
+		Assert.True(enemy.MovementStatusApplied);
+
+		var shocked = enemy;
+		targets = AliveEnemies(3).Where(e => e != shocked).ToArray();
+		enemy = targets[0];
+		var other = targets[1];
+		enemy.SendMessage("TakeDamage", new DamageData(1, Ammo(a => a.ContainsBehaviour(EAmmoBehaviour.WeaponTriggerJam)), 0, p, enemy.transform.position, 0));
+		enemy.SendMessage("TakeDamage", new DamageData(1, Ammo(a => a.ContainsBehaviour(EAmmoBehaviour.SlowTime)), 0, p, enemy.transform.position, 0));
+		Assert.True(enemy.IsWeaponJammed);
+		Assert.True(enemy.MovementStatusApplied);
+		enemy.SendMessage("TakeDamage", new DamageData(1, Ammo(a => a.ContainsBehaviour(EAmmoBehaviour.DisperseBeam)), 0, p, enemy.transform.position, 0));
+		var spreader = Object.FindObjectOfType<BeamSpreader>();
+		spreader.SendMessage("OnTriggerEnter", Box(other));
+		Assert.NotNull(Object.FindObjectOfType<BeamEffect>());
+		Game.Frames(300);
+		Assert.False(enemy.IsWeaponJammed);
+		Assert.False(enemy.MovementStatusApplied);
+
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void TwoPlayersSpareEachOtherMeleeStealsCashTheDownedAreRevivedAndTraitorModeLetsThemFight() {
+		Run.ToMission();
+		PauseTests.PadJoins(1);
+		var a = GameDirector.PlayerList[0];
+		var b = GameDirector.PlayerList[1];
+		int gun = Ammo(c => c.BulletName != "Melee");
+		Assert.False(GameDirector.FriendlyFireEnabled);
+		float hp = b.Health;
+		b.SendMessage("TakeDamage", new DamageData(10, gun, 0, a, b.transform.position, 0));
+		Assert.Equal(hp, b.Health);
+
+		b.AddCash(1000);
+		b.ForcePosition(a.transform.position + Vector3.right);
+		Game.Frames(2);
+		float x = b.transform.position.x;
+		Game.Press(KeyCode.F);
+		Hit(b, Shots(a).Last());
+		Assert.Equal(600, b.CashCollected);
+		Assert.Equal(1, a.MeleeCashCount);
+		Assert.Equal(hp, b.Health);
+		Game.Frames(10);
+		Assert.True(b.transform.position.x > x);
+
+		b.SendMessage("TakeDamage", new DamageData(10000, gun, 0, null, b.transform.position, 0));
+		Assert.Equal(EPawnState.Dying, b.PawnState);
+		b.ForcePosition(a.transform.position + Vector3.right);
+		Input.Hold(KeyCode.E, true);
+		Game.Frames(150);
+		Input.Hold(KeyCode.E, false);
+		Assert.Equal(EPawnState.Alive, b.PawnState);
+		Assert.True(b.Health > 0);
+
+		GameDirector.instance.Invoke("TraitorMode", 0);
+		Game.Frames(2);
+		Assert.True(GameDirector.FriendlyFireEnabled);
+		Assert.True(a.IsTraitor);
+		hp = b.Health;
+		b.SendMessage("TakeDamage", new DamageData(10, gun, 0, a, b.transform.position, 0));
+		Assert.Equal(hp - 10, b.Health);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+}
