@@ -216,7 +216,7 @@ public static class Scenes {
 		Add<tk2dTextMesh>("LoadingText", scroller.LoadingPrompt.transform);
 		var ui = scroller._uiObject.transform;
 		Add<tk2dTextMesh>("lblObjectivesHeader", ui);
-		Add<tk2dTextMesh>("objSlam", ui);
+		Add<tk2dTextMesh>("objSlam", cam.transform);
 		Obj("_UICamera");
 		var conv = Add<ConversationManager>("ConversationManager", cam.transform);
 		conv.ConversationBox = Obj("ConversationBox", conv.transform, false);

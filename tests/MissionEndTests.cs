@@ -71,6 +71,8 @@ public class MissionEndTests {
 	[Fact]
 	public void BossWinLeadsThroughTheWeaponRepickToTheNextWorldWithDifficultyUp() {
 		Run.ToMission(ETheme.Foundry, EWorldStage.StageBoss);
+		var boss = UnityEngine.Object.FindObjectOfType<BossArbyter>();
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
 		PauseTests.PadJoins(1);
 		float difficulty = GameDirector.DifficultyScalar;
 		GameDirector.instance.MissionComplete();
