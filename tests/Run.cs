@@ -14,6 +14,7 @@ public static class Run {
 		GameSettings.HideGUI = false;
 		GameDirector.DifficultyScalar = 1f;
 		Game.Boot(Root, save);
+		UnityEngine.Random.seed = 1;
 		PlayerLoop.exceptions.Clear();
 		Game.Frames(3);
 		return save;
