@@ -5,6 +5,7 @@ using Xunit;
 public class ObjectiveTests {
 	[Fact]
 	public void DestroyingHutsHackingTowersAndDowningChoppersCompletesTheStage() {
+		Random.seed = 0;
 		Run.ToMission();
 		var om = ObjectiveManager.instance;
 		typeof(GamePawn).GetField("_bGodMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(GameDirector.PlayerList[0], true);
@@ -13,15 +14,20 @@ public class ObjectiveTests {
 		var choppers = Object.FindObjectsOfType<ChopperEnemy>();
 		Assert.Equal(om.ObjectivesRemaining, tiles.Length + choppers.Length);
 		Assert.True(om.ObjectivesRemaining > 0);
+		Assert.Contains(tiles, t => t.ControlPanelPos.x != 0f);
 		foreach (var c in choppers) c.SendMessage("TakeDamage", new DamageData(100000, 0, 0, player, c.transform.position, 0));
 		Game.Frames(30);
 		Assert.Equal(tiles.Length, om.ObjectivesRemaining);
 		foreach (var t in tiles) {
 			int left = om.ObjectivesRemaining;
-			if (t.name.Contains("Radio")) {
-				t.ActivateRadio(player);
-				Game.Frames(60);
-				t.CompleteRadio();
+			if (t.ControlPanelPos.x != 0f) {
+				var panel = t.ControlPanelPos;
+				player.transform.position = new Vector3(panel.x, panel.y, player.transform.position.z);
+				int enemies = IntervalManager.instance.ActiveEnemyCount, most = enemies;
+				Input.Hold(KeyCode.E, true);
+				for (int i = 0; i < 900 && t.ObjectiveActive; i++) { Game.Frames(1); most = Mathf.Max(most, IntervalManager.instance.ActiveEnemyCount); }
+				Input.Hold(KeyCode.E, false);
+				Assert.True(most > enemies);
 			} else
 				for (int i = 0; i < 50 && t.ObjectiveActive; i++) {
 					t.SendMessage("TakeDamage", new DamageData(1000, 0, 0, player, t.transform.position, 0));
