@@ -13,8 +13,9 @@ public static class Run {
 		GameDirector.GamePaused = false;
 		GameSettings.HideGUI = false;
 		GameDirector.DifficultyScalar = 1f;
+		GameSettings.WorldlevelAvailableStatus = new bool[5, 4];
 		Game.Boot(Root, save);
-		UnityEngine.Random.seed = 1;
+		UnityEngine.Random.seed = 3;
 		PlayerLoop.exceptions.Clear();
 		Game.Frames(3);
 		return save;
