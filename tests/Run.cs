@@ -14,6 +14,7 @@ public static class Run {
 		GameSettings.HideGUI = false;
 		GameDirector.DifficultyScalar = 1f;
 		GameSettings.WorldlevelAvailableStatus = new bool[5, 4];
+		CentralHQ.IsOnlineGame = false;
 		Game.Boot(Root, save);
 		UnityEngine.Random.seed = 3;
 		PlayerLoop.exceptions.Clear();
