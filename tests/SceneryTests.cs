@@ -71,6 +71,6 @@ public class SceneryTests {
 		Assert.Contains("landmine_explode", MasterAudio.played);
 		Object.FindObjectsOfType<ExplosionCollider>().Single().SendMessage("OnTriggerEnter", player.collider);
 		Assert.True(player.Health < health);
-		Assert.Empty(PlayerLoop.exceptions.Where(e => !e.StackTrace.Contains("Weapon.ReloadWeapon")));
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 }

@@ -154,7 +154,6 @@ public class PlayerController : GamePawn {
 	private void SetupWeapon( Weapon weapon ) {
 		weapon.transform.parent = transform;
 		weapon.transform.localPosition = Vector3.zero;
-		if ( weapon.GetComponent<TieObjectToBone>() == null ) weapon.gameObject.AddComponent<TieObjectToBone>();
 		weapon.Init( this, (int)weapon.ConfigID, -1 );
 		weapon.InitialiseTracking( skelAnimator, _boneToTrack, AimDirection, false );
 	}
