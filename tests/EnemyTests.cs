@@ -37,4 +37,39 @@ public class EnemyTests {
 		Assert.Empty(PlayerLoop.exceptions);
 		GameDirector.DifficultyScalar = 1f;
 	}
+
+	[Fact]
+	public void AnEnemyTargetsByItsConfigShootsAndReloadsAndIsRecycledFarFromTheCamera() {
+		Run.ToMission();
+		PauseTests.PadJoins(1);
+		var a = GameDirector.PlayerList[0];
+		var b = GameDirector.PlayerList[1];
+		var e = IntervalManager.instance.ForceSpawn(0);
+		e.transform.position = a.transform.position + Vector3.right * 2;
+		b.ForcePosition(a.transform.position + Vector3.right * 7);
+		Hit(a, 10);
+		Game.Frames(90);
+		var target = typeof(GamePawn).GetField("_targetPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		var method = e.config.TargettingMethod;
+		foreach (var m in new[] { ETargetMethod.Nearest, ETargetMethod.LeastHealth, ETargetMethod.MostHealth, ETargetMethod.Furthest }) {
+			e.config.TargettingMethod = m;
+			e.SendMessage("ChangeTarget");
+			Assert.Same(m == ETargetMethod.Nearest || m == ETargetMethod.LeastHealth ? a : b, target.GetValue(e));
+		}
+		e.config.TargettingMethod = method;
+
+		var gun = e.ActiveWeapon;
+		bool emptied = false, reloaded = false;
+		for (int i = 0; i < 1800 && !reloaded; i++, Game.Frames(1)) {
+			emptied |= gun.CurrentClipCount == 0;
+			reloaded = emptied && gun.CurrentClipCount == CentralHQ.WeaponData[(int)gun.ConfigID].ClipSize;
+		}
+		Assert.True(reloaded);
+		Assert.Contains(Object.FindObjectsOfType<Bullet>(), s => s.instigator == e);
+		Assert.Empty(PlayerLoop.exceptions);
+
+		e.transform.position = GameDirector.GameCamera.transform.position + Vector3.right * 20;
+		Game.Frames(30);
+		Assert.True(e == null);
+	}
 }
