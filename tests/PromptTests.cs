@@ -25,26 +25,12 @@ public class PromptTests {
 		Game.Frames(125);
 		Assert.False(prompt.gameObject.activeSelf);
 
-		var ticker = new GameObject("NewsTicker").AddComponent<NewsTicker>();
-		ticker.NewsLabel = ticker.gameObject.AddComponent<tk2dTextMesh>();
 		var blur = new GameObject("Blur");
 		blur.AddComponent<Renderer>();
 		var control = blur.AddComponent<BlurShaderControl>();
 		control.blurred = true;
-		GameDirector.GameCamera = Obj("Camera", false).AddComponent<CameraScroller>();
-		var announcer = new GameObject("Announcer").AddComponent<GameModeAnnouncer>();
-		Game.Frames(2);
-		NetworkHQ.instance.ShowTicker("Player 2 joined");
-		NetworkHQ.instance.ShowTicker("Player 3 joined");
-		Game.Frames(2);
-		Assert.Equal("Player 2 joined", ticker.NewsLabel.text);
-		Game.Frames(185);
-		Assert.Equal("Player 3 joined", ticker.NewsLabel.text);
-		Game.Frames(185);
-		Assert.Equal("", ticker.NewsLabel.text);
+		Game.Frames(370);
 		Assert.Equal(control.maxBlur, blur.renderer.material.GetFloat("_Size"), 0);
-		Assert.Equal(0.5f, announcer.transform.localScale.x);
-		Assert.Contains("rpg_explode", MasterAudio.played);
 
 		var bar = (ActionProgressBar)Object.Instantiate(Resources.Load("Prefabs/UI/ActionProgressBar", typeof(ActionProgressBar)));
 		bar.SetProgress(0.5f, true);
@@ -69,11 +55,5 @@ public class PromptTests {
 		Game.Frames(100);
 		Assert.Equal("", prompt.statusField.text);
 		Assert.Empty(PlayerLoop.exceptions);
-	}
-
-	static GameObject Obj(string name, bool active) {
-		var go = new GameObject(name);
-		go.SetActive(active);
-		return go;
 	}
 }

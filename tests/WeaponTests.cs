@@ -1,4 +1,5 @@
 using System.Linq;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
@@ -127,7 +128,9 @@ public class WeaponTests {
 		Assert.True(b.Health > 0);
 
 		GameDirector.instance.Invoke("TraitorMode", 0);
-		Game.Frames(2);
+		Game.Frames(60);
+		Assert.Equal(0.5f, Object.FindObjectOfType<GameModeAnnouncer>().transform.localScale.x);
+		Assert.Contains("rpg_explode", MasterAudio.played);
 		Assert.True(GameDirector.FriendlyFireEnabled);
 		Assert.True(a.IsTraitor);
 		hp = b.Health;

@@ -11,9 +11,7 @@ public static class WorkshopFlow {
 		Application.dataPath = data;
 		Game.Press(KeyCode.Return);
 		Run.ToScene("MainMenu");
-		GameSettings.DebugMode = true;
-		Game.Press(KeyCode.B, KeyCode.W);
-		GameSettings.DebugMode = false;
+		Game.Click("Workshop");
 		Run.ToScene("Workshop");
 		return data;
 	}
