@@ -95,6 +95,36 @@ public class WeaponTests {
 	}
 
 	[Fact]
+	public void RicochetShotsBounceToTheNearestOtherEnemyAndClusterShotsScatterExplosions() {
+		Run.ToMission();
+		var p = GameDirector.PlayerList[0];
+		p.ApplyConfig(0, new[] { (int)EWeapons.SteelAuger, (int)EWeapons.HongKong84, (int)EWeapons.RocketLauncher }, false);
+		Game.Frames(30);
+		Assert.True(CentralHQ.AmmoData[p.ActiveWeapon.AmmoConfigIndex].ContainsBehaviour(EAmmoBehaviour.Ricochet));
+		var targets = AliveEnemies(3);
+		Game.Press(KeyCode.Space);
+		var shot = Shots(p).Last();
+		targets[0].transform.position = shot.transform.position;
+		targets[1].transform.position = shot.transform.position + new Vector3(0, 3, 0);
+		targets[2].transform.position = shot.transform.position + new Vector3(-5, 0, 0);
+		float hp = targets[0].Health;
+		shot.SendMessage("OnTriggerEnter", Box(targets[0]));
+		Assert.True(targets[0].Health < hp);
+		Assert.True(shot.collider.enabled);
+		Assert.Equal(Vector3.up, shot.transform.TransformDirection(Vector3.right), new Vector3Comparer());
+		Assert.True(Hit(targets[1], shot) > 0);
+
+		var rocket = CentralHQ.AmmoData[CentralHQ.WeaponData[38].BulletConfigIndex];
+		rocket.DestroyedEffect = EDestroyedEffect.Cluster;
+		int blasts = Object.FindObjectsOfType<ExplosionCollider>().Length;
+		Game.Press(KeyCode.G);
+		Hit(targets[2], Shots(p).Last());
+		rocket.DestroyedEffect = EDestroyedEffect.Explosion;
+		Assert.Equal(blasts + 5, Object.FindObjectsOfType<ExplosionCollider>().Length);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void TwoPlayersSpareEachOtherMeleeStealsCashTheDownedAreRevivedAndTraitorModeLetsThemFight() {
 		Run.ToMission();
 		PauseTests.PadJoins(1);
@@ -138,4 +168,9 @@ public class WeaponTests {
 		Assert.Equal(hp - 10, b.Health);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+}
+
+class Vector3Comparer : System.Collections.Generic.IEqualityComparer<Vector3> {
+	public bool Equals(Vector3 a, Vector3 b) { return Vector3.Distance(a, b) < 0.01f; }
+	public int GetHashCode(Vector3 v) { return 0; }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using DarkTonic.MasterAudio;
 
@@ -623,6 +624,11 @@ public class Bullet : MonoBehaviour
 
     private void RicochetTo(GamePawn targetPawn)
     {
+        ricochetCount--;
+        Vector3 heading = targetPawn.transform.position - transform.position;
+        transform.rotation = Quaternion.Euler(0, 0, Mathf.Atan2(heading.y, heading.x) * Mathf.Rad2Deg);
+        _lifeSpan = 0;
+        bActive = true;
     }
 
     private bool CheckBehaviour(GamePawn target, DamageData core, EAmmoBehaviour behaviour)
@@ -631,6 +637,13 @@ public class Bullet : MonoBehaviour
         switch (behaviour)
         {
             case EAmmoBehaviour.Ricochet:
+                GamePawn[] pawns = target.IsPlayer ? GameDirector.PlayerList : GameDirector.intervalManager.EnemyList.ToArray();
+                GamePawn next = pawns.Where(p => p != null && p != target && p.PawnState == EPawnState.Alive && Vector3.Distance(p.transform.position, transform.position) < ricochetRadius).OrderBy(p => Vector3.Distance(p.transform.position, transform.position)).FirstOrDefault();
+                if (ricochetCount > 0 && next != null)
+                {
+                    RicochetTo(next);
+                    bHasBehaviour = true;
+                }
                 break;
             case EAmmoBehaviour.Ignite:
                 break;
@@ -647,6 +660,7 @@ public class Bullet : MonoBehaviour
 
     public void ForceStep(float step)
     {
+        transform.position += transform.TransformDirection(Vector3.right) * step;
     }
 
     private void DestroyedEffects(GameObject target, GamePawn pawnTarget)
@@ -685,7 +699,7 @@ public class Bullet : MonoBehaviour
                 break;
         }
 
-        collider.enabled = false;
+        collider.enabled = bHasBehaviour;
 
         if (bHasBehaviour)
             return;
@@ -753,6 +767,15 @@ public class Bullet : MonoBehaviour
 
     private void SpawnCluster()
     {
+        Vector3 origin = transform.position;
+
+        for (int i = 0; i < 4; i++)
+        {
+            transform.position = origin + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0);
+            SpawnExplosionAndDamage();
+        }
+
+        transform.position = origin;
     }
 
     private bool HitOwner(Collider collider)
