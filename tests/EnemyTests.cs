@@ -72,4 +72,27 @@ public class EnemyTests {
 		Game.Frames(30);
 		Assert.True(e == null);
 	}
+
+	[Fact]
+	public void EachEnemySubsetDropsItsPickups() {
+		Run.ToMission();
+		foreach (var subset in new[] { EEnemySubset.Normal, EEnemySubset.Cash, EEnemySubset.Medic, EEnemySubset.Supply, EEnemySubset.Champion }) {
+			var e = IntervalManager.instance.ForceSpawn(0);
+			e.SetSubsetSpeciality((int)subset, 0);
+			Game.Frames(2);
+			var before = Object.FindObjectsOfType<Pickup>().Where(p => p.gameObject.activeSelf).ToArray();
+			Hit(e, 100000);
+			Game.Frames(2);
+			var drops = Object.FindObjectsOfType<Pickup>().Where(p => p.gameObject.activeSelf && !before.Contains(p)).ToArray();
+			int cash = drops.Count(p => p._myPickupType == EPickupType.PickupCash), health = drops.Count(p => p._myPickupType == EPickupType.PickupHealth), ammo = drops.Count(p => p._myPickupType == EPickupType.PickupAmmo);
+			Assert.True(subset switch {
+				EEnemySubset.Normal => cash == 1 && health + ammo == 0,
+				EEnemySubset.Cash => cash == 8 && health + ammo == 0,
+				EEnemySubset.Medic => health == 1 && cash + ammo == 0,
+				EEnemySubset.Supply => ammo == 1 && cash + health == 0,
+				_ => cash >= 2 && cash <= 4 && health == 1 && ammo == 1
+			}, subset + ": " + cash + "/" + health + "/" + ammo);
+		}
+		Assert.Empty(PlayerLoop.exceptions);
+	}
 }
