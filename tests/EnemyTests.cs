@@ -39,7 +39,7 @@ public class EnemyTests {
 	}
 
 	[Fact]
-	public void AnEnemyTargetsByItsConfigShootsAndReloadsAndIsRecycledFarFromTheCamera() {
+	public void EnemiesTargetByTheirConfigShootReloadSeekAndAreRecycledFarFromTheCamera() {
 		Run.ToMission();
 		PauseTests.PadJoins(1);
 		var a = GameDirector.PlayerList[0];
@@ -71,6 +71,15 @@ public class EnemyTests {
 		e.transform.position = GameDirector.GameCamera.transform.position + Vector3.right * 20;
 		Game.Frames(30);
 		Assert.True(e == null);
+
+		var drone = IntervalManager.instance.ForceSpawn(25);
+		drone.transform.position = a.transform.position + Vector3.right * 4;
+		Bullet missile = null;
+		for (int i = 0; i < 900 && missile == null; i++, Game.Frames(1)) missile = Object.FindObjectsOfType<Bullet>().FirstOrDefault(m => m.gameObject.activeSelf && m.instigator is HoverDrone);
+		var seeking = typeof(Bullet).GetField("_trackingTarget", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		Assert.True(seeking.GetValue(missile) is PlayerController);
+		Game.Frames(60);
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	[Fact]
