@@ -166,4 +166,34 @@ public class MetaTests {
 		Assert.Equal(10, Object.FindObjectsOfType<LBEntry>().Length);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
+
+	[Fact]
+	public void AchievementsEarnedInPlayReachSteamAndAreReadBackInTheNextGame() {
+		Run.ToMission(ETheme.Coastal, EWorldStage.StageTwo);
+		string save = Application.persistentDataPath;
+		var p = GameDirector.PlayerList[0];
+		p.ApplyConfig(0, new[] { (int)EWeapons.Matrix80, (int)EWeapons.HongKong84, (int)EWeapons.Grenade }, false);
+		Game.Frames(30);
+		Game.Press(KeyCode.Space);
+		Assert.Equal("Matrix80", GameSettings.Achievements.firstWeaponUsedInLevel);
+		Assert.True(Achieved("NEW_ACHIEVEMENT_1_5"));
+		var chopper = Object.FindObjectOfType<ChopperEnemy>();
+		Game.Frames(600);
+		chopper.SendMessage("TakeDamage", new DamageData(100000, 0, 0, p, chopper.transform.position, 0));
+		Game.Frames(60);
+		Assert.True(chopper == null && Achieved("NEW_ACHIEVEMENT_1_0"));
+		Run.ToMission(ETheme.Coastal, EWorldStage.StageBoss, save);
+		Assert.True(Achieved("NEW_ACHIEVEMENT_1_0") && Achieved("NEW_ACHIEVEMENT_1_5"));
+		var boss = Object.FindObjectOfType<BossGordon>();
+		for (int i = 0; i < 3000 && boss.BossHealth > 0; i++) {
+			if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
+			boss.TakeDamage(new DamageData(250f, 3, 0f, GameDirector.PlayerList[0], boss.transform.position, 0));
+			Game.Frames(1);
+		}
+		Assert.True(Achieved("NEW_ACHIEVEMENT_1_7"));
+		Assert.False(Achieved("NEW_ACHIEVEMENT_1_9"));
+		Assert.Empty(PlayerLoop.exceptions);
+		Run.Boot(save);
+		Assert.True(GameSettings.Achievements.GetAchievement(eAchievementID.DONT_NEED_A_GUN) && Achieved("NEW_ACHIEVEMENT_1_0"));
+	}
 }

@@ -28,8 +28,8 @@ public static class Run {
 		Game.Frames(2);
 	}
 
-	public static void ToMission(ETheme theme = ETheme.Coastal, EWorldStage stage = EWorldStage.StageOne) {
-		Boot();
+	public static void ToMission(ETheme theme = ETheme.Coastal, EWorldStage stage = EWorldStage.StageOne, string save = null) {
+		Boot(save);
 		Game.Press(KeyCode.Return);
 		ToScene("MainMenu");
 		Game.Press(KeyCode.Return);
