@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text;
+using DarkTonic.MasterAudio;
 using ManagedSteam;
 using ManagedSteam.SteamTypes;
 using UnityEngine;
@@ -226,11 +227,7 @@ public class NetworkTests {
 		return null;
 	}
 
-	[Fact]
-	public void InGameClientFollowsHostsMapPlayersEnemiesPickupsAndLeavesWithHost() {
-		var host = SteamWorld.AddUser(2, "Remote");
-		ToBrowser();
-		var lobby = RemoteLobby(host, "Coop");
+	static SteamID ClientInGame(SteamID host, SteamID lobby) {
 		Keys(KeyCode.F5);
 		Game.Frames(20);
 		Keys(KeyCode.Return);
@@ -247,6 +244,14 @@ public class NetworkTests {
 		Assert.Equal(2, NetworkHQ.NetworkPlayers.Count);
 		Assert.Same(NetworkHQ.NetworkPlayers[1], NetworkHQ.LocalPlayer);
 		Send(host, G(EGameplayPacketType.SignalStartGameplay));
+		return lobby;
+	}
+
+	[Fact]
+	public void InGameClientFollowsHostsMapPlayersEnemiesPickupsAndLeavesWithHost() {
+		var host = SteamWorld.AddUser(2, "Remote");
+		ToBrowser();
+		var lobby = ClientInGame(host, RemoteLobby(host, "Coop"));
 		Send(host, G(EGameplayPacketType.EnemySpawned, 3, 4, 0, "e1", 0, 0));
 		Send(host, G(EGameplayPacketType.PowerupSpawned, 1, 2, 0, 0, 0, 0, "p1"));
 		Game.Frames(3);
@@ -270,7 +275,7 @@ public class NetworkTests {
 	}
 
 	[Fact]
-	public void InGameHostSyncsCharacterChoicesMapAndPlayersAndDropsLeavingClient() {
+	public void InGameHostSyncsCharacterChoicesMapAndPlayersTakesClientReportsAndDropsLeavingClient() {
 		var client = SteamWorld.AddUser(3, "Client");
 		var lobby = HostLobby();
 		SteamWorld.JoinLobby(client, lobby);
@@ -294,16 +299,77 @@ public class NetworkTests {
 		Send(client, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, 5, 6, 0));
 		Assert.NotNull(Got(client, G(EGameplayPacketType.PlayerPosRotUpdate, "")));
 		var remote = NetworkHQ.NetworkPlayers[1];
-		var objective = NetworkHQ.NetworkObjectives.First();
-		Send(client, G(EGameplayPacketType.ClientReportObjRadioTowerComplete, objective.Key, 1));
+		var gun = remote.ActiveWeapon;
+		var objective = NetworkHQ.NetworkObjectives.Values.First(t => t.name.EndsWith("_Objective_Radio"));
+		var pickup = GameDirector.PickupPool.RequestObject();
+		pickup.InitPickup();
+		Send(client, G(EGameplayPacketType.ClientReportObjRadioTowerStart, objective.UniqueID, 1));
+		Send(client, G(EGameplayPacketType.PowerupCollected, 1, pickup.UniqueID));
+		Send(client, G(EGameplayPacketType.ClientReportAction, 1, (int)EPlayerAction.SwapWeapon));
+		Game.Frames(2);
+		Assert.True(MasterAudio.played.Contains("radiomast_alarm"));
+		Assert.False(pickup.gameObject.activeSelf);
+		Assert.NotSame(gun, remote.ActiveWeapon);
+		Send(client, G(EGameplayPacketType.ClientReportObjRadioTowerComplete, objective.UniqueID, 1));
 		Send(client, G(EGameplayPacketType.ClientBulletSpawned, 0, 1, 1, 2, false, 0, 0, 0, 0, 0));
 		Game.Frames(2);
-		Assert.Same(objective.Value.gameObject, ObjectiveManager.instance.LastObjectiveDestroyed);
+		Assert.Same(objective.gameObject, ObjectiveManager.instance.LastObjectiveDestroyed);
 		Assert.Equal(1, remote.ShotsFired);
 		SteamWorld.LeaveLobby(client, lobby);
 		Game.Frames(3);
 		Assert.False(remote);
 		Assert.Null(GameDirector.PlayerList[1]);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void InGameClientFollowsHostsBulletsObjectivesBossAndResultsAndReportsItsShots() {
+		var host = SteamWorld.AddUser(2, "Remote");
+		ToBrowser();
+		var lobby = RemoteLobby(host, "Coop");
+		SteamWorld.SetLobbyData(host, lobby, "LevelStage", "0");
+		ClientInGame(host, lobby);
+		Send(host, G(EGameplayPacketType.SkipEntireConversation, "intro"));
+		Game.Frames(30);
+		Assert.True(GameDirector.GameActive);
+		var radio = NetworkHQ.NetworkObjectives.Values.Single(t => t.name.EndsWith("_Objective_Radio"));
+		var hut = NetworkHQ.NetworkObjectives.Values.Single(t => t != radio);
+		int bullets = Object.FindObjectsOfType<Bullet>().Length;
+		Send(host, G(EGameplayPacketType.BulletSpawned, 0, 0, 3, 4, false, 2, 0, 0, 0, 0));
+		Send(host, G(EGameplayPacketType.BossSpawned, "Stalker", "_Stalker_Payne", "B0", 5, 6));
+		Game.Frames(3);
+		var boss = NetworkHQ.BossList["B0"];
+		Send(host, G(EGameplayPacketType.BulletSpawned, 2, "B0", 5, 6, false, 2, 0, 0, 0, -1));
+		Send(host, G(EGameplayPacketType.BossNetworkPacket, "B0", (int)EBossNetworkAction.BossHealthUpdate, CentralHQ.BossList[boss.bossConfigName].BaseHealth / 4));
+		Send(host, G(EGameplayPacketType.ObjRadioTowerStart, radio.UniqueID));
+		Game.Frames(3);
+		Assert.Equal(bullets + 2, Object.FindObjectsOfType<Bullet>().Length);
+		Assert.Equal(1, NetworkHQ.NetworkPlayers[0].ShotsFired);
+		Assert.Equal(0.25f, GameDirector.instance._bossUIHP.transform.localScale.x, 2);
+		Assert.True(radio.ObjectiveActive && MasterAudio.played.Contains("radiomast_alarm"));
+		Send(host, G(EGameplayPacketType.ObjRadioTowerComplete, radio.UniqueID));
+		Send(host, G(EGameplayPacketType.ObjectiveDestroyed, radio.UniqueID));
+		Send(host, G(EGameplayPacketType.ObjectiveHealthUpdate, hut.UniqueID, 0));
+		Send(host, G(EGameplayPacketType.ObjectiveDestroyed, hut.UniqueID));
+		Send(host, G(EGameplayPacketType.ObjectiveComplete));
+		Send(host, G(EGameplayPacketType.ObjectiveComplete));
+		Send(host, G(EGameplayPacketType.BossNetworkPacket, "B0", (int)EBossNetworkAction.BossDeath));
+		Game.Frames(3);
+		Assert.False(radio.ObjectiveActive);
+		Assert.Equal("TF_Gameshow_Objective_Uplink_Destroyed", hut.GetComponent<tk2dSprite>().CurrentSprite.name);
+		Assert.Equal(0, ObjectiveManager.instance.ObjectivesRemaining);
+		Assert.Null(boss.rigidbody);
+		Game.Press(KeyCode.Space);
+		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientBulletSpawned, 0, 1, "")));
+		Send(host, G(EGameplayPacketType.MissionComplete));
+		Send(host, G(EGameplayPacketType.SkipEntireConversation, "outro"));
+		Game.Frames(120);
+		Send(host, G(EGameplayPacketType.MissionResults, 1, "01:02", 7, "0,0,5,2,0,300,40@1,0,1,0,1,100,0"));
+		Game.Frames(3);
+		var splash = Assert.Single(Object.FindObjectsOfType<MissionStatusSplash>());
+		Assert.Equal(new[] { "MISSION COMPLETE", "TIME 01:02", "400 POINTS  7 DECADES OF RELEVANCE", "WAITING FOR HOST" },
+			new[] { splash.lblTitle, splash.lblTime, splash.lblScore, splash.lblOptions }.Select(l => l.text));
+		Assert.Equal(("P2", "2ND"), (splash.ResultGroups[1].PlayerIndexSprite.spriteName, splash.ResultGroups[1].PlayerPositionSprite.spriteName));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }

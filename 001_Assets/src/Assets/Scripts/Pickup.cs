@@ -37,6 +37,7 @@ public class Pickup : MonoBehaviour {
 		if ( string.IsNullOrEmpty( UniqueID ) || !CentralHQ.IsOnlineGame || NetworkHQ.IsHost ) {
 			UniqueID = "Pickup" + ( _uniqueCounter++ );
 		}
+		if ( CentralHQ.IsOnlineGame && NetworkHQ.IsHost ) NetworkHQ.NetworkPickups[ UniqueID ] = this;
 		tk2dBaseSprite sprite = GetComponent<tk2dBaseSprite>();
 		if ( sprite != null ) sprite.SetSprite( type.ToString() );
 		SetVisible( true );
