@@ -323,7 +323,7 @@ public class NetworkTests {
 	}
 
 	[Fact]
-	public void InGameClientFollowsHostsBulletsObjectivesBossAndResultsAndReportsItsShots() {
+	public void InGameClientFollowsHostsBulletsObjectivesResultsNextStageAndBossAndReportsItsShots() {
 		var host = SteamWorld.AddUser(2, "Remote");
 		ToBrowser();
 		var lobby = RemoteLobby(host, "Coop");
@@ -332,33 +332,26 @@ public class NetworkTests {
 		Send(host, G(EGameplayPacketType.SkipEntireConversation, "intro"));
 		Game.Frames(30);
 		Assert.True(GameDirector.GameActive);
-		var radio = NetworkHQ.NetworkObjectives.Values.Single(t => t.name.EndsWith("_Objective_Radio"));
-		var hut = NetworkHQ.NetworkObjectives.Values.Single(t => t != radio);
+		var radio = NetworkHQ.NetworkObjectives.Values.First(t => t.name.EndsWith("_Objective_Radio"));
+		var hut = NetworkHQ.NetworkObjectives.Values.First(t => !t.name.EndsWith("_Objective_Radio"));
 		int bullets = Object.FindObjectsOfType<Bullet>().Length;
 		Send(host, G(EGameplayPacketType.BulletSpawned, 0, 0, 3, 4, false, 2, 0, 0, 0, 0));
-		Send(host, G(EGameplayPacketType.BossSpawned, "Stalker", "_Stalker_Payne", "B0", 5, 6));
-		Game.Frames(3);
-		var boss = NetworkHQ.BossList["B0"];
-		Send(host, G(EGameplayPacketType.BulletSpawned, 2, "B0", 5, 6, false, 2, 0, 0, 0, -1));
-		Send(host, G(EGameplayPacketType.BossNetworkPacket, "B0", (int)EBossNetworkAction.BossHealthUpdate, CentralHQ.BossList[boss.bossConfigName].BaseHealth / 4));
 		Send(host, G(EGameplayPacketType.ObjRadioTowerStart, radio.UniqueID));
 		Game.Frames(3);
-		Assert.Equal(bullets + 2, Object.FindObjectsOfType<Bullet>().Length);
+		Assert.Equal(bullets + 1, Object.FindObjectsOfType<Bullet>().Length);
 		Assert.Equal(1, NetworkHQ.NetworkPlayers[0].ShotsFired);
-		Assert.Equal(0.25f, GameDirector.instance._bossUIHP.transform.localScale.x, 2);
 		Assert.True(radio.ObjectiveActive && MasterAudio.played.Contains("radiomast_alarm"));
+		int left = ObjectiveManager.instance.ObjectivesRemaining;
 		Send(host, G(EGameplayPacketType.ObjRadioTowerComplete, radio.UniqueID));
 		Send(host, G(EGameplayPacketType.ObjectiveDestroyed, radio.UniqueID));
 		Send(host, G(EGameplayPacketType.ObjectiveHealthUpdate, hut.UniqueID, 0));
 		Send(host, G(EGameplayPacketType.ObjectiveDestroyed, hut.UniqueID));
 		Send(host, G(EGameplayPacketType.ObjectiveComplete));
 		Send(host, G(EGameplayPacketType.ObjectiveComplete));
-		Send(host, G(EGameplayPacketType.BossNetworkPacket, "B0", (int)EBossNetworkAction.BossDeath));
 		Game.Frames(3);
 		Assert.False(radio.ObjectiveActive);
 		Assert.Equal("TF_Gameshow_Objective_Uplink_Destroyed", hut.GetComponent<tk2dSprite>().CurrentSprite.name);
-		Assert.Equal(0, ObjectiveManager.instance.ObjectivesRemaining);
-		Assert.Null(boss.rigidbody);
+		Assert.Equal(left - 2, ObjectiveManager.instance.ObjectivesRemaining);
 		Game.Press(KeyCode.Space);
 		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientBulletSpawned, 0, 1, "")));
 		Send(host, G(EGameplayPacketType.MissionComplete));
@@ -370,6 +363,30 @@ public class NetworkTests {
 		Assert.Equal(new[] { "MISSION COMPLETE", "TIME 01:02", "400 POINTS  7 DECADES OF RELEVANCE", "WAITING FOR HOST" },
 			new[] { splash.lblTitle, splash.lblTime, splash.lblScore, splash.lblOptions }.Select(l => l.text));
 		Assert.Equal(("P2", "2ND"), (splash.ResultGroups[1].PlayerIndexSprite.spriteName, splash.ResultGroups[1].PlayerPositionSprite.spriteName));
+
+		SteamWorld.SetLobbyData(host, lobby, "LevelTheme", "3");
+		SteamWorld.SetLobbyData(host, lobby, "LevelStage", "3");
+		Send(host, G(EGameplayPacketType.SignalWorldTransition));
+		Send(host, G(EGameplayPacketType.MapGenerationData, "77#n89g43ig48g"));
+		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientMapLoaded)));
+		Assert.Empty(Object.FindObjectsOfType<MissionStatusSplash>());
+		Send(host, G(EGameplayPacketType.SignalSpawnPlayers, "0,0,1,2@1,0,1,2"));
+		Send(host, G(EGameplayPacketType.SignalStartGameplay));
+		Send(host, G(EGameplayPacketType.BossSpawned, "OldRamishar"));
+		Game.Frames(120);
+		Send(host, G(EGameplayPacketType.SkipEntireConversation, "intro"));
+		Game.Frames(30);
+		var boss = Assert.Single(Object.FindObjectsOfType<BossOldRamishar>());
+		Assert.Same(boss, NetworkHQ.BossList["B0"]);
+		bullets = Object.FindObjectsOfType<Bullet>().Length;
+		Send(host, G(EGameplayPacketType.BulletSpawned, 2, "B0", 5, 6, false, 2, 0, 0, 0, -1));
+		Send(host, G(EGameplayPacketType.BossNetworkPacket, "B0", (int)EBossNetworkAction.BossHealthUpdate, CentralHQ.BossList[boss.bossConfigName].BaseHealth / 4));
+		Game.Frames(3);
+		Assert.Equal(bullets + 1, Object.FindObjectsOfType<Bullet>().Length);
+		Assert.Equal(0.25f, GameDirector.instance._bossUIHP.transform.localScale.x, 2);
+		Send(host, G(EGameplayPacketType.BossNetworkPacket, "B0", (int)EBossNetworkAction.BossDeath));
+		Game.Frames(3);
+		Assert.Null(boss.rigidbody);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }

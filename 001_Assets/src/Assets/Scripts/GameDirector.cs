@@ -1290,7 +1290,7 @@ public class GameDirector : MonoBehaviour
 
         if (CentralHQ.WorldTheme == ETheme.Ghosts && CentralHQ.WorldStage == EWorldStage.StageBoss)
         {
-            intervalManager.SpawnGhostBoss();
+            if (CentralHQ.OfflineOrOnlineAndHost) intervalManager.SpawnGhostBoss();
             _startGameLabel.renderer.enabled = true;
             string previousLabel = _startGameLabel.GetComponent<tk2dTextMesh>().text;
             _startGameLabel.GetComponent<tk2dTextMesh>().text = "Preparing...";
