@@ -249,7 +249,7 @@ public static class Scenes {
 		d._objectiveUI = Obj("ObjectiveUI", ui);
 		d.ObjectiveText = Add<tk2dTextMesh>("ObjectiveText", d._objectiveUI.transform);
 		d.ScoreText = Add<tk2dTextMesh>("ScoreText", ui);
-		var ticker = Add<NewsTicker>("NewsTicker", ui);
+		var ticker = Add<NewsTicker>("NewsTicker", cam.transform);
 		ticker.NewsLabel = ticker.gameObject.AddComponent<tk2dTextMesh>();
 		d._bossUI = Obj("BossUI", ui, false);
 		d._bossUIName = Add<tk2dTextMesh>("BossName", d._bossUI.transform);

@@ -187,7 +187,7 @@ public class MetaTests {
 		var boss = Object.FindObjectOfType<BossGordon>();
 		for (int i = 0; i < 3000 && boss.BossHealth > 0; i++) {
 			if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
-			boss.TakeDamage(new DamageData(250f, 3, 0f, GameDirector.PlayerList[0], boss.transform.position, 0));
+			boss.TakeDamage(new DamageData(250f, CentralHQ.AmmoData.FindIndex(a => a.BulletName == "Melee"), 0f, GameDirector.PlayerList[0], boss.transform.position, 0));
 			Game.Frames(1);
 		}
 		Assert.True(Achieved("NEW_ACHIEVEMENT_1_7"));

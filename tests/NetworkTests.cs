@@ -276,8 +276,8 @@ public class NetworkTests {
 
 	[Fact]
 	public void InGameHostSyncsCharacterChoicesMapAndPlayersTakesClientReportsAndDropsLeavingClient() {
-		var client = SteamWorld.AddUser(3, "Client");
 		var lobby = HostLobby();
+		var client = SteamWorld.AddUser(3, "Client");
 		SteamWorld.JoinLobby(client, lobby);
 		Send(client, L(ELobbyPacketType.ClientConfirmHostConnect, client));
 		Game.Frames(2);
@@ -319,6 +319,7 @@ public class NetworkTests {
 		Game.Frames(3);
 		Assert.False(remote);
 		Assert.Null(GameDirector.PlayerList[1]);
+		Assert.Equal("Client has left the mission", Object.FindObjectOfType<NewsTicker>().NewsLabel.text);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 

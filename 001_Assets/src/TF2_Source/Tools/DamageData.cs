@@ -16,7 +16,7 @@ public class DamageData
     public bool IsBoss;
     public bool UseLockDir;
     public EWeapons WeaponEnum;
-    public bool IsMelee { get { return BulletConfig == 3 || BulletConfig == 27 || BulletConfig == 21 || BulletConfig == 31; } }
+    public bool IsMelee { get { return BulletConfig == 9 || BulletConfig == 27 || BulletConfig == 29 || BulletConfig == 34; } }
     public bool IsThrown { get { return WeaponEnum == EWeapons.Molotov || WeaponEnum == EWeapons.Grenade || WeaponEnum == EWeapons.GhostTrap; } }
     public bool WeaponSet = false;
     public GamePawn AffectedTarget;
