@@ -193,7 +193,8 @@ public static class Scenes {
 		"GhostHeal_A", "Gordon_Dash_A", "HumanBossDeath_A", "IceBall_Hit_A", "Landmine_A", "NeutronBall_Hit_A", "ObjectiveExplosion_A", "RadioSignal_A",
 		"RadioSuccess_A", "RadioObj_On_A", "RadioObj_Off_A", "Rain_A_Loop", "Slam_Hit_A", "Sparks_Source", "TF_Arbyter_DeathExplode", "TF_Arbyter_LimbDeath",
 		"TF_Poisoned", "Teleport_A", "Tile_Damage_Smoke", "WallDestroy_A", "Smoke_Black_A", "Smoke_Wind_Black_A", "Smoke_Red_A", "Smoke_Wind_Red_A",
-		"Env_Clouds", "Env_Godrays", "Env_Mist", "Env_Trash", "Explosion_A", "Skirt_Bush_A", "Skirt_Water_A" };
+		"Env_Clouds", "Env_Godrays", "Env_Mist", "Env_Trash", "Explosion_A", "Skirt_Bush_A", "Skirt_Water_A", "IceBall_A", "Fireball_A", "ElectricBall_A",
+		"NeutronBall_B", "GhostBall_A" };
 
 	static void Particles() {
 		var pm = Add<ParticleManager>("ParticleManager");

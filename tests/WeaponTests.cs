@@ -63,6 +63,11 @@ public class WeaponTests {
 			Assert.InRange(hp - enemy.Health, full - 1, full);
 		}
 
+		p.ApplyConfig(0, new[] { (int)EWeapons.DrFrosty, (int)EWeapons.HongKong84, (int)EWeapons.Grenade }, false);
+		Game.Frames(10);
+		Game.Press(KeyCode.Space);
+		Assert.Same(Shots(p).Last().transform, Shots(p).Last()._shadow.parent);
+
 		p.ApplyConfig(0, new[] { (int)EWeapons.Shocker, (int)EWeapons.HongKong84, (int)EWeapons.Grenade }, false);
 		Game.Frames(10);
 		Assert.True(p.ActiveWeapon.IsBeamWeapon);
