@@ -71,6 +71,17 @@ public class SceneryTests {
 		Assert.Contains("landmine_explode", MasterAudio.played);
 		Object.FindObjectsOfType<ExplosionCollider>().Single().SendMessage("OnTriggerEnter", player.collider);
 		Assert.True(player.Health < health);
+
+		for (int i = 0; i < 900 && !bush.collider.enabled; i++) Game.Frames(1);
+		player.ApplyConfig(0, new[] { (int)EWeapons.AriusA1, (int)EWeapons.Oozy9mm, (int)EWeapons.Molotov }, false);
+		Game.Frames(30);
+		Game.Press(KeyCode.G);
+		var molotov = Object.FindObjectsOfType<Bullet>().Last(b => b.gameObject.activeSelf && b.instigator == player);
+		for (int i = 0; i < 120 && molotov.gameObject.activeSelf; i++) Game.Frames(1);
+		Assert.False(molotov.gameObject.activeSelf);
+		Object.FindObjectsOfType<ExplosionCollider>().Single().SendMessage("OnTriggerEnter", bush.collider);
+		Game.Frames(2);
+		Assert.False(bush.renderer.enabled || bush.collider.enabled);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
