@@ -10,6 +10,11 @@ public class BossTests {
 		Game.Frames(1);
 	}
 
+	static void Shoot(Collider target) {
+		Game.Press(KeyCode.Space);
+		Object.FindObjectsOfType<Bullet>().Last(b => b.gameObject.activeSelf && b.instigator == GameDirector.PlayerList[0]).SendMessage("OnTriggerEnter", target);
+	}
+
 	static void Until(Func<bool> done, int frames = 900) {
 		for (int i = 0; i < frames && !done(); i++) PlayerLoop.Frame();
 		Assert.True(done());
@@ -84,10 +89,13 @@ public class BossTests {
 		var limbs = boss.GetComponentsInChildren<ArbyterLimb>();
 		Assert.Equal(4, limbs.Length);
 		Assert.All(limbs, l => Assert.Equal(1600f, l._limbHealth));
+		Shoot(limbs[0].collider);
+		Assert.True(limbs[0]._limbHealth < 1600f);
+		Assert.False(boss.collider.enabled);
 		foreach (var limb in limbs) {
 			if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
 			Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
-			limb.SendMessage("TakeDamage", new DamageData(1600f, -1, 0f, GameDirector.PlayerList[0], limb.transform.position, 0));
+			limb.SendMessage("TakeDamage", new DamageData(limb._limbHealth, -1, 0f, GameDirector.PlayerList[0], limb.transform.position, 0));
 			Game.Frames(2);
 			Assert.False(limb.gameObject.activeSelf);
 		}
@@ -95,7 +103,8 @@ public class BossTests {
 		Assert.True(GameDirector.ConvManager.bPlayingConversation);
 		Game.Press(KeyCode.Escape);
 		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
-		Assert.True(boss.GetComponentInChildren<SphereCollider>().enabled);
+		Shoot(boss.collider);
+		Assert.True(boss.BossHealth < 1600f);
 		KillAndComplete(boss);
 		Assert.True(GameSettings.StoreItemData[(int)EWeapons.RocketLauncher].Unlocked);
 		Clean();
