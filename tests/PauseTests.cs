@@ -56,6 +56,12 @@ public class PauseTests {
 		Assert.Null(Object.FindObjectOfType<JoinUIHandler>());
 		Assert.True(d.JoinUI[2].gameObject.activeSelf);
 		Assert.Equal(EJoinState.Inactive, GameDirector.joinStates[2]);
+		Game.Press(KeyCode.Joystick2Button0);
+		Game.Press(KeyCode.Joystick2Button0);
+		var weapon = Object.FindObjectOfType<JoinUIHandler>().weaponNameLabel.GetComponent<tk2dTextMesh>();
+		Assert.Equal("Arius A1", weapon.text);
+		Game.Press(KeyCode.Joystick2Button0);
+		Assert.Equal("12 Gauge", weapon.text);
 		PadJoins(1);
 		Assert.Equal(2, GameDirector.PlayerCount);
 		Assert.NotEqual(GameDirector.PlayerList[0].HeroIndex, GameDirector.PlayerList[1].HeroIndex);
