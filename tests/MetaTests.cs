@@ -67,7 +67,7 @@ public class MetaTests {
 		Assert.False(GameSettings.StoreItemData[(int)EWeapons.Burner].Purchased);
 		Game.Press(KeyCode.LeftArrow);
 		Game.Press(KeyCode.LeftArrow);
-		Assert.Equal("gunShop_DrFrosty_txt", Sprite("WeaponName"));
+		Assert.Equal("Defeat the stalker Snowflake to unlock", Text("LockedText"));
 		Game.Press(KeyCode.Escape);
 		Run.ToScene("MainMenu");
 		Assert.Empty(PlayerLoop.exceptions);
