@@ -6,7 +6,7 @@ public static class Scenes {
 	static readonly Dictionary<string, Action> table = new Dictionary<string, Action> {
 		{ "GameEntryPointAndLoading", EntryPoint },
 		{ "MainMenu", MainMenuScene },
-		{ "PlayerSelectOffline", PlayerSelectOffline },
+		{ "PlayerSelectOffline", () => { PlayerSelectOffline(); Gutter(); } },
 		{ "LevelSelect", LevelSelect },
 		{ "GameCommando", GameCommando },
 		{ "GunShop", GunShop },
@@ -269,6 +269,7 @@ public static class Scenes {
 
 	static void GunShop() {
 		Camera();
+		Gutter();
 		TFLabel Label(string name, Transform parent) { return Add<tk2dTextMesh>(name, parent).gameObject.AddComponent<TFLabel>(); }
 		var root = Obj("GunShop").transform;
 		var pages = new[] { Obj("PageOne", root), Obj("PageTwo", root) };
@@ -373,6 +374,7 @@ public static class Scenes {
 
 	static void Leaderboard() {
 		Camera();
+		Gutter();
 		Add<tk2dTextMesh>("lblLeaderHeader");
 		Add<tk2dTextMesh>("lblStatus");
 		Add<tk2dTextMesh>("lblPageStatus");
@@ -426,6 +428,7 @@ public static class Scenes {
 
 	static void NetworkEntryPointScene() {
 		Camera();
+		Gutter();
 		var menu = Add<NetworkEntryPoint>("NetworkEntryPoint");
 		menu.MenuOptions = Many<MouseUI>("MenuOption", 3, menu.transform);
 		menu.menuMarkerObj = Obj("MenuMarker", menu.transform).transform;
@@ -448,6 +451,7 @@ public static class Scenes {
 
 	static void NetworkHostGame() {
 		Camera();
+		Gutter();
 		var w = Add<HostGameWizard>("HostGameWizard");
 		var t = w.transform;
 		w._themeLabel = Add<tk2dTextMesh>("Theme", t);
@@ -465,6 +469,7 @@ public static class Scenes {
 
 	static void NetworkSearchGame() {
 		Camera();
+		Gutter();
 		var c = Add<NetworkLobbyController>("NetworkLobbyController");
 		c.refreshLabelRenderer = Add<tk2dTextMesh>("Refresh", c.transform);
 		c.giPrefab = Resources.Load<GameLobbyInfo>("Prefabs/Network/GameLobbyInfo");
@@ -475,6 +480,7 @@ public static class Scenes {
 
 	static void NetworkLobby() {
 		Camera();
+		Gutter();
 		var lobby = Add<NetworkSteamLobby>("NetworkSteamLobby");
 		lobby.StatusLabel = Add<tk2dTextMesh>("Status", lobby.transform);
 	}

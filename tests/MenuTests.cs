@@ -114,6 +114,10 @@ public class MenuTests {
 			Game.Press(KeyCode.Return);
 		}
 		Run.ToScene(scene);
+		if (scene != "Workshop") {
+			Game.Type("click GutterBack");
+			Run.ToScene("MainMenu");
+		}
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 

@@ -62,6 +62,12 @@ public class NetworkTests {
 		Assert.Equal(new[] { "1", "2", "True", "secret", "2", "InLobby", "3" },
 			new[] { "LevelTheme", "LevelStage", "HasPassword", "Password", "LobbyType", "CurrentLobbyState", "OpenSlots" }.Select(k => Mm.GetLobbyData(lobby, k)));
 		Assert.True(NetworkHQ.IsHost && NetworkHQ.InLobby && CentralHQ.IsOnlineGame);
+		Game.Type("click GutterBack");
+		Run.ToScene("NetworkSearchGame");
+		Assert.False(NetworkHQ.InLobby || NetworkHQ.IsHost);
+		Assert.Equal(0, Mm.GetNumLobbyMembers(lobby));
+		Game.Type("click GutterBack");
+		Run.ToScene("NetworkEntryPoint");
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -190,6 +196,8 @@ public class NetworkTests {
 		Game.Frames(160);
 		Assert.False(wizard._errorLabel.renderer.enabled);
 		Assert.Equal("NetworkHostGame", Application.loadedLevelName);
+		Game.Type("click GutterBack");
+		Run.ToScene("NetworkEntryPoint");
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
