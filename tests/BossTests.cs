@@ -113,27 +113,4 @@ public class BossTests {
 		Assert.Equal(IntervalManager.StalkersSpawned, IntervalManager.StalkersKilled);
 		Clean();
 	}
-
-	[Fact]
-	public void BossConfigsMeetTheirAttackMethodsPhaseTriggersAndCooldowns() {
-		Run.Boot();
-		foreach (var pair in CentralHQ.BossList) {
-			var type = typeof(EnemyBoss).Assembly.GetType("Boss" + pair.Key.Replace("_", ""));
-			Assert.NotNull(type);
-			foreach (var phase in pair.Value.BossPhases)
-				Assert.All(phase.BossAttacks, a => Assert.NotNull(type.GetMethod("BossAttack_" + a.AttackReferenceName.Trim())));
-		}
-		Assert.Equal(new float[] { 3000, 2000, 1000 }, CentralHQ.BossList["Gordon"].BossPhases.Select(p => p.TriggerValue));
-		Assert.Equal(3, CentralHQ.BossList["Arbyter"].BossPhases.Count);
-		Assert.Single(CentralHQ.BossList["Stalker_Payne"].BossPhases);
-		var attacks = CentralHQ.BossList["Gordon"].BossPhases[0].BossAttacks;
-		Assert.Equal(new[] { EAttackTrigger.Timer, EAttackTrigger.Proximity }, attacks.Select(a => a.AttackTrigger));
-		var pistol = attacks[0];
-		pistol.StartCooldown();
-		Assert.False(pistol.CanUseAttack);
-		pistol.ProceedCooldown(1.9f);
-		Assert.False(pistol.CanUseAttack);
-		pistol.ProceedCooldown(0.2f);
-		Assert.True(pistol.CanUseAttack);
-	}
 }

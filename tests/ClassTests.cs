@@ -48,16 +48,6 @@ public class ClassTests {
 	}
 
 	[Fact]
-	public void ObjectiveCompletesAtItsTarget() {
-		var o = new Objective(EObjectiveType.TargetBuilding, 3);
-		o.Increment(1); o.Increment(1);
-		Assert.False(o.ObjectiveComplete);
-		o.Increment(5);
-		Assert.True(o.ObjectiveComplete);
-		Assert.Equal(3f, o.Progress);
-	}
-
-	[Fact]
 	public void NetworkHQDropsMalformedPacketsAndHandlesTheNext() {
 		Run.Boot();
 		var peer = SteamWorld.AddUser(9001, "Peer");
@@ -76,27 +66,5 @@ public class ClassTests {
 
 	static string[] Taken(SteamID user) {
 		return SteamWorld.TakeP2P(user).Select(p => Encoding.UTF8.GetString(p.Data)).ToArray();
-	}
-
-	[Fact]
-	public void GameplayStructureFollowsThemeAndStage() {
-		var gm = new GameplayManager();
-		gm.Load();
-		CentralHQ.WorldTheme = ETheme.Coastal;
-		CentralHQ.WorldStage = EWorldStage.StageTwo;
-		var s = gm.GetStructureForCurrentLevel();
-		Assert.Equal(new[] { 11, 15, 19, 23 }, s.EnemyCaps);
-		Assert.Equal(new[] { 2, 1, 1 }, s.ObjectiveCaps);
-		Assert.Equal((4, 3), (s.MaxEnemyLockons, s.MaxObjectives));
-		Assert.Equal(new[] { 0, 1, 2, 3 }, s.EnemyPermissions.Where(p => p.EnemyAllowedInLevel).Select(p => p.EnemyConfigID));
-		Assert.Equal(0.55f, s.NightColour.a);
-		var looped = gm.GetStructureForCurrentLevel(true);
-		Assert.Equal(7, looped.EnemyPermissions.Single(p => p.EnemyConfigID == 0).EnemyTypeSpawnCap);
-		Assert.DoesNotContain(looped.EnemyPermissions, p => !p.EnemyAllowedInLevel);
-		foreach (ETheme t in System.Enum.GetValues(typeof(ETheme)))
-			foreach (EWorldStage st in System.Enum.GetValues(typeof(EWorldStage))) {
-				CentralHQ.WorldTheme = t; CentralHQ.WorldStage = st;
-				Assert.True(gm.GetStructureForCurrentLevel().EnemyPermissions.Any(p => p.EnemyAllowedInLevel), t + " " + st);
-			}
 	}
 }

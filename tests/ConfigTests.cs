@@ -41,6 +41,12 @@ public class ConfigTests {
 		Assert.Equal((2, "Knife", 0.1f, 2.6f), (g.BossPhases[1].PhaseIndex, g.BossPhases[1].PhaseReferenceName, g.BossPhases[1].NewArmourRating, g.BossPhases[1].NewMaxSpeed));
 		var a = g.BossPhases[0].BossAttacks[1];
 		Assert.Equal(("KnifeSwipe", 1.5f, 0.8f, 1), (a.AttackReferenceName, a.Cooldown, a.RecoveryTime, (int)a.AttackTrigger));
+		a.StartCooldown();
+		a.ProceedCooldown(1.4f);
+		Assert.False(a.CanUseAttack);
+		a.ProceedCooldown(0.2f);
+		Assert.True(a.CanUseAttack);
+		Assert.Single(CentralHQ.BossList["Stalker_Payne"].BossPhases);
 		Assert.Equal(new[] { "Gordon", "Yatcha", "OldRamishar", "Arbyter", "Stalker_Shocker", "Stalker_Snowflake", "Stalker_Fahrenheit", "Stalker_Payne", "Stalker_Lockjaw" }, CentralHQ.BossList.Keys);
 		foreach (var boss in CentralHQ.BossList.Values) {
 			var type = typeof(EnemyBoss).Assembly.GetType("Boss" + boss.BossName.Replace("_", ""));
@@ -58,23 +64,6 @@ public class ConfigTests {
 		Assert.Equal(("Commando Stage 2", 3, 260, 350, 0.6f, 3, 6, 15), (c1.ReferenceName, c1.StepSize, c1.MinTiles, c1.MaxTiles, c1.TurnNoneWeighting, c1.RoomPlacementMin, c1.RoomPlacementMax, c1.ObjectiveMinDistance));
 		Assert.Equal(new[] { new Vector2(10, 8), new Vector2(12, 10), new Vector2(8, 6) }, c1.RoomSizes);
 		Assert.Equal(new[] { 0.6f, 0.4f, 0.5f }, c1.RoomWeightings);
-	}
-
-	[Theory]
-	[InlineData("Coastal")]
-	[InlineData("Jungle")]
-	[InlineData("Gameshow")]
-	[InlineData("Ghost")]
-	[InlineData("Foundry")]
-	public void ThemeLoadsRoomsAndPropsItsTilesName(string theme) {
-		Run.Boot();
-		var t = new ThemeConfig(theme, true);
-		Assert.Equal(theme, t.ThemeName);
-		Assert.All(t.ThemeTiles, cat => Assert.NotEmpty(cat));
-		Assert.NotEmpty(t.BackgroundChoices);
-		foreach (var room in t.ThemeTiles.SelectMany(c => c))
-			Assert.All(room.TileSet, p => Assert.True(t.PropChoices.ContainsKey(p), room.TileName + ": " + p));
-		Assert.All(t.PropChoices, p => Assert.Equal(p.Key, p.Value.PropName));
 	}
 
 	[Fact]

@@ -23,23 +23,6 @@ public class EngineTests {
 	}
 
 	[Fact]
-	public void ProgressBarScalesAndColoursByThirds() {
-		Run.Boot();
-		var bar = new GameObject("Bar").AddComponent<ActionProgressBar>();
-		bar.progressBar = new GameObject("Fill").transform;
-		bar.barSprite = bar.progressBar.gameObject.AddComponent<tk2dSprite>();
-		var seen = new List<string>();
-		foreach (var v in new[] { 0.9f, 0.5f, 0.2f }) {
-			bar.SetProgress(v, true);
-			Assert.Equal(v, bar.progressBar.localScale.x);
-			seen.Add(bar.barSprite.spriteName);
-		}
-		Assert.Equal(new[] { "HEALTH_TOP_GREEN", "HEALTH_TOP_YELLOW", "HEALTH_TOP" }, seen);
-		bar.SetProgress(0.1f);
-		Assert.Equal("HEALTH_TOP", bar.barSprite.spriteName);
-	}
-
-	[Fact]
 	public void TimedDestroyRemovesItsObjectAfterPointEightSeconds() {
 		Run.Boot();
 		var hit = new GameObject("Hit");

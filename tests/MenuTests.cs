@@ -52,6 +52,7 @@ public class MenuTests {
 		Assert.Equal(ELanguage.English, GameSettings.Languages.ActiveLanguage);
 		Assert.Equal("Reload", GameSettings.Languages.GetLanguageForKey(700));
 		Assert.True(GameSettings.StoreItemData.Count > 20);
+		Assert.Equal(4, CentralHQ.AllPlayerInputs.Length);
 		Assert.True(CentralHQ.AllPlayerInputs.All(p => p.controllers.maps.AllMaps.Count > 0));
 		Assert.Equal(GameSettings.resolutionX, Screen.width);
 		Assert.True(GameSettings.CanProceed);

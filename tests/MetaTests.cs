@@ -161,6 +161,9 @@ public class MetaTests {
 		rows = Object.FindObjectsOfType<LBEntry>().OrderBy(r => int.Parse(r.lblRank.text)).ToArray();
 		Assert.Equal(new[] { "11", "12" }, rows.Select(r => r.lblRank.text));
 		Assert.Equal("P1", rows[1].lblName.text);
+		Game.Press(KeyCode.PageDown);
+		Game.Frames(2);
+		Assert.Equal(2, Object.FindObjectsOfType<LBEntry>().Length);
 		Game.Press(KeyCode.PageUp);
 		Game.Frames(2);
 		Assert.Equal(10, Object.FindObjectsOfType<LBEntry>().Length);

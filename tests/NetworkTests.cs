@@ -96,6 +96,8 @@ public class NetworkTests {
 		Keys(KeyCode.Return);
 		Assert.Equal("Incorrect password", prompt.statusField.text);
 		Assert.Equal(1, Mm.GetNumLobbyMembers(lobby));
+		Game.Frames(100);
+		Assert.Equal("", prompt.statusField.text);
 		Text("\b\b\b\bpw");
 		Keys(KeyCode.Return);
 		Game.Frames(5);

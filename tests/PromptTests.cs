@@ -1,8 +1,5 @@
 using System.IO;
 using System.Linq;
-using DarkTonic.MasterAudio;
-using ManagedSteam;
-using ManagedSteam.SteamTypes;
 using UnityEngine;
 using Xunit;
 
@@ -35,25 +32,6 @@ public class PromptTests {
 		var bar = (ActionProgressBar)Object.Instantiate(Resources.Load("Prefabs/UI/ActionProgressBar", typeof(ActionProgressBar)));
 		bar.SetProgress(0.5f, true);
 		Assert.Equal((0.5f, "HEALTH_TOP_YELLOW"), (bar.progressBar.localScale.x, bar.barSprite.spriteName));
-		Assert.Empty(PlayerLoop.exceptions);
-	}
-
-	[Fact]
-	public void WrongLobbyPasswordIsRefusedAndTheStatusClears() {
-		Run.Boot();
-		var host = SteamWorld.AddUser(76561197960265740UL, "Host");
-		var lobby = SteamWorld.CreateLobby(host, LobbyType.Public, 4);
-		SteamWorld.SetLobbyData(host, lobby, "HasPassword", "True");
-		SteamWorld.SetLobbyData(host, lobby, "Password", "tango");
-		var prompt = (PassswordPrompter)Object.Instantiate(Resources.Load("Prefabs/UI/PasswordPrompt", typeof(PassswordPrompter)));
-		prompt.Init(new TFHostData(lobby));
-		Game.Frames(20);
-		Game.Type("fiesta\n");
-		Game.Frames(2);
-		Assert.Equal(GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 2800), prompt.statusField.text);
-		Assert.True(prompt);
-		Game.Frames(100);
-		Assert.Equal("", prompt.statusField.text);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }

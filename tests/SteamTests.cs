@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using ManagedSteam;
 using ManagedSteam.SteamTypes;
@@ -50,36 +49,5 @@ public class SteamTests {
 		Run.Boot(save);
 		Assert.Empty(GameStats.WeaponStatistics);
 		Assert.Empty(PlayerLoop.exceptions);
-	}
-
-	[Fact]
-	public void LeaderboardPagesThroughScoresInRankOrder() {
-		Run.Boot();
-		Object.Destroy(Object.FindObjectOfType<SplashController>());
-		var board = SteamWorld.FindOrCreateLeaderboard("SinglePlayer");
-		for (int i = 1; i <= 25; i++) SteamWorld.UploadScore(SteamWorld.AddUser(8000UL + (ulong)i, "P" + i), board, LeaderboardUploadScoreMethod.KeepBest, i * 100, new[] { 0 });
-		foreach (var n in new[] { "lblLeaderHeader", "lblStatus", "lblPageStatus" }) {
-			var go = new GameObject(n);
-			go.AddComponent<tk2dTextMesh>();
-			go.AddComponent<Renderer>();
-		}
-		var lb = Object.FindObjectOfType<LeaderboardController>() ?? new GameObject("Leaderboard").AddComponent<LeaderboardController>();
-		Application.loadedLevelName = "Leaderboard";
-		Game.Frames(1);
-		lb.SendMessage("OnLevelWasLoaded", 0);
-		Game.Frames(3);
-		Assert.Equal(new[] { "2500", "2400" }, Scores().Take(2));
-		Assert.Equal(10, Scores().Length);
-		Game.Press(KeyCode.PageDown);
-		Assert.Equal("1500", Scores()[0]);
-		Game.Press(KeyCode.PageDown);
-		Assert.Equal(new[] { "500", "400", "300", "200", "100" }, Scores());
-		Game.Press(KeyCode.PageDown);
-		Assert.Equal(5, Scores().Length);
-		Assert.Empty(PlayerLoop.exceptions);
-	}
-
-	static string[] Scores() {
-		return Object.FindObjectsOfType<LBEntry>().OrderBy(e => int.Parse(e.lblRank.text)).Select(e => e.lblScore.text).ToArray();
 	}
 }
