@@ -34,7 +34,7 @@ public class MetaTests {
 		Assert.Equal("1500", Text("lblPrice"));
 		Assert.Equal("speechBubble_weapon_noMoney", Sprite("btnPurchase"));
 		Game.Press(KeyCode.Return);
-		Assert.Equal("shop_no_cash", MasterAudio.LastPlayed);
+		Assert.Equal("shop_no_cash", MasterAudio.played.Last());
 		Assert.Null(GameObject.Find("PurchaseOverlay"));
 		GameSettings.CashTotal = 5000;
 		Game.Press(KeyCode.Return);

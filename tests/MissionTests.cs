@@ -79,7 +79,7 @@ public class MissionTests {
 		Assert.True(lsm._outOfStockDisplay.gameObject.activeSelf);
 		Game.Press(KeyCode.Return);
 		Game.Frames(5);
-		Assert.Equal("menu_cancel", MasterAudio.LastPlayed);
+		Assert.Equal("menu_cancel", MasterAudio.played.Last());
 		Game.Press(KeyCode.LeftArrow);
 		Game.Frames(60);
 		Assert.False(lsm._outOfStockDisplay.gameObject.activeSelf);

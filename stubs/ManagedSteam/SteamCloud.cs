@@ -38,12 +38,6 @@ namespace ManagedSteam {
 
 		public int GetFileSize(string fileName) { return FileExists(fileName) ? (int)new FileInfo(PathOf(fileName)).Length : 0; }
 
-		public bool FileDelete(string fileName) {
-			if (!FileExists(fileName)) return false;
-			File.Delete(PathOf(fileName));
-			return true;
-		}
-
 		public void Share(string fileName) {
 			CloudFileShareResult value = new CloudFileShareResult { Result = Result.FileNotFound };
 			if (FileExists(fileName)) {
@@ -101,10 +95,6 @@ namespace ManagedSteam {
 
 		internal void PostSubscribed(CloudSubscribePublishedFileResult value) {
 			Steam.Post(() => { if (CloudSubscribePublishedFileResult != null) CloudSubscribePublishedFileResult(value, false); });
-		}
-
-		internal void PostUnsubscribed(CloudUnsubscribePublishedFileResult value) {
-			Steam.Post(() => { if (CloudUnsubscribePublishedFileResult != null) CloudUnsubscribePublishedFileResult(value, false); });
 		}
 	}
 }

@@ -73,28 +73,8 @@ namespace ManagedSteam {
 			return index >= 0 && index < lobbyList.Count ? lobbyList[index] : SteamID.Invalid;
 		}
 
-		public bool SendLobbyChatMsg(SteamID lobby, byte[] body, int size) {
-			byte[] data = new byte[size];
-			System.Array.Copy(body, data, size);
-			return SteamWorld.SendLobbyChatMsg(SteamWorld.LocalUser, lobby, data);
-		}
-
-		public int GetLobbyChatEntry(SteamID lobby, int chatID, out SteamID user, byte[] data) {
-			SteamWorld.Lobby l;
-			user = SteamID.Invalid;
-			if (!SteamWorld.lobbies.TryGetValue(lobby, out l) || chatID < 0 || chatID >= l.Chat.Count) return 0;
-			user = l.Chat[chatID].Key;
-			int n = System.Math.Min(data.Length, l.Chat[chatID].Value.Length);
-			System.Array.Copy(l.Chat[chatID].Value, data, n);
-			return n;
-		}
-
 		internal void PostChatUpdate(LobbyChatUpdate value) {
 			Steam.Post(() => { if (LobbyChatUpdate != null) LobbyChatUpdate(value); });
-		}
-
-		internal void PostChatMsg(LobbyChatMsg value) {
-			Steam.Post(() => { if (LobbyChatMsg != null) LobbyChatMsg(value); });
 		}
 	}
 }

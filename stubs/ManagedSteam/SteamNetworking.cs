@@ -29,11 +29,6 @@ namespace ManagedSteam {
 			return new NetworkingReadP2PPacketResult { Result = true, MsgSize = (uint)n, SteamIDRemote = packet.From };
 		}
 
-		public bool AcceptP2PSessionWithUser(SteamID remote) {
-			SteamWorld.sessions.Add(remote);
-			return true;
-		}
-
 		public bool CloseP2PSessionWithUser(SteamID remote) { return SteamWorld.sessions.Remove(remote); }
 
 		internal void PostSessionRequest(P2PSessionRequest value) {

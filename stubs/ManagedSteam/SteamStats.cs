@@ -17,8 +17,6 @@ namespace ManagedSteam {
 			return true;
 		}
 
-		public bool GetStat(string name, out int value) { return SteamWorld.stats.TryGetValue(Key(name), out value); }
-
 		public bool SetAchievement(string name) {
 			SteamWorld.achievements.Add(Key(name));
 			return true;

@@ -20,7 +20,6 @@ namespace ManagedSteam {
 			public int MaxMembers;
 			public List<SteamID> Members = new List<SteamID>();
 			public Dictionary<string, string> Data = new Dictionary<string, string>();
-			public List<KeyValuePair<SteamID, byte[]>> Chat = new List<KeyValuePair<SteamID, byte[]>>();
 		}
 
 		internal sealed class Item {
@@ -79,11 +78,6 @@ namespace ManagedSteam {
 			return user;
 		}
 
-		public static void MakeFriends(SteamID a, SteamID b) {
-			friends.Add(new KeyValuePair<SteamID, SteamID>(a, b));
-			friends.Add(new KeyValuePair<SteamID, SteamID>(b, a));
-		}
-
 		internal static bool AreFriends(SteamID a, SteamID b) { return friends.Contains(new KeyValuePair<SteamID, SteamID>(a, b)); }
 
 		internal static string PersonaName(SteamID user) {
@@ -128,15 +122,6 @@ namespace ManagedSteam {
 			Lobby lobby;
 			if (!lobbies.TryGetValue(lobbyId, out lobby) || lobby.Owner != user) return false;
 			lobby.Data[key] = value ?? "";
-			return true;
-		}
-
-		public static bool SendLobbyChatMsg(SteamID user, SteamID lobbyId, byte[] body) {
-			Lobby lobby;
-			if (!lobbies.TryGetValue(lobbyId, out lobby) || !lobby.Members.Contains(user)) return false;
-			lobby.Chat.Add(new KeyValuePair<SteamID, byte[]>(user, (byte[])body.Clone()));
-			if (lobby.Members.Contains(LocalUser) && Steam.IsInitialized)
-				Steam.Current.Matchmaking.PostChatMsg(new LobbyChatMsg { SteamIDLobby = lobbyId, SteamIDUser = user, ChatID = lobby.Chat.Count - 1 });
 			return true;
 		}
 
@@ -210,12 +195,6 @@ namespace ManagedSteam {
 			List<PublishedFileId> list = Subscriptions(user);
 			if (!list.Contains(file)) list.Add(file);
 			if (IsLocal(user)) Steam.Current.Cloud.PostSubscribed(new CloudSubscribePublishedFileResult { Result = Result.OK, PublishedFileId = file });
-			return true;
-		}
-
-		public static bool Unsubscribe(SteamID user, PublishedFileId file) {
-			if (!Subscriptions(user).Remove(file)) return false;
-			if (IsLocal(user)) Steam.Current.Cloud.PostUnsubscribed(new CloudUnsubscribePublishedFileResult { Result = Result.OK, PublishedFileId = file });
 			return true;
 		}
 

@@ -1,6 +1,4 @@
-// Stands in for Steamworks.NET (namespace Steamworks): only imported by two legacy scripts; SteamAPI reports whether Steam runs.
+// Stands in for Steamworks.NET (namespace Steamworks): only its namespace; two legacy scripts import it and use no type from it.
 namespace Steamworks {
-	public static class SteamAPI {
-		public static bool IsSteamRunning() { return ManagedSteam.Steam.IsInitialized; }
-	}
+	public static class SteamAPI { }
 }

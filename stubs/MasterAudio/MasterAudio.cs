@@ -10,8 +10,6 @@ namespace DarkTonic.MasterAudio {
 		public Transform transform;
 		public Vector3 position;
 		public bool follows;
-		public bool SoundPlayed = true;
-		public bool SoundScheduled;
 		public bool isPlaying = true;
 	}
 
@@ -25,22 +23,6 @@ namespace DarkTonic.MasterAudio {
 		public static readonly Dictionary<string, string> playlistClips = new Dictionary<string, string>();
 		public static readonly HashSet<string> mutedPlaylists = new HashSet<string>();
 		public static readonly Dictionary<string, float> groupPitch = new Dictionary<string, float>();
-
-		public static string LastPlayed { get { return played.Count > 0 ? played[played.Count - 1] : null; } }
-
-		public static bool IsPlaying(string sType) {
-			return playing.Exists(r => r.soundGroup == sType);
-		}
-
-		public static void Clear() {
-			MasterVolumeLevel = PlaylistMasterVolume = 1f;
-			playing.Clear();
-			played.Clear();
-			stopped.Clear();
-			playlistClips.Clear();
-			mutedPlaylists.Clear();
-			groupPitch.Clear();
-		}
 
 		static PlaySoundResult Play(string sType, float volume, float? pitch, Transform t, Vector3 pos, bool follows, bool keep) {
 			Log(played, sType);

@@ -59,10 +59,6 @@ public class MiniJSON {
 }
 
 public class GA_MiniJSON {
-	public static object JsonDecode(string json) {
-		return MiniJSON.jsonDecode(json);
-	}
-
 	public static string JsonEncode(object json) {
 		return MiniJSON.jsonEncode(json);
 	}

@@ -50,7 +50,6 @@ namespace Rewired {
 		}
 
 		public void DeleteElementMapsWithAction(int actionId) { _maps.RemoveAll(e => e.actionId == actionId); }
-		public void ClearElementMaps() { _maps.Clear(); }
 
 		void SetElement(ActionElementMap m, int elementIdentifierId) {
 			m.elementIdentifierId = elementIdentifierId;
@@ -74,7 +73,6 @@ namespace Rewired {
 
 	public class Joystick {
 		public int id;
-		public string name = "Xbox 360 Controller";
 		public string hardwareName = "Xbox 360 Controller";
 	}
 
@@ -103,7 +101,6 @@ namespace Rewired {
 		public readonly List<Joystick> Joysticks = new List<Joystick>();
 		public bool hasKeyboard;
 		public bool hasMouse;
-		public int joystickCount { get { return Joysticks.Count; } }
 	}
 
 	public class Player {
@@ -120,9 +117,7 @@ namespace Rewired {
 
 		public bool GetButton(string actionName) { return Check(actionName, Input.GetKey); }
 		public bool GetButtonDown(string actionName) { return Check(actionName, Input.GetKeyDown); }
-		public bool GetButtonUp(string actionName) { return Check(actionName, Input.GetKeyUp); }
 		public float GetAxis(string actionName) { return GetButton(actionName) ? 1f : 0f; }
-		public float GetAxisRaw(string actionName) { return GetAxis(actionName); }
 
 		bool Check(string actionName, Func<KeyCode, bool> test) {
 			InputAction action = ReInput.mapping.GetAction(actionName);
@@ -159,14 +154,12 @@ namespace Rewired {
 		}
 
 		public IList<Player> Players { get { return _players.AsReadOnly(); } }
-		public int playerCount { get { return _players.Count; } }
 		public Player GetPlayer(int playerId) { return playerId >= 0 && playerId < _players.Count ? _players[playerId] : null; }
 		public Player GetSystemPlayer() { return SystemPlayer; }
 	}
 
 	public class MappingHelper {
 		readonly List<InputAction> _actions = new List<InputAction>();
-		public IList<InputAction> Actions { get { return _actions.AsReadOnly(); } }
 
 		public InputAction DefineAction(int id, string name) {
 			InputAction a = GetAction(id) ?? GetAction(name);
@@ -222,12 +215,6 @@ namespace Rewired {
 		public static PlayerHelper players = new PlayerHelper();
 		public static MappingHelper mapping = new MappingHelper();
 		public static ReInputControllers controllers = new ReInputControllers();
-		public static bool isReady { get { return true; } }
-
-		public static void Reset() {
-			players = new PlayerHelper();
-			mapping = new MappingHelper();
-		}
 
 		public static string ElementName(ControllerType type, int elementIdentifierId) {
 			if (type == ControllerType.Joystick) return JoystickElements[elementIdentifierId];

@@ -11,7 +11,6 @@ namespace Spine {
 	public class SkeletonData {
 		public string name;
 		public readonly List<Animation> animations = new List<Animation>();
-		public readonly List<string> skins = new List<string>();
 
 		public Animation FindAnimation(string animationName) {
 			Animation a = animations.Find(x => x.name == animationName);
@@ -27,7 +26,7 @@ namespace Spine {
 
 	public class Bone {
 		public string name;
-		public float x, y, rotation;
+		public float x, y;
 		public float worldX { get { return x; } }
 		public float worldY { get { return y; } }
 	}
@@ -67,25 +66,18 @@ namespace Spine {
 		public Animation Animation;
 		public bool Loop;
 		public float Time;
-		public float TimeScale = 1f;
 		public int loopCount;
-		public TrackEntry next;
 	}
 
 	public class AnimationState {
 		public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
 
 		public readonly AnimationStateData Data;
-		public float TimeScale = 1f;
 		public event CompleteDelegate Complete;
 		readonly List<TrackEntry> _tracks = new List<TrackEntry>();
 		public readonly List<string> history = new List<string>();
 
 		public AnimationState(AnimationStateData data) { Data = data; }
-
-		public TrackEntry GetCurrent(int trackIndex) {
-			return trackIndex < _tracks.Count ? _tracks[trackIndex] : null;
-		}
 
 		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop) {
 			while (_tracks.Count <= trackIndex) _tracks.Add(null);
@@ -95,31 +87,15 @@ namespace Spine {
 			return e;
 		}
 
-		public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay) {
-			TrackEntry last = GetCurrent(trackIndex);
-			if (last == null) return SetAnimation(trackIndex, animationName, loop);
-			while (last.next != null) last = last.next;
-			return last.next = new TrackEntry { TrackIndex = trackIndex, Animation = Data.SkeletonData.FindAnimation(animationName), Loop = loop };
-		}
-
-		public void ClearTracks() {
-			_tracks.Clear();
-		}
-
 		public void Update(float delta) {
-			delta *= TimeScale;
 			if (delta <= 0f) return;
 			for (int i = 0; i < _tracks.Count; i++) {
 				TrackEntry e = _tracks[i];
 				if (e == null) continue;
-				e.Time += delta * e.TimeScale;
+				e.Time += delta;
 				if (e.Loop ? e.Time < e.Animation.duration * (e.loopCount + 1) : e.loopCount > 0) continue;
 				e.loopCount++;
 				if (Complete != null) Complete(this, i, e.loopCount);
-				if (!e.Loop && e.next != null && i < _tracks.Count && _tracks[i] == e) {
-					_tracks[i] = e.next;
-					history.Add(e.next.Animation.name);
-				}
 			}
 		}
 	}

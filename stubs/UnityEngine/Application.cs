@@ -10,13 +10,11 @@ namespace UnityEngine {
 		public static bool isLoadingLevel;
 		public static bool quitRequested;
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static string dataPath = Environment.CurrentDirectory;
 		public static string persistentDataPath = Environment.CurrentDirectory;
 		internal static string pendingLevel;
 
 		public static void LoadLevel(string name) { pendingLevel = name; isLoadingLevel = true; }
-		public static void LoadLevel(int index) { LoadLevel(levelNames[index]); }
 		public static void Quit() { quitRequested = true; }
 	}
 }

@@ -11,6 +11,5 @@ namespace UnityEngine {
 					PlayerLoop.SetEnabledState(mb, value);
 			}
 		}
-		public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
 	}
 }

@@ -1,15 +1,10 @@
-// Stands in for UnityEngine (Unity engine runtime): Camera (orthographic mapping only), Screen, QualitySettings, RenderSettings, Resolution.
+// Stands in for UnityEngine (Unity engine runtime): Camera (orthographic mapping only), Screen, QualitySettings, RenderSettings.
 using System.Linq;
 
 namespace UnityEngine {
 	public class Camera : Behaviour {
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float fieldOfView = 60f;
-		public float depth;
-		public int cullingMask = -1;
-		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
@@ -25,21 +20,13 @@ namespace UnityEngine {
 			var c = transform.position;
 			return new Vector3(c.x + (v.x - 0.5f) * 2f * orthographicSize * aspect, c.y + (v.y - 0.5f) * 2f * orthographicSize, c.z + v.z);
 		}
-		public Vector3 WorldToScreenPoint(Vector3 p) { var v = WorldToViewportPoint(p); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
 		public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z)); }
-	}
-
-	public struct Resolution {
-		public int width, height, refreshRate;
 	}
 
 	public static class Screen {
 		public static int width = 1280;
 		public static int height = 720;
 		public static bool fullScreen;
-		public static bool showCursor = true;
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-		public static Resolution[] resolutions = { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 

@@ -6,7 +6,6 @@ namespace UnityEngine {
 		public bool enabled = true;
 		public bool isTrigger;
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 	}
 
 	public class BoxCollider : Collider {

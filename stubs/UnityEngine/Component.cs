@@ -11,23 +11,17 @@ namespace UnityEngine {
 		public bool CompareTag(string t) { return _gameObject.tag == t; }
 
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return _gameObject.GetComponent(t); }
-		public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
 
 		public void SendMessage(string method) { _gameObject.SendMessage(method); }
 		public void SendMessage(string method, object value) { _gameObject.SendMessage(method, value); }
-		public void SendMessage(string method, SendMessageOptions options) { _gameObject.SendMessage(method, options); }
 		public void SendMessage(string method, object value, SendMessageOptions options) { _gameObject.SendMessage(method, value, options); }
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { _gameObject.BroadcastMessage(method, value, options); }
 
 		public Renderer renderer { get { return _gameObject.renderer; } }
 		public Collider collider { get { return _gameObject.collider; } }
 		public Rigidbody rigidbody { get { return _gameObject.rigidbody; } }
 		public AudioSource audio { get { return _gameObject.audio; } }
 		public Camera camera { get { return _gameObject.camera; } }
-		public ParticleSystem particleSystem { get { return _gameObject.particleSystem; } }
 	}
 }

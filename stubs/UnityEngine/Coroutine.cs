@@ -6,7 +6,6 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public class YieldInstruction { }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction {
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
@@ -14,7 +13,6 @@ namespace UnityEngine {
 
 	public sealed class Coroutine : YieldInstruction {
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
 		internal string methodName;
 		internal bool done, endOfFrame;
 		internal float until;
@@ -23,7 +21,7 @@ namespace UnityEngine {
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string name) {
-			var c = new Coroutine { owner = owner, routine = routine, methodName = name };
+			var c = new Coroutine { owner = owner, methodName = name };
 			if (routine == null) { c.done = true; return c; }
 			c.stack.Push(routine);
 			owner.coroutines.Add(c);

@@ -11,9 +11,7 @@ namespace UnityEngine {
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { PlayerLoop.objects.Add(this); }
-		public GameObject(string name, params Type[] types) : this(name) { foreach (var t in types) AddComponent(t); }
 		internal GameObject(string name, bool detached) {
 			this.name = name;
 			_transform = new Transform();
@@ -25,7 +23,6 @@ namespace UnityEngine {
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); } }
-		public bool CompareTag(string t) { return tag == t; }
 		internal bool Live { get { return !destroyed && !isAsset && activeInHierarchy; } }
 
 		public void SetActive(bool value) {
@@ -40,8 +37,7 @@ namespace UnityEngine {
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type t) {
 			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var rt in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (rt != null && GetComponent(rt) == null) AddComponent(rt);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			if (t == typeof(Transform)) return _transform;
 			var c = (Component)Activator.CreateInstance(t, true);
 			c.gameObject = this;
@@ -56,14 +52,9 @@ namespace UnityEngine {
 			return null;
 		}
 		public T GetComponent<T>() { return GetComponent(typeof(T)) is T x ? x : default(T); }
-		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
 			return Object.Walk(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
-		}
-		public T GetComponentInParent<T>() {
-			for (var t = _transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-			return default(T);
 		}
 
 		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
@@ -75,16 +66,12 @@ namespace UnityEngine {
 			foreach (var c in components.ToArray()) if (c is MonoBehaviour mb) got |= Messages.Send(mb, method, value);
 			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			foreach (var g in Object.Walk(this).ToArray()) if (g.activeInHierarchy) g.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public static GameObject Find(string name) {
 			if (name.Contains("/")) {
@@ -97,8 +84,5 @@ namespace UnityEngine {
 			}
 			return PlayerLoop.objects.FirstOrDefault(g => g && g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return PlayerLoop.objects.FirstOrDefault(g => g && g.tag == tag && g.activeInHierarchy); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return PlayerLoop.objects.Where(g => g && g.tag == tag && g.activeInHierarchy).ToArray(); }
 	}
 }

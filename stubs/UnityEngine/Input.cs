@@ -24,10 +24,6 @@ namespace UnityEngine {
 
 		public static bool GetKey(KeyCode k) { return now.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return now.Contains(k) && !prev.Contains(k); }
-		public static bool GetKeyUp(KeyCode k) { return prev.Contains(k) && !now.Contains(k); }
-		public static bool GetMouseButton(int b) { return GetKey(KeyCode.Mouse0 + b); }
-		public static bool GetMouseButtonDown(int b) { return GetKeyDown(KeyCode.Mouse0 + b); }
-		public static bool GetMouseButtonUp(int b) { return GetKeyUp(KeyCode.Mouse0 + b); }
 		public static bool anyKey { get { return now.Count > 0; } }
 		public static bool anyKeyDown { get { return now.Any(k => !prev.Contains(k)); } }
 	}

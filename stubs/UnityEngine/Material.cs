@@ -14,15 +14,12 @@ namespace UnityEngine {
 		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; name = source.name; values = new Dictionary<string, object>(source.values); }
 		internal Material() { }
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetFloat(string property, float v) { values[property] = v; }
 		public void SetColor(string property, Color v) { values[property] = v; }
 		public void SetVector(string property, Vector4 v) { values[property] = v; }
 		public void SetTexture(string property, Texture v) { values[property] = v; }
 		public Texture GetTexture(string property) { return values.TryGetValue(property, out var v) ? v as Texture : property == "_MainTex" ? mainTexture : null; }
 		public float GetFloat(string property) { return values.TryGetValue(property, out var v) && v is float f ? f : 0f; }
-		public Color GetColor(string property) { return values.TryGetValue(property, out var v) && v is Color c ? c : Color.white; }
 		public Vector4 GetVector(string property) { return values.TryGetValue(property, out var v) && v is Vector4 c ? c : Vector4.zero; }
-		public bool HasProperty(string property) { return values.ContainsKey(property); }
 	}
 }

@@ -23,15 +23,10 @@ namespace UnityEngine {
 			return Coroutine.Start(this, e, methodName);
 		}
 		public void StopCoroutine(string methodName) { foreach (var c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.ToArray()) if (c.routine == routine) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
 		public void StopAllCoroutines() { foreach (var c in coroutines.ToArray()) c.Stop(); }
 
 		public void Invoke(string methodName, float time) { PlayerLoop.invokes.Add(new PlayerLoop.Invocation { target = this, method = methodName, at = Time.time + time, repeat = -1 }); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.invokes.Add(new PlayerLoop.Invocation { target = this, method = methodName, at = Time.time + time, repeat = repeatRate }); }
-		public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.target == this); }
 		public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return PlayerLoop.invokes.Exists(i => i.target == this && i.method == methodName); }
-		public bool IsInvoking() { return PlayerLoop.invokes.Exists(i => i.target == this); }
 	}
 }

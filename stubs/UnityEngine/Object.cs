@@ -13,7 +13,6 @@ namespace UnityEngine {
 		[NonSerialized] string _name;
 
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override bool Equals(object o) { return o is Object x ? this == x : o == null && destroyed; }
 		public override int GetHashCode() { return id; }

@@ -7,8 +7,6 @@ namespace UnityEngine {
 		public Material sharedMaterial;
 		[NonSerialized] bool ownMaterial;
 		public Bounds localBounds = new Bounds(Vector3.zero, Vector3.one);
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 
 		public Material material {
 			get {

@@ -3,9 +3,6 @@ namespace UnityEngine {
 	public class Rigidbody : Component {
 		public Vector3 velocity;
 		public bool isKinematic;
-		public bool useGravity;
-		public float mass = 1f;
 		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void AddForce(Vector3 force) { velocity += force / mass; }
 	}
 }

@@ -4,7 +4,6 @@ using System.Text;
 
 namespace UnityEngine {
 	public class TextAsset : Object {
-		public TextAsset() : this(new byte[0]) { }
 		internal TextAsset(byte[] data) { bytes = data; }
 		public byte[] bytes { get; private set; }
 		public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }
@@ -13,6 +12,5 @@ namespace UnityEngine {
 
 	public class ScriptableObject : Object {
 		public static ScriptableObject CreateInstance(Type t) { return (ScriptableObject)Activator.CreateInstance(t, true); }
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 	}
 }

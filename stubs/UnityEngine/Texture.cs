@@ -9,14 +9,12 @@ namespace UnityEngine {
 		public Texture2D() { }
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public void ReadPixels(Rect source, int destX, int destY) { }
-		public void Apply() { }
 		public byte[] EncodeToPNG() { return new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A }; }
 		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 	}
 
 	public class RenderTexture : Texture {
 		public static RenderTexture active;
-		public RenderTexture() { }
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 	}
 
@@ -25,9 +23,7 @@ namespace UnityEngine {
 		public bool loop;
 		public bool isPlaying { get; private set; }
 		public bool isReadyToPlay { get { return true; } }
-		public float duration;
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 	}
 }

@@ -16,8 +16,6 @@ namespace UnityEngine {
 			texture.LoadImage(bytes);
 		}
 		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get; private set; }
 		public void Dispose() { }
 	}

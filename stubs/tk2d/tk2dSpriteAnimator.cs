@@ -21,10 +21,6 @@ public class tk2dSpriteAnimator : MonoBehaviour {
 	public bool Playing;
 	public bool Paused;
 
-	public bool IsPlaying(string name) {
-		return Playing && CurrentClip != null && CurrentClip.name == name;
-	}
-
 	public int GetClipIdByName(string name) {
 		return Library != null ? Library.GetClipIdByName(name) : -1;
 	}

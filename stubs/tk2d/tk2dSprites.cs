@@ -45,7 +45,6 @@ public class tk2dBaseSprite : MonoBehaviour {
 	public tk2dSpriteCollectionData Collection;
 	public int spriteId;
 	public Color color = Color.white;
-	public Vector3 scale = Vector3.one;
 	public int buildCount;
 
 	public tk2dSpriteDefinition CurrentSprite {
@@ -72,11 +71,6 @@ public class tk2dBaseSprite : MonoBehaviour {
 	public void SetSprite(tk2dSpriteCollectionData newCollection, string spriteName) {
 		Collection = newCollection;
 		SetSprite(spriteName);
-	}
-
-	public void SetSprite(tk2dSpriteCollectionData newCollection, int newSpriteId) {
-		Collection = newCollection;
-		SetSprite(newSpriteId);
 	}
 
 	public void ForceBuild() {
