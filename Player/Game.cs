@@ -5,11 +5,9 @@ using ManagedSteam;
 using UnityEngine;
 
 public static class Game {
-	public static void Boot(string root, string saveFolder, params string[] args) {
+	public static void Boot(string root, string saveFolder) {
 		PlayerLoop.Reset();
 		SteamWorld.Reset();
-		int invite = Array.IndexOf(args, "+connect_lobby");
-		if (invite >= 0) SteamWorld.StartupInvite = new ManagedSteam.SteamTypes.SteamID(ulong.Parse(args[invite + 1]));
 		Resources.root = Path.Combine(root, "001_Assets", "Resources");
 		Application.dataPath = Path.Combine(root, "001_Assets");
 		Application.persistentDataPath = saveFolder;

@@ -7,9 +7,9 @@ using System.Threading;
 using UnityEngine;
 
 public static class Program {
-	public static void Main(string[] args) {
+	public static void Main() {
 		string root = FindRoot();
-		Game.Boot(root, Path.Combine(root, "Player", "save"), args);
+		Game.Boot(root, Path.Combine(root, "Player", "save"));
 		var lines = new BlockingCollection<string>();
 		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
 		bool paced = !Console.IsInputRedirected;

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using DarkTonic.MasterAudio;
@@ -62,20 +63,22 @@ public class MenuTests {
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
-	[Theory]
-	[InlineData(false, "MainMenu")]
-	[InlineData(true, "NetworkSearchGame")]
-	public void TitleGoesToMainMenuOrToTheInvitedGameSearch(bool invite, string scene) {
-		try {
-			Game.Boot(Run.Root, Path.Combine(Path.GetTempPath(), "tf-tests", Guid.NewGuid().ToString("N")), invite ? new[] { "+connect_lobby", "109775241000000001" } : new string[0]);
-			Game.Frames(6);
-			Assert.Equal(invite ? scene : "GameEntryPointAndLoading", Application.loadedLevelName);
-			Game.Press(KeyCode.F);
-			Run.ToScene(scene);
-			Assert.Empty(PlayerLoop.exceptions);
-		} finally {
-			GameSettings.StartupGameInvite = false;
-		}
+	[Fact]
+	public void TitleGoesToMainMenuOrOnASteamInviteToTheGameSearch() {
+		Run.Boot();
+		Game.Frames(6);
+		Assert.Equal("GameEntryPointAndLoading", Application.loadedLevelName);
+		Game.Press(KeyCode.F);
+		Run.ToScene("MainMenu");
+		Assert.Empty(PlayerLoop.exceptions);
+		var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+		foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Player.dll"), "+connect_lobby", "109775241000000001" }) start.ArgumentList.Add(a);
+		var player = Process.Start(start);
+		player.StandardInput.Write("\n\n\n\n\n\nF\n\n\n");
+		player.StandardInput.Close();
+		var lines = player.StandardOutput.ReadToEnd().Split('\n');
+		Assert.Equal(new[] { "== scene GameEntryPointAndLoading", "== scene NetworkSearchGame" }, lines.Where(l => l.StartsWith("== ")));
+		Assert.DoesNotContain(lines, l => l.StartsWith("!! "));
 	}
 
 	[Fact]

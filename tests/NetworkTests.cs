@@ -3,6 +3,7 @@ using System.Text;
 using DarkTonic.MasterAudio;
 using ManagedSteam;
 using ManagedSteam.SteamTypes;
+using P2PPacketSniffer;
 using UnityEngine;
 using Xunit;
 
@@ -132,7 +133,12 @@ public class NetworkTests {
 		var client = SteamWorld.AddUser(3, "Client");
 		var lobby = HostLobby();
 		Assert.Equal(ChatRoomEnterResponse.Success, SteamWorld.JoinLobby(client, lobby));
+		var check = NetworkHQ.instance.GetComponent<P2PPacketCheck>();
+		check.CheckForPackets = false;
 		Send(client, L(ELobbyPacketType.FirstCommChat));
+		Game.Frames(2);
+		Assert.Empty(Taken(client));
+		check.CheckForPackets = true;
 		Game.Frames(2);
 		Assert.Equal(new[] { L(ELobbyPacketType.InitialCommunication) }, Taken(client));
 		Send(client, L(ELobbyPacketType.ClientConfirmHostConnect, client));
@@ -227,6 +233,10 @@ public class NetworkTests {
 		return null;
 	}
 
+	static string[] Sent(SteamID to, string packet) {
+		return Enumerable.Range(0, 60).SelectMany(i => { PlayerLoop.Frame(); return Taken(to); }).Where(p => p.StartsWith(packet)).ToArray();
+	}
+
 	static SteamID ClientInGame(SteamID host, SteamID lobby) {
 		Keys(KeyCode.F5);
 		Game.Frames(20);
@@ -259,7 +269,6 @@ public class NetworkTests {
 		var enemy = NetworkHQ.NetworkEnemies["e1"].transform.position;
 		Assert.Equal((3f, 4f), (enemy.x, enemy.y));
 		Assert.True(NetworkHQ.NetworkPickups["p1"].gameObject.activeSelf);
-		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, "")));
 		int bullets = Object.FindObjectsOfType<Bullet>().Length;
 		Send(host, G(EGameplayPacketType.BulletSpawned, 1, "e1", 3, 4, false, 0, 0, 0, -1, 0));
 		Game.Frames(3);
@@ -296,9 +305,22 @@ public class NetworkTests {
 		Send(client, G(EGameplayPacketType.PlayersSpawnedAndReady));
 		Assert.NotNull(Got(client, G(EGameplayPacketType.SignalStartGameplay)));
 		Assert.Equal("InGame", Mm.GetLobbyData(lobby, "CurrentLobbyState"));
+		for (int i = 0; i < 6000 && !GameDirector.GameActive; i++) {
+			if (i % 30 == 0) Input.Press(KeyCode.Return);
+			PlayerLoop.Frame();
+		}
+		Taken(client);
 		Send(client, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, 5, 6, 0));
-		Assert.NotNull(Got(client, G(EGameplayPacketType.PlayerPosRotUpdate, "")));
+		var updates = Sent(client, G(EGameplayPacketType.PlayerPosRotUpdate, ""));
+		Assert.Equal(15, updates.Length);
+		Assert.EndsWith(",1|5|6", updates.Last());
 		var remote = NetworkHQ.NetworkPlayers[1];
+		var me = NetworkHQ.LocalPlayer;
+		me.SendMessage("TakeDamage", new DamageData(10000, 0, 0, null, me.transform.position, 0));
+		Send(client, G(EGameplayPacketType.ClientReportStartRevive, 1, 0));
+		Assert.NotNull(Got(client, G(EGameplayPacketType.StartRevive, 1, 0)));
+		Assert.NotNull(Got(client, G(EGameplayPacketType.PlayerRevived, 0)));
+		Assert.Equal(EPawnState.Alive, me.PawnState);
 		var gun = remote.ActiveWeapon;
 		var objective = NetworkHQ.NetworkObjectives.Values.First(t => t.name.EndsWith("_Objective_Radio"));
 		var pickup = GameDirector.PickupPool.RequestObject();
@@ -306,7 +328,7 @@ public class NetworkTests {
 		Send(client, G(EGameplayPacketType.ClientReportObjRadioTowerStart, objective.UniqueID, 1));
 		Send(client, G(EGameplayPacketType.PowerupCollected, 1, pickup.UniqueID));
 		Send(client, G(EGameplayPacketType.ClientReportAction, 1, (int)EPlayerAction.SwapWeapon));
-		Game.Frames(2);
+		Game.Frames(3);
 		Assert.True(MasterAudio.played.Contains("radiomast_alarm"));
 		Assert.False(pickup.gameObject.activeSelf);
 		Assert.NotSame(gun, remote.ActiveWeapon);
@@ -333,6 +355,24 @@ public class NetworkTests {
 		Send(host, G(EGameplayPacketType.SkipEntireConversation, "intro"));
 		Game.Frames(30);
 		Assert.True(GameDirector.GameActive);
+		Game.Press(KeyCode.A);
+		int aim = NetworkHQ.LocalPlayer.AimDirection;
+		Taken(host);
+		var sent = Sent(host, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, ""));
+		Assert.Equal(15, sent.Length);
+		Assert.NotEqual(0, aim);
+		Assert.All(sent, p => Assert.EndsWith("^" + aim, p));
+		var downed = NetworkHQ.NetworkPlayers[0];
+		Send(host, G(EGameplayPacketType.PlayerNeedRevive, 0));
+		Game.Frames(2);
+		NetworkHQ.LocalPlayer.ForcePosition(downed.transform.position);
+		Input.Hold(KeyCode.E, true);
+		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientReportStartRevive, 1, 0)));
+		Input.Hold(KeyCode.E, false);
+		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientReportStopRevive, 1, 0)));
+		Send(host, G(EGameplayPacketType.PlayerRevived, 0));
+		Game.Frames(2);
+		Assert.Equal(EPawnState.Alive, downed.PawnState);
 		var radio = NetworkHQ.NetworkObjectives.Values.First(t => t.name.EndsWith("_Objective_Radio"));
 		var hut = NetworkHQ.NetworkObjectives.Values.First(t => !t.name.EndsWith("_Objective_Radio"));
 		int bullets = Object.FindObjectsOfType<Bullet>().Length;
@@ -349,7 +389,7 @@ public class NetworkTests {
 		Send(host, G(EGameplayPacketType.ObjectiveDestroyed, hut.UniqueID));
 		Send(host, G(EGameplayPacketType.ObjectiveComplete));
 		Send(host, G(EGameplayPacketType.ObjectiveComplete));
-		Game.Frames(3);
+		Game.Frames(6);
 		Assert.False(radio.ObjectiveActive);
 		Assert.Equal("TF_Gameshow_Objective_Uplink_Destroyed", hut.GetComponent<tk2dSprite>().CurrentSprite.name);
 		Assert.Equal(left - 2, ObjectiveManager.instance.ObjectivesRemaining);

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using ManagedSteam;
 using ManagedSteam.SteamTypes;
-using P2PPacketSniffer;
 using UnityEngine;
 using Xunit;
 
@@ -24,22 +22,6 @@ public class SteamTests {
 		SteamWorld.SetLobbyData(host, lobby, "CurrentLobbyState", "InGame");
 		thd.Update();
 		Assert.Equal("InGame", thd.OnlineLobbyState);
-	}
-
-	[Fact]
-	public void PacketCheckHandsOnPeerPacketsUntilStopped() {
-		Run.Boot();
-		var peer = SteamWorld.AddUser(7002, "Peer");
-		var got = new List<string>();
-		var check = new GameObject("Sniffer").AddComponent<P2PPacketCheck>();
-		check.OnP2PPacketReceived += (from, msg, ch) => got.Add(from.AsUInt64 + ":" + Encoding.UTF8.GetString(msg));
-		SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes("hello"));
-		Game.Frames(2);
-		Assert.Equal(new[] { "7002:hello" }, got);
-		check.CheckForPackets = false;
-		SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes("late"));
-		Game.Frames(2);
-		Assert.Single(got);
 	}
 
 	[Fact]

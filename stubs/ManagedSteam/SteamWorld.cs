@@ -36,7 +36,6 @@ namespace ManagedSteam {
 		public static uint AppID;
 		public static string Language = "english";
 		public static string AvailableLanguages = "english,french,german,russian";
-		public static SteamID StartupInvite;
 		public static string OverlayUrl;
 		public static int StatsStored;
 		public static SteamID LocalUser { get; private set; }
@@ -62,7 +61,6 @@ namespace ManagedSteam {
 			names.Clear(); friends.Clear(); lobbies.Clear(); packets.Clear(); sessions.Clear();
 			stats.Clear(); achievements.Clear(); boardNames.Clear(); boards.Clear();
 			items.Clear(); ugcFiles.Clear(); subscriptions.Clear();
-			StartupInvite = SteamID.Invalid;
 			OverlayUrl = null;
 			StatsStored = 0;
 			nextId = 1;

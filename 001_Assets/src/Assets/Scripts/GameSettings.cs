@@ -48,8 +48,10 @@ public class GameSettings : MonoBehaviour {
 		}
 		instance = this;
 		SteamEnabled = Steam.Initialize() != null;
-		if (SteamWorld.StartupInvite != SteamID.Invalid) {
-			InviteSteamID = SteamWorld.StartupInvite;
+		string[] args = Environment.GetCommandLineArgs();
+		int invite = Array.IndexOf(args, "+connect_lobby");
+		if (invite >= 0) {
+			InviteSteamID = new SteamID(ulong.Parse(args[invite + 1]));
 			StartupGameInvite = true;
 		}
 		Languages = new LanguageManager();

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using ManagedSteam;
 using ManagedSteam.SteamTypes;
+using P2PPacketSniffer;
 using UnityEngine;
 
+[RequireComponent(typeof(P2PPacketCheck))]
 public class NetworkHQ : MonoBehaviour {
 	public const char PacketDelimiter = '^';
 	public static float SendRate = 15f;
@@ -69,6 +71,7 @@ public class NetworkHQ : MonoBehaviour {
 		DontDestroyOnLoad(gameObject);
 		lobbyHandler = new LobbyPacketHandler();
 		gameplayHandler = new GameplayPacketHandler();
+		GetComponent<P2PPacketCheck>().OnP2PPacketReceived += HandlePacket;
 	}
 
 	void OnDestroy() {
@@ -82,13 +85,6 @@ public class NetworkHQ : MonoBehaviour {
 	}
 
 	void Update() {
-		NetworkingIsP2PPacketAvailableResult available = steamSDK.Networking.IsP2PPacketAvailable(0);
-		while (available.Result) {
-			byte[] buffer = new byte[available.MsgSize];
-			NetworkingReadP2PPacketResult read = steamSDK.Networking.ReadP2PPacket(buffer, 0);
-			HandlePacket(Encoding.UTF8.GetString(buffer), read.SteamIDRemote);
-			available = steamSDK.Networking.IsP2PPacketAvailable(0);
-		}
 		if (CentralHQ.IsOnlineGame && GameStarted) {
 			sendTimer += Time.deltaTime;
 			if (sendTimer >= 1f / SendRate) {
@@ -98,7 +94,8 @@ public class NetworkHQ : MonoBehaviour {
 		}
 	}
 
-	private void HandlePacket(string packet, SteamID sender) {
+	private void HandlePacket(SteamID sender, byte[] message, int channel) {
+		string packet = Encoding.UTF8.GetString(message);
 		int split = packet.IndexOf(PacketDelimiter);
 		int code;
 		if (packet.Length < 2 || split < 2 || !int.TryParse(packet.Substring(1, split - 1), out code)) {
@@ -177,7 +174,7 @@ public class NetworkHQ : MonoBehaviour {
 		if (!IsHost) {
 			if (LocalPlayer != null) {
 				Vector3 p = LocalPlayer.transform.position;
-				SendToHost(EGameplayPacketType.ClientReportPositionAndRotation, NetworkPlayerIndex, p.x, p.y, 0);
+				SendToHost(EGameplayPacketType.ClientReportPositionAndRotation, NetworkPlayerIndex, p.x, p.y, LocalPlayer.AimDirection);
 			}
 			return;
 		}

@@ -32,7 +32,7 @@ public class PlayerController : GamePawn {
 	private List<PlayerController> _networkRevivers = new List<PlayerController>();
 	private bool _bYatchaDOT;
 	private float _yatchaTimer;
-	private float _packetTimer;
+	private bool _bReviveReported;
 
 	public int ControllerIndex {
 		get { return _controllerIndex; }
@@ -212,6 +212,7 @@ public class PlayerController : GamePawn {
 		_health = _baseHealth * healthFraction;
 		_reviveProgress = 0;
 		_networkRevivers.Clear();
+		_bReviveReported = false;
 		_animCoroutine = null;
 		oldSpriteDirectionIndex = -1;
 		curSpeed = v2Zero;
@@ -295,20 +296,6 @@ public class PlayerController : GamePawn {
 				_bRadioInUse = false;
 				_radioTile.DisableRadio( this );
 			}
-		}
-		SendPosition();
-	}
-
-	private void SendPosition() {
-		if ( !CentralHQ.IsOnlineGame ) return;
-		_packetTimer -= Time.deltaTime;
-		if ( _packetTimer > 0 ) return;
-		_packetTimer = 1f / NetworkHQ.SendRate;
-		Vector3 pos = GPTransform.position;
-		if ( NetworkHQ.IsHost ) {
-			NetworkHQ.instance.SendToClients( EGameplayPacketType.PlayerPosRotUpdate, NetworkIndex + "|" + pos.x + "|" + pos.y );
-		} else {
-			NetworkHQ.instance.SendToHost( EGameplayPacketType.ClientReportPositionAndRotation, NetworkIndex, pos.x, pos.y, AimDirection );
 		}
 	}
 
@@ -601,15 +588,21 @@ public class PlayerController : GamePawn {
 	}
 
 	private void UpdateDowned() {
-		bool bReviving = _networkRevivers.Count > 0;
+		bool bReviving = false;
 		for ( int i = 0; i < GameDirector.PlayerList.Length && !bReviving; i++ ) {
 			PlayerController pc = GameDirector.PlayerList[ i ];
 			if ( pc == null || pc == this || pc.PawnState != EPawnState.Alive || !pc.IsLocalPlayer ) continue;
 			if ( Vector3.Distance( pc.transform.position, GPTransform.position ) > ReviveDistance ) continue;
 			bReviving = ReInput.players.GetPlayer( pc.ControllerIndex ).GetButton( "Interact" );
 		}
-		if ( CentralHQ.IsOnlineGame && !NetworkHQ.IsHost ) return;
-		if ( bReviving ) {
+		if ( CentralHQ.IsOnlineGame && !NetworkHQ.IsHost ) {
+			if ( bReviving != _bReviveReported ) {
+				_bReviveReported = bReviving;
+				NetworkHQ.instance.SendToHost( bReviving ? EGameplayPacketType.ClientReportStartRevive : EGameplayPacketType.ClientReportStopRevive, NetworkHQ.NetworkPlayerIndex, NetworkIndex );
+			}
+			return;
+		}
+		if ( bReviving || _networkRevivers.Count > 0 ) {
 			_reviveProgress += Time.deltaTime;
 			if ( _reviveProgress >= ReviveTime ) {
 				if ( CentralHQ.IsOnlineGame ) NetworkHQ.instance.SendToClients( EGameplayPacketType.PlayerRevived, NetworkIndex );
