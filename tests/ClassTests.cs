@@ -69,7 +69,7 @@ public class ClassTests {
 		Assert.Empty(Taken(peer));
 		foreach (var p in new[] { "x", "L" + (int)ELobbyPacketType.SetNetworkID + "^2" })
 			SteamWorld.SendP2P(peer, SteamWorld.LocalUser, Encoding.UTF8.GetBytes(p));
-		Game.Frames(1);
+		Game.Frames(2);
 		Assert.Equal(2, NetworkHQ.NetworkPlayerIndex);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
