@@ -455,7 +455,7 @@ public class NetworkHQ : MonoBehaviour {
 	}
 
 	public static string Md5Sum(string input) {
-		byte[] hash = System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(input));
+		byte[] hash = System.Security.Cryptography.MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(input));
 		StringBuilder sb = new StringBuilder();
 		for (int i = 0; i < hash.Length; i++) {
 			sb.Append(hash[i].ToString("x2"));
