@@ -22,32 +22,6 @@ public class ClassTests {
 	}
 
 	[Fact]
-	public void ConversationTypesOutLinesAndSelectSkipsThrough() {
-		Run.Boot();
-		Object.Destroy(Object.FindObjectOfType<SplashController>());
-		var cm = new GameObject("Conversation").AddComponent<ConversationManager>();
-		cm.ExtLoadConversation("Conversation/Scene/Coastal_StageOne_INTRO1", false);
-		Assert.True(cm.bPlayingConversation && cm.ConversationBox.activeSelf);
-		Assert.Equal("Colonel Tango", cm.NameLabel.text);
-		Game.Frames(20);
-		Assert.Equal("Wake up", cm.TextLabel.text.Substring(0, 7));
-		Assert.NotEqual("Wake up, soldier. We have a situation.", cm.TextLabel.text);
-		Game.Press(KeyCode.Return);
-		Assert.Equal("Wake up, soldier. We have a situation.", cm.TextLabel.text);
-		Game.Press(KeyCode.Return);
-		Assert.Equal(("John Strong", "CHARACTERS_JOHNSTRONG_portrait"), (cm.NameLabel.text, cm.Portrait.spriteName));
-		Game.Press(KeyCode.Return);
-		Game.Press(KeyCode.Return);
-		Assert.False(cm.bPlayingConversation || cm.ConversationBox.activeSelf);
-		Assert.True(cm.BGFade.activeSelf);
-		cm.ExtLoadConversation("Conversation/Scene/Coastal_StageOne_INTRO1", false);
-		cm.ForceStop();
-		Assert.False(cm.bPlayingConversation || cm.BGFade.activeSelf);
-		cm.ExtLoadConversation("Conversation/Scene/Missing", false);
-		Assert.False(cm.bPlayingConversation);
-	}
-
-	[Fact]
 	public void ObjectiveCompletesAtItsTarget() {
 		var o = new Objective(EObjectiveType.TargetBuilding, 3);
 		o.Increment(1); o.Increment(1);

@@ -132,7 +132,7 @@ public class MetaTests {
 	public void MissionEndScoreReachesItsBoardAndTheLeaderboardShowsIt() {
 		Run.Boot();
 		CentralHQ.IsOnlineGame = true;
-		var splash = new GameObject("MissionSplash").AddComponent<MissionStatusSplash>();
+		var splash = (MissionStatusSplash)Object.Instantiate(Resources.Load<MissionStatusSplash>("Prefabs/UI/MissionStatusSplash"));
 		splash.DisplayNetworkMissionResults("1^01:30^4^0,0,20,8,0,900,100@1,2,30,9,1,600,50");
 		Menu(4, "Leaderboard");
 		CentralHQ.IsOnlineGame = false;

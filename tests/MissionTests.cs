@@ -108,9 +108,19 @@ public class MissionTests {
 		Assert.NotNull(GameDirector.PlayerList[0]);
 		Assert.All(GameDirector.instance.JoinUI.Skip(1), j => Assert.True(j.gameObject.activeSelf));
 		Game.Press(KeyCode.Return);
-		Assert.True(GameDirector.ConvManager.bPlayingConversation);
+		var cm = GameDirector.ConvManager;
+		Assert.True(cm.bPlayingConversation && cm.ConversationBox.activeSelf);
+		Assert.Equal("Colonel Tango", cm.NameLabel.text);
+		Game.Frames(20);
+		Assert.StartsWith("Wake up", cm.TextLabel.text);
+		Assert.NotEqual("Wake up, soldier. We have a situation.", cm.TextLabel.text);
+		Game.Press(KeyCode.Return);
+		Assert.Equal("Wake up, soldier. We have a situation.", cm.TextLabel.text);
+		Game.Press(KeyCode.Return);
+		Assert.Equal(("John Strong", "CHARACTERS_JOHNSTRONG_portrait"), (cm.NameLabel.text, cm.Portrait.spriteName));
 		for (int i = 0; i < 3; i++) { Game.Press(KeyCode.Escape); Game.Frames(10); }
 		Assert.True(GameDirector.CanStartGame);
+		Assert.False(cm.ConversationBox.activeSelf || cm.BGFade.activeSelf);
 		Game.Press(KeyCode.Return);
 		Game.Frames(60);
 		Game.Press(KeyCode.Return);

@@ -86,7 +86,7 @@ public class DamageTests {
 		Assert.NotEqual(EPawnState.Alive, enemy.PawnState);
 		Assert.True(p.PersonalScore > 0);
 		Assert.Equal(p.PersonalScore.ToString(), ui.pointsBar.text);
-		Assert.Contains(Object.FindObjectsOfType<ScoreFloater>(), f => f.gameObject.activeSelf);
+		Assert.Contains(Object.FindObjectsOfType<ScoreFloater>(), f => f.gameObject.activeSelf && f.GetComponent<tk2dTextMesh>().text != "");
 
 		float php = p.Health;
 		p.SendMessage("TakeDamage", new DamageData(10, ammo, 0, p, p.transform.position, 0));

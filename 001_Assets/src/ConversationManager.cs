@@ -18,28 +18,6 @@ public class ConversationManager : MonoBehaviour {
 	private float _visibleChars;
 	private bool _preventEndBlur;
 
-	void Awake() {
-		if (ConversationBox == null) {
-			ConversationBox = new GameObject("ConversationBox");
-			ConversationBox.transform.parent = transform;
-		}
-		if (BGFade == null) {
-			BGFade = new GameObject("ConversationBGFade");
-			BGFade.transform.parent = transform;
-		}
-		if (NameLabel == null) NameLabel = AddChild<tk2dTextMesh>("lblSpeaker");
-		if (TextLabel == null) TextLabel = AddChild<tk2dTextMesh>("lblConversation");
-		if (Portrait == null) Portrait = AddChild<tk2dSprite>("sprPortrait");
-		ConversationBox.SetActive(false);
-		BGFade.SetActive(false);
-	}
-
-	T AddChild<T>(string childName) where T : Component {
-		GameObject go = new GameObject(childName);
-		go.transform.parent = ConversationBox.transform;
-		return go.AddComponent<T>();
-	}
-
 	public void ExtLoadConversation(string resPath, bool preventEndBlur) {
 		_items.Clear();
 		_preventEndBlur = preventEndBlur;

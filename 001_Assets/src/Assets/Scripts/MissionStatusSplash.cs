@@ -11,21 +11,6 @@ public class MissionStatusSplash : MonoBehaviour {
 	private bool _bComplete;
 	private bool _bChosen;
 
-	void Awake() {
-		if (lblTitle == null) lblTitle = AddLabel("lblTitle", 4f);
-		if (lblTime == null) lblTime = AddLabel("lblTime", 3f);
-		if (lblScore == null) lblScore = AddLabel("lblScore", 2f);
-		if (lblOptions == null) lblOptions = AddLabel("lblOptions", -4f);
-		if (ResultGroups == null || ResultGroups.Length == 0) ResultGroups = GetComponentsInChildren<ResultsScoreGroup>();
-	}
-
-	tk2dTextMesh AddLabel(string labelName, float y) {
-		GameObject go = new GameObject(labelName);
-		go.transform.parent = transform;
-		go.transform.localPosition = new Vector3(0f, y, -1f);
-		return go.AddComponent<tk2dTextMesh>();
-	}
-
 	void Start() {
 		if (CentralHQ.IsOnlineGame && !NetworkHQ.IsHost) {
 			return;

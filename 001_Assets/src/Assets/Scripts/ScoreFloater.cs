@@ -12,7 +12,6 @@ public class ScoreFloater : MonoBehaviour {
 
 	void Awake() {
 		_text = GetComponent<tk2dTextMesh>();
-		if ( _text == null ) _text = gameObject.AddComponent<tk2dTextMesh>();
 	}
 
 	public void ActivateFloater( string text, Vector3 pos ) {
