@@ -61,7 +61,7 @@ public class MissionEndTests {
 		Until(() => Splash() != null);
 		Game.Frames(2);
 		Assert.Equal("MissionFailedSplash(Clone)", Splash().name);
-		Assert.Equal("MISSION FAILED", Splash().lblTitle.text);
+		Assert.Equal(("MISSION FAILED", "RESTART / BACK: MAIN MENU"), (Splash().lblTitle.text, Splash().lblOptions.text));
 		Game.Frames(30);
 		Game.Press(KeyCode.Escape);
 		Run.ToScene("MainMenu");

@@ -40,12 +40,13 @@ public class MissionStatusSplash : MonoBehaviour {
 	void ShowResults(bool bComplete, string time, string decades, string playerData) {
 		_bComplete = bComplete;
 		_bChosen = false;
-		lblTitle.text = bComplete ? GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1200) : "MISSION FAILED";
-		lblTime.text = "TIME " + time;
+		LanguageManager lang = GameSettings.Languages;
+		lblTitle.text = lang.GetLanguageForKey(ELanguageCategory.Menu, bComplete ? 1200 : 1210);
+		lblTime.text = lang.GetLanguageForKey(ELanguageCategory.Menu, 1220) + " " + time;
 		if (!CentralHQ.IsOnlineGame || NetworkHQ.IsHost) {
-			lblOptions.text = bComplete ? "CONTINUE / BACK: MAIN MENU" : "RESTART / BACK: MAIN MENU";
+			lblOptions.text = lang.GetLanguageForKey(ELanguageCategory.Menu, bComplete ? 1250 : 1260);
 		} else {
-			lblOptions.text = "WAITING FOR HOST";
+			lblOptions.text = lang.GetLanguageForKey(ELanguageCategory.Menu, 1270);
 		}
 		if (bComplete) {
 			UnlockNextLevel();
@@ -65,7 +66,7 @@ public class MissionStatusSplash : MonoBehaviour {
 		for (int i = 0; i < stats.Count; i++) {
 			total += stats[i][5];
 		}
-		lblScore.text = total + " POINTS  " + decades + " DECADES OF RELEVANCE";
+		lblScore.text = total + " " + lang.GetLanguageForKey(ELanguageCategory.Menu, 1230) + "  " + decades + " " + lang.GetLanguageForKey(ELanguageCategory.Menu, 1240);
 		LeaderboardController.instance.UploadScore(total, stats.Count > 1 ? "Coop" + stats.Count : "SinglePlayer");
 		List<int[]> ranked = new List<int[]>(stats);
 		ranked.Sort((a, b) => b[5].CompareTo(a[5]));
