@@ -58,6 +58,7 @@ public static class Scenes {
 		hq.AddComponent<CentralHQ>();
 		hq.AddComponent<GameStats>();
 		hq.AddComponent<LeaderboardController>();
+		hq.AddComponent<ResourcesManager>().PublicPrefab = Resources.LoadAll<GameObject>("Prefabs/Global");
 		var settings = hq.GetComponent<GameSettings>();
 		settings.RussianFontObject = Resources.Load<tk2dFontData>("Fonts/Russian data");
 		settings.RussianUIFontObject = Resources.Load<tk2dFontData>("Fonts/RussianUI data");
@@ -224,7 +225,6 @@ public static class Scenes {
 		conv.NameLabel = Add<tk2dTextMesh>("ConvName", conv.ConversationBox.transform);
 		conv.TextLabel = Add<tk2dTextMesh>("ConvText", conv.ConversationBox.transform);
 		conv.Portrait = Add<tk2dSprite>("ConvPortrait", conv.ConversationBox.transform);
-		Add<ResourcesManager>("ResourcesManager").PublicPrefab = Resources.LoadAll<GameObject>("Prefabs/Global");
 		Particles();
 		var systems = Obj("_Systems");
 		var path = systems.AddComponent<PathFinder>();
@@ -325,7 +325,6 @@ public static class Scenes {
 
 	static void Workshop() {
 		Camera();
-		Add<ResourcesManager>("ResourcesManager");
 		var manager = Add<WorkshopManager>("WorkshopManager");
 		manager._subscribed = Add<Renderer>("Subscribed", manager.transform);
 		manager._unsubscribed = Add<Renderer>("Unsubscribed", manager.transform);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,14 +9,16 @@ using Xunit;
 public static class Run {
 	public static readonly string Root = FindRoot();
 
-	public static string Boot(string save = null) {
+	public static string Boot(string save = null, string data = null) {
 		save = save ?? Path.Combine(Path.GetTempPath(), "tf-tests", Guid.NewGuid().ToString("N"));
 		GameDirector.GamePaused = false;
 		GameSettings.HideGUI = false;
 		GameDirector.DifficultyScalar = 1f;
 		GameSettings.WorldlevelAvailableStatus = new bool[5, 4];
 		CentralHQ.IsOnlineGame = false;
+		typeof(ResourcesManager).GetField("_communityLibrary", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Game.Boot(Root, save);
+		Application.dataPath = data ?? Application.dataPath;
 		UnityEngine.Random.seed = 3;
 		PlayerLoop.exceptions.Clear();
 		Game.Frames(3);

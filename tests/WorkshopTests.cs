@@ -7,8 +7,10 @@ using Xunit;
 
 public static class WorkshopFlow {
 	public static string ToWorkshop() {
-		var data = Path.Combine(Run.Boot(), "data");
-		Application.dataPath = data;
+		var data = Path.Combine(Path.GetTempPath(), "tf-tests", System.Guid.NewGuid().ToString("N"), "data");
+		Directory.CreateDirectory(data);
+		File.Copy(Path.Combine(Run.Root, "001_Assets", "changelog.log"), Path.Combine(data, "changelog.log"));
+		Run.Boot(Path.GetDirectoryName(data), data);
 		Game.Press(KeyCode.Return);
 		Run.ToScene("MainMenu");
 		Game.Click("Workshop");
@@ -63,7 +65,6 @@ public class WorkshopTests {
 		Application.LoadLevel("Workshop");
 		Run.ToScene("Workshop");
 		Game.Frames(300);
-		Assert.Empty(ResourcesManager.GetWorkshopCharacterNames());
 		Game.Press(KeyCode.DownArrow);
 		Game.Press(KeyCode.DownArrow);
 		Game.Press(KeyCode.Return);
@@ -74,6 +75,18 @@ public class WorkshopTests {
 		var item = ResourcesManager.RequestCommunityItem(0);
 		Assert.Equal(ECharacters.MacMillan, item.CharacterBase);
 		Assert.Equal("Workshop items are ready", Object.FindObjectOfType<GamePrompt>().TextLabel.text);
+		Assert.Empty(PlayerLoop.exceptions);
+
+		Run.Boot(Path.GetDirectoryName(data), data);
+		Game.Press(KeyCode.Return);
+		Run.ToScene("MainMenu");
+		Game.Press(KeyCode.Return);
+		Run.ToScene("PlayerSelectOffline");
+		Game.Press(KeyCode.Return);
+		Game.Press(KeyCode.Escape);
+		Game.Press(KeyCode.LeftArrow);
+		Game.Frames(5);
+		Assert.Contains("New Character", Object.FindObjectsOfType<CharacterSelectPanel>().Select(p => p.workshopName.text));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }
