@@ -456,6 +456,7 @@ public static class Scenes {
 		w._pwLabelHeader.gameObject.SetActive(false);
 		w._gameName = Field("hdrGameName", t);
 		w._pwLabelInput = Field("PasswordInput", t, false);
+		w._gameName.callback = w._pwLabelInput.callback = w.gameObject;
 		w.stageChoices = new string[4];
 		w.MenuOptions = Many<MouseUI>("MenuOption", 6, t);
 		w.JoinStatusLabel = Prompt(t);

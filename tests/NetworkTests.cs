@@ -47,7 +47,7 @@ public class NetworkTests {
 		ToNetworkMenu();
 		Keys(KeyCode.Return);
 		Run.ToScene("NetworkHostGame");
-		Keys(KeyCode.Return);
+		Game.Type("click hdrGameName");
 		Text("Fiesta");
 		Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
 		Keys(KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return);
