@@ -325,6 +325,7 @@ public static class Scenes {
 
 	static void Workshop() {
 		Camera();
+		new GameObject("GamePrompter").AddComponent<GamePrompter>();
 		var manager = Add<WorkshopManager>("WorkshopManager");
 		manager._subscribed = Add<Renderer>("Subscribed", manager.transform);
 		manager._unsubscribed = Add<Renderer>("Unsubscribed", manager.transform);

@@ -19,6 +19,8 @@ public class PromptTests {
 		Game.Frames(40);
 		Game.Press(KeyCode.Return);
 		Run.ToScene("MainMenu");
+		Game.Click("Settings");
+		Run.ToScene("GameSettings");
 		GamePrompter.DisplayPrompt("Settings", "Resetting Bindings...", true, false, 2f);
 		var prompt = Object.FindObjectOfType<GamePrompt>();
 		Assert.Equal(("Settings", "Resetting Bindings...", true), (prompt.HeaderLabel.text, prompt.TextLabel.text, prompt.LoadingIcon.enabled));

@@ -17,6 +17,7 @@ public static class Run {
 		GameSettings.WorldlevelAvailableStatus = new bool[5, 4];
 		CentralHQ.IsOnlineGame = false;
 		typeof(ResourcesManager).GetField("_communityLibrary", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(GamePrompter).GetField("_promptPrefab", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Game.Boot(Root, save);
 		Application.dataPath = data ?? Application.dataPath;
 		UnityEngine.Random.seed = 3;

@@ -6,7 +6,7 @@ public class GamePrompter : MonoBehaviour {
 	private static GamePrompt _activePrompt;
 	
 	// Use this for initialization
-	static GamePrompter () 
+	void Start () 
 	{
 		_promptPrefab = (GamePrompt)Resources.Load("Prefabs/UI/GameMessagePrompt", typeof(GamePrompt));
 	}
