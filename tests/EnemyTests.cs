@@ -83,6 +83,38 @@ public class EnemyTests {
 	}
 
 	[Fact]
+	public void HeavyArmourRechargesAndRadioCallsBringReinforcements() {
+		Run.ToMission();
+		var player = GameDirector.PlayerList[0];
+		var heavy = IntervalManager.instance.ForceSpawn(24);
+		heavy.transform.position = player.transform.position + Vector3.right * 2;
+		Game.Frames(2);
+		Hit(heavy, heavy.Health * 0.6f);
+		float hp = heavy.Health;
+		var bar = heavy._actionProgressBar.gameObject;
+		Game.Frames(2);
+		Assert.True(bar.activeSelf);
+		Assert.Equal("HEAVY SEC - Damaged", heavy.skelAnimator.initialSkinName);
+		Game.Frames(400);
+		Assert.False(bar.activeSelf);
+		Assert.Equal("HEAVY SEC", heavy.skelAnimator.initialSkinName);
+		Assert.Equal(hp + CentralHQ.EnemyData[24].Health * 0.5f, heavy.Health);
+
+		var spot = GameDirector.GameCamera.GetSpawnLocationsInDonut(player.transform.position, 6.2f, 11)[0].RealPosition;
+		var radio = IntervalManager.instance.ForceSpawn(7);
+		radio.transform.position = spot;
+		foreach (var e in Object.FindObjectsOfType<Enemy>().Where(e => e.PawnState == EPawnState.Alive)) Hit(e, e == radio ? 1 : 100000);
+		var call = radio._actionProgressBar.gameObject;
+		for (int i = 0; i < 600 && !call.activeSelf; i++) Game.Frames(1);
+		Assert.True(call.activeSelf);
+		for (int i = 0; i < 300 && call.activeSelf; i++, Game.Frames(1))
+			foreach (var e in Object.FindObjectsOfType<Enemy>().Where(e => e != radio && e.PawnState == EPawnState.Alive)) Hit(e, 100000);
+		Assert.False(call.activeSelf);
+		Assert.Contains(Object.FindObjectsOfType<Enemy>(), e => e != radio && e.PawnState == EPawnState.Alive && Vector2.Distance(e.transform.position, radio.transform.position) < 3.5f);
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void EachEnemySubsetDropsItsPickups() {
 		Run.ToMission();
 		foreach (var subset in new[] { EEnemySubset.Normal, EEnemySubset.Cash, EEnemySubset.Medic, EEnemySubset.Supply, EEnemySubset.Champion }) {
