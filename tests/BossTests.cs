@@ -71,6 +71,7 @@ public class BossTests {
 		Assert.NotEqual(EBossAttackPhase.Dormanet, boss.AttackPhase);
 		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
 		Until(() => { Hit(boss, 10f); return Object.FindObjectsOfType<RamisharEnemySpawner>().Length > 0; }, 300);
+		Until(() => Object.FindObjectsOfType<ZombieEnemy>().Length > 0);
 		KillAndComplete(boss);
 		Assert.True(GameSettings.StoreItemData[(int)EWeapons.GhostTrap].Unlocked);
 		Clean();
