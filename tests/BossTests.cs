@@ -72,6 +72,10 @@ public class BossTests {
 		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
 		Until(() => { Hit(boss, 10f); return Object.FindObjectsOfType<RamisharEnemySpawner>().Length > 0; }, 300);
 		Until(() => Object.FindObjectsOfType<ZombieEnemy>().Length > 0);
+		for (int i = 0; i < 20; i++) Hit(boss, 100f);
+		Game.Press(KeyCode.Escape);
+		Until(() => Object.FindObjectsOfType<Bullet>().Count(b => b.bossInstigator == boss) >= 24, 1800);
+		Game.Frames(30);
 		KillAndComplete(boss);
 		Assert.True(GameSettings.StoreItemData[(int)EWeapons.GhostTrap].Unlocked);
 		Clean();
@@ -110,6 +114,16 @@ public class BossTests {
 		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
 		Assert.True(GameDirector.ConvManager.bPlayingConversation);
 		Game.Press(KeyCode.Escape);
+		foreach (var name in new[] { "_Stalker_Shocker", "_Stalker_Snowflake" }) {
+			var stalker = (EnemyBoss)Object.Instantiate(Resources.Load("Prefabs/Boss/" + name, typeof(EnemyBoss)));
+			stalker.transform.position = GameDirector.playerSpawnBase;
+			Until(() => {
+				if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
+				return Object.FindObjectsOfType<Bullet>().Any(b => b.bossInstigator == stalker);
+			}, 1200);
+			Game.Frames(30);
+			Object.Destroy(stalker.gameObject);
+		}
 		KillAndComplete(boss);
 		Assert.Equal(IntervalManager.StalkersSpawned, IntervalManager.StalkersKilled);
 		Clean();
