@@ -58,6 +58,7 @@ public static class Scenes {
 		hq.AddComponent<CentralHQ>();
 		hq.AddComponent<GameStats>();
 		hq.AddComponent<LeaderboardController>();
+		hq.AddComponent<ResourcesManager>().PublicPrefab = Resources.LoadAll<GameObject>("Prefabs/Global");
 		var settings = hq.GetComponent<GameSettings>();
 		settings.RussianFontObject = Resources.Load<tk2dFontData>("Fonts/Russian data");
 		settings.RussianUIFontObject = Resources.Load<tk2dFontData>("Fonts/RussianUI data");
@@ -225,7 +226,6 @@ public static class Scenes {
 		conv.NameLabel = Add<tk2dTextMesh>("ConvName", conv.ConversationBox.transform);
 		conv.TextLabel = Add<tk2dTextMesh>("ConvText", conv.ConversationBox.transform);
 		conv.Portrait = Add<tk2dSprite>("ConvPortrait", conv.ConversationBox.transform);
-		Add<ResourcesManager>("ResourcesManager").PublicPrefab = Resources.LoadAll<GameObject>("Prefabs/Global");
 		Particles();
 		var systems = Obj("_Systems");
 		var path = systems.AddComponent<PathFinder>();
@@ -327,7 +327,7 @@ public static class Scenes {
 
 	static void Workshop() {
 		Camera();
-		Add<ResourcesManager>("ResourcesManager");
+		new GameObject("GamePrompter").AddComponent<GamePrompter>();
 		var manager = Add<WorkshopManager>("WorkshopManager");
 		manager._subscribed = Add<Renderer>("Subscribed", manager.transform);
 		manager._unsubscribed = Add<Renderer>("Unsubscribed", manager.transform);
@@ -462,6 +462,7 @@ public static class Scenes {
 		w._pwLabelHeader.gameObject.SetActive(false);
 		w._gameName = Field("hdrGameName", t);
 		w._pwLabelInput = Field("PasswordInput", t, false);
+		w._gameName.callback = w._pwLabelInput.callback = w.gameObject;
 		w.stageChoices = new string[4];
 		w.MenuOptions = Many<MouseUI>("MenuOption", 6, t);
 		w.JoinStatusLabel = Prompt(t);
