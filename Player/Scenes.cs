@@ -233,10 +233,10 @@ public static class Scenes {
 		im.MinimumIntervalTime = 2f;
 		im.MaximumIntervalTime = 4f;
 		im.BaseEnemyPrefab = Resources.Load<Enemy>("Prefabs/Enemies/_Enemy");
-		im.PredatorPrefab = Resources.Load<Enemy>("Prefabs/Enemies/_PredatorEnemy");
-		im.GhostPrefab = Resources.Load<Enemy>("Prefabs/Enemies/_GhostEnemy");
-		im.ZombiePrefab = Resources.Load<Enemy>("Prefabs/Enemies/_ZombieEnemy");
-		im.DronePrefab = Resources.Load<Enemy>("Prefabs/Enemies/_DroneEnemy");
+		im.PredatorPrefab = Resources.Load<Enemy>("Prefabs/Enemies/_Predator");
+		im.GhostPrefab = Resources.Load<Enemy>("Prefabs/Enemies/_Ghost");
+		im.ZombiePrefab = Resources.Load<Enemy>("Prefabs/Enemies/_Zombie");
+		im.DronePrefab = Resources.Load<Enemy>("Prefabs/Enemies/_Drone");
 		systems.AddComponent<ObjectiveManager>();
 		var light = Add<LightingManager>("LightingManager", cam.transform);
 		light.gameObject.AddComponent<Renderer>();

@@ -272,12 +272,16 @@ public class NetworkTests {
 		var host = SteamWorld.AddUser(2, "Remote");
 		ToBrowser();
 		var lobby = ClientInGame(host, RemoteLobby(host, "Coop"));
-		Send(host, G(EGameplayPacketType.EnemySpawned, 3, 4, 0, "e1", 0, 0));
+		var kinds = new[] { (0, typeof(Enemy)), (6, typeof(Enemy)), (14, typeof(GhostEnemy)), (17, typeof(ZombieEnemy)), (25, typeof(DroneEnemy)) };
+		for (int i = 0; i < kinds.Length; i++)
+			Send(host, G(EGameplayPacketType.EnemySpawned, 3 + i, 4, kinds[i].Item1, "e" + (i + 1), 0, 0));
 		Send(host, G(EGameplayPacketType.PowerupSpawned, 1, 2, 0, 0, 0, 0, "p1"));
-		Game.Frames(3);
+		Game.Frames(8);
 		Assert.True(NetworkHQ.GameStarted);
-		var enemy = NetworkHQ.NetworkEnemies["e1"].transform.position;
-		Assert.Equal((3f, 4f), (enemy.x, enemy.y));
+		for (int i = 0; i < kinds.Length; i++) {
+			var spawned = NetworkHQ.NetworkEnemies["e" + (i + 1)];
+			Assert.Equal((kinds[i].Item2, EPawnState.Alive, 3f + i, 4f), (spawned.GetType(), spawned.PawnState, spawned.transform.position.x, spawned.transform.position.y));
+		}
 		Assert.True(NetworkHQ.NetworkPickups["p1"].gameObject.activeSelf);
 		int bullets = Object.FindObjectsOfType<Bullet>().Length;
 		Send(host, G(EGameplayPacketType.BulletSpawned, 1, "e1", 3, 4, false, 0, 0, 0, -1, 0));
