@@ -93,6 +93,19 @@ public class WorkshopTests {
 
 public class WorkshopRuleTests {
 	[Fact]
+	public void ANewCharacterFolderInTheWorkshopRootMovesIntoMyHeroes() {
+		var data = Path.Combine(Path.GetTempPath(), "tf-tests", System.Guid.NewGuid().ToString("N"), "Workshop", "data");
+		Directory.CreateDirectory(Path.Combine(data, "Workshop", "New Character"));
+		File.Copy(Path.Combine(Run.Root, "001_Assets", "changelog.log"), Path.Combine(data, "changelog.log"));
+		Run.Boot(Path.GetDirectoryName(data), data);
+		Assert.True(Directory.Exists(Path.Combine(data, "Workshop", "My Heroes", "New Character")));
+		Directory.CreateDirectory(Path.Combine(data, "Workshop", "New Character"));
+		Run.Boot(Path.GetDirectoryName(data), data);
+		Assert.True(Directory.Exists(Path.Combine(data, "Workshop", "My Heroes", "New Character")));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void HeroFoldersWithMissingFilesOrNoNameAreFlaggedAndNotUploaded() {
 		var data = WorkshopFlow.ToWorkshop();
 		WorkshopFlow.CreateHero();
@@ -118,8 +131,12 @@ public class WorkshopRuleTests {
 		Assert.Equal(WorkshopUIManager.EWorkshopState.Upload, ui._workshopState);
 		Game.Press(KeyCode.Escape);
 		Assert.Equal(WorkshopUIManager.EWorkshopState.MainMenu, ui._workshopState);
+		Directory.Delete(Path.Combine(heroes, "Hero B"), true);
+		Directory.Delete(Path.Combine(heroes, "Hero C"), true);
 		Game.Press(KeyCode.Return);
 		Game.Frames(10);
+		Assert.Equal(2, Object.FindObjectsOfType<WorkshopItem>().Length);
+		Assert.Empty(PlayerLoop.exceptions);
 		var broken = Object.FindObjectsOfType<WorkshopItem>().Single(r => !r.CommItem.IsValid);
 		for (int i = 0; i < broken.uiObject.ItemIndex; i++) Game.Press(KeyCode.DownArrow);
 		Game.Press(KeyCode.Return);
@@ -127,6 +144,13 @@ public class WorkshopRuleTests {
 		Assert.Equal("Workshop Upload|Invalid number of files", WorkshopFlow.Prompt());
 		Assert.Equal(WorkshopUIManager.EWorkshopState.MainMenu, ui._workshopState);
 		Assert.Empty(SteamWorld.PublishedBy(SteamWorld.LocalUser));
+		foreach (var dir in Directory.GetDirectories(heroes)) Directory.Delete(dir, true);
+		Game.Frames(300);
+		Game.Press(KeyCode.Return);
+		Game.Frames(10);
+		Assert.Equal(WorkshopUIManager.EWorkshopState.UploadSelection, ui._workshopState);
+		Assert.Empty(Object.FindObjectsOfType<WorkshopItem>());
+		Game.Press(KeyCode.Return);
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -144,6 +168,9 @@ public class WorkshopRuleTests {
 		Directory.Delete(hero, true);
 		var modder = SteamWorld.AddUser(76561197960265750UL, "Modder");
 		SteamWorld.Subscribe(SteamWorld.LocalUser, SteamWorld.Publish(modder, package, null, "../../Evil", ""));
+		var lost = SteamWorld.Publish(modder, package, null, "Lost", "");
+		File.Delete(Path.Combine(SteamWorld.WorkshopFolder, lost.ToString(), "hero.tfpackage"));
+		SteamWorld.Subscribe(SteamWorld.LocalUser, lost);
 		SteamWorld.Subscribe(SteamWorld.LocalUser, SteamWorld.Publish(modder, package, null, "Rambo", ""));
 		Application.LoadLevel("Workshop");
 		Run.ToScene("Workshop");

@@ -99,9 +99,10 @@ public class ResourcesManager : MonoBehaviour
         DirectoryInfo di = new DirectoryInfo(Application.dataPath + "/Workshop");
         foreach (DirectoryInfo directory in di.GetDirectories())
         {
-            if (directory.FullName.Contains("New Character") == true)
+            if (directory.Name.Contains("New Character") == true)
             {
-                System.IO.Directory.Move(directory.FullName, directory.FullName.Replace("Workshop", "Workshop/My Heroes"));
+                if (!Directory.Exists(MyHeroesPath + "/" + directory.Name))
+                    System.IO.Directory.Move(directory.FullName, MyHeroesPath + "/" + directory.Name);
                 continue;
             }
             

@@ -30,7 +30,7 @@ public class TFPackager
 		zipStream.SetLevel(3); //0-9, 9 being the highest compression
 		zipStream.Password = password;  // optional. Null is the same as not setting. Required if using AES.
 		
-		int folderOffset = folderName.Length + (folderName.EndsWith("\\") ? 0 : 1);
+		int folderOffset = folderName.Length + (folderName.EndsWith("\\") || folderName.EndsWith("/") ? 0 : 1);
 		
 		CompressFolder(folderName, zipStream, folderOffset);
 		

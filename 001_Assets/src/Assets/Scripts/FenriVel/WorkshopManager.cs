@@ -39,10 +39,8 @@ public class WorkshopManager : MonoBehaviour
 	// Cloud callbacks
 	void Cloud_CloudFileShareResult(CloudFileShareResult value, bool ioFailure) 
 	{
-		bUploading = false;
-		if (value.Result == Result.OK) {
-			callback.ExternalDisplayMessage(2170, 2201, 4f);
-		} else {
+		if (value.Result != Result.OK) {
+			bUploading = false;
 			callback.ExternalDisplayMessage("Error Uploading File", value.Result.ToString(), 4f);
 		}
     }
@@ -51,6 +49,12 @@ public class WorkshopManager : MonoBehaviour
 	{
 		Debug.Log("Publish Result: " + value.Result);
 		Debug.Log("Published File ID: " + value.PublishedFileId.AsUInt64);
+		bUploading = false;
+		if (value.Result == Result.OK) {
+			callback.ExternalDisplayMessage(2170, 2201, 4f);
+		} else {
+			callback.ExternalDisplayMessage("Error Uploading File", value.Result.ToString(), 4f);
+		}
 	}
 #endregion
 
@@ -97,7 +101,12 @@ public class WorkshopManager : MonoBehaviour
 
 	// This coroutine checks for a file download and extracts it once it exists.
 	private IEnumerator CheckForDownload(CloudGetPublishedFileDetailsResult args, string path) {
+		bDownloadFailed = false;
 		while (!File.Exists(path)) {
+            if (bDownloadFailed) {
+                bReadyForNextWorkshopFile = true;
+                yield break;
+            }
             yield return new WaitForSeconds(0.25f);
         }
         Debug.Log("Extracting File");
@@ -137,8 +146,12 @@ public class WorkshopManager : MonoBehaviour
             // We have a file.
             Debug.Log("Downloaded: " + file.FileName);
             TFPackager.ExtractZipFile(file.FileName, string.Empty, Application.dataPath + "/Workshop/Downloaded/" + file.Handle.AsUInt64 + "/");
+        } else {
+            bDownloadFailed = true;
         }
     }
+
+    private bool bDownloadFailed = false;
 
     private int _targetFileCount = 0;
     private int _processedFiles = 0;
@@ -201,6 +214,7 @@ public class WorkshopManager : MonoBehaviour
         IntPtr pointer = Marshal.UnsafeAddrOfPinnedArrayElement(contents, 0);
         Debug.Log("Writing Package");
         steamSDK.Cloud.Write(fileName, pointer, contents.Length);
+        handle.Free();
         Debug.Log("Sharing Package");
         steamSDK.Cloud.Share(fileName);
         Debug.Log("Writing Preview");
@@ -208,6 +222,7 @@ public class WorkshopManager : MonoBehaviour
         handle = GCHandle.Alloc(contents, GCHandleType.Pinned);
         pointer = Marshal.UnsafeAddrOfPinnedArrayElement(contents, 0);
         steamSDK.Cloud.Write("workshopPreview.png", pointer, contents.Length);
+        handle.Free();
         Debug.Log("Sharing Preview");
         steamSDK.Cloud.Share("workshopPreview.png"); // picture for the character
         Debug.Log("Calling PublishFile");

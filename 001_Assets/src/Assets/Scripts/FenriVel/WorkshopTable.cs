@@ -44,7 +44,9 @@ public class WorkshopTable : MonoBehaviour
 			_currentWorkshopTable.Add(go);
 		}
 		// set our active selection to the top
-		SetActiveSelection(0);
+		_selectionIndex = 0;
+		if (_currentWorkshopTable.Count > 0)
+			SetActiveSelection(0);
 	}
 
 	private void ChangeSelection(int index) 
@@ -67,7 +69,8 @@ public class WorkshopTable : MonoBehaviour
 	/// </summary>
 	internal void Confirm() 
 	{
-		uiManager.ProceedWithItem(_currentWorkshopTable[_selectionIndex].CommItem);
+		if (_currentWorkshopTable.Count > 0)
+			uiManager.ProceedWithItem(_currentWorkshopTable[_selectionIndex].CommItem);
     }
 
     public void SetActiveSelection(int index) 
