@@ -163,6 +163,10 @@ public class WeaponTests {
 		Assert.True(b.Health > 0);
 
 		GameDirector.instance.Invoke("TraitorMode", 0);
+		Game.Frames(2);
+		Time.timeScale = 0;
+		Game.Frames(1);
+		Time.timeScale = 1;
 		Game.Frames(60);
 		Assert.Equal(0.5f, Object.FindObjectOfType<GameModeAnnouncer>().transform.localScale.x);
 		Assert.Contains("rpg_explode", MasterAudio.played);

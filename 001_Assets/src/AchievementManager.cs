@@ -219,7 +219,7 @@ public class AchievementManager
 	
 	public void SetAchievement(eAchievementID id)
 	{
-		if(_steamSDK.User.IsLoggedOn() && Steam.Instance.Friends.GetPersonaState() != PersonaState.Offline)
+		if(_steamSDK != null && _steamSDK.User.IsLoggedOn() && Steam.Instance.Friends.GetPersonaState() != PersonaState.Offline)
 		{
 			string steamStringID = GetAchievementIdForEnumType(id);
 			_achievementsUnlocked[steamStringID] = true;

@@ -119,6 +119,7 @@ public class LeaderboardController : MonoBehaviour {
 				
 				pageText = pageText.Replace("[x]", currentPage.ToString());
 				pageText = pageText.Replace("[y]", maxPages.ToString ());
+				lblResultsInfo.renderer.enabled = true;
 				lblResultsInfo.text = ((currentPage*10)+1) + " - " + ((currentPage*10)+10) + " [" + value.EntryCount + "]\n" + pageText;
 			}
 		}

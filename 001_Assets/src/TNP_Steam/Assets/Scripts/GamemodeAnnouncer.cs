@@ -17,7 +17,7 @@ public class GameModeAnnouncer : MonoBehaviour
 
     void Update()
     {
-        scale = Mathf.Lerp(scale, 0f, Time.deltaTime * (1f / Time.timeScale) * 6f);
+        scale = Mathf.Lerp(scale, 0f, Time.unscaledDeltaTime * 6f);
         if (scale <= 0.5f)
         {
             if (!bBoom)

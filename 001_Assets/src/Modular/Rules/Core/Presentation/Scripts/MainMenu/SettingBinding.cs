@@ -64,7 +64,7 @@ public class SettingBinding : MonoBehaviour {
             }
         }
 
-        if (targetMap == null)
+        if (targetMap == null && gamepadValue != null)
         {
 
             foreach (ActionElementMap aem in gamepadValue.AllMaps)
