@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -18,6 +19,27 @@ public class ConfigTests {
 		Assert.Equal((6, true, 0.8f, true, "gun_shotgun", 33f, "4000"), (w.BulletsPerShot, w.SpreadShot, w.MaximumSpreadAngle, w.BurstFire, w.WeaponSoundGroup, w.BeamAmmoPerSecond, w.ShopPriceDisplay));
 		var a = CentralHQ.AmmoData[w.BulletConfigIndex];
 		Assert.Equal(("Shotgun Pellet", 8, 5f, 0.5f, 16f, 2f), (a.BulletName, a.Damage, a.Range, a.Lifetime, a.Speed, a.EnemyKnockbackStrength));
+		Assert.Equal(EWeapons.Molotov, CentralHQ.WeaponData[27].WeaponEnumGroup);
+	}
+
+	[Fact]
+	public void ConfigsLoadAndCopyAlikeUnderACommaCulture() {
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			Run.Boot();
+			var w = new WeaponConfig(CentralHQ.WeaponData[1]);
+			Assert.Equal((1.5f, 0.8f, true), (w.ReloadTime, w.MaximumSpreadAngle, w.IsShotgun));
+			var a = new AmmoConfig(CentralHQ.AmmoData[w.BulletConfigIndex]) { BeamOriginOffset = 0.25f, BeamAdjustableLength = true, BeamAlwaysActive = true };
+			a = new AmmoConfig(a);
+			Assert.Equal((0.5f, 0.25f, true, true), (a.Lifetime, a.BeamOriginOffset, a.BeamAdjustableLength, a.BeamAlwaysActive));
+			var h = new HeroConfig(CentralHQ.HeroBarracks[1]);
+			Assert.Equal((1.2f, 1.28f), (h.Grit, h.PickupCollectionRadius));
+			var g = CentralHQ.BossList["Gordon"];
+			Assert.Equal((2.8f, 2.2f, 1.5f), (new EnemyConfig(CentralHQ.EnemyData[3]).MaxSpeed, g.BaseSpeed, g.BossPhases[0].BossAttacks[1].Cooldown));
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
@@ -52,6 +74,9 @@ public class ConfigTests {
 			foreach (var attack in boss.BossPhases.SelectMany(p => p.BossAttacks))
 				Assert.True(type.GetMethod("BossAttack_" + attack.AttackReferenceName.Trim()) != null, boss.BossName + " " + attack.AttackReferenceName);
 		}
+		g.RemoveBossPhase(0);
+		g.AddBossPhase();
+		Assert.Equal(Enumerable.Range(1, g.BossPhases.Count), g.BossPhases.Select(p => p.PhaseIndex));
 	}
 
 	[Fact]

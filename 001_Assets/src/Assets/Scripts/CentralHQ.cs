@@ -101,7 +101,7 @@ public class CentralHQ : MonoBehaviour {
 		WeaponTrueIndexes[12] = 24;
 		WeaponTrueIndexes[13] = 25;
 		WeaponTrueIndexes[14] = 26;
-		WeaponTrueIndexes[15] = 18;
+		WeaponTrueIndexes[15] = 27;
 		WeaponTrueIndexes[16] = 28;
 		WeaponTrueIndexes[17] = 29;
 		WeaponTrueIndexes[18] = 2;

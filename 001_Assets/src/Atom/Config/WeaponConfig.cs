@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 
@@ -76,6 +77,8 @@ public class WeaponConfig  {
 	{
 		ImportWeapon( parent.ExportWeapon() );
 		WeaponName += " Copy";
+		WeaponEnumGroup = parent.WeaponEnumGroup;
+		BulletConfigName = parent.BulletConfigName;
 	}
 	
 	public bool IsShotgun
@@ -91,22 +94,22 @@ public class WeaponConfig  {
 		string exportString = string.Empty;
 	
 		exportString += WeaponName;
-		exportString += "," + WeaponRange;
-		exportString += "," + BaseAccuracy;
-		exportString += "," + ReloadTime;
+		exportString += "," + WeaponRange.ToString(CultureInfo.InvariantCulture);
+		exportString += "," + BaseAccuracy.ToString(CultureInfo.InvariantCulture);
+		exportString += "," + ReloadTime.ToString(CultureInfo.InvariantCulture);
 		exportString += "," + ClipSize;
 		exportString += "," + MaxAmmo;
 		exportString += "," + (int)WeaponEffect;
-		exportString += "," + EnemyKnockback;
-		exportString += "," + PlayerKnockback;
-		exportString += "," + SplashDamageRadius;
+		exportString += "," + EnemyKnockback.ToString(CultureInfo.InvariantCulture);
+		exportString += "," + PlayerKnockback.ToString(CultureInfo.InvariantCulture);
+		exportString += "," + SplashDamageRadius.ToString(CultureInfo.InvariantCulture);
 		exportString += "," + bFullSplashDamage;
-		exportString += "," + ShotInterval;
+		exportString += "," + ShotInterval.ToString(CultureInfo.InvariantCulture);
 		exportString += "," + (int)FiringStyle;
 		exportString += "," + BulletsPerShot;
-		exportString += "," + BurstInterval;
+		exportString += "," + BurstInterval.ToString(CultureInfo.InvariantCulture);
 		exportString += "," + SpreadShot;
-		exportString += "," + MaximumSpreadAngle;
+		exportString += "," + MaximumSpreadAngle.ToString(CultureInfo.InvariantCulture);
 		exportString += "," + BurstFire;
 		exportString += "," + BulletConfigIndex;
 		exportString += "," + WeaponSoundIndex;
@@ -115,7 +118,7 @@ public class WeaponConfig  {
 		exportString += "," + IdleSoundGroup;
 		exportString += "," + ActiveSoundIndex;
 		exportString += "," + ActiveSoundGroup;
-		exportString += "," + BeamAmmoPerSecond;
+		exportString += "," + BeamAmmoPerSecond.ToString(CultureInfo.InvariantCulture);
 		exportString += "," + ShopDamageDisplay;
 		exportString += "," + ShopPriceDisplay;
 		exportString += "," + ShopRangeDisplay;
@@ -129,22 +132,22 @@ public class WeaponConfig  {
 		string[] lines = loadData.Split(',');
 		
 		WeaponName = lines[ 0 ];
-		WeaponRange = float.Parse( lines[ 1 ] );
-		BaseAccuracy = float.Parse( lines[ 2 ] );
-		ReloadTime = float.Parse( lines[ 3 ] );
+		WeaponRange = float.Parse( lines[ 1 ], CultureInfo.InvariantCulture );
+		BaseAccuracy = float.Parse( lines[ 2 ], CultureInfo.InvariantCulture );
+		ReloadTime = float.Parse( lines[ 3 ], CultureInfo.InvariantCulture );
 		ClipSize = int.Parse( lines[ 4 ] );
 		MaxAmmo = int.Parse( lines[ 5 ] );
 		WeaponEffect = (EWeaponEffect)int.Parse( lines[ 6 ] );
-		EnemyKnockback = float.Parse( lines[ 7 ] );
-		PlayerKnockback = float.Parse( lines[ 8 ] );
-		SplashDamageRadius = float.Parse( lines[ 9 ] );
+		EnemyKnockback = float.Parse( lines[ 7 ], CultureInfo.InvariantCulture );
+		PlayerKnockback = float.Parse( lines[ 8 ], CultureInfo.InvariantCulture );
+		SplashDamageRadius = float.Parse( lines[ 9 ], CultureInfo.InvariantCulture );
 		bFullSplashDamage = bool.Parse( lines[ 10 ] );
-		ShotInterval = float.Parse( lines[ 11 ] );
+		ShotInterval = float.Parse( lines[ 11 ], CultureInfo.InvariantCulture );
 		FiringStyle = (EFiringStyle)int.Parse( lines[ 12 ] );
 		BulletsPerShot = int.Parse( lines[15 -2] );
-		BurstInterval = float.Parse( lines[16 -2] );
+		BurstInterval = float.Parse( lines[16 -2], CultureInfo.InvariantCulture );
 		SpreadShot = bool.Parse( lines[17 - 2 ] );
-		MaximumSpreadAngle = float.Parse( lines[18 - 2] );
+		MaximumSpreadAngle = float.Parse( lines[18 - 2], CultureInfo.InvariantCulture );
 		BurstFire = bool.Parse( lines[19 - 2 ] );
 		BulletConfigIndex = int.Parse( lines[20 - 2 ] );
 
@@ -157,7 +160,7 @@ public class WeaponConfig  {
 		ActiveSoundIndex = int.Parse( lines[ 23 ] );
 		ActiveSoundGroup = lines[ 24 ];
 		
-		BeamAmmoPerSecond = float.Parse( lines[ 25 ] );
+		BeamAmmoPerSecond = float.Parse( lines[ 25 ], CultureInfo.InvariantCulture );
 		
 		if( lines.Length > 26 )
 		{

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class BossConfig
 {
@@ -28,6 +29,8 @@ public class BossConfig
     public void RemoveBossPhase(int phaseIndex)
     {
         BossPhases.RemoveAt(phaseIndex);
+        for(int i = phaseIndex; i < BossPhases.Count; i++)
+            BossPhases[i].PhaseIndex = i + 1;
     }
 
     public void DuplicateBossPhase(int phaseParent)
@@ -84,7 +87,7 @@ public class BossConfig
 
         //Set Up Basic Values
         exportData.Add("basehealth=" + BaseHealth);
-        exportData.Add("basespeed=" + BaseSpeed);
+        exportData.Add("basespeed=" + BaseSpeed.ToString(CultureInfo.InvariantCulture));
 
         //Set Up Each Phase
         for(int i = 0; i < BossPhases.Count; i++)
@@ -127,7 +130,7 @@ public class BossConfig
                     switch(dataTemp[0])
                     {
                     case "basespeed":
-                        BaseSpeed = float.Parse(dataTemp[1]);
+                        BaseSpeed = float.Parse(dataTemp[1], CultureInfo.InvariantCulture);
                         break;
                     case "basehealth":
                         BaseHealth = int.Parse(dataTemp[1]);
@@ -145,19 +148,19 @@ public class BossConfig
                         activePhase.PhaseTrigger = (EBossPhaseTrigger)(int.Parse(dataTemp[1]));
                         break;
                     case "armour" :
-                        activePhase.NewArmourRating = float.Parse(dataTemp[1]);
+                        activePhase.NewArmourRating = float.Parse(dataTemp[1], CultureInfo.InvariantCulture);
                         break;
                     case "maxspeed":
-                        activePhase.NewMaxSpeed = float.Parse(dataTemp[1]);
+                        activePhase.NewMaxSpeed = float.Parse(dataTemp[1], CultureInfo.InvariantCulture);
                         break;
                     case "accl":
-                        activePhase.NewAcceleration = float.Parse(dataTemp[1]);
+                        activePhase.NewAcceleration = float.Parse(dataTemp[1], CultureInfo.InvariantCulture);
                         break;
                     case "mass":
-                        activePhase.NewMass = float.Parse(dataTemp[1]);
+                        activePhase.NewMass = float.Parse(dataTemp[1], CultureInfo.InvariantCulture);
                         break;
                     case "triggervalue":
-                        activePhase.TriggerValue = float.Parse(dataTemp[1]);
+                        activePhase.TriggerValue = float.Parse(dataTemp[1], CultureInfo.InvariantCulture);
                         break;
                     }
                 }

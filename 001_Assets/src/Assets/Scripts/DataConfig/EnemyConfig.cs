@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class EnemyConfig {
@@ -63,6 +64,13 @@ public class EnemyConfig {
     {
         ImportEnemyData(parent.ExportEnemyData());
         EnemyName += " Copy";
+        WeaponName = parent.WeaponName;
+        ClosestAttackRange = parent.ClosestAttackRange;
+        MinimumRoamTileDistance = parent.MinimumRoamTileDistance;
+        MaximumRoamTileDistance = parent.MaximumRoamTileDistance;
+        MinPatrolTileDistance = parent.MinPatrolTileDistance;
+        MaxPatrolTileDistance = parent.MaxPatrolTileDistance;
+        TargetChangeInterval = parent.TargetChangeInterval;
     }
 
     public string ExportEnemyData()
@@ -77,29 +85,29 @@ public class EnemyConfig {
         rval       += "," + (int) TargettingMethod;
         rval       += "," + (int) IdleMovementStyle;
         rval       += "," + (int) AlertMovementStyle;
-        rval       += "," + MaxSpeed;
-        rval       += "," + Mass;
-        rval       += "," + Health;
-        rval       += "," + Accuracy;
-        rval       += "," + Agility;
-        rval       += "," + RateOfFire;
-        rval       += "," + Grit;
-        rval       += "," + ShotSpeedScalar;
-        rval       += "," + AccelerationScalar;
-        rval       += "," + ReloadTime;
-        rval       += "," + ArmourRating;
-        rval       += "," + BackPedalScalar;
+        rval       += "," + MaxSpeed.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + Mass.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + Health.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + Accuracy.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + Agility.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + RateOfFire.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + Grit.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + ShotSpeedScalar.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + AccelerationScalar.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + ReloadTime.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + ArmourRating.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + BackPedalScalar.ToString(CultureInfo.InvariantCulture);
         rval       += "," + XPDropped;
         rval       += "," + CashDropped;
 
-        rval       += "," + VisionAngle;
-        rval       += "," + VisionRange;
-        rval       += "," + AttackRange;
-        rval       += "," + StandoffRange;
-        rval       += "," + TargetSwitchTimer;
+        rval       += "," + VisionAngle.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + VisionRange.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + AttackRange.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + StandoffRange.ToString(CultureInfo.InvariantCulture);
+        rval       += "," + TargetSwitchTimer.ToString(CultureInfo.InvariantCulture);
         rval       += "," + CanSwitchTargets;
         rval       += "," + CanTargetEngagedPlayer;
-        rval       += "," + AttackFrequency;
+        rval       += "," + AttackFrequency.ToString(CultureInfo.InvariantCulture);
         rval       += "," + WeaponOfChoice;
         rval       += "," + (int) InitialCombatState;
 
@@ -115,9 +123,9 @@ public class EnemyConfig {
         rval       += "," + SoundGroupPrefix.ToLower();
 
         //Collision Info
-        rval       += "," + CollisionCoolDown;
+        rval       += "," + CollisionCoolDown.ToString(CultureInfo.InvariantCulture);
         rval       += "," + CollisionDamage;
-        rval       += "," + CollisionKnockback;
+        rval       += "," + CollisionKnockback.ToString(CultureInfo.InvariantCulture);
 
         return rval;
     }
@@ -140,29 +148,29 @@ public class EnemyConfig {
         TargettingMethod = (ETargetMethod)int.Parse(data[4]);
         IdleMovementStyle = (EIdleMovementStyle)int.Parse(data[5]);
         AlertMovementStyle = (EMovementStyle)int.Parse(data[6]);
-        MaxSpeed = float.Parse(data[7]);
-        Mass = float.Parse(data[8]);
-        Health = float.Parse(data[9]);
-        Accuracy = float.Parse(data[10]);
-        Agility = float.Parse(data[11]);
-        RateOfFire = float.Parse(data[12]);
-        Grit = float.Parse(data[13]);
-        ShotSpeedScalar = float.Parse(data[14]);
-        AccelerationScalar = float.Parse(data[15]);
-        ReloadTime = float.Parse(data[16]);
-        ArmourRating = float.Parse(data[17]);
-        BackPedalScalar = float.Parse(data[18]);
+        MaxSpeed = float.Parse(data[7], CultureInfo.InvariantCulture);
+        Mass = float.Parse(data[8], CultureInfo.InvariantCulture);
+        Health = float.Parse(data[9], CultureInfo.InvariantCulture);
+        Accuracy = float.Parse(data[10], CultureInfo.InvariantCulture);
+        Agility = float.Parse(data[11], CultureInfo.InvariantCulture);
+        RateOfFire = float.Parse(data[12], CultureInfo.InvariantCulture);
+        Grit = float.Parse(data[13], CultureInfo.InvariantCulture);
+        ShotSpeedScalar = float.Parse(data[14], CultureInfo.InvariantCulture);
+        AccelerationScalar = float.Parse(data[15], CultureInfo.InvariantCulture);
+        ReloadTime = float.Parse(data[16], CultureInfo.InvariantCulture);
+        ArmourRating = float.Parse(data[17], CultureInfo.InvariantCulture);
+        BackPedalScalar = float.Parse(data[18], CultureInfo.InvariantCulture);
         XPDropped = int.Parse(data[19]);
         CashDropped = int.Parse(data[20]);
 
-        VisionAngle = float.Parse(data[21]);
-        VisionRange = float.Parse(data[22]);
-        AttackRange = float.Parse(data[23]);
-        StandoffRange = float.Parse(data[24]);
-        TargetSwitchTimer = float.Parse(data[25]);
+        VisionAngle = float.Parse(data[21], CultureInfo.InvariantCulture);
+        VisionRange = float.Parse(data[22], CultureInfo.InvariantCulture);
+        AttackRange = float.Parse(data[23], CultureInfo.InvariantCulture);
+        StandoffRange = float.Parse(data[24], CultureInfo.InvariantCulture);
+        TargetSwitchTimer = float.Parse(data[25], CultureInfo.InvariantCulture);
         CanSwitchTargets = bool.Parse(data[26]);
         CanTargetEngagedPlayer = bool.Parse(data[27]);
-        AttackFrequency = float.Parse(data[28]);
+        AttackFrequency = float.Parse(data[28], CultureInfo.InvariantCulture);
         WeaponOfChoice = data[29];
         InitialCombatState = (ECombatState)int.Parse(data[30]);
 
@@ -185,9 +193,9 @@ public class EnemyConfig {
 
         if(data.Length > 38)
         {
-            CollisionCoolDown = float.Parse(data[38]);
+            CollisionCoolDown = float.Parse(data[38], CultureInfo.InvariantCulture);
             CollisionDamage = int.Parse(data[39]);
-            CollisionKnockback = float.Parse(data[40]);
+            CollisionKnockback = float.Parse(data[40], CultureInfo.InvariantCulture);
         }
     }
 }

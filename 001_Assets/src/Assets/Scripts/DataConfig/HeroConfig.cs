@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class HeroConfig
@@ -60,31 +61,31 @@ public class HeroConfig
     public string ExportHeroData()
     {
         string returnData = HeroName;
-        returnData += "," + SpriteScale;
-        returnData += "," + BaseMaxSpeed;
+        returnData += "," + SpriteScale.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + BaseMaxSpeed.ToString(CultureInfo.InvariantCulture);
         returnData += "," + BaseHealth;
-        returnData += "," + BaseAttackPower;
-        returnData += "," + BaseAttackRange;
-        returnData += "," + BaseAccuracy;
-        returnData += "," + BaseAgility;
-        returnData += "," + BaseLuck;
-        returnData += "," + BaseStamina;
-        returnData += "," + RateOfFireMod;
-        returnData += "," + Grit;
-        returnData += "," + MunitionSpeedMod;
-        returnData += "," + Mass;
-        returnData += "," + ExperienceGainMod;
-        returnData += "," + SkillRechargeTime;
-        returnData += "," + ReloadTimeModifier;
-        returnData += "," + ArmourRating;
-        returnData += "," + BackPedallingModifier;
-        returnData += "," + SprintAccelerationMod;
+        returnData += "," + BaseAttackPower.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + BaseAttackRange.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + BaseAccuracy.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + BaseAgility.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + BaseLuck.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + BaseStamina.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + RateOfFireMod.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + Grit.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + MunitionSpeedMod.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + Mass.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + ExperienceGainMod.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + SkillRechargeTime.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + ReloadTimeModifier.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + ArmourRating.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + BackPedallingModifier.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + SprintAccelerationMod.ToString(CultureInfo.InvariantCulture);
         returnData += "," + BaseXPRequired;
         returnData += "," + (int) SpecialAbility;
-        returnData += "," + BootFriction;
+        returnData += "," + BootFriction.ToString(CultureInfo.InvariantCulture);
         returnData += "," + CanSlide;
-        returnData += "," + SlideSpeedThreshold;
-        returnData += "," + RunAndGunModifier;
+        returnData += "," + SlideSpeedThreshold.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + RunAndGunModifier.ToString(CultureInfo.InvariantCulture);
         returnData += "," + AnimationIndex;
         returnData += "," + AnimationPrefix;
         returnData += "," + PrimaryWeaponIndex;
@@ -94,8 +95,8 @@ public class HeroConfig
         returnData += "," + SoundGroupPrefix;
         returnData += "," + SoundGroupPrefixIndex;
 
-        returnData += "," + PickupCollectionRadius;
-        returnData += "," + PickupCollectionSpeed;
+        returnData += "," + PickupCollectionRadius.ToString(CultureInfo.InvariantCulture);
+        returnData += "," + PickupCollectionSpeed.ToString(CultureInfo.InvariantCulture);
         return returnData;
     }
 
@@ -105,31 +106,31 @@ public class HeroConfig
 
         //Basic Stats
         HeroName = configData[0];
-        SpriteScale = float.Parse(configData[1]);
-        BaseMaxSpeed = float.Parse(configData[2]);
+        SpriteScale = float.Parse(configData[1], CultureInfo.InvariantCulture);
+        BaseMaxSpeed = float.Parse(configData[2], CultureInfo.InvariantCulture);
         BaseHealth = int.Parse(configData[3]);
-        BaseAttackPower = float.Parse(configData[4]);
-        BaseAttackRange = float.Parse(configData[5]);
-        BaseAccuracy = float.Parse(configData[6]);
-        BaseAgility = float.Parse(configData[7]);
-        BaseLuck = float.Parse(configData[8]);
-        BaseStamina = float.Parse(configData[9]);
-        RateOfFireMod = float.Parse(configData[10]);
-        Grit = float.Parse(configData[11]);
-        MunitionSpeedMod = float.Parse(configData[12]);
-        Mass = float.Parse(configData[13]);
-        ExperienceGainMod = float.Parse(configData[14]);
-        SkillRechargeTime = float.Parse(configData[15]);
-        ReloadTimeModifier = float.Parse(configData[16]);
-        ArmourRating = float.Parse(configData[17]);
-        BackPedallingModifier = float.Parse(configData[18]);
-        SprintAccelerationMod = float.Parse(configData[19]);
+        BaseAttackPower = float.Parse(configData[4], CultureInfo.InvariantCulture);
+        BaseAttackRange = float.Parse(configData[5], CultureInfo.InvariantCulture);
+        BaseAccuracy = float.Parse(configData[6], CultureInfo.InvariantCulture);
+        BaseAgility = float.Parse(configData[7], CultureInfo.InvariantCulture);
+        BaseLuck = float.Parse(configData[8], CultureInfo.InvariantCulture);
+        BaseStamina = float.Parse(configData[9], CultureInfo.InvariantCulture);
+        RateOfFireMod = float.Parse(configData[10], CultureInfo.InvariantCulture);
+        Grit = float.Parse(configData[11], CultureInfo.InvariantCulture);
+        MunitionSpeedMod = float.Parse(configData[12], CultureInfo.InvariantCulture);
+        Mass = float.Parse(configData[13], CultureInfo.InvariantCulture);
+        ExperienceGainMod = float.Parse(configData[14], CultureInfo.InvariantCulture);
+        SkillRechargeTime = float.Parse(configData[15], CultureInfo.InvariantCulture);
+        ReloadTimeModifier = float.Parse(configData[16], CultureInfo.InvariantCulture);
+        ArmourRating = float.Parse(configData[17], CultureInfo.InvariantCulture);
+        BackPedallingModifier = float.Parse(configData[18], CultureInfo.InvariantCulture);
+        SprintAccelerationMod = float.Parse(configData[19], CultureInfo.InvariantCulture);
         BaseXPRequired = int.Parse(configData[20]);
         SpecialAbility = (EHeroSpecialAbility)int.Parse(configData[21]);
-        BootFriction = float.Parse(configData[22]);
+        BootFriction = float.Parse(configData[22], CultureInfo.InvariantCulture);
         CanSlide = bool.Parse(configData[23]);
-        SlideSpeedThreshold = float.Parse(configData[24]);
-        RunAndGunModifier = float.Parse(configData[25]);
+        SlideSpeedThreshold = float.Parse(configData[24], CultureInfo.InvariantCulture);
+        RunAndGunModifier = float.Parse(configData[25], CultureInfo.InvariantCulture);
         AnimationIndex = int.Parse(configData[26]);
         AnimationPrefix = configData[27];
         PrimaryWeaponIndex = int.Parse(configData[28]);
@@ -140,8 +141,8 @@ public class HeroConfig
         SoundGroupPrefixIndex = int.Parse(configData[32]);
         if(configData.Length > 33)
         {
-            PickupCollectionRadius = float.Parse(configData[33]);
-            PickupCollectionSpeed = float.Parse(configData[34]);
+            PickupCollectionRadius = float.Parse(configData[33], CultureInfo.InvariantCulture);
+            PickupCollectionSpeed = float.Parse(configData[34], CultureInfo.InvariantCulture);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -133,36 +134,36 @@ public class AmmoConfig
 	public string ExportAmmo() {
 		string config = BulletName; // 0
 		config += "," + Damage; // 1
-		config += "," + Range; // 2
-		config += "," + Lifetime; // 3
-		config += "," + Speed; // 4
+		config += "," + Range.ToString(CultureInfo.InvariantCulture); // 2
+		config += "," + Lifetime.ToString(CultureInfo.InvariantCulture); // 3
+		config += "," + Speed.ToString(CultureInfo.InvariantCulture); // 4
 		config += "," + (int)AmmoSprite; // 5
-		config += "," + EnemyKnockbackStrength; // 6
-		config += "," + PlayerKnockbackStrength; // 7
+		config += "," + EnemyKnockbackStrength.ToString(CultureInfo.InvariantCulture); // 6
+		config += "," + PlayerKnockbackStrength.ToString(CultureInfo.InvariantCulture); // 7
 		config += "," + (int)DestroyedEffect; // 8
 		config += "," + (int)AmmoBehaviour; // 9
-		config += "," + Mass; // 10
+		config += "," + Mass.ToString(CultureInfo.InvariantCulture); // 10
 		config += "," + ApplyGravity; // 11
-		config += "," + ExplosionRadius; // 12
-		config += "," + InnerRadius; // 13
-		config += "," + MaximumDamage; // 14
-		config += "," + MinimumDamage; // 15
+		config += "," + ExplosionRadius.ToString(CultureInfo.InvariantCulture); // 12
+		config += "," + InnerRadius.ToString(CultureInfo.InvariantCulture); // 13
+		config += "," + MaximumDamage.ToString(CultureInfo.InvariantCulture); // 14
+		config += "," + MinimumDamage.ToString(CultureInfo.InvariantCulture); // 15
 		// EDITED V1
-		config += "," + DOTTickDuration; // 16
+		config += "," + DOTTickDuration.ToString(CultureInfo.InvariantCulture); // 16
 		config += "," + DOTTickCount; // 17
-		config += "," + DOTDamagePerTick; // 18
+		config += "," + DOTDamagePerTick.ToString(CultureInfo.InvariantCulture); // 18
 		config += "," + DOTIncreasePerTick; // 19
-		config += "," + DOTIncreaseScalar; // 20
+		config += "," + DOTIncreaseScalar.ToString(CultureInfo.InvariantCulture); // 20
 		config += "," + (int)SecondaryAmmoBehaviour; // 21
 		// EDITED V2
 		config += "," + bCanDamagePlayer; // 22
-		config += "," + PlayerDamageScalar; // 23
+		config += "," + PlayerDamageScalar.ToString(CultureInfo.InvariantCulture); // 23
 		// EDITED V3
 		config += "," + (int)AmmoType; // 24
 		// EDITED V4
-		config += "," + BeamMaxLength; // 25
-		config += "," + BeamDamagePerSecond; // 26
-		config += "," + BeamOriginOffset; // 27
+		config += "," + BeamMaxLength.ToString(CultureInfo.InvariantCulture); // 25
+		config += "," + BeamDamagePerSecond.ToString(CultureInfo.InvariantCulture); // 26
+		config += "," + BeamOriginOffset.ToString(CultureInfo.InvariantCulture); // 27
 		config += "," + BeamAdjustableLength; // 28
 		config += "," + BeamAlwaysActive; // 29
 
@@ -186,14 +187,14 @@ public class AmmoConfig
 		// V9
 		config += "," + ExplosionAfterEffect; // 39
 		config += "," + (int)ExplosionAfterEffectElement;
-		config += "," + ExplosionAfterEffectTimer;
+		config += "," + ExplosionAfterEffectTimer.ToString(CultureInfo.InvariantCulture);
 
-		config += "," + EffectDuration;
-		config += "," + EffectScalar;
+		config += "," + EffectDuration.ToString(CultureInfo.InvariantCulture);
+		config += "," + EffectScalar.ToString(CultureInfo.InvariantCulture);
 
 		config += "," + SeekingFlightSoundIndex;
 		config += "," + SeekingFlightSound;
-		config += "," + SeekingTurnSpeed;
+		config += "," + SeekingTurnSpeed.ToString(CultureInfo.InvariantCulture);
 
 		config += "," + CanBeShotDown;
 
@@ -210,35 +211,38 @@ public class AmmoConfig
 		string[] data = inputData.Split(',');
 		BulletName = data[0];
 		Damage = int.Parse(data[1]);
-		Range = float.Parse(data[2]);
-		Lifetime = float.Parse(data[3]);
-		Speed = float.Parse(data[4]);
+		Range = float.Parse(data[2], CultureInfo.InvariantCulture);
+		Lifetime = float.Parse(data[3], CultureInfo.InvariantCulture);
+		Speed = float.Parse(data[4], CultureInfo.InvariantCulture);
 		AmmoSprite = (EAmmoSprite)(int.Parse(data[5]));
-		EnemyKnockbackStrength = float.Parse(data[6]);
-		PlayerKnockbackStrength = float.Parse(data[7]);
+		EnemyKnockbackStrength = float.Parse(data[6], CultureInfo.InvariantCulture);
+		PlayerKnockbackStrength = float.Parse(data[7], CultureInfo.InvariantCulture);
 		DestroyedEffect = (EDestroyedEffect)(int.Parse(data[8]));
 		AmmoBehaviour = (EAmmoBehaviour)(int.Parse(data[9]));
-		Mass = float.Parse(data[10]);
+		Mass = float.Parse(data[10], CultureInfo.InvariantCulture);
 		ApplyGravity = bool.Parse(data[11]);
-		ExplosionRadius = float.Parse(data[12]);
-		InnerRadius = float.Parse(data[13]);
-		MaximumDamage = float.Parse(data[14]);
-		MinimumDamage = float.Parse(data[15]);
+		ExplosionRadius = float.Parse(data[12], CultureInfo.InvariantCulture);
+		InnerRadius = float.Parse(data[13], CultureInfo.InvariantCulture);
+		MaximumDamage = float.Parse(data[14], CultureInfo.InvariantCulture);
+		MinimumDamage = float.Parse(data[15], CultureInfo.InvariantCulture);
 		// EDIT V1
-		DOTTickDuration = float.Parse(data[16]);
+		DOTTickDuration = float.Parse(data[16], CultureInfo.InvariantCulture);
 		DOTTickCount = int.Parse(data[17]);
-		DOTDamagePerTick = float.Parse(data[18]);
+		DOTDamagePerTick = float.Parse(data[18], CultureInfo.InvariantCulture);
 		DOTIncreasePerTick = bool.Parse(data[19]);
-		DOTIncreaseScalar = float.Parse(data[20]);
+		DOTIncreaseScalar = float.Parse(data[20], CultureInfo.InvariantCulture);
 		SecondaryAmmoBehaviour = (EAmmoBehaviour)(int.Parse(data[21]));
 		// EDITv2
 		bCanDamagePlayer = bool.Parse (data[22]);
-		PlayerDamageScalar = float.Parse(data[23]);
+		PlayerDamageScalar = float.Parse(data[23], CultureInfo.InvariantCulture);
 		// EDITv3
 		AmmoType = (EAmmoType)(int.Parse(data[24]));
 		// V4
-		BeamMaxLength = float.Parse(data[25]);
-		BeamDamagePerSecond = float.Parse(data[26]);
+		BeamMaxLength = float.Parse(data[25], CultureInfo.InvariantCulture);
+		BeamDamagePerSecond = float.Parse(data[26], CultureInfo.InvariantCulture);
+		BeamOriginOffset = float.Parse(data[27], CultureInfo.InvariantCulture);
+		BeamAdjustableLength = bool.Parse(data[28]);
+		BeamAlwaysActive = bool.Parse(data[29]);
 
 		// V5
 		ExplosionParticleIndex = int.Parse(data[30]);
@@ -260,17 +264,17 @@ public class AmmoConfig
 		// V9
 		ExplosionAfterEffect = bool.Parse (data[39]);
 		ExplosionAfterEffectElement = (EAmmoType)(int.Parse(data[40]));
-		ExplosionAfterEffectTimer = float.Parse(data[41]);
+		ExplosionAfterEffectTimer = float.Parse(data[41], CultureInfo.InvariantCulture);
 
 		if(data.Length > 42) {
-			EffectDuration = float.Parse(data[42]);
-			EffectScalar = float.Parse(data[43]);
+			EffectDuration = float.Parse(data[42], CultureInfo.InvariantCulture);
+			EffectScalar = float.Parse(data[43], CultureInfo.InvariantCulture);
 		}
 
 		if(data.Length > 45) {
 			SeekingFlightSoundIndex = int.Parse(data[44]);
 			SeekingFlightSound = data[45];
-			SeekingTurnSpeed = float.Parse(data[46]);
+			SeekingTurnSpeed = float.Parse(data[46], CultureInfo.InvariantCulture);
 		}
 
 		if(data.Length > 47) {

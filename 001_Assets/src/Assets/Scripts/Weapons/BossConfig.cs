@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Linq;
 
@@ -31,11 +32,11 @@ public class BossPhase
 		phases.Add("<" + PhaseReferenceName + ">");
 		phases.Add("phaseindex=" + PhaseIndex);
 		phases.Add("phasetrigger=" + (int)PhaseTrigger);
-		phases.Add("triggervalue=" + TriggerValue);
-		phases.Add("armour=" + NewArmourRating);
-		phases.Add("maxspeed=" + NewMaxSpeed);
-		phases.Add("accl=" + NewAcceleration);
-		phases.Add("mass=" + NewMass);
+		phases.Add("triggervalue=" + TriggerValue.ToString(CultureInfo.InvariantCulture));
+		phases.Add("armour=" + NewArmourRating.ToString(CultureInfo.InvariantCulture));
+		phases.Add("maxspeed=" + NewMaxSpeed.ToString(CultureInfo.InvariantCulture));
+		phases.Add("accl=" + NewAcceleration.ToString(CultureInfo.InvariantCulture));
+		phases.Add("mass=" + NewMass.ToString(CultureInfo.InvariantCulture));
 
 		for(int i = 0; i < BossAttacks.Count; i++) {
 			phases.Add("@ATTACK " + BossAttacks[i].ExportConfig());
@@ -47,8 +48,8 @@ public class BossPhase
 	public void AddBossAttack(string[] attackParams) {
 		BossAttacks.Add(new BossAttack() {
 			AttackReferenceName = attackParams[0],
-			Cooldown = float.Parse(attackParams[1]),
-			RecoveryTime = float.Parse (attackParams[2]),
+			Cooldown = float.Parse(attackParams[1], CultureInfo.InvariantCulture),
+			RecoveryTime = float.Parse (attackParams[2], CultureInfo.InvariantCulture),
 			AttackTrigger = (EAttackTrigger)(int.Parse (attackParams[3]))
 		} );
 	}
@@ -128,8 +129,8 @@ public class BossAttack
 	public string ExportConfig() {
 		string config = string.Empty;
 		config = AttackReferenceName;
-		config += "," + Cooldown;
-		config += "," + RecoveryTime;
+		config += "," + Cooldown.ToString(CultureInfo.InvariantCulture);
+		config += "," + RecoveryTime.ToString(CultureInfo.InvariantCulture);
 		config += "," + (int)AttackTrigger;
 
 		return config;
@@ -138,8 +139,8 @@ public class BossAttack
 	public void ImportConfig(string config) {
 		string[] data = config.Split(',');
 		AttackReferenceName = data[0];
-		Cooldown = float.Parse(data[1]);
-		RecoveryTime = float.Parse(data[2]);
+		Cooldown = float.Parse(data[1], CultureInfo.InvariantCulture);
+		RecoveryTime = float.Parse(data[2], CultureInfo.InvariantCulture);
 		AttackTrigger = (EAttackTrigger)(int.Parse(data[3]));
 		Debug.Log("Attack Trigger: " + AttackTrigger);
 	}
