@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class WeaponStats
@@ -30,7 +31,7 @@ public class WeaponStats
 				shotsHit = int.Parse(pairSplit[1]);
 				break;
 			case "DamageDealt":
-				damageDealt = float.Parse(pairSplit[1]);
+				damageDealt = float.Parse(pairSplit[1], CultureInfo.InvariantCulture);
 				break;
 			case "CriticalHits":
 				criticalHits = int.Parse(pairSplit[1]);
@@ -77,7 +78,7 @@ public class WeaponStats
 		str += "Weapon:"+(int)WeaponType;
 		str += ",ShotsFired:"+shotsFired;
 		str += ",ShotsHit:"+shotsHit;
-		str += ",DamageDealt:"+damageDealt;
+		str += ",DamageDealt:"+damageDealt.ToString(CultureInfo.InvariantCulture);
 		str += ",CriticalHits:"+criticalHits;
 		str += ",KillCount:"+killCount;
 		

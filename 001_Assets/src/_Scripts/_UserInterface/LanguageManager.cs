@@ -37,7 +37,7 @@ public class LanguageManager
         }
 
 
-        string sup = steamSDK.Apps.GetAvailableGameLanguages();
+        string sup = GameSettings.SteamEnabled ? steamSDK.Apps.GetAvailableGameLanguages() : string.Empty;
 
         switch (s)
         {

@@ -293,7 +293,7 @@ public class TFLabel : MonoBehaviour
             if (_contextIcon == null) { _contextIcon = transform.GetChild(0).gameObject.GetComponent<ContextButtonIcon>(); }
             _contextIcon.gameObject.SetActive(true);
 
-            string measure = original.Substring(0, original.IndexOf("[button]")) + "  "; //gib space
+            string measure = original.Substring(0, original.ToLower().IndexOf("[button]")) + "  "; //gib space
             Bounds firstEstimate = mainText.GetEstimatedMeshBoundsForString(measure);
             Bounds secondEstimate = mainText.GetEstimatedMeshBoundsForString(text);
 

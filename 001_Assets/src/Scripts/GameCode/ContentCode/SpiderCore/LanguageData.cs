@@ -47,7 +47,7 @@ public class LanguageData
 
         for (int i = 0; i < lines.Length; i++)
         {
-            if (string.IsNullOrEmpty(lines[i]) || lines[i].Length < 4)
+            if (string.IsNullOrEmpty(lines[i]) || lines[i].Length < 4 || lines[i].IndexOf(',') < 0)
             {
                 continue;
             }
