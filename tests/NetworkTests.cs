@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using DarkTonic.MasterAudio;
@@ -324,10 +325,17 @@ public class NetworkTests {
 			PlayerLoop.Frame();
 		}
 		Taken(client);
-		Send(client, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, 5, 6, 0));
-		var updates = Sent(client, G(EGameplayPacketType.PlayerPosRotUpdate, ""));
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		string[] updates;
+		try {
+			Send(client, G(EGameplayPacketType.ClientReportPositionAndRotation, 1, 5.5f, 6, 0));
+			updates = Sent(client, G(EGameplayPacketType.PlayerPosRotUpdate, ""));
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal(15, updates.Length);
-		Assert.EndsWith(",1|5|6", updates.Last());
+		Assert.EndsWith(",1|5.5|6", updates.Last());
 		var remote = NetworkHQ.NetworkPlayers[1];
 		var me = NetworkHQ.LocalPlayer;
 		me.SendMessage("TakeDamage", new DamageData(10000, 0, 0, null, me.transform.position, 0));

@@ -875,7 +875,7 @@ public class GameplayPacketHandler
     for (int index = 0; index < strArray1.Length; ++index)
     {
       string[] strArray2 = strArray1[index].Split('|');
-      NetworkHQ.instance.SetPlayerSpeedAndRotation(int.Parse(strArray2[0]), float.Parse(strArray2[1]), float.Parse(strArray2[2]), 0);
+      NetworkHQ.instance.SetPlayerSpeedAndRotation(int.Parse(strArray2[0]), float.Parse(strArray2[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(strArray2[2], System.Globalization.CultureInfo.InvariantCulture), 0);
     }
   }
 
@@ -896,7 +896,7 @@ public class GameplayPacketHandler
       if (strArray2[index].Length > 6)
       {
         string[] strArray3 = strArray2[index].Split('|');
-        NetworkHQ.instance.SetEnemyPositionAndRotation(strArray3[0], float.Parse(strArray3[1]), float.Parse(strArray3[2]), 0);
+        NetworkHQ.instance.SetEnemyPositionAndRotation(strArray3[0], float.Parse(strArray3[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(strArray3[2], System.Globalization.CultureInfo.InvariantCulture), 0);
       }
     }
     if (!(packetParams1 != string.Empty))
@@ -907,8 +907,8 @@ public class GameplayPacketHandler
       string[] strArray3 = strArray4[index].Split('|');
       if (NetworkHQ.ChopperList.ContainsKey(strArray3[0]))
       {
-        NetworkHQ.ChopperList[strArray3[0]].SetNetworkPacket(float.Parse(strArray3[1]), float.Parse(strArray3[2]), 0);
-        NetworkHQ.ChopperList[strArray3[0]].SetNwRotation(float.Parse(strArray3[3]));
+        NetworkHQ.ChopperList[strArray3[0]].SetNetworkPacket(float.Parse(strArray3[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(strArray3[2], System.Globalization.CultureInfo.InvariantCulture), 0);
+        NetworkHQ.ChopperList[strArray3[0]].SetNwRotation(float.Parse(strArray3[3], System.Globalization.CultureInfo.InvariantCulture));
       }
     }
   }

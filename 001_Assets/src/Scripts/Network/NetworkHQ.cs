@@ -182,7 +182,7 @@ public class NetworkHQ : MonoBehaviour {
 		for (int i = 0; i < NetworkPlayers.Count; i++) {
 			if (NetworkPlayers[i] != null) {
 				Vector3 p = NetworkPlayers[i].transform.position;
-				players.Add(i + "|" + p.x + "|" + p.y);
+				players.Add(i + "|" + p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + "|" + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 		if (players.Count > 0) {
@@ -192,7 +192,7 @@ public class NetworkHQ : MonoBehaviour {
 		foreach (KeyValuePair<string, Enemy> e in NetworkEnemies) {
 			if (e.Value != null && !(e.Value is ChopperEnemy)) {
 				Vector3 p = e.Value.transform.position;
-				enemies.Add(e.Key + "|" + p.x + "|" + p.y);
+				enemies.Add(e.Key + "|" + p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + "|" + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 		List<string> choppers = new List<string>();
@@ -201,7 +201,7 @@ public class NetworkHQ : MonoBehaviour {
 				Vector3 p = c.Value.transform.position;
 				float z = c.Value.transform.eulerAngles.z;
 				if (z > 180f) z -= 360f;
-				choppers.Add(c.Key + "|" + p.x + "|" + p.y + "|" + z / 2.3f);
+				choppers.Add(c.Key + "|" + p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + "|" + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "|" + (z / 2.3f).ToString(System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 		if (enemies.Count > 0 || choppers.Count > 0) {
