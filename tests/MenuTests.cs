@@ -94,12 +94,32 @@ public class MenuTests {
 		Assert.Contains("_TangoMusicPlaylistController", MasterAudio.mutedPlaylists);
 		Game.Press(KeyCode.Space);
 		Assert.False(movie.enabled || ((MovieTexture)movie.material.mainTexture).isPlaying || CentralHQ.hqInstance.bShowingAttract);
+		Assert.False(CentralHQ.hqInstance.audio.isPlaying);
 		Assert.DoesNotContain("_TangoMusicPlaylistController", MasterAudio.mutedPlaylists);
 		Game.Frames(30);
 		Assert.Equal("GameEntryPointAndLoading", Application.loadedLevelName);
+		Game.Frames(21 * 60);
+		Assert.True(movie.enabled && CentralHQ.hqInstance.audio.isPlaying);
+		((MovieTexture)movie.material.mainTexture).Stop();
+		Game.Frames(60);
+		Assert.False(movie.enabled || CentralHQ.hqInstance.audio.isPlaying || CentralHQ.hqInstance.bShowingAttract);
 		Game.Press(KeyCode.Space);
 		Run.ToScene("MainMenu");
 		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ScreenPrintsASpriteAgainWhenItComesBackAfterBeingHidden() {
+		ToMainMenu();
+		var screen = new Screenshot();
+		var o = new StringWriter();
+		screen.Print(o);
+		var menu = GameObject.Find("MainMenu");
+		menu.SetActive(false);
+		screen.Print(o);
+		menu.SetActive(true);
+		screen.Print(o);
+		Assert.Equal(2, o.ToString().Split('\n').Count(l => l.StartsWith("sprite SinglePlayer: ")));
 	}
 
 	[Theory]

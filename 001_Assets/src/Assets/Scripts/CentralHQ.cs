@@ -270,12 +270,19 @@ public class CentralHQ : MonoBehaviour {
 			yield return 0;
 		}
 		t.Stop ();
+		audio.Stop();
+		AttractModeParent.transform.GetChild(i).renderer.enabled = false;
 		bShowingAttract = false;
 		GameSettings.HideGUI = false;
 		MasterAudio.PlaySound("menu_start");
 		MasterAudio.UnmutePlaylist("_TangoMusicPlaylistController");
 
 		lastInputTime = Time.time;
+
+		if(Application.loadedLevelName == "LevelSelect") {
+			LevelSelectManager lsm = (LevelSelectManager)GameObject.FindObjectOfType(typeof(LevelSelectManager));
+			lsm.ResumeVideo();
+		}
 	}
 
 	void Update() {
