@@ -50,7 +50,7 @@ public static class Scenes {
 	static void EntryPoint() {
 		Camera();
 		var movies = Obj("AttractMovies");
-		var movie = Add<Renderer>("AttractMovie", movies.transform);
+		var movie = Add<SpriteRenderer>("AttractMovie", movies.transform);
 		movie.material = new Material((Shader)null) { mainTexture = Resources.Load<MovieTexture>("Movies/Attract") };
 		movie.enabled = false;
 		var hq = new GameObject("CentralHQ");
@@ -128,9 +128,9 @@ public static class Scenes {
 			p._weaponASprite = Add<tk2dSprite>("WeaponA", t);
 			p._weaponBSprite = Add<tk2dSprite>("WeaponB", t);
 			p._weaponThrownSprite = Add<tk2dSprite>("WeaponT", t);
-			p._wAArrow = Add<Renderer>("ArrowA", t);
-			p._wBArrow = Add<Renderer>("ArrowB", t);
-			p._wThrownArrow = Add<Renderer>("ArrowT", t);
+			p._wAArrow = Add<SpriteRenderer>("ArrowA", t);
+			p._wBArrow = Add<SpriteRenderer>("ArrowB", t);
+			p._wThrownArrow = Add<SpriteRenderer>("ArrowT", t);
 			p.bgSprite = Add<tk2dSprite>("Card", t);
 			p.JoinButtonIcon = Obj("JoinButton", t);
 			p.ConfirmCharButtons = Obj("ConfirmCharButtons", t);
@@ -149,17 +149,17 @@ public static class Scenes {
 		Camera();
 		var root = Obj("LevelSelectManager");
 		var t = root.transform;
-		var tv = Add<Renderer>("TV", t);
+		var tv = Add<SpriteRenderer>("TV", t);
 		tv.gameObject.AddComponent<AudioSource>();
 		var m = root.AddComponent<LevelSelectManager>();
 		m._tvScreenObject = tv.gameObject;
 		m._tvDisplaySprite = Add<tk2dSprite>("TVDisplay", t);
 		m._vhsDisplaySprite = Add<tk2dSprite>("VHS", t);
-		m._outOfStockDisplay = Add<Renderer>("OutOfStock", t);
+		m._outOfStockDisplay = Add<SpriteRenderer>("OutOfStock", t);
 		m._outOfStockDisplay.gameObject.SetActive(false);
-		m._lockedDisplay = Add<Renderer>("Locked", t);
+		m._lockedDisplay = Add<SpriteRenderer>("Locked", t);
 		m._lockedDisplay.enabled = false;
-		m._staticDisplay = Add<Renderer>("Static", t);
+		m._staticDisplay = Add<SpriteRenderer>("Static", t);
 		m.DebugDisplay = Add<tk2dTextMesh>("LevelName", t);
 		m.TvMaterials = new Material[20];
 		for (int i = 0; i < 20; i++)
@@ -239,7 +239,7 @@ public static class Scenes {
 		im.DronePrefab = Resources.Load<Enemy>("Prefabs/Enemies/_Drone");
 		systems.AddComponent<ObjectiveManager>();
 		var light = Add<LightingManager>("LightingManager", cam.transform);
-		light.gameObject.AddComponent<Renderer>();
+		light.gameObject.AddComponent<SpriteRenderer>();
 		light._nightMaterial = new Material((Shader)null);
 		var d = Obj("GameDirector").AddComponent<GameDirector>();
 		d._pathFinder = path;
@@ -329,8 +329,8 @@ public static class Scenes {
 		Camera();
 		new GameObject("GamePrompter").AddComponent<GamePrompter>();
 		var manager = Add<WorkshopManager>("WorkshopManager");
-		manager._subscribed = Add<Renderer>("Subscribed", manager.transform);
-		manager._unsubscribed = Add<Renderer>("Unsubscribed", manager.transform);
+		manager._subscribed = Add<SpriteRenderer>("Subscribed", manager.transform);
+		manager._unsubscribed = Add<SpriteRenderer>("Unsubscribed", manager.transform);
 		var ui = Add<WorkshopUIManager>("WorkshopUI");
 		var root = ui.transform;
 		ui._menuParent = Obj("Menu", root).transform;
@@ -388,7 +388,7 @@ public static class Scenes {
 		var c = root.AddComponent<SettingsMenuController>();
 		c.SettingsParent = Obj("Settings", root.transform);
 		c.BindingsParent = Obj("Bindings", root.transform, false);
-		c.lblRecommend = Add<Renderer>("Recommend", c.BindingsParent.transform);
+		c.lblRecommend = Add<SpriteRenderer>("Recommend", c.BindingsParent.transform);
 		var names = new[] { "Resolution", "FullScreen", "VSync", "Music", "Effects", "Language", "Credits", "Controls", "Apply" };
 		c.MenuOptions = new MouseUI[names.Length];
 		for (int i = 0; i < names.Length; i++) {
