@@ -310,7 +310,9 @@ public class NetworkTests {
 		foreach (var choice in new[] { "CharConfirm^2", "AConfirm^0", "B^2", "BConfirm^0", "ConfirmWeaponChoices^-1" })
 			Send(client, L(ELobbyPacketType.ReportSelectionChoiceChanged, 1, choice));
 		Assert.NotNull(Got(client, L(ELobbyPacketType.SelectionChoiceChanged, 1, "CharConfirm", 2)));
-		for (int i = 0; i < 5; i++) Game.Press(KeyCode.Return);
+		Keys(KeyCode.Return, KeyCode.Return);
+		Assert.NotNull(Got(client, L(ELobbyPacketType.SelectionChoiceChanged, 0, "AConfirm", 2)));
+		for (int i = 0; i < 3; i++) Game.Press(KeyCode.Return);
 		Assert.NotNull(Got(client, L(ELobbyPacketType.StartJoinCountdown)));
 		Assert.NotNull(Got(client, G(EGameplayPacketType.MapGenerationData, "")));
 		Send(client, G(EGameplayPacketType.ClientMapLoaded));

@@ -664,7 +664,7 @@ public class CharacterSelectPanel : MonoBehaviour
                         _wAArrow.gameObject.SetActive(false);
                         WeaponSelectionSprite.SetSprite(_weaponSpriteNames[_weaponChoices[_weaponB]]);
                         _wBArrow.gameObject.SetActive(true);
-                        NetworkReportChange("AConfirm", 0);
+                        NetworkReportChange("AConfirm", _weaponChoices[_weaponB]);
 
                     }
                     else
