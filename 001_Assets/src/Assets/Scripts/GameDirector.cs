@@ -362,6 +362,7 @@ public class GameDirector : MonoBehaviour
         JoinUI[pc.ControllerIndex].gameObject.SetActive(true);
         PlayerUI[pc.ControllerIndex].gameObject.SetActive(false);
         Destroy(pc.gameObject);
+        PlayerList[pc.ControllerIndex] = null;
         PlayerCount--;
         AlivePlayers = PlayerList.Where(p => p != null && p.PawnState == EPawnState.Alive).Count();
         GameCamera.ResetPlayers();
