@@ -128,6 +128,7 @@ public class WeaponSelectScreen : MonoBehaviour
                     this.bCountdown = true;
                     this._countdownTimer = 2f;
                     MasterAudio.PlaySound("menu_start", 1f);
+                    break;
                 }
             }
         }

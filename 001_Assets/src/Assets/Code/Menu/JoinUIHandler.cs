@@ -298,6 +298,10 @@ public class JoinUIHandler : MonoBehaviour
             yield return null;
         }
 
+        if (item != _activeCommunityItem || _characterIndex < _coreHeroCount)
+        {
+            yield break;
+        }
         WorkshopSpriteRenderer.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(.5f, .5f));
         _charSprite.renderer.enabled = false;
         WorkshopSpriteRenderer.enabled = true;

@@ -217,6 +217,7 @@ public class LevelSelectManager : MonoBehaviour
                     else if (CentralHQ.SystemInput.GetButtonDown("SelectOption"))
                     {
                         AttemptStartLevel();
+                        return;
                     }
                 }
             }
