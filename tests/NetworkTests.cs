@@ -38,7 +38,7 @@ public class NetworkTests {
 	static SteamID RemoteLobby(SteamID owner, string name, string password = "", LobbyType type = LobbyType.Public) {
 		var lobby = SteamWorld.CreateLobby(owner, type, 4);
 		string[] data = { "GameName", name, "HostName", "Remote", "LevelTheme", "2", "LevelStage", "3", "HasPassword", (password != "").ToString(),
-			"Password", password, "LobbyType", ((int)type).ToString(), "CurrentLobbyState", "InLobby", "OpenSlots", "3" };
+			"LobbyType", ((int)type).ToString(), "CurrentLobbyState", "InLobby", "OpenSlots", "3" };
 		for (int i = 0; i < data.Length; i += 2) SteamWorld.SetLobbyData(owner, lobby, data[i], data[i + 1]);
 		return lobby;
 	}
@@ -48,9 +48,11 @@ public class NetworkTests {
 		ToNetworkMenu();
 		Keys(KeyCode.Return);
 		Run.ToScene("NetworkHostGame");
+		var wizard = Object.FindObjectOfType<HostGameWizard>();
 		Game.Type("click hdrGameName");
 		Text("Fiesta");
 		Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
+		Assert.Equal(wizard._themeLabel.text, wizard._stageLabel.text);
 		Keys(KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return);
 		Keys(KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
 		Keys(KeyCode.DownArrow, KeyCode.Return);
@@ -60,9 +62,18 @@ public class NetworkTests {
 		var lobby = CentralHQ.SteamActiveLobby;
 		Assert.Equal("Fiesta", Mm.GetLobbyData(lobby, "GameName"));
 		Assert.Equal("Player", Mm.GetLobbyData(lobby, "HostName"));
-		Assert.Equal(new[] { "1", "2", "True", "secret", "2", "InLobby", "3" },
+		Assert.Equal(new[] { "1", "2", "True", "", "2", "InLobby", "3" },
 			new[] { "LevelTheme", "LevelStage", "HasPassword", "Password", "LobbyType", "CurrentLobbyState", "OpenSlots" }.Select(k => Mm.GetLobbyData(lobby, k)));
 		Assert.True(NetworkHQ.IsHost && NetworkHQ.InLobby && CentralHQ.IsOnlineGame);
+		var client = SteamWorld.AddUser(3, "Client");
+		SteamWorld.JoinLobby(client, lobby);
+		Send(client, L(ELobbyPacketType.FirstCommChat, "nope"));
+		Game.Frames(2);
+		Assert.Equal(new[] { L(ELobbyPacketType.IncorrectPassword) }, Taken(client));
+		Send(client, L(ELobbyPacketType.FirstCommChat, "secret"));
+		Game.Frames(2);
+		Assert.Equal(new[] { L(ELobbyPacketType.InitialCommunication) }, Taken(client));
+		SteamWorld.LeaveLobby(client, lobby);
 		Game.Type("click GutterBack");
 		Run.ToScene("NetworkSearchGame");
 		Assert.False(NetworkHQ.InLobby || NetworkHQ.IsHost);
@@ -98,21 +109,27 @@ public class NetworkTests {
 		Assert.Equal(new[] { "Duel", "Remote", "1/4", "Gameshow\nStageBoss" }, new[] { row._gameName, row._hostName, row._playerLabel, row._mapName }.Select(l => l.mainText.text));
 		Assert.True(row.lockSprite.activeSelf);
 		Keys(KeyCode.Return);
-		var prompt = Object.FindObjectOfType<PassswordPrompter>();
 		Text("nope");
 		Keys(KeyCode.Return);
+		Game.Frames(5);
+		Assert.Equal(2, Mm.GetNumLobbyMembers(lobby));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat, "nope"), Taken(host));
+		Send(host, L(ELobbyPacketType.IncorrectPassword));
+		Game.Frames(2);
+		var prompt = Object.FindObjectOfType<PassswordPrompter>();
 		Assert.Equal("Incorrect password", prompt.statusField.text);
 		Assert.Equal(1, Mm.GetNumLobbyMembers(lobby));
 		Game.Frames(100);
 		Assert.Equal("", prompt.statusField.text);
-		Text("\b\b\b\bpw");
+		Assert.Empty(Taken(host));
+		Text("pw");
 		Keys(KeyCode.Return);
 		Game.Frames(5);
 		Assert.Equal(2, Mm.GetNumLobbyMembers(lobby));
-		Assert.Contains(L(ELobbyPacketType.FirstCommChat), Taken(host));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat, "pw"), Taken(host));
 		Send(host, L(ELobbyPacketType.InitialCommunication));
 		Run.ToScene("NetworkLobby");
-		Assert.Equal(new[] { L(ELobbyPacketType.ClientConfirmHostConnect, SteamWorld.LocalUser) }, Taken(host).Where(p => p != L(ELobbyPacketType.FirstCommChat)));
+		Assert.Equal(new[] { L(ELobbyPacketType.ClientConfirmHostConnect, SteamWorld.LocalUser) }, Taken(host).Where(p => !p.StartsWith(L(ELobbyPacketType.FirstCommChat))));
 		Assert.Equal(host, NetworkHQ.instance.GetHost());
 		Assert.False(NetworkHQ.IsHost);
 		Send(host, "Lx^1");

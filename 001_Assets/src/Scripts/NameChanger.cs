@@ -46,6 +46,12 @@ public class NameChanger : MonoBehaviour
 	{
 		this.status.text = string.Empty;
 	}
+
+	public void PasswordRefused()
+	{
+		this.status.text = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 2800);
+		this.Invoke("HideStatus", 1.5f);
+	}
     
 	private void Update()
 	{
@@ -98,21 +104,14 @@ public class NameChanger : MonoBehaviour
 	{
 		if (this.bIsNetworkPassword)
 		{
-			if (this.currentGameName == this.hostData.HostPassword)
-			{
-				this.CancelInvoke("HideStatus");
-				this.status.text = "Password Accepted. Joining Game...";
-				NetworkLobbyController.JoiningGame = true;
-				CentralHQ.EditingTextField = false;
-				CentralHQ.ActiveTFHostData = this.hostData;
-				NetworkLobbyController.instance.JoinLobby(this.hostData, true);
-				UnityEngine.Object.Destroy(base.transform.parent.gameObject);
-			}
-			else
-			{
-				this.status.text = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 2800);
-				this.Invoke("HideStatus", 1.5f);
-			}
+			this.CancelInvoke("HideStatus");
+			this.status.text = "Joining Game...";
+			NetworkLobbyController.JoiningGame = true;
+			CentralHQ.EditingTextField = false;
+			this.hostData.HostPassword = this.currentGameName;
+			CentralHQ.ActiveTFHostData = this.hostData;
+			NetworkLobbyController.instance.JoinLobby(this.hostData, true);
+			UnityEngine.Object.Destroy(base.transform.parent.gameObject);
 		}
 		else
 		{

@@ -12,5 +12,6 @@ public enum ELobbyPacketType {
 	SetNetworkID,
 	SignalCharacterSelection,
 	SignalStartGame,
-	StartJoinCountdown
+	StartJoinCountdown,
+	IncorrectPassword
 }

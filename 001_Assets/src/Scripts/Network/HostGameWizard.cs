@@ -151,6 +151,7 @@ public class HostGameWizard : MonoBehaviour
 				this.themeIndex = this.themeChoices.Length - 1;
 			}
 			this._themeLabel.text = this.themeChoices[this.themeIndex];
+			this._stageLabel.text = this._levelNames[this.themeIndex, this.stageIndex];
 			MasterAudio.PlaySound("menu_move", 1f, null, 0f, null, false);
 			break;
 		case 2:

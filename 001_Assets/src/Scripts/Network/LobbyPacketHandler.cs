@@ -38,7 +38,18 @@ public class LobbyPacketHandler
 			break;
 		case ELobbyPacketType.FirstCommChat:
 			global::UnityEngine.Debug.LogError("First contact made by client...");
+			if (NetworkHQ.IsHost && CentralHQ.ActiveTFHostData.bPassword && data != CentralHQ.ActiveTFHostData.HostPassword)
+			{
+				NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.IncorrectPassword, new object[0]);
+				break;
+			}
 			NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.InitialCommunication, new object[0]);
+			break;
+		case ELobbyPacketType.IncorrectPassword:
+			if (NetworkHQ.IsJoiningGame)
+			{
+				NetworkLobbyController.instance.PasswordRefused();
+			}
 			break;
 		case ELobbyPacketType.InitialCommunication:
 			this.ConfirmJoinCommunication(data, senderID);

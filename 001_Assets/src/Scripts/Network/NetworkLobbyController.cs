@@ -29,6 +29,7 @@ public class NetworkLobbyController : MonoBehaviour
 
     private PassswordPrompter passwordPrompt;
     public PassswordPrompter pwPromptPrefab;
+    private string joinPassword;
 
     void Start()
     {
@@ -175,6 +176,16 @@ public class NetworkLobbyController : MonoBehaviour
         _connectionAttemptTimer = 0;
         steamSDK.Matchmaking.LeaveLobby(CentralHQ.SteamActiveLobby);
         JoiningGame = false;
+    }
+
+    public void PasswordRefused()
+    {
+        JoinStatusLabel.gameObject.SetActive(false);
+        NetworkHQ.IsJoiningGame = false;
+        steamSDK.Matchmaking.LeaveLobby(CentralHQ.SteamActiveLobby);
+        JoiningGame = false;
+        DisplayPasswordPrompt(CentralHQ.ActiveTFHostData);
+        passwordPrompt.passwordField.PasswordRefused();
     }
 
     void DisplayPasswordPrompt(TFHostData gametoJoin)
@@ -363,6 +374,7 @@ public class NetworkLobbyController : MonoBehaviour
         }
         JoiningGame = true;
         CentralHQ.ActiveTFHostData = data;
+        joinPassword = data.HostPassword;
 
         JoinStatusLabel.gameObject.SetActive(true);
         bConnectingToGame = true;
@@ -379,6 +391,7 @@ public class NetworkLobbyController : MonoBehaviour
             steamSDK.Matchmaking.LeaveLobby(CentralHQ.SteamActiveLobby);
 
         JoiningGame = true;
+        joinPassword = null;
 
         JoinStatusLabel.gameObject.SetActive(true);
         bConnectingToGame = true;
@@ -434,7 +447,7 @@ public class NetworkLobbyController : MonoBehaviour
         else
         {
             NetworkHQ.instance.SendToUser(steamSDK.Matchmaking.GetLobbyOwner(activeLobby),
-                                          ELobbyPacketType.FirstCommChat);
+                                          ELobbyPacketType.FirstCommChat, joinPassword);
         }
     }
 
@@ -454,11 +467,11 @@ public class NetworkLobbyController : MonoBehaviour
 
     private IEnumerator PingTheFuckOutOfTheHost(SteamID lobby)
     {
-        while (true)
+        while (JoiningGame)
         {
             Debug.LogError("Pinging HOst");
             NetworkHQ.instance.SendToUser(steamSDK.Matchmaking.GetLobbyOwner(lobby),
-                                          ELobbyPacketType.FirstCommChat);
+                                          ELobbyPacketType.FirstCommChat, joinPassword);
             yield return new WaitForSeconds(1.5f);
         }
     }

@@ -127,7 +127,6 @@ public class NetworkHost : NetworkManager
         steamSDK.Matchmaking.SetLobbyData(lobby, "LevelTheme",    string.Empty + _theme);
         steamSDK.Matchmaking.SetLobbyData(lobby, "LevelStage",    string.Empty + _stage);
         steamSDK.Matchmaking.SetLobbyData(lobby, "HasPassword", string.Empty + bPassword);
-        steamSDK.Matchmaking.SetLobbyData(lobby, "Password", password);
 
         steamSDK.Matchmaking.SetLobbyData(lobby, "LobbyType", string.Empty + (int)_lobbyType);
         
@@ -142,6 +141,7 @@ public class NetworkHost : NetworkManager
         steamSDK.Matchmaking.SetLobbyData(lobby, "CurrentLobbyState", "InLobby");
 
         CentralHQ.ActiveTFHostData = new TFHostData(lobby);
+        CentralHQ.ActiveTFHostData.HostPassword = password;
 
         SetStatus(GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1650));
         yield return new WaitForSeconds(0.2f);

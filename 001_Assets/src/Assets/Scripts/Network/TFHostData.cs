@@ -55,8 +55,6 @@ public class TFHostData
             HostSteamID = SteamSDK.Matchmaking.GetLobbyOwner(lobbyOrigin);
             bPassword =
                 bool.Parse(SteamSDK.Matchmaking.GetLobbyData(lobbyOrigin, "HasPassword"));
-            HostPassword =
-                SteamSDK.Matchmaking.GetLobbyData(lobbyOrigin, "Password");
             LevelTheme = int.Parse(SteamSDK.Matchmaking.GetLobbyData(lobbyOrigin, "LevelTheme"));
             LevelStage = int.Parse(SteamSDK.Matchmaking.GetLobbyData(lobbyOrigin, "LevelStage"));
             LobbyVisibility = int.Parse(SteamSDK.Matchmaking.GetLobbyData(lobbyOrigin, "LobbyType"));
