@@ -77,6 +77,7 @@ public class NameChanger : MonoBehaviour
 				else if (this.bCanQuit && (c == "\n"[0] || c == "\r"[0]))
 				{
 					this.FinishInput();
+					return;
 				}
 				else if (this.currentGameName.Length < this.fieldSizeLimit)
 				{

@@ -89,6 +89,7 @@ public class NetworkGameplayEventHandler : MonoBehaviour
 		}
 		if (NetworkGameplayEventHandler.instance != null && NetworkGameplayEventHandler.instance != this)
 		{
+			NetworkGameplayEventHandler.instance.hostUser = NetworkHQ.instance.GetHost();
 			global::UnityEngine.Object.Destroy(base.gameObject);
 		}
 		global::UnityEngine.Object.DontDestroyOnLoad(base.gameObject);

@@ -210,7 +210,8 @@ public class PauseMenu : MonoBehaviour
                 {
                     bConfirmationPrompt = false;
                     MainButtons.SetActive(true);
-                    ConfirmPrompt.SetActive(false);
+                    DropoutButtons.SetActive(false);
+                    SetSprite("overlay_1");
                 }
             }
             else

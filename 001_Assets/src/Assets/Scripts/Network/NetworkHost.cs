@@ -80,6 +80,11 @@ public class NetworkHost : NetworkManager
     {
         Debug.Log("Lobby Created");
         Debug.Log("Setup: " + bSetup);
+        if (ioFailure || value.Result != Result.OK)
+        {
+            JoinStatusLabel.SetDisplayMessage("Connection Error", "Unable to create lobby", false, 20);
+            return;
+        }
         if (!bSetup)
         {
             bSetup = true;
