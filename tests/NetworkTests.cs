@@ -178,6 +178,41 @@ public class NetworkTests {
 	}
 
 	[Fact]
+	public void ClientThatCancelsCharacterSelectThenHostsKeepsItsLobbyWhenTheFormerHostLeavesIt() {
+		var other = SteamWorld.AddUser(2, "Remote");
+		ToBrowser();
+		RemoteLobby(other, "Coop");
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		Keys(KeyCode.Return);
+		Send(other, L(ELobbyPacketType.InitialCommunication));
+		Run.ToScene("NetworkLobby");
+		Send(other, L(ELobbyPacketType.SetNetworkID, 1));
+		Send(other, L(ELobbyPacketType.SignalStartGame));
+		Run.ToScene("NetworkGame");
+		Game.Frames(10);
+		Keys(KeyCode.Escape);
+		Run.ToScene("NetworkEntryPoint");
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkHostGame");
+		Keys(KeyCode.Return);
+		Text("Fiesta");
+		Keys(KeyCode.Return, KeyCode.UpArrow, KeyCode.Return);
+		Run.ToScene("NetworkLobby");
+		var lobby = CentralHQ.SteamActiveLobby;
+		SteamWorld.JoinLobby(other, lobby);
+		Send(other, L(ELobbyPacketType.ClientConfirmHostConnect, other));
+		Game.Frames(2);
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkGame");
+		SteamWorld.LeaveLobby(other, lobby);
+		Game.Frames(5);
+		Assert.Equal("NetworkGame", Application.loadedLevelName);
+		Assert.Equal(1, Mm.GetNumLobbyMembers(lobby));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
 	public void BrowserPagesPastFourLobbiesAndJoinsStartupInvite() {
 		var hosts = Enumerable.Range(0, 6).Select(i => SteamWorld.AddUser(10UL + (ulong)i, "Host" + i)).ToArray();
 		ToBrowser();
