@@ -335,6 +335,14 @@ public class NetworkTests {
 			Assert.Equal((kinds[i].Item2, EPawnState.Alive, 3f + i, 4f), (spawned.GetType(), spawned.PawnState, spawned.transform.position.x, spawned.transform.position.y));
 		}
 		Assert.True(NetworkHQ.NetworkPickups["p1"].gameObject.activeSelf);
+		Send(host, G(EGameplayPacketType.SignalPauseGameplay));
+		Game.Frames(2);
+		Game.Press(KeyCode.Return);
+		Assert.True(GameDirector.GamePaused);
+		Send(host, G(EGameplayPacketType.SignalResumeGameplay));
+		Game.Frames(2);
+		Assert.False(GameDirector.GamePaused);
+		Assert.Null(Object.FindObjectOfType<PauseMenu>());
 		int bullets = Object.FindObjectsOfType<Bullet>().Length;
 		Send(host, G(EGameplayPacketType.BulletSpawned, 1, "e1", 3, 4, false, 0, 0, 0, -1, 0));
 		Game.Frames(3);

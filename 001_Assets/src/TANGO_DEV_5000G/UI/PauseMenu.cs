@@ -23,6 +23,7 @@ public class PauseMenu : MonoBehaviour
     public GameObject ControlsObject;
 
 	private bool bViewingControls;
+	private bool bNetworkPause;
 
 	private float _canClickTime;
 
@@ -41,6 +42,7 @@ public class PauseMenu : MonoBehaviour
     //Entry when System input is used
     public void SetupPause(ManagedSteam.SteamTypes.SteamID instigator)
     {
+        bNetworkPause = true;
         _playerInput = CentralHQ.AllPlayerInputs[0];
         _mySprite = GetComponent<tk2dSprite>();
         MenuOwner = System.Array.Find(GameDirector.PlayerList, p => p != null && p.IsLocalPlayer);
@@ -234,7 +236,7 @@ public class PauseMenu : MonoBehaviour
 
                 }
 
-                if (_playerInput.GetButtonDown("SelectOption") || _playerInput.GetButtonDown("Pause"))
+                if ((_playerInput.GetButtonDown("SelectOption") || _playerInput.GetButtonDown("Pause")) && !bNetworkPause)
                 {
                     GameDirector.instance.ResumeGame(false);
                     return;
