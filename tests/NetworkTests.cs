@@ -39,7 +39,7 @@ public class NetworkTests {
 	static SteamID RemoteLobby(SteamID owner, string name, string password = "", LobbyType type = LobbyType.Public) {
 		var lobby = SteamWorld.CreateLobby(owner, type, 4);
 		string[] data = { "GameName", name, "HostName", "Remote", "LevelTheme", "2", "LevelStage", "3", "HasPassword", (password != "").ToString(),
-			"Password", password, "LobbyType", ((int)type).ToString(), "CurrentLobbyState", "InLobby", "OpenSlots", "3" };
+			"LobbyType", ((int)type).ToString(), "CurrentLobbyState", "InLobby", "OpenSlots", "3" };
 		for (int i = 0; i < data.Length; i += 2) SteamWorld.SetLobbyData(owner, lobby, data[i], data[i + 1]);
 		return lobby;
 	}
@@ -49,9 +49,11 @@ public class NetworkTests {
 		ToNetworkMenu();
 		Keys(KeyCode.Return);
 		Run.ToScene("NetworkHostGame");
+		var wizard = Object.FindObjectOfType<HostGameWizard>();
 		Game.Type("click hdrGameName");
 		Text("Fiesta");
 		Keys(KeyCode.Return, KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
+		Assert.Equal(wizard._themeLabel.text, wizard._stageLabel.text);
 		Keys(KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return);
 		Keys(KeyCode.DownArrow, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return);
 		Keys(KeyCode.DownArrow, KeyCode.Return);
@@ -61,9 +63,18 @@ public class NetworkTests {
 		var lobby = CentralHQ.SteamActiveLobby;
 		Assert.Equal("Fiesta", Mm.GetLobbyData(lobby, "GameName"));
 		Assert.Equal("Player", Mm.GetLobbyData(lobby, "HostName"));
-		Assert.Equal(new[] { "1", "2", "True", "secret", "2", "InLobby", "3" },
+		Assert.Equal(new[] { "1", "2", "True", "", "2", "InLobby", "3" },
 			new[] { "LevelTheme", "LevelStage", "HasPassword", "Password", "LobbyType", "CurrentLobbyState", "OpenSlots" }.Select(k => Mm.GetLobbyData(lobby, k)));
 		Assert.True(NetworkHQ.IsHost && NetworkHQ.InLobby && CentralHQ.IsOnlineGame);
+		var client = SteamWorld.AddUser(3, "Client");
+		SteamWorld.JoinLobby(client, lobby);
+		Send(client, L(ELobbyPacketType.FirstCommChat, "nope"));
+		Game.Frames(2);
+		Assert.Equal(new[] { L(ELobbyPacketType.IncorrectPassword) }, Taken(client));
+		Send(client, L(ELobbyPacketType.FirstCommChat, "secret"));
+		Game.Frames(2);
+		Assert.Equal(new[] { L(ELobbyPacketType.InitialCommunication) }, Taken(client));
+		SteamWorld.LeaveLobby(client, lobby);
 		Game.Type("click GutterBack");
 		Run.ToScene("NetworkSearchGame");
 		Assert.False(NetworkHQ.InLobby || NetworkHQ.IsHost);
@@ -99,21 +110,27 @@ public class NetworkTests {
 		Assert.Equal(new[] { "Duel", "Remote", "1/4", "Gameshow\nStageBoss" }, new[] { row._gameName, row._hostName, row._playerLabel, row._mapName }.Select(l => l.mainText.text));
 		Assert.True(row.lockSprite.activeSelf);
 		Keys(KeyCode.Return);
-		var prompt = Object.FindObjectOfType<PassswordPrompter>();
 		Text("nope");
 		Keys(KeyCode.Return);
+		Game.Frames(5);
+		Assert.Equal(2, Mm.GetNumLobbyMembers(lobby));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat, "nope"), Taken(host));
+		Send(host, L(ELobbyPacketType.IncorrectPassword));
+		Game.Frames(2);
+		var prompt = Object.FindObjectOfType<PassswordPrompter>();
 		Assert.Equal("Incorrect password", prompt.statusField.text);
 		Assert.Equal(1, Mm.GetNumLobbyMembers(lobby));
 		Game.Frames(100);
 		Assert.Equal("", prompt.statusField.text);
-		Text("\b\b\b\bpw");
+		Assert.Empty(Taken(host));
+		Text("pw");
 		Keys(KeyCode.Return);
 		Game.Frames(5);
 		Assert.Equal(2, Mm.GetNumLobbyMembers(lobby));
-		Assert.Contains(L(ELobbyPacketType.FirstCommChat), Taken(host));
+		Assert.Contains(L(ELobbyPacketType.FirstCommChat, "pw"), Taken(host));
 		Send(host, L(ELobbyPacketType.InitialCommunication));
 		Run.ToScene("NetworkLobby");
-		Assert.Equal(new[] { L(ELobbyPacketType.ClientConfirmHostConnect, SteamWorld.LocalUser) }, Taken(host).Where(p => p != L(ELobbyPacketType.FirstCommChat)));
+		Assert.Equal(new[] { L(ELobbyPacketType.ClientConfirmHostConnect, SteamWorld.LocalUser) }, Taken(host).Where(p => !p.StartsWith(L(ELobbyPacketType.FirstCommChat))));
 		Assert.Equal(host, NetworkHQ.instance.GetHost());
 		Assert.False(NetworkHQ.IsHost);
 		Send(host, "Lx^1");
@@ -158,6 +175,41 @@ public class NetworkTests {
 		Keys(KeyCode.Return);
 		Run.ToScene("NetworkGame");
 		Assert.Equal(new[] { L(ELobbyPacketType.SignalStartGame) }, Taken(client));
+		Assert.Empty(PlayerLoop.exceptions);
+	}
+
+	[Fact]
+	public void ClientThatCancelsCharacterSelectThenHostsKeepsItsLobbyWhenTheFormerHostLeavesIt() {
+		var other = SteamWorld.AddUser(2, "Remote");
+		ToBrowser();
+		RemoteLobby(other, "Coop");
+		Keys(KeyCode.F5);
+		Game.Frames(20);
+		Keys(KeyCode.Return);
+		Send(other, L(ELobbyPacketType.InitialCommunication));
+		Run.ToScene("NetworkLobby");
+		Send(other, L(ELobbyPacketType.SetNetworkID, 1));
+		Send(other, L(ELobbyPacketType.SignalStartGame));
+		Run.ToScene("NetworkGame");
+		Game.Frames(10);
+		Keys(KeyCode.Escape);
+		Run.ToScene("NetworkEntryPoint");
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkHostGame");
+		Keys(KeyCode.Return);
+		Text("Fiesta");
+		Keys(KeyCode.Return, KeyCode.UpArrow, KeyCode.Return);
+		Run.ToScene("NetworkLobby");
+		var lobby = CentralHQ.SteamActiveLobby;
+		SteamWorld.JoinLobby(other, lobby);
+		Send(other, L(ELobbyPacketType.ClientConfirmHostConnect, other));
+		Game.Frames(2);
+		Keys(KeyCode.Return);
+		Run.ToScene("NetworkGame");
+		SteamWorld.LeaveLobby(other, lobby);
+		Game.Frames(5);
+		Assert.Equal("NetworkGame", Application.loadedLevelName);
+		Assert.Equal(1, Mm.GetNumLobbyMembers(lobby));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 
@@ -284,6 +336,14 @@ public class NetworkTests {
 			Assert.Equal((kinds[i].Item2, EPawnState.Alive, 3f + i, 4f), (spawned.GetType(), spawned.PawnState, spawned.transform.position.x, spawned.transform.position.y));
 		}
 		Assert.True(NetworkHQ.NetworkPickups["p1"].gameObject.activeSelf);
+		Send(host, G(EGameplayPacketType.SignalPauseGameplay));
+		Game.Frames(2);
+		Game.Press(KeyCode.Return);
+		Assert.True(GameDirector.GamePaused);
+		Send(host, G(EGameplayPacketType.SignalResumeGameplay));
+		Game.Frames(2);
+		Assert.False(GameDirector.GamePaused);
+		Assert.Null(Object.FindObjectOfType<PauseMenu>());
 		int bullets = Object.FindObjectsOfType<Bullet>().Length;
 		Send(host, G(EGameplayPacketType.BulletSpawned, 1, "e1", 3, 4, false, 0, 0, 0, -1, 0));
 		Game.Frames(3);

@@ -46,6 +46,12 @@ public class NameChanger : MonoBehaviour
 	{
 		this.status.text = string.Empty;
 	}
+
+	public void PasswordRefused()
+	{
+		this.status.text = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 2800);
+		this.Invoke("HideStatus", 1.5f);
+	}
     
 	private void Update()
 	{
@@ -71,6 +77,7 @@ public class NameChanger : MonoBehaviour
 				else if (this.bCanQuit && (c == "\n"[0] || c == "\r"[0]))
 				{
 					this.FinishInput();
+					return;
 				}
 				else if (this.currentGameName.Length < this.fieldSizeLimit)
 				{
@@ -98,21 +105,14 @@ public class NameChanger : MonoBehaviour
 	{
 		if (this.bIsNetworkPassword)
 		{
-			if (this.currentGameName == this.hostData.HostPassword)
-			{
-				this.CancelInvoke("HideStatus");
-				this.status.text = "Password Accepted. Joining Game...";
-				NetworkLobbyController.JoiningGame = true;
-				CentralHQ.EditingTextField = false;
-				CentralHQ.ActiveTFHostData = this.hostData;
-				NetworkLobbyController.instance.JoinLobby(this.hostData, true);
-				UnityEngine.Object.Destroy(base.transform.parent.gameObject);
-			}
-			else
-			{
-				this.status.text = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 2800);
-				this.Invoke("HideStatus", 1.5f);
-			}
+			this.CancelInvoke("HideStatus");
+			this.status.text = "Joining Game...";
+			NetworkLobbyController.JoiningGame = true;
+			CentralHQ.EditingTextField = false;
+			this.hostData.HostPassword = this.currentGameName;
+			CentralHQ.ActiveTFHostData = this.hostData;
+			NetworkLobbyController.instance.JoinLobby(this.hostData, true);
+			UnityEngine.Object.Destroy(base.transform.parent.gameObject);
 		}
 		else
 		{
