@@ -44,6 +44,10 @@ public class WeaponTests {
 		Game.Press(KeyCode.Space);
 		Game.Frames(60);
 		Assert.Equal(clip - 3, p.ActiveWeapon.CurrentClipCount);
+		p.ActiveWeapon.Init(p, 0, 2);
+		Game.Press(KeyCode.Space);
+		Game.Frames(60);
+		Assert.Equal(0, p.ActiveWeapon.CurrentClipCount);
 
 		var enemy = AliveEnemy();
 		Game.Press(KeyCode.F);
@@ -77,6 +81,7 @@ public class WeaponTests {
 		Input.Hold(KeyCode.Space, true);
 		Game.Frames(30);
 		Input.Hold(KeyCode.Space, false);
+		Assert.InRange(p.ActiveWeapon.ClipSize - p.ActiveWeapon.CurrentClipCount, 29 * p.ActiveWeapon.PublicConfig.BeamAmmoPerSecond / 60 - 1, 30 * p.ActiveWeapon.PublicConfig.BeamAmmoPerSecond / 60 + 1);
 		Assert.True(enemy.Health < before);
 		Assert.True(enemy.MovementStatusApplied);
 
@@ -95,6 +100,13 @@ public class WeaponTests {
 		Game.Frames(300);
 		Assert.False(enemy.IsWeaponJammed);
 		Assert.False(enemy.MovementStatusApplied);
+
+		p.ApplyConfig(0, new[] { (int)EWeapons.NeutronNapsack, (int)EWeapons.HongKong84, (int)EWeapons.Grenade }, false);
+		p.ActiveWeapon.Init(p, 0, 10);
+		var pickup = GameDirector.PickupPool.RequestObject();
+		pickup.InitialisePickup(EPickupType.PickupAmmo, 3f);
+		pickup.SendMessage("OnTriggerEnter", Box(p));
+		Assert.Equal((10 + (int)(300 * pickup.AmmoValue), 0), (p.ActiveWeapon.CurrentClipCount, p.ActiveWeapon.ReloadableAmmo));
 
 		Assert.Empty(PlayerLoop.exceptions);
 	}

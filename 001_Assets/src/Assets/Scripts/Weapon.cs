@@ -67,6 +67,7 @@ public class Weapon : MonoBehaviour
     private int _burstTicker;
     private bool _bClipChanged;
     private float _burstTimer;
+    private float _beamClipFraction;
     private Vector3 burstSpawnPos;
     private bool _bReloading;
     public Bullet BulletPrefab;
@@ -154,6 +155,8 @@ public class Weapon : MonoBehaviour
 
     public void SetConfig(int configID)
     {
+        ConfigID = (EWeaponConfig)configID;
+        config = CentralHQ.WeaponData[WeaponID];
         InitWeapon(-1);
 
         modifiedAccuracy = config.BaseAccuracy;
@@ -444,9 +447,10 @@ public class Weapon : MonoBehaviour
                 }
                 else
                 {
-                    float newClip = _currentClipCount;
+                    float newClip = _currentClipCount + _beamClipFraction;
                     newClip -= (config.BeamAmmoPerSecond * Time.deltaTime);
                     _currentClipCount = (int)newClip;
+                    _beamClipFraction = newClip - _currentClipCount;
                     if (_currentClipCount <= 0) _currentClipCount = 0;
                     // Update the current state here, we know we're firing.
                     weaponBeam.SetState((_currentClipCount == 0) ? EBeamState.Idle : EBeamState.Active);
@@ -585,8 +589,8 @@ public class Weapon : MonoBehaviour
         _reloadableAmmo += ammoCount;
         if ((config.ClipSize - _currentClipCount) >= _reloadableAmmo)
         {
-            _reloadableAmmo -= (config.ClipSize - _currentClipCount);
-            _currentClipCount = config.ClipSize;
+            _currentClipCount += _reloadableAmmo;
+            _reloadableAmmo = 0;
         }
 
         if (_reloadableAmmo >= config.MaxAmmo)
@@ -602,8 +606,8 @@ public class Weapon : MonoBehaviour
         _reloadableAmmo += (int)(config.MaxAmmo * ammoCount);
         if ((config.ClipSize - _currentClipCount) >= _reloadableAmmo)
         {
-            _reloadableAmmo -= (config.ClipSize - _currentClipCount);
-            _currentClipCount = config.ClipSize;
+            _currentClipCount += _reloadableAmmo;
+            _reloadableAmmo = 0;
         }
 
         if (_reloadableAmmo >= config.MaxAmmo)
@@ -663,7 +667,7 @@ public class Weapon : MonoBehaviour
                 }
                 // Decrease ammunition, if everything in the clip was discharged then the weapon must stop firing to allow the player to reload.
                 _currentClipCount--;
-                if (_currentClipCount == 0 && !_bReloading && _reloadableAmmo > 0)
+                if (_currentClipCount == 0 && !_bReloading)
                 {
                     _bBurstFire = false;
                     return;
