@@ -130,6 +130,17 @@ public class WeaponTests {
 		Assert.True(shot.collider.enabled);
 		Assert.Equal(Vector3.up, shot.transform.TransformDirection(Vector3.right), new Vector3Comparer());
 		Assert.True(Hit(targets[1], shot) > 0);
+		var fresh = Enumerable.Range(0, 4).Select(i => IntervalManager.instance.ForceSpawn(0)).ToArray();
+		Game.Frames(30);
+		foreach (var e in fresh) e.transform.position = shot.transform.position;
+		foreach (var e in fresh) shot.SendMessage("OnTriggerEnter", Box(e));
+		Assert.False(shot.collider.enabled);
+		Game.Frames(30);
+		var w = p.ActiveWeapon;
+		shot.transform.position = fresh[3].transform.position;
+		shot.InitBullet(p, w.WeaponID, false, 2, w.AmmoConfigIndex, w.PublicConfig, w.WeaponEnumGroup);
+		shot.SendMessage("OnTriggerEnter", Box(fresh[3]));
+		Assert.True(shot.collider.enabled);
 
 		var rocket = CentralHQ.AmmoData[CentralHQ.WeaponData[38].BulletConfigIndex];
 		rocket.DestroyedEffect = EDestroyedEffect.Cluster;

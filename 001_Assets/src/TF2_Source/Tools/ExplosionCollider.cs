@@ -12,7 +12,7 @@ public class ExplosionCollider : MonoBehaviour
     private bool _bEnabled = true;
     private float _flashTimer = 0.0f;
     private int ammoIndex = 0;
-    private int weaponEnum = 0;
+    private int weaponEnum = -1;
     public GameObject _scorchPrefab = null;
     private bool _bIsCritical = false;
     private string[] _explosions;

@@ -130,7 +130,7 @@ public class Bullet : MonoBehaviour
     public void ForceDirection(float angle)
     {
         transform.rotation = Quaternion.Euler(0, 0, angle - 90);
-        _gravityVector = transform.rotation.eulerAngles.normalized;
+        _gravityVector = transform.TransformDirection(Vector3.right).normalized;
     }
 
     public void InitBullet(EnemyBoss instigator, int weaponID, bool bCritical, int direction, int aConfig, WeaponConfig wConfig = null, float angleSpread = 0, bool bNetworkSpawn = false)
@@ -142,6 +142,7 @@ public class Bullet : MonoBehaviour
         bossInstigator = instigator;
         this.instigator = null;
         _lifeSpan = 0;
+        ricochetCount = 5;
         config = CentralHQ.AmmoData[aConfig];
 
         transform.rotation = Quaternion.identity;
@@ -175,7 +176,6 @@ public class Bullet : MonoBehaviour
         {
             SetupGravity(direction);
 
-            _groundHeight += _heightOffset;
             _gravity = 0.9f;
             _velocity = _gravityVector * config.Speed;
             _projPos = transform.position;
@@ -237,6 +237,7 @@ public class Bullet : MonoBehaviour
             case 2:
                 _gravityVector = new Vector3(0.5f, 1f, 0f);
                 _shadowVector = _gravityVector;
+                _heightOffset = 0.0f;
                 break;
             case 3:
                 _gravityVector = new Vector3(0.25f, 1f, 0f);
@@ -256,6 +257,7 @@ public class Bullet : MonoBehaviour
             case 6:
                 _gravityVector = new Vector3(-0.5f, 1f, 0f);
                 _shadowVector = _gravityVector;
+                _heightOffset = 0.0f;
                 break;
             case 7:
                 _gravityVector = new Vector3(-0.25f, 1f, 0f);
@@ -278,6 +280,7 @@ public class Bullet : MonoBehaviour
         this.instigator = instigator;
         config = CentralHQ.AmmoData[aConfig];
         _lifeSpan = 0;
+        ricochetCount = 5;
 
         _mySprite = GetComponent<tk2dSprite>();
 
@@ -397,6 +400,7 @@ public class Bullet : MonoBehaviour
     private void SetSprite()
     {
         bCanCreateShell = false;
+        bYatchaBlob = false;
 
         if (renderer != null)
             renderer.enabled = true;
