@@ -76,6 +76,8 @@ public class BossTests {
 		ExplosionCollider blast = null;
 		Until(() => (blast = Object.FindObjectsOfType<ExplosionCollider>().FirstOrDefault(e => !blasts.Contains(e))) != null, 400);
 		Assert.InRange(blast.transform.position.y, ground, ground + 0.5f);
+		blob.InitBullet(boss, -1, false, 4, 6);
+		Until(() => !blob.gameObject.activeSelf, (int)((CentralHQ.AmmoData[6].Lifetime + 0.5f) * 60));
 		Assert.False(GameSettings.StoreItemData[(int)EWeapons.GhostTrap].Unlocked);
 		var sprite = boss.GetComponent<tk2dSprite>();
 		KillAndComplete(boss);

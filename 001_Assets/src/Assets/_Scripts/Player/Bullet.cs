@@ -143,6 +143,8 @@ public class Bullet : MonoBehaviour
         this.instigator = null;
         _lifeSpan = 0;
         ricochetCount = 5;
+        _speedScalar = 1;
+        _rangeScalar = 1;
         config = CentralHQ.AmmoData[aConfig];
 
         transform.rotation = Quaternion.identity;
@@ -289,6 +291,7 @@ public class Bullet : MonoBehaviour
         _bTracking = false;
         _trackingTarget = null;
         bBossBullet = false;
+        _bIsFromArbyter = false;
 
         gameObject.SetActive(true);
         collider.enabled = true;
@@ -297,6 +300,7 @@ public class Bullet : MonoBehaviour
             Destroy(_particleEffect);
 
         _speedScalar = 1;
+        _rangeScalar = 1;
 
         if (instigator.IsPlayer)
         {
