@@ -130,7 +130,7 @@ public class Bullet : MonoBehaviour
     public void ForceDirection(float angle)
     {
         transform.rotation = Quaternion.Euler(0, 0, angle - 90);
-        _gravityVector = transform.rotation.eulerAngles.normalized;
+        _gravityVector = transform.TransformDirection(Vector3.right).normalized;
     }
 
     public void InitBullet(EnemyBoss instigator, int weaponID, bool bCritical, int direction, int aConfig, WeaponConfig wConfig = null, float angleSpread = 0, bool bNetworkSpawn = false)
@@ -142,6 +142,9 @@ public class Bullet : MonoBehaviour
         bossInstigator = instigator;
         this.instigator = null;
         _lifeSpan = 0;
+        ricochetCount = 5;
+        _speedScalar = 1;
+        _rangeScalar = 1;
         config = CentralHQ.AmmoData[aConfig];
 
         transform.rotation = Quaternion.identity;
@@ -175,7 +178,6 @@ public class Bullet : MonoBehaviour
         {
             SetupGravity(direction);
 
-            _groundHeight += _heightOffset;
             _gravity = 0.9f;
             _velocity = _gravityVector * config.Speed;
             _projPos = transform.position;
@@ -237,6 +239,7 @@ public class Bullet : MonoBehaviour
             case 2:
                 _gravityVector = new Vector3(0.5f, 1f, 0f);
                 _shadowVector = _gravityVector;
+                _heightOffset = 0.0f;
                 break;
             case 3:
                 _gravityVector = new Vector3(0.25f, 1f, 0f);
@@ -256,6 +259,7 @@ public class Bullet : MonoBehaviour
             case 6:
                 _gravityVector = new Vector3(-0.5f, 1f, 0f);
                 _shadowVector = _gravityVector;
+                _heightOffset = 0.0f;
                 break;
             case 7:
                 _gravityVector = new Vector3(-0.25f, 1f, 0f);
@@ -278,6 +282,7 @@ public class Bullet : MonoBehaviour
         this.instigator = instigator;
         config = CentralHQ.AmmoData[aConfig];
         _lifeSpan = 0;
+        ricochetCount = 5;
 
         _mySprite = GetComponent<tk2dSprite>();
 
@@ -286,6 +291,7 @@ public class Bullet : MonoBehaviour
         _bTracking = false;
         _trackingTarget = null;
         bBossBullet = false;
+        _bIsFromArbyter = false;
 
         gameObject.SetActive(true);
         collider.enabled = true;
@@ -294,6 +300,7 @@ public class Bullet : MonoBehaviour
             Destroy(_particleEffect);
 
         _speedScalar = 1;
+        _rangeScalar = 1;
 
         if (instigator.IsPlayer)
         {
@@ -397,6 +404,7 @@ public class Bullet : MonoBehaviour
     private void SetSprite()
     {
         bCanCreateShell = false;
+        bYatchaBlob = false;
 
         if (renderer != null)
             renderer.enabled = true;
