@@ -44,6 +44,9 @@ public class BossTests {
 		var boss = Object.FindObjectOfType<BossGordon>();
 		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
 		Until(() => boss.AttackPhase == EBossAttackPhase.Attacking);
+		Hit(boss, 0f, CentralHQ.AmmoData.FindIndex(a => a.ContainsBehaviour(EAmmoBehaviour.Electricity)));
+		Game.Frames(5);
+		Clean();
 		Hit(boss, 1000f);
 		Assert.Equal(2750f, boss.BossHealth);
 		Assert.Equal(2750f / 3000f, GameDirector.instance._bossUIHP.transform.localScale.x, 3);
@@ -52,6 +55,13 @@ public class BossTests {
 		Game.Press(KeyCode.Escape);
 		Assert.False(GameDirector.ConvManager.bPlayingConversation);
 		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Until(() => {
+			if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
+			if (boss.BossHealth > 900f) Hit(boss, 100f);
+			return boss._torsoAnim.timeScale == 2f;
+		}, 3000);
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Assert.Equal(1f, boss._torsoAnim.timeScale);
 		KillAndComplete(boss);
 		Clean();
 	}

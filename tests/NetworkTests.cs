@@ -442,6 +442,15 @@ public class NetworkTests {
 		Send(host, G(EGameplayPacketType.BossNetworkPacket, "B0", (int)EBossNetworkAction.BossDeath));
 		Game.Frames(3);
 		Assert.Null(boss.rigidbody);
+		Send(host, G(EGameplayPacketType.BossSpawned, "Gordon"));
+		Game.Frames(3);
+		var gordon = Assert.Single(Object.FindObjectsOfType<BossGordon>());
+		Send(host, G(EGameplayPacketType.BossNetworkPacket, "B0", (int)EBossNetworkAction.Custom, "StartDash"));
+		Game.Frames(2);
+		var dash = gordon.GetComponentsInChildren<Transform>().Single(t => t.name.Contains("Gordon_Dash_A")).gameObject;
+		Send(host, G(EGameplayPacketType.BossNetworkPacket, "B0", (int)EBossNetworkAction.Custom, "EndDash"));
+		Game.Frames(2);
+		Assert.True(dash == null && MasterAudio.played.Contains("gordon_knife_swipe"));
 		Assert.Empty(PlayerLoop.exceptions);
 	}
 }

@@ -1396,7 +1396,7 @@ public class EnemyBoss : MonoBehaviour
                 base.renderer.material.SetFloat("_FlashStrength", 2.75f);
                 base.renderer.material.SetVector("_MainColour", new Vector4(0f, 0f, 1f, 0.5f));
             }
-            if (this._bShocked)
+            if (this._bShocked && this._bossWeapon != null)
             {
                 this._bossWeapon.ForceFireWeapon((int)this.spriteAimDirection, base.renderer.bounds.center);
             }

@@ -112,7 +112,7 @@ public class BossGordon : EnemyBoss
                 StartDash();
                 break;
             case "EndDash":
-                StopDash();
+                EndDash();
                 break;
             case "RunningCharge":
                 RunningChargePhase(Int32.Parse(chunks[1]));
@@ -686,7 +686,6 @@ public class BossGordon : EnemyBoss
                     
                     if(_chargeTimer <= 0.0f || Vector3.Distance(_targetPlayer.transform.position, transform.position) < 0.64f)
                     {
-                        _currentAttackPhase++;
                         _currentAttackPhase++;
                         EndDash();
                     }
