@@ -131,6 +131,11 @@ public class MissionEndTests {
 		Until(() => GameDirector.FriendlyFireEnabled);
 		Assert.Equal(mode == "FreeForAll", GameDirector.FreeForAllMode);
 		Assert.Equal(mode == "TraitorMode", GameDirector.DoubleCrossMode);
+		var hurt = GameDirector.PlayerList[0];
+		float health = hurt.Health;
+		hurt.SendMessage("TakeDamage", new DamageData(10, -1, 0, null, hurt.transform.position, 0));
+		Assert.Empty(PlayerLoop.exceptions);
+		Assert.True(hurt.Health < health);
 		var loser = mode == "FreeForAll" ? GameDirector.PlayerList[1] : System.Array.Find(GameDirector.PlayerList, p => p != null && p.IsTraitor);
 		loser.StartDeathSequence();
 		Assert.Contains("announce_goodwin", MasterAudio.played);

@@ -1432,13 +1432,13 @@ public abstract class GamePawn : MonoBehaviour
 		}
 		bool bResolve;
 		bool bScore;
-		AmmoConfig bulletConfig = CentralHQ.AmmoData[damageData.BulletConfig];
+		AmmoConfig bulletConfig = damageData.BulletConfig != -1 ? CentralHQ.AmmoData[damageData.BulletConfig] : null;
 		bScore = false;
 		if ( damageData.IsBoss ) {
 			bResolve = true;
 		} else {
 			bResolve = ( damageData.DamageInstigator == null || bIsPlayer != damageData.DamageInstigator.bIsPlayer );
-			if ( GameDirector.DoubleCrossMode ) {
+			if ( GameDirector.DoubleCrossMode && damageData.DamageInstigator != null ) {
 				bResolve = ( IsTraitor != damageData.DamageInstigator.IsTraitor );
 				bScore = bResolve;
 			}
