@@ -51,11 +51,15 @@ public class EnemyTests {
 		Game.Frames(90);
 		var target = typeof(GamePawn).GetField("_targetPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		var method = e.config.TargettingMethod;
+		var engaged = typeof(Enemy).GetField("bEngagedWithTarget", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		for (int i = 0; i < 600 && a.ActiveEnemyTargetCount == 0; i++) Game.Frames(1);
 		foreach (var m in new[] { ETargetMethod.Nearest, ETargetMethod.LeastHealth, ETargetMethod.MostHealth, ETargetMethod.Furthest }) {
 			e.config.TargettingMethod = m;
 			e.SendMessage("ChangeTarget");
 			Assert.Same(m == ETargetMethod.Nearest || m == ETargetMethod.LeastHealth ? a : b, target.GetValue(e));
 		}
+		for (int i = 0; i < 600 && (bool)engaged.GetValue(e); i++) Game.Frames(1);
+		Assert.Equal((0, 0), (a.ActiveEnemyTargetCount, b.ActiveEnemyTargetCount));
 		e.config.TargettingMethod = method;
 
 		var gun = e.ActiveWeapon;

@@ -15,6 +15,7 @@ public class Enemy : GamePawn {
     protected bool bWasShooting;
     private int enemyConfigIndex;
     protected bool bEngagedWithTarget;
+    private GamePawn _engagedTarget;
     protected tk2dSprite objMarker;
     public ActionProgressBar _actionProgressBar;
 
@@ -551,7 +552,7 @@ public class Enemy : GamePawn {
 
                 if(_health > config.Health * GameDirector.DifficultyScalar && _enemySubsetType != EEnemySubset.Champion)
                 {
-                    _health = config.Health * 0.05f;
+                    _health = config.Health * GameDirector.DifficultyScalar;
                 }
                 break;
             case EPawnState.Dying:
@@ -1125,7 +1126,7 @@ public class Enemy : GamePawn {
     {
         if(bEngagedWithTarget)
         {
-            _targetPlayer.ActiveEnemyTargetCount--;
+            _engagedTarget.ActiveEnemyTargetCount--;
             bWasShooting = false;
             bEngagedWithTarget = false;
         }
@@ -1154,7 +1155,8 @@ public class Enemy : GamePawn {
         {
             if(!bWasShooting)
             {
-                _targetPlayer.ActiveEnemyTargetCount++;
+                _engagedTarget = _targetPlayer;
+                _engagedTarget.ActiveEnemyTargetCount++;
                 bEngagedWithTarget = true;
                 if(config.SoundGroupIndex > 0)
                 {
