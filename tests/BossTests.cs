@@ -126,6 +126,30 @@ public class BossTests {
 	}
 
 	[Fact]
+	public void ArbyterWaitsOutEachTripAndHisTurretsAndDronesTurnToPlayerTwoWhenPlayerOneDropsOut() {
+		Run.ToMission(ETheme.Foundry, EWorldStage.StageBoss);
+		var boss = Object.FindObjectOfType<BossArbyter>();
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Until(() => boss.IsMoving);
+		Until(() => !boss.IsMoving, 1200);
+		int still = 0;
+		for (; still < 1200 && !boss.IsMoving; still++) PlayerLoop.Frame();
+		Assert.True(still * Time.deltaTime >= 10f / boss.PhaseDeltaTime, still + " frames");
+		var drone = IntervalManager.instance.ForceSpawn(25);
+		PauseTests.PadJoins(1);
+		if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
+		foreach (var key in new[] { KeyCode.Escape, KeyCode.F5, KeyCode.Return }) Game.Press(key);
+		Assert.True(GameDirector.PlayerList[0] == null);
+		var limb = boss.GetComponentsInChildren<ArbyterLimb>().First(l => l.LinkedTurret.TurretWeaponConfig == ArbyterTurret.EArbyterTurretWeapon.PitTurret);
+		limb.SendMessage("TakeDamage", new DamageData(limb._limbHealth, -1, 0f, GameDirector.PlayerList[1], limb.transform.position, 0));
+		Game.Frames(60);
+		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		Assert.Same(GameDirector.PlayerList[1], typeof(ArbyterTurret).GetField("_currentTarget", flags).GetValue(limb.LinkedTurret));
+		Assert.Same(GameDirector.PlayerList[1], typeof(GamePawn).GetField("_targetPlayer", flags).GetValue(drone));
+		Clean();
+	}
+
+	[Fact]
 	public void StalkersCompleteTheMissionWhenAllSpawnedAreKilled() {
 		Run.ToMission(ETheme.Gameshow, EWorldStage.StageBoss);
 		EnemyBoss boss = null;

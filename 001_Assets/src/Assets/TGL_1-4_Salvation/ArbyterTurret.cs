@@ -117,6 +117,13 @@ public class ArbyterTurret : MonoBehaviour
             }
             else
             {
+                if (this._currentTarget == null)
+                {
+                    PlayerController[] array = (from p in GameDirector.PlayerList
+                                                where p != null
+                                                select p).ToArray<PlayerController>();
+                    this._currentTarget = array[UnityEngine.Random.Range(0, array.Length)];
+                }
                 Vector3 diff = this._currentTarget.transform.position - base.transform.position;
                 diff = diff.normalized;
                 diff.y = -diff.y;

@@ -149,7 +149,7 @@ public class DroneEnemy : Enemy {
 	private void DroneUpdateA()
 	{
 		if (_targetPlayer == null) {
-			_targetPlayer = GameDirector.PlayerList[0];
+			_targetPlayer = GameDirector.PlayerList.FirstOrDefault(p => p != null);
 		}
 		_targetSpeed = _targetPlayer.transform.position - base.transform.position;
 		_targetSpeed.Normalize();

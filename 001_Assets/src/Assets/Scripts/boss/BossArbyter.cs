@@ -286,7 +286,7 @@ public class BossArbyter : EnemyBoss
 	{
 		while(CentralHQ.OfflineOrOnlineAndHost)
 		{
-			StartCoroutine(RelocateRooms());
+			yield return StartCoroutine(RelocateRooms());
 			while(bTravelling) yield return null;
 			yield return new WaitForSeconds(Random.Range(10f, 15f) / PhaseDeltaTime);
 		}
