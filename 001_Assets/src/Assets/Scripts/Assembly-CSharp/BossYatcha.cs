@@ -81,6 +81,7 @@ public class BossYatcha : EnemyBoss
 		{
 			YatchaGloop component = ((GameObject)Object.Instantiate(_yatchaGoop)).GetComponent<YatchaGloop>();
 			component.transform.position = new Vector3(float.Parse(spawnParams[2]), float.Parse(spawnParams[3]), float.Parse(spawnParams[3]) * 0.05f);
+			component.Init();
 			component.transform.localScale = Vector3.one * float.Parse(spawnParams[4]);
 			if (key == EBossNetworkSpawnObject.YatchaGloopSafe)
 			{
@@ -490,10 +491,11 @@ public class BossYatcha : EnemyBoss
 			}
 			zero.x = Random.Range(-4f, 4f);
 			zero.y = Random.Range(-4f, 4f);
-			Object.Instantiate(gameObject2, base.transform.position + zero, Quaternion.identity);
+			GameObject gloop = (GameObject)Object.Instantiate(gameObject2, base.transform.position + zero, Quaternion.identity);
+			gloop.GetComponent<YatchaGloop>().Init();
 			if (CentralHQ.IsOnlineGame)
 			{
-				NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, 3, 0, base.transform.position.x + zero.x, base.transform.position.y + zero.y, base.transform.localScale.x, 4);
+				NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, 3, 0, base.transform.position.x + zero.x, base.transform.position.y + zero.y, gloop.transform.localScale.x, 4);
 			}
 		}
 		bHideTrail = false;

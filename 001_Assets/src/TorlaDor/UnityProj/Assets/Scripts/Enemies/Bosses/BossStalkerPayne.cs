@@ -84,6 +84,7 @@ public class BossStalkerPayne : EnemyBoss
     protected override void ChildStopFiring()
     {
         this.StopCoroutine("FireWeaponStalker");
+        MasterAudio.StopSoundGroupOfTransform(transform, "painless_fire_loop");
         bForceStop = true;
     }
 
