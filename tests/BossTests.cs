@@ -44,6 +44,9 @@ public class BossTests {
 		var boss = Object.FindObjectOfType<BossGordon>();
 		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
 		Until(() => boss.AttackPhase == EBossAttackPhase.Attacking);
+		Hit(boss, 0f, CentralHQ.AmmoData.FindIndex(a => a.ContainsBehaviour(EAmmoBehaviour.Electricity)));
+		Game.Frames(5);
+		Clean();
 		Hit(boss, 1000f);
 		Assert.Equal(2750f, boss.BossHealth);
 		Assert.Equal(2750f / 3000f, GameDirector.instance._bossUIHP.transform.localScale.x, 3);
@@ -52,6 +55,13 @@ public class BossTests {
 		Game.Press(KeyCode.Escape);
 		Assert.False(GameDirector.ConvManager.bPlayingConversation);
 		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Until(() => {
+			if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
+			if (boss.BossHealth > 900f) Hit(boss, 100f);
+			return boss._torsoAnim.timeScale == 2f;
+		}, 3000);
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Assert.Equal(1f, boss._torsoAnim.timeScale);
 		KillAndComplete(boss);
 		Clean();
 	}
@@ -128,6 +138,30 @@ public class BossTests {
 		Assert.True(boss.BossHealth < 1600f);
 		KillAndComplete(boss);
 		Assert.True(GameSettings.StoreItemData[(int)EWeapons.RocketLauncher].Unlocked);
+		Clean();
+	}
+
+	[Fact]
+	public void ArbyterWaitsOutEachTripAndHisTurretsAndDronesTurnToPlayerTwoWhenPlayerOneDropsOut() {
+		Run.ToMission(ETheme.Foundry, EWorldStage.StageBoss);
+		var boss = Object.FindObjectOfType<BossArbyter>();
+		Until(() => boss.AttackPhase == EBossAttackPhase.Movement);
+		Until(() => boss.IsMoving);
+		Until(() => !boss.IsMoving, 1200);
+		int still = 0;
+		for (; still < 1200 && !boss.IsMoving; still++) PlayerLoop.Frame();
+		Assert.True(still * Time.deltaTime >= 10f / boss.PhaseDeltaTime, still + " frames");
+		var drone = IntervalManager.instance.ForceSpawn(25);
+		PauseTests.PadJoins(1);
+		if (GameDirector.ConvManager.bPlayingConversation) Game.Press(KeyCode.Escape);
+		foreach (var key in new[] { KeyCode.Escape, KeyCode.F5, KeyCode.Return }) Game.Press(key);
+		Assert.True(GameDirector.PlayerList[0] == null);
+		var limb = boss.GetComponentsInChildren<ArbyterLimb>().First(l => l.LinkedTurret.TurretWeaponConfig == ArbyterTurret.EArbyterTurretWeapon.PitTurret);
+		limb.SendMessage("TakeDamage", new DamageData(limb._limbHealth, -1, 0f, GameDirector.PlayerList[1], limb.transform.position, 0));
+		Game.Frames(60);
+		var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		Assert.Same(GameDirector.PlayerList[1], typeof(ArbyterTurret).GetField("_currentTarget", flags).GetValue(limb.LinkedTurret));
+		Assert.Same(GameDirector.PlayerList[1], typeof(GamePawn).GetField("_targetPlayer", flags).GetValue(drone));
 		Clean();
 	}
 
