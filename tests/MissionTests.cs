@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
@@ -31,6 +33,18 @@ public class MissionTests {
 		var map = GameObject.Find("MapParent").transform;
 		Assert.All(map.Cast<Transform>(), t => Assert.InRange(t.position.x, 0f, 568 * 0.64f));
 		Assert.Equal(GameDirector.GameplayMgr.GetStructureForCurrentLevel(false).MaxObjectives, GameDirector.GameCamera._objectives.Count);
+		var paths = PathFinder.instance.parentPathMap;
+		foreach (var t in Object.FindObjectsOfType<Tile>().Where(t => t.PropConfig != null && t.PropConfig.bCover)) {
+			int x = (int)(t.transform.position.x / 0.64f), y = (int)(t.transform.position.y / 0.64f);
+			Assert.NotEqual(0, (int)(paths[x, y] & PathFinderFlag.Cover));
+			if (t.PropConfig.bWall) Assert.NotEqual(0, (int)(paths[x + 2, y] & PathFinderFlag.Wall));
+		}
+		var nodes = PathFinder._searchNodes;
+		Assert.All(nodes.Where(n => nodes.ContainsKey(n.Key + Vector3.right)), n => Assert.Contains(nodes[n.Key + Vector3.right], n.Value.Neighbours));
+		var gen = Object.FindObjectOfType<LevelGeneratorV4>();
+		System.Func<string, object> field = n => typeof(LevelGeneratorV4).GetField(n, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gen);
+		var rooms = (bool[,])field("roomMap");
+		Assert.DoesNotContain((List<Vector3>)field("_enemySpawnMap"), s => s.z == 20f && rooms[(int)System.Math.Round(s.x / 0.64f), (int)System.Math.Round(s.y / 0.64f)]);
 		return string.Join(";", map.Cast<Transform>().Select(t => t.name + t.position));
 	}
 

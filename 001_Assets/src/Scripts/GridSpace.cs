@@ -127,8 +127,8 @@ public class GridSpace
     public void DetermineNeighbours(ref PathFinderFlag[,] pathMap)
     {
         var centre = Vector2.zero;
-        centre.x = Position.x / PathFinder.TILE_SIZE;
-        centre.y = Position.y / PathFinder.TILE_SIZE;
+        centre.x = (float)Math.Round(Position.x / PathFinder.TILE_SIZE);
+        centre.y = (float)Math.Round(Position.y / PathFinder.TILE_SIZE);
         _neighbours = new List<GridSpace>();
         Vector3 tVec = centre;
         for (float x = -1; x <= 1; x++)
@@ -143,7 +143,7 @@ public class GridSpace
                     continue;
                 if (pathMap[(int)tVec.x, (int)tVec.y] == 0)
                     continue;
-                if (x == 0.0f || y == 0.0f)
+                if (x == 0.0f && y == 0.0f)
                     continue;
 
                 GridSpace gs = PathFinder._searchNodes.ContainsKey(tVec) ? PathFinder._searchNodes[tVec] : null;

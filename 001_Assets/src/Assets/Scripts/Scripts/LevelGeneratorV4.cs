@@ -652,6 +652,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 	private void PlaceTile(int x, int y, bool bCorridor = false)
 	{
 		Vector2 item = new Vector2(x, y);
+		Vector3 spawnItem = new Vector3(x * 0.64f, y * 0.64f, 20f);
 		if (IsInBounds(x, y) && tileNeighborMap[x, y] != NeighborDirection.TilePlaced)
 		{
 			Vector3 worldPos = new Vector3(x, y, 0f) * 0.64f;
@@ -685,13 +686,13 @@ public class LevelGeneratorV4 : MonoBehaviour
 				{
 					_corridorTiles.Remove(item);
 				}
-				if (_enemySpawnMap.Contains(item))
+				if (_enemySpawnMap.Contains(spawnItem))
 				{
-					_enemySpawnMap.Remove(item);
+					_enemySpawnMap.Remove(spawnItem);
 				}
-				if (_secondarySpawnMap.Contains(item))
+				if (_secondarySpawnMap.Contains(spawnItem))
 				{
-					_secondarySpawnMap.Remove(item);
+					_secondarySpawnMap.Remove(spawnItem);
 				}
 			}
 			tileCount++;
@@ -703,13 +704,13 @@ public class LevelGeneratorV4 : MonoBehaviour
 			{
 				_corridorTiles.Remove(item);
 			}
-			if (_enemySpawnMap.Contains(item))
+			if (_enemySpawnMap.Contains(spawnItem))
 			{
-				_enemySpawnMap.Remove(item);
+				_enemySpawnMap.Remove(spawnItem);
 			}
-			if (_secondarySpawnMap.Contains(item))
+			if (_secondarySpawnMap.Contains(spawnItem))
 			{
-				_secondarySpawnMap.Remove(item);
+				_secondarySpawnMap.Remove(spawnItem);
 			}
 			recycleCount++;
 		}
@@ -1026,7 +1027,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 				continue;
 			}
 			List<Vector2> room = (from p in potentialObjectives
-				where CanPlaceObjective(p, ref potentialObjectives)
+				where CanPlaceObjective(p, ref placedObjectives)
 				select p).ToList();
 			Vector2 choice2 = Vector2.zero;
 			if (room.Count == 0)
@@ -1396,7 +1397,8 @@ public class LevelGeneratorV4 : MonoBehaviour
 			}
 			for (int j = 0; j < p.pathFinderCollisions.Count; j++)
 			{
-				cell = tilePos3;
+				cell.x = (int)(spawnPos.x / 0.64f) + 1;
+				cell.y = (int)(spawnPos.y / 0.64f);
 				cell.x += p.pathFinderCollisions[j].x;
 				cell.y -= p.pathFinderCollisions[j].y;
 				if (cell.x > 0f && cell.y > 0f && cell.x < 568f && cell.y < 568f)
@@ -1409,7 +1411,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 		cell.y = (int)(spawnPos.y / 0.64f);
 		if (p.bCover)
 		{
-			tilePathingMap[(int)tilePos.x, (int)tilePos.y] |= PathFinderFlag.Cover;
+			tilePathingMap[(int)cell.x, (int)cell.y] |= PathFinderFlag.Cover;
 		}
 		if (p.bDestructable)
 		{
