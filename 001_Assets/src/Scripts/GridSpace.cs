@@ -122,6 +122,7 @@ public class GridSpace
     public void ResetWeighting()
     {
         _nodeWeighting = 1.0f;
+        _influenceModifications.Clear();
     }
 
     public void DetermineNeighbours(ref PathFinderFlag[,] pathMap)

@@ -67,7 +67,7 @@ public class InfluenceMap
         int y = (int)(origin.y / _nodeHeight);
 
         float totalDif = coreWeight - outerWeight;
-        float delta = totalDif / nodeRadius;
+        float delta = totalDif / Math.Max(nodeRadius, 1);
         for (int i = x - nodeRadius; i <= x + nodeRadius; i++)
         {
             for (int j = y - nodeRadius; j <= y + nodeRadius; j++)

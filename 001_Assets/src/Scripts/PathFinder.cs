@@ -275,6 +275,7 @@ public class PathFinder : MonoBehaviour
         var fValues = new Dictionary<GridSpace, double>();
         var openList = new List<GridSpace>();
         var closedList = new List<GridSpace>();
+        var parents = new Dictionary<GridSpace, GridSpace>();
         int pathLength = 0;
 
         HidePreviousPath();
@@ -319,13 +320,13 @@ public class PathFinder : MonoBehaviour
                     finalPath = new List<GridSpace>();
                     closedList.Clear();
                     closedList.Add(pathTarget);
-                    GridSpace parentGrid = pathTarget.Parent;
+                    GridSpace parentGrid = parents.ContainsKey(pathTarget) ? parents[pathTarget] : null;
 
                     int _pathTicker = 0;
                     while (parentGrid != pathSource && parentGrid != null)
                     {
                         closedList.Add(parentGrid);
-                        parentGrid = parentGrid.Parent;
+                        parentGrid = parents.ContainsKey(parentGrid) ? parents[parentGrid] : null;
                         yield return null;
                     }
                     for (int i = closedList.Count - 1; i >= 0; i--)
@@ -364,7 +365,7 @@ public class PathFinder : MonoBehaviour
                         {
                             SetGValue(ref gValues, neighbour, tempG);
                             SetFValue(ref fValues, ref gValues, ref pathTarget, neighbour);
-                            neighbour.Parent = activeNode;
+                            parents[neighbour] = activeNode;
                             openList.Add(neighbour);
                         }
                         else
@@ -375,7 +376,7 @@ public class PathFinder : MonoBehaviour
                                 {
                                     SetGValue(ref gValues, neighbour, tempG);
                                     SetFValue(ref fValues, ref gValues, ref pathTarget, neighbour);
-                                    neighbour.Parent = activeNode;
+                                    parents[neighbour] = activeNode;
                                 }
                             }
                         }
