@@ -95,6 +95,8 @@ public class DamageTests {
 		Assert.Equal(php - 10, p.Health);
 		p.SendMessage("TakeDamage", new DamageData(10000, ammo, 0, enemy, p.transform.position, 0));
 		Assert.Equal(EPawnState.Dead, p.PawnState);
+		Game.Frames(2);
+		Assert.False(float.IsNaN(GameDirector.GameCamera.transform.position.x));
 		var boss = new GameObject("Boss");
 		boss.SetActive(false);
 		shot.InitBullet(boss.AddComponent<EnemyBoss>(), 0, false, 0, ammo);

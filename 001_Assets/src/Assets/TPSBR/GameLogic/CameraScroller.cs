@@ -460,7 +460,7 @@ public class CameraScroller : MonoBehaviour
 							}
 						}
 
-						cameraPos /= count;
+						cameraPos = count > 0 ? cameraPos / count : truePosition;
 					}
 				}
 				else
