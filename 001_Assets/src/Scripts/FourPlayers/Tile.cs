@@ -363,7 +363,7 @@ public class Tile : MonoBehaviour
             
             GameDirector.GameCamera.RegisterObjective(this);
 
-            UniqueID = "Objective" + (int)transform.position.x + "" + (int)transform.position.y;
+            UniqueID = "Objective" + (int)transform.position.x + "_" + (int)transform.position.y;
 
             if (CentralHQ.GameConnectionType == EGameConnection.Online)
             {
@@ -423,7 +423,7 @@ public class Tile : MonoBehaviour
         if (CentralHQ.IsOnlineGame && !bObjectiveTile)
         {
             // Register this tile as an online unique object
-            UniqueID = "T" + (int)(pos.x / 0.320f) + "" + (int)(pos.y / 0.320f);
+            UniqueID = "T" + (int)(pos.x / 0.320f) + "_" + (int)(pos.y / 0.320f);
 
             NetworkHQ.NetworkTiles[UniqueID] = this;
         }
