@@ -271,13 +271,18 @@ public class NetworkTests {
 	public void InGameClientFollowsHostsMapPlayersEnemiesPickupsAndLeavesWithHost() {
 		var host = SteamWorld.AddUser(2, "Remote");
 		ToBrowser();
-		var lobby = ClientInGame(host, RemoteLobby(host, "Coop"));
+		var lobby = RemoteLobby(host, "Coop");
+		SteamWorld.SetLobbyData(host, lobby, "LevelTheme", "1");
+		SteamWorld.SetLobbyData(host, lobby, "LevelStage", "2");
+		ClientInGame(host, lobby);
+		Send(host, G(EGameplayPacketType.WeatherLightingSetup, "rain", 0));
 		var kinds = new[] { (0, typeof(Enemy)), (6, typeof(Enemy)), (14, typeof(GhostEnemy)), (17, typeof(ZombieEnemy)), (25, typeof(DroneEnemy)) };
 		for (int i = 0; i < kinds.Length; i++)
 			Send(host, G(EGameplayPacketType.EnemySpawned, 3 + i, 4, kinds[i].Item1, "e" + (i + 1), 0, 0));
 		Send(host, G(EGameplayPacketType.PowerupSpawned, 1, 2, 0, 0, 0, 0, "p1"));
 		Game.Frames(8);
 		Assert.True(NetworkHQ.GameStarted);
+		Assert.Contains(GameDirector.GameCamera.transform.Cast<Transform>(), t => t.name.Contains("Rain_A_Loop"));
 		for (int i = 0; i < kinds.Length; i++) {
 			var spawned = NetworkHQ.NetworkEnemies["e" + (i + 1)];
 			Assert.Equal((kinds[i].Item2, EPawnState.Alive, 3f + i, 4f), (spawned.GetType(), spawned.PawnState, spawned.transform.position.x, spawned.transform.position.y));

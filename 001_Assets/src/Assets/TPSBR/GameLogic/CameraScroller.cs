@@ -799,6 +799,11 @@ public class CameraScroller : MonoBehaviour
 		
 		if(key == "dust") _weatherEffect = ( GameObject ) Instantiate( ParticleManager.ParticleLibrary["Ambient_Dust_A"] );
 		if(key == "rain") _weatherEffect = ( GameObject ) Instantiate( ParticleManager.ParticleLibrary["Rain_A_Loop"] );
+		if ( _weatherEffect != null )
+		{
+			_weatherEffect.transform.parent        = transform;
+			_weatherEffect.transform.localPosition = new Vector3( 0f, 0f, 45f );
+		}
 		
 		switch ( CentralHQ.WorldTheme )
 		{
