@@ -18,9 +18,9 @@ public class BGCameraTracker : MonoBehaviour
         {
             if (CentralHQ.WorldTheme == ETheme.Coastal)
             {
-                if (!gameObject.activeInHierarchy)
+                if (!renderer.enabled)
                 {
-                    gameObject.SetActive(true);
+                    renderer.enabled = true;
                 }
                 pos = camera.transform.position;
                 pos.z = 30f;
@@ -30,9 +30,9 @@ public class BGCameraTracker : MonoBehaviour
             }
             else
             {
-                if (gameObject.activeInHierarchy)
+                if (renderer.enabled)
                 {
-                    gameObject.SetActive(false);
+                    renderer.enabled = false;
                 }
             }
         }
