@@ -5,8 +5,8 @@ using Xunit;
 public class ObjectiveTests {
 	[Fact]
 	public void DestroyingHutsHackingTowersAndDowningChoppersCompletesTheStage() {
-		Random.seed = 0;
 		Run.ToMission();
+		Random.seed = 0;
 		var om = ObjectiveManager.instance;
 		typeof(GamePawn).GetField("_bGodMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(GameDirector.PlayerList[0], true);
 		var player = GameDirector.PlayerList[0];
