@@ -52,6 +52,7 @@ public class WeaponTests {
 		Game.Press(KeyCode.G);
 		Assert.Equal(0, Hit(targets[3], Shots(p).Last()));
 		var exp = Object.FindObjectOfType<ExplosionCollider>();
+		targets = AliveEnemies(3);
 		var rocket = CentralHQ.AmmoData[CentralHQ.WeaponData[38].BulletConfigIndex];
 		for (int i = 0; i < 3; i++) {
 			float d = new[] { 0f, (rocket.InnerRadius + rocket.ExplosionRadius) / 2, rocket.ExplosionRadius * 2 }[i];
