@@ -183,14 +183,7 @@ public class NetworkTests {
 		var other = SteamWorld.AddUser(2, "Remote");
 		ToBrowser();
 		RemoteLobby(other, "Coop");
-		Keys(KeyCode.F5);
-		Game.Frames(20);
-		Keys(KeyCode.Return);
-		Send(other, L(ELobbyPacketType.InitialCommunication));
-		Run.ToScene("NetworkLobby");
-		Send(other, L(ELobbyPacketType.SetNetworkID, 1));
-		Send(other, L(ELobbyPacketType.SignalStartGame));
-		Run.ToScene("NetworkGame");
+		ToClientCharacterSelect(other);
 		Game.Frames(10);
 		Keys(KeyCode.Escape);
 		Run.ToScene("NetworkEntryPoint");
@@ -300,7 +293,7 @@ public class NetworkTests {
 		return Enumerable.Range(0, 60).SelectMany(i => { PlayerLoop.Frame(); return Taken(to); }).Where(p => p.StartsWith(packet)).ToArray();
 	}
 
-	static SteamID ClientInGame(SteamID host, SteamID lobby) {
+	static void ToClientCharacterSelect(SteamID host) {
 		Keys(KeyCode.F5);
 		Game.Frames(20);
 		Keys(KeyCode.Return);
@@ -309,6 +302,10 @@ public class NetworkTests {
 		Send(host, L(ELobbyPacketType.SetNetworkID, 1));
 		Send(host, L(ELobbyPacketType.SignalStartGame));
 		Run.ToScene("NetworkGame");
+	}
+
+	static SteamID ClientInGame(SteamID host, SteamID lobby) {
+		ToClientCharacterSelect(host);
 		Send(host, L(ELobbyPacketType.RemoveJoinManager));
 		Send(host, G(EGameplayPacketType.MapGenerationData, "4242#n89g43ig48g"));
 		Assert.NotNull(Got(host, G(EGameplayPacketType.ClientMapLoaded)));
