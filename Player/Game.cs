@@ -8,8 +8,8 @@ public static class Game {
 	public static void Boot(string root, string saveFolder) {
 		PlayerLoop.Reset();
 		SteamWorld.Reset();
-		Resources.root = Path.Combine(root, "001_Assets", "Resources");
-		Application.dataPath = Path.Combine(root, "001_Assets");
+		Resources.root = Path.Combine(root, "Assets", "Resources");
+		Application.dataPath = Path.Combine(root, "Assets");
 		Application.persistentDataPath = saveFolder;
 		SteamWorld.CloudFolder = Path.Combine(saveFolder, "cloud");
 		SteamWorld.WorkshopFolder = Path.Combine(saveFolder, "workshop");

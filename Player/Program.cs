@@ -29,7 +29,7 @@ public static class Program {
 
 	static string FindRoot() {
 		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-			if (Directory.Exists(Path.Combine(dir.FullName, "001_Assets", "Resources"))) return dir.FullName;
+			if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "Resources"))) return dir.FullName;
 		return Directory.GetCurrentDirectory();
 	}
 }

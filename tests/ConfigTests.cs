@@ -6,7 +6,7 @@ using Xunit;
 
 public class ConfigTests {
 	static string[] Lines(string name, int min) {
-		return File.ReadAllText(Path.Combine(Run.Root, "001_Assets/Resources/Config", name + ".txt")).Split('\n').Where(l => l.Length > min).ToArray();
+		return File.ReadAllText(Path.Combine(Run.Root, "Assets/Resources/Config", name + ".txt")).Split('\n').Where(l => l.Length > min).ToArray();
 	}
 
 	[Fact]

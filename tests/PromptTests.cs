@@ -7,7 +7,7 @@ public class PromptTests {
 	[Fact]
 	public void PromptsTickerChangelogAnnouncerBarsAndBlurDoTheirPart() {
 		Run.Boot();
-		var changelog = File.ReadAllText(Path.Combine(Run.Root, "001_Assets", "changelog.log"));
+		var changelog = File.ReadAllText(Path.Combine(Run.Root, "Assets", "changelog.log"));
 		Assert.StartsWith(changelog, GUI.labels.Single());
 		Game.Frames(1250);
 		Assert.Empty(GUI.labels);

@@ -56,7 +56,7 @@ public static class Run {
 
 	static string FindRoot() {
 		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-			if (Directory.Exists(Path.Combine(dir.FullName, "001_Assets", "Resources"))) return dir.FullName;
-		throw new DirectoryNotFoundException("001_Assets");
+			if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "Resources"))) return dir.FullName;
+		throw new DirectoryNotFoundException("Assets");
 	}
 }

@@ -9,7 +9,7 @@ public static class WorkshopFlow {
 	public static string ToWorkshop() {
 		var data = Path.Combine(Path.GetTempPath(), "tf-tests", System.Guid.NewGuid().ToString("N"), "data");
 		Directory.CreateDirectory(data);
-		File.Copy(Path.Combine(Run.Root, "001_Assets", "changelog.log"), Path.Combine(data, "changelog.log"));
+		File.Copy(Path.Combine(Run.Root, "Assets", "changelog.log"), Path.Combine(data, "changelog.log"));
 		Run.Boot(Path.GetDirectoryName(data), data);
 		Game.Press(KeyCode.Return);
 		Run.ToScene("MainMenu");
@@ -96,7 +96,7 @@ public class WorkshopRuleTests {
 	public void ANewCharacterFolderInTheWorkshopRootMovesIntoMyHeroes() {
 		var data = Path.Combine(Path.GetTempPath(), "tf-tests", System.Guid.NewGuid().ToString("N"), "Workshop", "data");
 		Directory.CreateDirectory(Path.Combine(data, "Workshop", "New Character"));
-		File.Copy(Path.Combine(Run.Root, "001_Assets", "changelog.log"), Path.Combine(data, "changelog.log"));
+		File.Copy(Path.Combine(Run.Root, "Assets", "changelog.log"), Path.Combine(data, "changelog.log"));
 		Run.Boot(Path.GetDirectoryName(data), data);
 		Assert.True(Directory.Exists(Path.Combine(data, "Workshop", "My Heroes", "New Character")));
 		Directory.CreateDirectory(Path.Combine(data, "Workshop", "New Character"));
