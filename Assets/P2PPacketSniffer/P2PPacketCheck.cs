@@ -44,17 +44,16 @@ namespace P2PPacketSniffer
 				NetworkingIsP2PPacketAvailableResult networkingIsP2PPacketAvailableResult = steamSDK.Networking.IsP2PPacketAvailable(0);
 				if (networkingIsP2PPacketAvailableResult.Result)
 				{
-					byte[] array = new byte[networkingIsP2PPacketAvailableResult.MsgSize];
-					NetworkingReadP2PPacketResult networkingReadP2PPacketResult = steamSDK.Networking.ReadP2PPacket(array, 0);
+					byte[] packet = new byte[networkingIsP2PPacketAvailableResult.MsgSize];
+					NetworkingReadP2PPacketResult networkingReadP2PPacketResult = steamSDK.Networking.ReadP2PPacket(packet, 0);
 					P2PPacketReceived handler = OnP2PPacketReceived;
 					if (handler != null)
 					{
-						handler(networkingReadP2PPacketResult.SteamIDRemote, array, 0);
+						handler(networkingReadP2PPacketResult.SteamIDRemote, packet, 0);
 					}
 				}
 				yield return 0;
 			}
-			yield break;
 		}
 
 		private bool bCheckingPackets;
