@@ -55,7 +55,7 @@ public class ArbyterTurret : MonoBehaviour
     {
         this._availableTargets = (from p in GameDirector.PlayerList
                                   where p != null && p.PawnState == EPawnState.Alive
-                                  select p).ToArray<PlayerController>();
+                                  select p).ToArray();
         this._currentTarget = this._availableTargets[0];
         this._muzzleLocation = base.transform.GetChild(0);
         this._bulletPrefab = (Bullet)Resources.Load("Prefabs/Bullet", typeof(Bullet));
@@ -78,22 +78,22 @@ public class ArbyterTurret : MonoBehaviour
         }
         switch (this.TurretWeaponConfig)
         {
-            case ArbyterTurret.EArbyterTurretWeapon.ShoulderTurret:
+            case EArbyterTurretWeapon.ShoulderTurret:
                 {
                     base.StartCoroutine(this.FireTurretShoulder());
                     break;
                 }
-            case ArbyterTurret.EArbyterTurretWeapon.PitTurret:
+            case EArbyterTurretWeapon.PitTurret:
                 {
                     base.StartCoroutine(this.FireTurret(15));
                     break;
                 }
-            case ArbyterTurret.EArbyterTurretWeapon.HipTurret:
+            case EArbyterTurretWeapon.HipTurret:
                 {
                     base.StartCoroutine(this.FireTurret(19));
                     break;
                 }
-            case ArbyterTurret.EArbyterTurretWeapon.TieTurret:
+            case EArbyterTurretWeapon.TieTurret:
                 {
                     this._weaponConfig = CentralHQ.WeaponData[53];
                     base.StartCoroutine(this.FireTurretTie());
@@ -119,22 +119,21 @@ public class ArbyterTurret : MonoBehaviour
             {
                 if (this._currentTarget == null)
                 {
-                    PlayerController[] array = (from p in GameDirector.PlayerList
+                    PlayerController[] players = (from p in GameDirector.PlayerList
                                                 where p != null
-                                                select p).ToArray<PlayerController>();
-                    this._currentTarget = array[UnityEngine.Random.Range(0, array.Length)];
+                                                select p).ToArray();
+                    this._currentTarget = players[UnityEngine.Random.Range(0, players.Length)];
                 }
                 Vector3 diff = this._currentTarget.transform.position - base.transform.position;
                 diff = diff.normalized;
                 diff.y = -diff.y;
-                float knockbackDir = Mathf.Atan2(diff.y, diff.x);
-                knockbackDir *= 57.29578f;
-                this.aimDirection = -knockbackDir + 90f;
-                base.transform.rotation = Quaternion.Euler(0f, 0f, -knockbackDir + 90f);
+                float angle = Mathf.Atan2(diff.y, diff.x);
+                angle *= 57.29578f;
+                this.aimDirection = -angle + 90f;
+                base.transform.rotation = Quaternion.Euler(0f, 0f, -angle + 90f);
                 yield return null;
             }
         }
-        yield break;
     }
 
     private IEnumerator FireTurretShoulder()
@@ -143,10 +142,10 @@ public class ArbyterTurret : MonoBehaviour
         {
             if (this._currentTarget == null)
             {
-                PlayerController[] array = (from p in GameDirector.PlayerList
+                PlayerController[] players = (from p in GameDirector.PlayerList
                                             where p != null
-                                            select p).ToArray<PlayerController>();
-                this._currentTarget = array[UnityEngine.Random.Range(0, array.Length)];
+                                            select p).ToArray();
+                this._currentTarget = players[UnityEngine.Random.Range(0, players.Length)];
             }
             PlaySoundResult res = MasterAudio.PlaySound3DAtVector3("choppa_gun_start", this._muzzleLocation.position, 1f, null, 0f, null);
             yield return new WaitForSeconds(0.25f);
@@ -168,7 +167,6 @@ public class ArbyterTurret : MonoBehaviour
                 }
                 yield return new WaitForSeconds(UnityEngine.Random.Range(6f, 10f));
             }
-        yield break;
     }
 
     private IEnumerator FireTurretTie()
@@ -177,10 +175,10 @@ public class ArbyterTurret : MonoBehaviour
         {
             if (this._currentTarget == null)
             {
-                PlayerController[] array = (from p in GameDirector.PlayerList
+                PlayerController[] players = (from p in GameDirector.PlayerList
                                             where p != null
-                                            select p).ToArray<PlayerController>();
-                this._currentTarget = array[UnityEngine.Random.Range(0, array.Length)];
+                                            select p).ToArray();
+                this._currentTarget = players[UnityEngine.Random.Range(0, players.Length)];
             }
             while(GameDirector.GamePaused || this._bossReference.AttackPhase == EBossAttackPhase.Intro)
             {
@@ -195,7 +193,6 @@ public class ArbyterTurret : MonoBehaviour
                 this.MuzzleFlashSystem.Play();
                 yield return new WaitForSeconds(this._weaponConfig.ShotInterval);
             }
-        yield break;
     }
 
     private IEnumerator FireTurret(int ammoConfigIndex)
@@ -221,6 +218,5 @@ public class ArbyterTurret : MonoBehaviour
                 yield return new WaitForSeconds(UnityEngine.Random.Range(this.MinShotTimer, this.MaxShotTimer) / this._bossReference.PhaseDeltaTime);
             }
         }
-        yield break;
     }
 }

@@ -53,11 +53,8 @@ public class RamisharEnemySpawner : MonoBehaviour
                     {
                         this.bossOwner.HealDenied(150f);
                     }
-                    GameObject gameObject = ParticleManager.SpawnParticle("BloatExplosion_A");
-                    gameObject.transform.position = this.zombieTarget.transform.position;
-                    if (CentralHQ.IsOnlineGame && NetworkHQ.IsHost)
-                    {
-                    }
+                    GameObject explosion = ParticleManager.SpawnParticle("BloatExplosion_A");
+                    explosion.transform.position = this.zombieTarget.transform.position;
                 }
                 UnityEngine.Object.Destroy(this.zombieTarget.gameObject);
             }

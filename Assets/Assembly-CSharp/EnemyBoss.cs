@@ -41,8 +41,8 @@ public class EnemyBoss : MonoBehaviour
     protected Vector3 lastPacketPos;
     protected string _aimPrefix = "aim_2";
     protected bool bPlayFootSounds = true;
-    protected Vector3 jv;
-    protected Vector3 jw;
+    protected Vector3 _moveDirection;
+    protected Vector3 _targetDirection;
     protected Vector3 _leftScale;
     protected Vector3 _rightScale;
     protected Weapon _bossWeapon;
@@ -145,7 +145,7 @@ public class EnemyBoss : MonoBehaviour
             this._footOffset = this._feetAnim.transform.localPosition;
         }
         this.ChildInit();
-        this._bossHealth = (float)this.config.BaseHealth;
+        this._bossHealth = this.config.BaseHealth;
         this.localPlayerCache = new List<PlayerController>(FindObjectsOfType(typeof(PlayerController)) as PlayerController[]);
         this._targetPlayer = this.localPlayerCache[0];
         this._functionTable = new Dictionary<string, _internal_AttackDelegate>();
@@ -161,7 +161,7 @@ public class EnemyBoss : MonoBehaviour
             List<EnemySpawnLocation> donutSpawnLocations = GameDirector.GameCamera.GetSpawnLocationsInDonut(base.transform.position, 20f, 60f);
             Vector3 realPosition = donutSpawnLocations[UnityEngine.Random.Range(0, donutSpawnLocations.Count)].RealPosition;
             Debug.Log("Spawning Boss at " + donutSpawnLocations);
-            realPosition.z = realPosition.y * 0.05f + -0.05f;
+            realPosition.z = realPosition.y * 0.05f - 0.05f;
             base.transform.position = realPosition;
             this.lastPosition = realPosition;
         }
@@ -209,7 +209,7 @@ public class EnemyBoss : MonoBehaviour
 
     public void UpdateNetworkHealth(int newHealth)
     {
-        this._bossHealth = (float)newHealth;
+        this._bossHealth = newHealth;
     }
 
     public void ActivateNetworkPhase(int phaseIndex)
@@ -244,7 +244,7 @@ public class EnemyBoss : MonoBehaviour
             NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
             {
                 this.UniqueID,
-                15,
+                (int)EBossNetworkAction.Custom,
                 text
             });
         }
@@ -252,7 +252,7 @@ public class EnemyBoss : MonoBehaviour
 
     public void SetNetworkAttack(string attackReferenceName)
     {
-        this._activeBossAttack = this._activeBossPhase.BossAttacks.First((BossAttack p) => p.AttackReferenceName == attackReferenceName);
+        this._activeBossAttack = this._activeBossPhase.BossAttacks.First(p => p.AttackReferenceName == attackReferenceName);
         this.PrepareAttack();
         Debug.LogError("Performing attack from network");
     }
@@ -296,7 +296,7 @@ public class EnemyBoss : MonoBehaviour
 
     private void OnAimDirectionChanged(int newAimDir)
     {
-        this.oldSpriteAimDirection = (float)newAimDir;
+        this.oldSpriteAimDirection = newAimDir;
     }
 
     protected List<PlayerController> localPlayerCache;
@@ -319,7 +319,7 @@ public class EnemyBoss : MonoBehaviour
 
     public void FindHero(ETargetMethod targetType)
     {
-        List<PlayerController> list = new List<PlayerController>(this.localPlayerCache.Where((PlayerController p) => p.PawnState == EPawnState.Alive));
+        List<PlayerController> list = new List<PlayerController>(this.localPlayerCache.Where(p => p.PawnState == EPawnState.Alive));
         if (list.Count == 0)
         {
             return;
@@ -328,12 +328,12 @@ public class EnemyBoss : MonoBehaviour
         {
             case ETargetMethod.Nearest:
                 {
-                    float num = 3.40282347E+38f;
+                    float closestDistance = float.MaxValue;
                     for (int i = 0; i < list.Count; i++)
                     {
-                        if (Vector3.Distance(base.transform.position, list[i].transform.position) < num)
+                        if (Vector3.Distance(base.transform.position, list[i].transform.position) < closestDistance)
                         {
-                            num = Vector3.Distance(base.transform.position, list[i].transform.position);
+                            closestDistance = Vector3.Distance(base.transform.position, list[i].transform.position);
                             this._targetPlayer = list[i];
                         }
                     }
@@ -341,12 +341,12 @@ public class EnemyBoss : MonoBehaviour
                 }
             case ETargetMethod.LeastHealth:
                 {
-                    float num = 3.40282347E+38f;
+                    float lowestHealth = float.MaxValue;
                     for (int j = 0; j < list.Count; j++)
                     {
-                        if (list[j].Health < num)
+                        if (list[j].Health < lowestHealth)
                         {
-                            num = list[j].Health;
+                            lowestHealth = list[j].Health;
                             this._targetPlayer = list[j];
                         }
                     }
@@ -418,7 +418,7 @@ public class EnemyBoss : MonoBehaviour
             NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
             {
                 this.UniqueID,
-                13,
+                (int)EBossNetworkAction.BossTargetChanged,
                 this._targetPlayer.NetworkIndex
             });
         }
@@ -442,9 +442,9 @@ public class EnemyBoss : MonoBehaviour
         this.spriteAimDirection += 0.5f;
         if (this._torsoAnim != null && (int)this.spriteAimDirection != (int)this.oldSpriteAimDirection)
         {
-            int num = (int)this.spriteAimDirection;
-            int num2 = (int)this.oldSpriteAimDirection;
-            switch (num)
+            int aimDir = (int)this.spriteAimDirection;
+            int oldAimDir = (int)this.oldSpriteAimDirection;
+            switch (aimDir)
             {
                 case 0:
                     if (this.TorsoDataAssets.Length > 1)
@@ -469,7 +469,7 @@ public class EnemyBoss : MonoBehaviour
                     {
                         this._torsoAnim.skeletonDataAsset = this.TorsoDataAssets[1];
                     }
-                    if (num2 == 0 || num2 == 4)
+                    if (oldAimDir == 0 || oldAimDir == 4)
                     {
                         this._torsoAnim.Initialize();
                     }
@@ -483,7 +483,7 @@ public class EnemyBoss : MonoBehaviour
                     {
                         this._torsoAnim.skeletonDataAsset = this.TorsoDataAssets[1];
                     }
-                    if (num2 == 0 || num2 == 4)
+                    if (oldAimDir == 0 || oldAimDir == 4)
                     {
                         this._torsoAnim.Initialize();
                     }
@@ -497,7 +497,7 @@ public class EnemyBoss : MonoBehaviour
                     {
                         this._torsoAnim.skeletonDataAsset = this.TorsoDataAssets[1];
                     }
-                    if (num2 == 0 || num2 == 4)
+                    if (oldAimDir == 0 || oldAimDir == 4)
                     {
                         this._torsoAnim.Initialize();
                     }
@@ -526,7 +526,7 @@ public class EnemyBoss : MonoBehaviour
                     {
                         this._torsoAnim.skeletonDataAsset = this.TorsoDataAssets[1];
                     }
-                    if (num2 == 0 || num2 == 4)
+                    if (oldAimDir == 0 || oldAimDir == 4)
                     {
                         this._torsoAnim.Initialize();
                     }
@@ -540,7 +540,7 @@ public class EnemyBoss : MonoBehaviour
                     {
                         this._torsoAnim.skeletonDataAsset = this.TorsoDataAssets[1];
                     }
-                    if (num2 == 0 || num2 == 4)
+                    if (oldAimDir == 0 || oldAimDir == 4)
                     {
                         this._torsoAnim.Initialize();
                     }
@@ -554,7 +554,7 @@ public class EnemyBoss : MonoBehaviour
                     {
                         this._torsoAnim.skeletonDataAsset = this.TorsoDataAssets[1];
                     }
-                    if (num2 == 0 || num2 == 4)
+                    if (oldAimDir == 0 || oldAimDir == 4)
                     {
                         this._torsoAnim.Initialize();
                     }
@@ -565,7 +565,7 @@ public class EnemyBoss : MonoBehaviour
                     break;
             }
             _torsoAnim.skeleton.SetToSetupPose();
-            if (num > 4)
+            if (aimDir > 4)
             {
                 base.transform.localScale = this._leftScale;
             }
@@ -575,7 +575,7 @@ public class EnemyBoss : MonoBehaviour
             }
             if (this._bossWeapon != null)
             {
-                this._bossWeapon.InitialiseTracking(this._torsoAnim, "TangoFiesta_rig_gun_", num, false);
+                this._bossWeapon.InitialiseTracking(this._torsoAnim, "TangoFiesta_rig_gun_", aimDir, false);
             }
         }
     }
@@ -592,16 +592,16 @@ public class EnemyBoss : MonoBehaviour
 
     private void DetermineAttack(EAttackTrigger trigger)
     {
-        BossAttack[] array = this._activeBossPhase.BossAttacks.Where((BossAttack p) => p.CanUseAttack && p.AttackTrigger == trigger).ToArray<BossAttack>();
-        if (array.Length > 0)
+        BossAttack[] usableAttacks = this._activeBossPhase.BossAttacks.Where(p => p.CanUseAttack && p.AttackTrigger == trigger).ToArray();
+        if (usableAttacks.Length > 0)
         {
-            this._activeBossAttack = array[UnityEngine.Random.Range(0, array.Length)];
+            this._activeBossAttack = usableAttacks[UnityEngine.Random.Range(0, usableAttacks.Length)];
             if (CentralHQ.IsOnlineGame && NetworkHQ.IsHost)
             {
                 NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
                 {
                     this.UniqueID,
-                    6,
+                    (int)EBossNetworkAction.BossStartAttack,
                     this._activeBossAttack.AttackReferenceName
                 });
             }
@@ -612,7 +612,7 @@ public class EnemyBoss : MonoBehaviour
     protected void HealDamage(float healDmg)
     {
         this._bossHealth += healDmg;
-        GameDirector.instance.SetBossHPBar(this._bossHealth, (float)this.config.BaseHealth, this.BossNameKeyID);
+        GameDirector.instance.SetBossHPBar(this._bossHealth, this.config.BaseHealth, this.BossNameKeyID);
     }
 
     private void PrepareAttack()
@@ -627,8 +627,8 @@ public class EnemyBoss : MonoBehaviour
             NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
             {
                 this.UniqueID,
-                12,
-                3
+                (int)EBossNetworkAction.BossSetAttackState,
+                (int)EBossAttackPhase.Attacking
             });
         }
         if (this.AttackDelegate == null)
@@ -642,17 +642,17 @@ public class EnemyBoss : MonoBehaviour
         Vector3 vector = targetPos - base.transform.position;
         vector = vector.normalized;
         vector.y = -vector.y;
-        float num = Mathf.Atan2(vector.y, vector.x);
-        num *= 57.29578f;
-        num += 180f;
-        num /= 45f;
-        num -= 2f;
-        if (num < 0f)
+        float direction = Mathf.Atan2(vector.y, vector.x);
+        direction *= 57.29578f;
+        direction += 180f;
+        direction /= 45f;
+        direction -= 2f;
+        if (direction < 0f)
         {
-            num += 8f;
+            direction += 8f;
         }
-        num += 0.5f;
-        return (int)num;
+        direction += 0.5f;
+        return (int)direction;
     }
 
     private _internal_AttackDelegate FindMethod(string mName)
@@ -700,7 +700,7 @@ public class EnemyBoss : MonoBehaviour
             NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
             {
                 this.UniqueID,
-                9,
+                (int)EBossNetworkAction.BossUpdateAnimTorso,
                 animName,
                 bLoop
             });
@@ -715,7 +715,7 @@ public class EnemyBoss : MonoBehaviour
             NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
             {
                 this.UniqueID,
-                10,
+                (int)EBossNetworkAction.BossUpdateAnimFeet,
                 animName,
                 bLoop
             });
@@ -753,7 +753,7 @@ public class EnemyBoss : MonoBehaviour
             NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
             {
                 this.UniqueID,
-                5,
+                (int)EBossNetworkAction.BossTriggerNextPhase,
                 this._phaseIndex
             });
         }
@@ -840,15 +840,11 @@ public class EnemyBoss : MonoBehaviour
 
     public void HandleNetworkPacket(string packetParams)
     {
-        string[] array = packetParams.Split(new char[]
-        {
-            NetworkHQ.PacketDelimiter
-        });
+        string[] array = packetParams.Split(NetworkHQ.PacketDelimiter);
         List<string> list = new List<string>(array);
         list.RemoveAt(0);
         array = list.ToArray();
-        EBossNetworkAction ebossNetworkAction = (EBossNetworkAction)int.Parse(array[0]);
-        switch (ebossNetworkAction)
+        switch ((EBossNetworkAction)int.Parse(array[0]))
         {
             case EBossNetworkAction.BossPositionUpdate:
                 {
@@ -863,10 +859,7 @@ public class EnemyBoss : MonoBehaviour
                 }
             case EBossNetworkAction.Custom:
                 {
-                    this.CustomNetworkAction(array[1].Split(new char[]
-                    {
-                        '='
-                    }));
+                    this.CustomNetworkAction(array[1].Split('='));
                     return;
                 }
             case EBossNetworkAction.BossStartAttack:
@@ -882,7 +875,7 @@ public class EnemyBoss : MonoBehaviour
             case EBossNetworkAction.BossHealthUpdate:
                 {
                     this._bossHealth = float.Parse(array[1]);
-                    GameDirector.instance.SetBossHPBar(this._bossHealth, (float)this.config.BaseHealth, this.BossNameKeyID);
+                    GameDirector.instance.SetBossHPBar(this._bossHealth, this.config.BaseHealth, this.BossNameKeyID);
                     return;
                 }
             case EBossNetworkAction.BossPlayAnimation:
@@ -953,7 +946,7 @@ public class EnemyBoss : MonoBehaviour
 
     private void CheckPhaseTrigger()
     {
-        bool flag = false;
+        bool bTriggerPhase = false;
         if (CentralHQ.IsOnlineGame && !NetworkHQ.IsHost)
         {
             return;
@@ -961,16 +954,16 @@ public class EnemyBoss : MonoBehaviour
         if (this.bossType != typeof(BossArbyter) && this._phaseIndex < this.config.BossPhases.Count - 1)
         {
             EBossPhaseTrigger phaseTrigger = this.config.BossPhases[this._phaseIndex + 1].PhaseTrigger;
-            if (phaseTrigger == EBossPhaseTrigger.Health && this._bossHealth <= (float)this.config.BossPhases[this._phaseIndex + 1].TriggerValue)
+            if (phaseTrigger == EBossPhaseTrigger.Health && this._bossHealth <= this.config.BossPhases[this._phaseIndex + 1].TriggerValue)
             {
-                flag = true;
+                bTriggerPhase = true;
             }
         }
         if (GameSettings.DebugMode && Input.GetKeyDown(KeyCode.Space))
         {
-            flag = true;
+            bTriggerPhase = true;
         }
-        if (flag)
+        if (bTriggerPhase)
         {
             this.ActivateNextPhaseTrigger();
         }
@@ -1014,8 +1007,7 @@ public class EnemyBoss : MonoBehaviour
             AmmoConfig ammoConfig = CentralHQ.AmmoData[damageData.BulletConfig];
             if (ammoConfig.ContainsBehaviour(EAmmoBehaviour.Freeze))
             {
-                GameObject gameObject = ParticleManager.SpawnParticle("IceBall_Hit_A");
-                gameObject.transform.position = damageData.DamagePosition;
+                ParticleManager.SpawnParticle("IceBall_Hit_A").transform.position = damageData.DamagePosition;
                 this._bFrozen = true;
                 this.startPos = this.newPos;
                 this.ChildStopFiring();
@@ -1029,14 +1021,12 @@ public class EnemyBoss : MonoBehaviour
             }
             if (ammoConfig.ContainsBehaviour(EAmmoBehaviour.Ignite))
             {
-                GameObject gameObject2 = ParticleManager.SpawnParticle("FireballGun_Hit_A");
-                gameObject2.transform.position = damageData.DamagePosition;
+                ParticleManager.SpawnParticle("FireballGun_Hit_A").transform.position = damageData.DamagePosition;
                 this.Ignite(damageData);
             }
             if (ammoConfig.ContainsBehaviour(EAmmoBehaviour.Electricity))
             {
-                GameObject gameObject3 = ParticleManager.SpawnParticle("ElectricGun_Hit_A");
-                gameObject3.transform.position = damageData.DamagePosition;
+                ParticleManager.SpawnParticle("ElectricGun_Hit_A").transform.position = damageData.DamagePosition;
                 if (!this._bShocked)
                 {
                     this.shockEffect = ParticleManager.SpawnParticle("ElectricGun_Hit_A");
@@ -1080,7 +1070,7 @@ public class EnemyBoss : MonoBehaviour
             {
                 GameSettings.Achievements.SetAchievement(eAchievementID.DO_IT_NOW);
             }
-            MasterAudio.PlaySound("objective_complete", 1f, null, 0f, null, false);
+            MasterAudio.PlaySound("objective_complete");
             if (this._feetAnim)
             {
                 UnityEngine.Object.Destroy(this._feetAnim.collider);
@@ -1091,7 +1081,7 @@ public class EnemyBoss : MonoBehaviour
                 NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
                 {
                     this.UniqueID,
-                    11
+                    (int)EBossNetworkAction.BossDeath
                 });
             }
             if (!damageData.IsBoss)
@@ -1199,11 +1189,11 @@ public class EnemyBoss : MonoBehaviour
                 NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
                 {
                     this.UniqueID,
-                    1,
+                    (int)EBossNetworkAction.BossHealthUpdate,
                     this._bossHealth
                 });
             }
-            GameDirector.instance.SetBossHPBar(this._bossHealth, (float)this.config.BaseHealth, this.BossNameKeyID);
+            GameDirector.instance.SetBossHPBar(this._bossHealth, this.config.BaseHealth, this.BossNameKeyID);
             this.CheckWeaponEffects(data);
             this.ChildDamageEffects((int)data.Damage, data.DamagePosition, data);
             this.CheckDeath(data);
@@ -1222,7 +1212,7 @@ public class EnemyBoss : MonoBehaviour
 
     private void StartDeath()
     {
-        this.jv = Vector2.zero;
+        this._moveDirection = Vector2.zero;
         this.rigidbody.velocity = Vector3.zero;
         this._currentBossAttackStage = EBossAttackPhase.Death;
         UnityEngine.Object.Destroy(this.rigidbody);
@@ -1270,8 +1260,8 @@ public class EnemyBoss : MonoBehaviour
             this.rigidbody.velocity = Vector3.zero;
             return;
         }
-        this.jv = Vector3.Lerp(this.jv, (this._targetPlayer.transform.position - base.transform.position).normalized, Time.deltaTime);
-        this.rigidbody.velocity = this.jv * (float)this.config.BaseSpeed * ((!this._bFrozen) ? 1f : 0.5f);
+        this._moveDirection = Vector3.Lerp(this._moveDirection, (this._targetPlayer.transform.position - base.transform.position).normalized, Time.deltaTime);
+        this.rigidbody.velocity = this._moveDirection * this.config.BaseSpeed * (this._bFrozen ? 0.5f : 1f);
         this.newPos = base.transform.position;
     }
 
@@ -1281,11 +1271,11 @@ public class EnemyBoss : MonoBehaviour
         float z;
         if (this._feetAnim != null)
         {
-            z = this._feetAnim.renderer.bounds.min.y * 0.05f + -0.05f;
+            z = this._feetAnim.renderer.bounds.min.y * 0.05f - 0.05f;
         }
         else
         {
-            z = base.renderer.bounds.min.y * 0.05f + -0.05f;
+            z = base.renderer.bounds.min.y * 0.05f - 0.05f;
         }
         position.z = z;
         base.transform.position = position;
@@ -1310,7 +1300,6 @@ public class EnemyBoss : MonoBehaviour
             if (this._currentBossAttackStage == EBossAttackPhase.Death) this.ChildDeathSequence();
             return;
         }
-        this._currentBossAttackStage = this._currentBossAttackStage;
         this.lastPosition = base.transform.position;
         if (GameDirector.GamePaused || GameDirector.MissionFinished)
         {
@@ -1358,16 +1347,15 @@ public class EnemyBoss : MonoBehaviour
                     this.newPos = Vector3.Lerp(this.lastPacketPos, this.packetPos, this.packetTimer);
                     if (this._feetAnim != null)
                     {
-                        this.newPos.z = this._feetAnim.renderer.bounds.min.y * 0.05f + -0.05f;
+                        this.newPos.z = this._feetAnim.renderer.bounds.min.y * 0.05f - 0.05f;
                     }
                     else
                     {
-                        this.newPos.z = base.renderer.bounds.min.y * 0.05f + -0.05f;
+                        this.newPos.z = base.renderer.bounds.min.y * 0.05f - 0.05f;
                     }
                     base.transform.position = this.newPos;
                     this.ChildMovementEffects();
-                    EBossAttackPhase currentBossAttackStage = this._currentBossAttackStage;
-                    if (currentBossAttackStage == EBossAttackPhase.Intro)
+                    if (this._currentBossAttackStage == EBossAttackPhase.Intro)
                     {
                         if (this._conversationManager.bPlayingConversation)
                         {
@@ -1384,7 +1372,7 @@ public class EnemyBoss : MonoBehaviour
                     NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
                     {
                         this.UniqueID,
-                        0,
+                        (int)EBossNetworkAction.BossPositionUpdate,
                         base.transform.position.x,
                         base.transform.position.y,
                         (int)this.spriteAimDirection
@@ -1414,10 +1402,8 @@ public class EnemyBoss : MonoBehaviour
                             this.FindHero(ETargetMethod.RandomTarget);
                         }
                         this.lastPosition = base.transform.position;
-                        this.jv = Vector3.Lerp(this.jv, this.jw, Time.deltaTime);
-                        Vector3 position = this._targetPlayer.transform.position - base.transform.position;
-                        Vector3 vector = position.normalized;
-                        this.jw = vector;
+                        this._moveDirection = Vector3.Lerp(this._moveDirection, this._targetDirection, Time.deltaTime);
+                        this._targetDirection = (this._targetPlayer.transform.position - base.transform.position).normalized;
                         this.ChildMove();
                         this.ChildMovementEffects();
 
@@ -1433,7 +1419,7 @@ public class EnemyBoss : MonoBehaviour
                         {
                             for (int i = 0; i < this.localPlayerCache.Count; i++)
                             {
-                                if (!(this.localPlayerCache[i] == null) && Vector3.Distance(this.localPlayerCache[i].transform.position, base.transform.position) < 1.4f)
+                                if (this.localPlayerCache[i] != null && Vector3.Distance(this.localPlayerCache[i].transform.position, base.transform.position) < 1.4f)
                                 {
                                     this.DetermineAttack(EAttackTrigger.Proximity);
                                     this._proximityAttackCooldown = 1f;
@@ -1470,7 +1456,7 @@ public class EnemyBoss : MonoBehaviour
                                 NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, new object[]
                                 {
                                     this.UniqueID,
-                                    14,
+                                    (int)EBossNetworkAction.BossSetAttackStage,
                                     this._currentAttackPhase
                                 });
                             }

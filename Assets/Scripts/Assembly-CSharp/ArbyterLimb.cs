@@ -109,7 +109,7 @@ public class ArbyterLimb : MonoBehaviour
 		{
 			return;
 		}
-		if (data.DamageInstigator == null || ((Component)data.DamageInstigator).tag == "Enemy")
+		if (data.DamageInstigator == null || data.DamageInstigator.tag == "Enemy")
 		{
 			return;
 		}

@@ -79,13 +79,13 @@ public class BossYatcha : EnemyBoss
 		case EBossNetworkSpawnObject.YatchaGloopHazardous:
 		case EBossNetworkSpawnObject.YatchaGloopSafe:
 		{
-			YatchaGloop component = ((GameObject)Object.Instantiate(_yatchaGoop)).GetComponent<YatchaGloop>();
-			component.transform.position = new Vector3(float.Parse(spawnParams[2]), float.Parse(spawnParams[3]), float.Parse(spawnParams[3]) * 0.05f);
-			component.Init();
-			component.transform.localScale = Vector3.one * float.Parse(spawnParams[4]);
+			YatchaGloop gloop = ((GameObject)Object.Instantiate(_yatchaGoop)).GetComponent<YatchaGloop>();
+			gloop.transform.position = new Vector3(float.Parse(spawnParams[2]), float.Parse(spawnParams[3]), float.Parse(spawnParams[3]) * 0.05f);
+			gloop.Init();
+			gloop.transform.localScale = Vector3.one * float.Parse(spawnParams[4]);
 			if (key == EBossNetworkSpawnObject.YatchaGloopSafe)
 			{
-				component.SetHarmless();
+				gloop.SetHarmless();
 			}
 			break;
 		}
@@ -102,8 +102,8 @@ public class BossYatcha : EnemyBoss
 
 	private void SetSpurtActive()
 	{
-		GameObject[] array = DeathSpurts.Where((GameObject p) => !p.activeInHierarchy).ToArray();
-		array[Random.Range(0, array.Length)].SetActive(true);
+		GameObject[] inactiveSpurts = DeathSpurts.Where(p => !p.activeInHierarchy).ToArray();
+		inactiveSpurts[Random.Range(0, inactiveSpurts.Length)].SetActive(true);
 	}
 
 	protected override void CustomNetworkAction(string[] chunks)
@@ -174,22 +174,22 @@ public class BossYatcha : EnemyBoss
 				}
 			}
 		}
-		YatchaGloop yatchaGloop = (YatchaGloop)Resources.Load("Prefabs/Boss/YatchaGloop", typeof(YatchaGloop));
-		int num = Random.Range(40, 60);
-		Vector3 zero = Vector3.zero;
-		for (int j = 0; j < num; j++)
+		YatchaGloop gloopPrefab = (YatchaGloop)Resources.Load("Prefabs/Boss/YatchaGloop", typeof(YatchaGloop));
+		int gloopCount = Random.Range(40, 60);
+		Vector3 offset = Vector3.zero;
+		for (int j = 0; j < gloopCount; j++)
 		{
 			if (CentralHQ.IsOnlineGame && !NetworkHQ.IsHost)
 			{
 				continue;
 			}
-			zero.x = Random.Range(-4f, 4f);
-			zero.y = Random.Range(-4f, 4f);
-			YatchaGloop yatchaGloop2 = (YatchaGloop)Object.Instantiate(yatchaGloop, base.transform.position + zero, Quaternion.identity);
-			yatchaGloop2.SetHarmless();
+			offset.x = Random.Range(-4f, 4f);
+			offset.y = Random.Range(-4f, 4f);
+			YatchaGloop gloop = (YatchaGloop)Object.Instantiate(gloopPrefab, base.transform.position + offset, Quaternion.identity);
+			gloop.SetHarmless();
 			if (CentralHQ.IsOnlineGame)
 			{
-				NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, 3, 1, base.transform.position.x + zero.x, zero.y + base.transform.position.y, yatchaGloop2.transform.localScale.x);
+				NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, (int)EBossNetworkAction.BossSpawnObject, (int)EBossNetworkSpawnObject.YatchaGloopSafe, base.transform.position.x + offset.x, offset.y + base.transform.position.y, gloop.transform.localScale.x);
 			}
 		}
 		TriggerFanfare(8f);
@@ -230,7 +230,7 @@ public class BossYatcha : EnemyBoss
 			return;
 		}
 		_gooTimer -= Time.deltaTime;
-		if (!(_gooTimer <= 0f))
+		if (_gooTimer > 0f)
 		{
 			return;
 		}
@@ -239,10 +239,10 @@ public class BossYatcha : EnemyBoss
 			_gooTimer = 400000f;
 			return;
 		}
-		GameObject gameObject = (GameObject)Object.Instantiate(_yatchaGoop, base.transform.position, Quaternion.identity);
+		GameObject gloop = (GameObject)Object.Instantiate(_yatchaGoop, base.transform.position, Quaternion.identity);
 		if (CentralHQ.IsOnlineGame && NetworkHQ.IsHost)
 		{
-			NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, 3, 0, base.transform.position.x, base.transform.position.y, gameObject.transform.localScale.x, 4);
+			NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, (int)EBossNetworkAction.BossSpawnObject, (int)EBossNetworkSpawnObject.YatchaGloopHazardous, base.transform.position.x, base.transform.position.y, gloop.transform.localScale.x, 4);
 		}
 		_gooTimer = Random.Range(0.2f, 0.5f);
 	}
@@ -270,7 +270,7 @@ public class BossYatcha : EnemyBoss
 			_movementDirection = _movementDirection.normalized;
 			_changeDirectionTimer = Random.Range(1f, 3f);
 		}
-		newPos += _movementDirection * config.BaseSpeed * Time.deltaTime * ((!_bFrozen) ? 1f : 0.5f);
+		newPos += _movementDirection * config.BaseSpeed * Time.deltaTime * (_bFrozen ? 0.5f : 1f);
 		newPos.z = base.renderer.bounds.min.y * 0.05f - 0.05f;
 		base.transform.position = newPos;
 	}
@@ -317,8 +317,8 @@ public class BossYatcha : EnemyBoss
 
 	protected override void ChildDamageEffects(int damageDelta, Vector3 damagePos, DamageData damageData)
 	{
-		GameObject gameObject = ParticleManager.SpawnParticle("AlienBlood_Hit_A");
-		gameObject.transform.position = damagePos;
+		GameObject blood = ParticleManager.SpawnParticle("AlienBlood_Hit_A");
+		blood.transform.position = damagePos;
 		_flinchHealth -= damageDelta;
 		if (_flinchHealth <= 0)
 		{
@@ -468,8 +468,8 @@ public class BossYatcha : EnemyBoss
 		_shadowObject.Translate(new Vector3(0f, 0f, 1f) * 0.01f);
 		MasterAudio.PlaySound3DAtVector3AndForget("king_predator_land", base.transform.position);
 		MasterAudio.PlaySound3DAtVector3AndForget("king_predator_squash", base.transform.position);
-		GameObject gameObject = (GameObject)Object.Instantiate(ParticleManager.ParticleLibrary["Slam_Hit_A"]);
-		gameObject.transform.position = base.transform.position;
+		GameObject slamEffect = (GameObject)Object.Instantiate(ParticleManager.ParticleLibrary["Slam_Hit_A"]);
+		slamEffect.transform.position = base.transform.position;
 		if (CentralHQ.OfflineOrOnlineAndHost)
 		{
 			for (int i = 0; i < GameDirector.PlayerList.Length; i++)
@@ -480,22 +480,22 @@ public class BossYatcha : EnemyBoss
 				}
 			}
 		}
-		Vector3 zero = Vector3.zero;
-		GameObject gameObject2 = (GameObject)Resources.Load("Prefabs/Boss/YatchaGloop", typeof(GameObject));
-		int num = Random.Range(40, 60);
-		for (int j = 0; j < num; j++)
+		Vector3 offset = Vector3.zero;
+		GameObject gloopPrefab = (GameObject)Resources.Load("Prefabs/Boss/YatchaGloop", typeof(GameObject));
+		int gloopCount = Random.Range(40, 60);
+		for (int j = 0; j < gloopCount; j++)
 		{
 			if (CentralHQ.IsOnlineGame && !NetworkHQ.IsHost)
 			{
 				continue;
 			}
-			zero.x = Random.Range(-4f, 4f);
-			zero.y = Random.Range(-4f, 4f);
-			GameObject gloop = (GameObject)Object.Instantiate(gameObject2, base.transform.position + zero, Quaternion.identity);
+			offset.x = Random.Range(-4f, 4f);
+			offset.y = Random.Range(-4f, 4f);
+			GameObject gloop = (GameObject)Object.Instantiate(gloopPrefab, base.transform.position + offset, Quaternion.identity);
 			gloop.GetComponent<YatchaGloop>().Init();
 			if (CentralHQ.IsOnlineGame)
 			{
-				NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, 3, 0, base.transform.position.x + zero.x, base.transform.position.y + zero.y, gloop.transform.localScale.x, 4);
+				NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, (int)EBossNetworkAction.BossSpawnObject, (int)EBossNetworkSpawnObject.YatchaGloopHazardous, base.transform.position.x + offset.x, base.transform.position.y + offset.y, gloop.transform.localScale.x, 4);
 			}
 		}
 		bHideTrail = false;
@@ -547,12 +547,12 @@ public class BossYatcha : EnemyBoss
 			break;
 		case 4:
 		{
-			Vector3 normalized = (_targetPlayer.transform.position - base.transform.position).normalized;
-			base.transform.Translate(normalized * Time.deltaTime * config.BaseSpeed * 1.25f);
+			Vector3 direction = (_targetPlayer.transform.position - base.transform.position).normalized;
+			base.transform.Translate(direction * Time.deltaTime * config.BaseSpeed * 1.25f);
 			float z = base.renderer.bounds.min.y * 0.05f - 0.05f;
 			base.transform.position = new Vector3(base.transform.position.x, base.transform.position.y, z);
 			_currentAttackTimer -= Time.deltaTime;
-			if (!(_currentAttackTimer <= 0f) && !(Vector3.Distance(_targetPlayer.transform.position, base.transform.position) < 0.64f))
+			if (_currentAttackTimer > 0f && Vector3.Distance(_targetPlayer.transform.position, base.transform.position) >= 0.64f)
 			{
 				break;
 			}

@@ -77,7 +77,7 @@ public class BossArbyter : EnemyBoss
 
 		if(CentralHQ.IsOnlineGame && NetworkHQ.IsHost)
 		{
-			NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, 1, _bossHealth);
+			NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, (int)EBossNetworkAction.BossHealthUpdate, _bossHealth);
 		}
 	}
 

@@ -164,7 +164,6 @@ public class Bullet : MonoBehaviour
 
         _groundHeight = bossInstigator.transform.position.y;
         _shadow.transform.parent = transform;
-        _shadow.transform.parent = transform;
         transform.RotateAround(transform.position, Vector3.forward, 90 + direction * -45);
         if (angleSpread != 0)
         {
@@ -188,17 +187,17 @@ public class Bullet : MonoBehaviour
 
         if (!bNetworkSpawn && CentralHQ.GameConnectionType == EGameConnection.Online && NetworkHQ.IsHost)
         {
-            NetworkHQ.instance.SendToClients(EGameplayPacketType.BulletSpawned, (int)2, bossInstigator.UniqueID, transform.position.x, transform.position.y, bCritical, direction, aConfig, angleSpread, 0, -1);
+            NetworkHQ.instance.SendToClients(EGameplayPacketType.BulletSpawned, 2, bossInstigator.UniqueID, transform.position.x, transform.position.y, bCritical, direction, aConfig, angleSpread, 0, -1);
         }
     }
 
-    public void SetPosition(Vector3 position, bool ab = false)
+    public void SetPosition(Vector3 position, bool bFromArbyter = false)
     {
         transform.position = position;
         _projPos = position;
-        _bIsFromArbyter = ab;
+        _bIsFromArbyter = bFromArbyter;
 
-        if (ab)
+        if (bFromArbyter)
         {
             Vector3 alternateGroundPos = position + _gravityVector * 5;
             _groundHeight = alternateGroundPos.y - 0.32f;
@@ -531,8 +530,8 @@ public class Bullet : MonoBehaviour
                 _curHeading = Vector3.Lerp(_curHeading, _targetHeading, Time.deltaTime * config.SeekingTurnSpeed);
                 Vector3 hPos = _curHeading.normalized;
                 hPos.y = -hPos.y;
-                float angle = (float)Mathf.Atan2(hPos.y, hPos.x);
-                angle = (float)((float)angle * (float)(180 / Mathf.PI));
+                float angle = Mathf.Atan2(hPos.y, hPos.x);
+                angle = angle * (180 / Mathf.PI);
                 angle = -angle;
                 transform.rotation = Quaternion.Euler(0, 0, angle);
 
@@ -607,7 +606,6 @@ public class Bullet : MonoBehaviour
         {
             SpawnExplosionAndDamage();
             gameObject.SetActive(false);
-            return;
         }
     }
 
@@ -625,8 +623,8 @@ public class Bullet : MonoBehaviour
         heading.z = 0;
         heading = heading.normalized;
 
-        float ang = (float)Mathf.Atan2(-heading.y, heading.x);
-        ang = (float)((float)ang * (float)(180 / Mathf.PI));
+        float ang = Mathf.Atan2(-heading.y, heading.x);
+        ang = ang * (180 / Mathf.PI);
         return ang - 90;
     }
 
@@ -673,7 +671,7 @@ public class Bullet : MonoBehaviour
 
     private void DestroyedEffects(GameObject target, GamePawn pawnTarget)
     {
-        DamageData core = new DamageData((float)config.Damage, configIndex, 0, instigator, transform.position, lockDirection, bIsCritical);
+        DamageData core = new DamageData(config.Damage, configIndex, 0, instigator, transform.position, lockDirection, bIsCritical);
         core.SetWeapon(weaponEnum);
         core.IsBoss = bBossBullet;
         core.BossInstigator = bBossBullet ? bossInstigator : null;
@@ -767,7 +765,7 @@ public class Bullet : MonoBehaviour
             gloopObj.SetTimeout(10f);
 
             if (CentralHQ.IsOnlineGame && NetworkHQ.IsHost)
-                NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, bossInstigator.UniqueID, 3, 0, gloopObj.transform.position.x, gloopObj.transform.position.y, gloopObj.transform.localScale.x, 10);
+                NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, bossInstigator.UniqueID, (int)EBossNetworkAction.BossSpawnObject, (int)EBossNetworkSpawnObject.YatchaGloopHazardous, gloopObj.transform.position.x, gloopObj.transform.position.y, gloopObj.transform.localScale.x, 10);
         }
 
         MasterAudio.PlaySound3DAtVector3AndForget("king_predator_land", transform.position);
@@ -925,7 +923,7 @@ public class Bullet : MonoBehaviour
                 this.collider.enabled = false;
                 bActive = false;
 
-                DamageData d = new DamageData((float)config.Damage, configIndex, 0, instigator, transform.position, lockDirection, bIsCritical);
+                DamageData d = new DamageData(config.Damage, configIndex, 0, instigator, transform.position, lockDirection, bIsCritical);
                 d.SetWeapon(weaponEnum);
                 d.IsBoss = bBossBullet;
                 d.BossInstigator = bBossBullet ? bossInstigator : null;

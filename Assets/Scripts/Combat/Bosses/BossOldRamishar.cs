@@ -529,7 +529,7 @@ public class BossOldRamishar : EnemyBoss
 
 				if (CentralHQ.IsOnlineGame)
 				{
-					NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, 3, (int)EBossNetworkSpawnObject.RamiHealBall, target.UniqueID);
+					NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, (int)EBossNetworkAction.BossSpawnObject, (int)EBossNetworkSpawnObject.RamiHealBall, target.UniqueID);
 				}
 
 				yield return new WaitForSeconds(1f);
@@ -592,7 +592,7 @@ public class BossOldRamishar : EnemyBoss
 
 				if(CentralHQ.IsOnlineGame)
 				{
-					NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, 3, (int)EBossNetworkSpawnObject.RamiSpawnBall, spawnLoc.x, spawnLoc.y);
+					NetworkHQ.instance.SendToClients(EGameplayPacketType.BossNetworkPacket, UniqueID, (int)EBossNetworkAction.BossSpawnObject, (int)EBossNetworkSpawnObject.RamiSpawnBall, spawnLoc.x, spawnLoc.y);
 				}
 				possibleSpawnLocations.Clear();
 			}
