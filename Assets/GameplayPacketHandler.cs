@@ -75,8 +75,8 @@ public class GameplayPacketHandler
         NetworkHQ.instance.MapLoadedAndReady(senderID);
         break;
       case EGameplayPacketType.ClientReportAction:
-        string[] strArray1 = data.Split(new char[1]{ NetworkHQ.PacketDelimiter });
-        NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(strArray1[0]), EGameplayPacketType.PlayerPerformAction, (object) int.Parse(strArray1[0]), (object) int.Parse(strArray1[1]));
+        string[] parts = data.Split(NetworkHQ.PacketDelimiter);
+        NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(parts[0]), EGameplayPacketType.PlayerPerformAction, int.Parse(parts[0]), int.Parse(parts[1]));
         this.OnPlayerPerformAction(data);
         break;
       case EGameplayPacketType.PlayersSpawnedAndReady:
@@ -259,13 +259,13 @@ public class GameplayPacketHandler
       case EGameplayPacketType.BossNetworkPacket:
         if (NetworkHQ.BossList.Count <= 0)
           break;
-        string[] strArray2 = data.Split(new char[1]{ NetworkHQ.PacketDelimiter });
+        string[] strArray2 = data.Split(NetworkHQ.PacketDelimiter);
         if (NetworkHQ.BossList.ContainsKey(strArray2[0]))
         {
           NetworkHQ.BossList[strArray2[0]].HandleNetworkPacket(data);
           break;
         }
-        Debug.Log((object) (strArray2[0] + " not found in boss list"));
+        Debug.Log(strArray2[0] + " not found in boss list");
         break;
       case EGameplayPacketType.PropAnimate:
         this.AnimateProp(data);
@@ -351,12 +351,12 @@ public class GameplayPacketHandler
     Vector3 position = new Vector3(float.Parse(strArray[0]), float.Parse(strArray[1]), 0.0f);
     position.z = position.y * 0.05f - 0.05f;
     ParticleManager.SpawnParticle(strArray[2]).transform.position = position;
-    LightingManager.AddLightSource(position, strArray[2], (Transform) null);
+    LightingManager.AddLightSource(position, strArray[2], null);
   }
 
   private void OnReceiveMissionResults(string packetParams)
   {
-    Debug.Log((object) "received mission results");
+    Debug.Log("received mission results");
     GameDirector.instance.ReceivedNetworkResults(packetParams);
   }
 
@@ -374,7 +374,7 @@ public class GameplayPacketHandler
   {
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
     LightingManager.Instance.StartLighting(false);
-    if (int.Parse(strArray[1]) == 0)
+    if ((ELightingMode) int.Parse(strArray[1]) == ELightingMode.Day)
       LightingManager.Instance.DayMan();
     else
       LightingManager.Instance.NightMan();
@@ -442,7 +442,7 @@ public class GameplayPacketHandler
     int charVariantIndex = int.Parse(strArray[1]);
     int primaryIndex = int.Parse(strArray[2]);
     int secondaryIndex = int.Parse(strArray[3]);
-    int num = int.Parse(strArray[4]);
+    int thrownIndex = int.Parse(strArray[4]);
     Vector3 position = Vector3.zero;
     if (strArray.Length > 5)
     {
@@ -452,14 +452,14 @@ public class GameplayPacketHandler
     else
       position = ((Component) Object.FindObjectsOfType(typeof (PlayerController))[Random.Range(0, Object.FindObjectsOfType(typeof (PlayerController)).Length)]).transform.position;
     if (NetworkHQ.IsHost)
-      NetworkHQ.instance.SendToClients(EGameplayPacketType.NewPlayerHotJoin, (object) networkIndex, (object) charVariantIndex, (object) primaryIndex, (object) secondaryIndex, (object) num, (object) position.x, (object) position.y);
-    PlayerController playerController = (PlayerController) Object.Instantiate((Object) this.PlayerControllerPrefab, position, Quaternion.identity);
+      NetworkHQ.instance.SendToClients(EGameplayPacketType.NewPlayerHotJoin, networkIndex, charVariantIndex, primaryIndex, secondaryIndex, thrownIndex, position.x, position.y);
+    PlayerController playerController = (PlayerController) Object.Instantiate(this.PlayerControllerPrefab, position, Quaternion.identity);
     playerController.SetController(0, networkIndex);
     playerController.ApplyConfig(charVariantIndex, new int[3]
     {
       primaryIndex,
       secondaryIndex,
-      3
+      (int) EWeapons.Grenade
     }, true, false, string.Empty);
     NetworkHQ.instance.AddPlayer(playerController);
     ++GameDirector.AlivePlayers;
@@ -489,7 +489,7 @@ public class GameplayPacketHandler
   {
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
     NetworkHQ.NetworkPlayers[int.Parse(strArray[0])].DeActivateRadioOptions();
-    NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(strArray[0]), EGameplayPacketType.HidePlayerRadioMarker, (object) strArray[0]);
+    NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(strArray[0]), EGameplayPacketType.HidePlayerRadioMarker, strArray[0]);
   }
 
   private void OnRadioTowerComplete(string packetParams)
@@ -502,7 +502,7 @@ public class GameplayPacketHandler
   {
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
     NetworkHQ.NetworkObjectives[strArray[0]].CompleteRadio();
-    NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(strArray[1]), EGameplayPacketType.ObjRadioTowerComplete, (object) strArray[0]);
+    NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(strArray[1]), EGameplayPacketType.ObjRadioTowerComplete, strArray[0]);
   }
 
   private void OnRadioTowerStart(string packetParams)
@@ -521,14 +521,14 @@ public class GameplayPacketHandler
   {
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
     NetworkHQ.NetworkObjectives[strArray[0]].StartCharging(true);
-    NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(strArray[1]), EGameplayPacketType.ObjRadioTowerStart, (object) strArray[0]);
+    NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(strArray[1]), EGameplayPacketType.ObjRadioTowerStart, strArray[0]);
   }
 
   private void OnClientReportRadioTowerStop(string packetParams)
   {
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
     NetworkHQ.NetworkObjectives[strArray[0]].StopCharging();
-    NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(strArray[1]), EGameplayPacketType.ObjRadioTowerStop, (object) strArray[0]);
+    NetworkHQ.instance.SendToClientsAndIgnorePlayer(int.Parse(strArray[1]), EGameplayPacketType.ObjRadioTowerStop, strArray[0]);
   }
 
   private void OnObjectiveHealthUpdated(string packetParams)
@@ -550,10 +550,10 @@ public class GameplayPacketHandler
   private void OnWorldLevelChange(string packetParams)
   {
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
-    Debug.Log((object) "\t\t\t-> Deleting Map");
-    if ((Object) NetworkHQ.MapParentReference != (Object) null)
-      Object.Destroy((Object) NetworkHQ.MapParentReference);
-    Debug.Log((object) "\t\t\t-> Map Deleted?");
+    Debug.Log("\t\t\t-> Deleting Map");
+    if (NetworkHQ.MapParentReference != null)
+      Object.Destroy(NetworkHQ.MapParentReference);
+    Debug.Log("\t\t\t-> Map Deleted?");
     GameDirector.instance.RemoveMissionSplash();
     CentralHQ.ActiveTFHostData.Update();
     NetworkHQ.instance.SoftReset();
@@ -573,23 +573,23 @@ public class GameplayPacketHandler
 
   private void SpawnPlayers(string packetParams)
   {
-    string[] strArray1 = packetParams.Split('@');
+    string[] playerEntries = packetParams.Split('@');
     if (NetworkHQ.NetworkPlayers != null)
     {
       for (int index = 0; index < NetworkHQ.NetworkPlayers.Count; ++index)
       {
-        if ((Object) NetworkHQ.NetworkPlayers[index] != (Object) null)
-          Object.Destroy((Object) NetworkHQ.NetworkPlayers[index].gameObject);
+        if (NetworkHQ.NetworkPlayers[index] != null)
+          Object.Destroy(NetworkHQ.NetworkPlayers[index].gameObject);
       }
       NetworkHQ.NetworkPlayers.Clear();
     }
     NetworkHQ.NetworkPlayers = new List<PlayerController>();
     GameDirector.AlivePlayers = 0;
-    for (int index1 = 0; index1 < strArray1.Length; ++index1)
+    for (int playerIndex = 0; playerIndex < playerEntries.Length; ++playerIndex)
     {
-      string[] strArray2 = strArray1[index1].Split(',');
+      string[] fields = playerEntries[playerIndex].Split(',');
       Vector3 position = GameDirector.playerSpawnBase;
-      switch (index1)
+      switch (playerIndex)
       {
         case 0:
           position.y -= 0.96f;
@@ -604,25 +604,25 @@ public class GameplayPacketHandler
           position.x += 0.96f;
           break;
       }
-      if (NetworkHQ.NetworkPlayerIndex == index1)
+      if (NetworkHQ.NetworkPlayerIndex == playerIndex)
         GameDirector.GameCamera.SetCameraPos(position);
-      PlayerController playerController = (PlayerController) Object.Instantiate((Object) this.PlayerControllerPrefab, position, Quaternion.identity);
+      PlayerController playerController = (PlayerController) Object.Instantiate(this.PlayerControllerPrefab, position, Quaternion.identity);
       playerController.ForcePosition(position);
-      playerController.SetController(0, index1);
-      playerController.ApplyConfig(int.Parse(strArray2[0]), new int[3]
+      playerController.SetController(0, playerIndex);
+      playerController.ApplyConfig(int.Parse(fields[0]), new int[3]
       {
-        int.Parse(strArray2[1]),
-        int.Parse(strArray2[2]),
-        int.Parse(strArray2[3])
+        int.Parse(fields[1]),
+        int.Parse(fields[2]),
+        int.Parse(fields[3])
       }, true, false, string.Empty);
       playerController.SetVisible(true);
       NetworkHQ.instance.AddPlayer(playerController);
       ++GameDirector.AlivePlayers;
-      GameDirector.PlayerList[index1] = playerController;
-      NetworkHQ.instance.AssignPlayerController(this.steamSDK.Matchmaking.GetLobbyMemberByIndex(CentralHQ.SteamActiveLobby, index1).ToString(), playerController);
+      GameDirector.PlayerList[playerIndex] = playerController;
+      NetworkHQ.instance.AssignPlayerController(this.steamSDK.Matchmaking.GetLobbyMemberByIndex(CentralHQ.SteamActiveLobby, playerIndex).ToString(), playerController);
     }
-    for (int length = strArray1.Length; length < 4; ++length)
-      GameDirector.instance.PlayerUI[length].gameObject.SetActive(false);
+    for (int index = playerEntries.Length; index < 4; ++index)
+      GameDirector.instance.PlayerUI[index].gameObject.SetActive(false);
     if (NetworkHQ.IsHost)
       NetworkHQ.instance.LockedAndLoaded();
     else
@@ -631,8 +631,8 @@ public class GameplayPacketHandler
 
   private void OnClientRequestSeed(SteamID sender)
   {
-    Debug.Log((object) ("Sending seed to client JIP: " + GameDirector.instance.LevelSeed));
-    NetworkHQ.instance.SendToUser(sender, EGameplayPacketType.MapGenerationData, (object) (GameDirector.instance.LevelSeed + "#sdjff90sdf"));
+    Debug.Log("Sending seed to client JIP: " + GameDirector.instance.LevelSeed);
+    NetworkHQ.instance.SendToUser(sender, EGameplayPacketType.MapGenerationData, GameDirector.instance.LevelSeed + "#sdjff90sdf");
   }
 
   private void OnPlayerHealthUpdate(string packetParams)
@@ -649,25 +649,25 @@ public class GameplayPacketHandler
     switch (config)
     {
       case 6:
-        enemy = (Enemy) Object.Instantiate((Object) this.PredatorPrefab);
+        enemy = (Enemy) Object.Instantiate(this.PredatorPrefab);
         break;
       case 14:
       case 15:
       case 16:
-        enemy = (Enemy) Object.Instantiate((Object) this.GhostPrefab);
+        enemy = (Enemy) Object.Instantiate(this.GhostPrefab);
         break;
       case 17:
       case 18:
       case 19:
-        enemy = (Enemy) Object.Instantiate((Object) this.ZombiePrefab);
+        enemy = (Enemy) Object.Instantiate(this.ZombiePrefab);
         break;
       case 25:
       case 26:
       case 27:
-        enemy = (Enemy) Object.Instantiate((Object) this.DronePrefab);
+        enemy = (Enemy) Object.Instantiate(this.DronePrefab);
         break;
       default:
-        enemy = (Enemy) Object.Instantiate((Object) this.EnemyPrefab);
+        enemy = (Enemy) Object.Instantiate(this.EnemyPrefab);
         break;
     }
     ++GameDirector.intervalManager.ActiveEnemyCount;
@@ -694,7 +694,7 @@ public class GameplayPacketHandler
     string UID = strArray[1];
     int index = int.Parse(strArray[2]);
     GamePawn pawn = NetworkHQ.instance.FindPawn(tag, UID);
-    if (!((Object) pawn != (Object) null))
+    if (pawn == null)
       return;
     pawn.SetNetworkAimDirection(index);
   }
@@ -740,10 +740,10 @@ public class GameplayPacketHandler
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
     if (int.Parse(strArray[0]) == 0 && int.Parse(strArray[1]) == NetworkHQ.NetworkPlayerIndex)
       return;
-    GamePawn gamePawn = (GamePawn) null;
+    GamePawn gamePawn = null;
     if (strArray[0] != "2")
       gamePawn = NetworkHQ.instance.FindPawn(int.Parse(strArray[0]), strArray[1]);
-    if ((Object) gamePawn == (Object) null && strArray[0] != "2")
+    if (gamePawn == null && strArray[0] != "2")
       return;
     Vector3 position = Vector3.zero;
     position.x = float.Parse(strArray[2]);
@@ -755,22 +755,21 @@ public class GameplayPacketHandler
     if (int.Parse(strArray[0]) == 0)
       ++NetworkHQ.NetworkPlayers[int.Parse(strArray[1])].ShotsFired;
     if (strArray[0] == "2")
-      bullet.InitBullet(NetworkHQ.BossList[strArray[1]], int.Parse(strArray[8]), bool.Parse(strArray[4]), int.Parse(strArray[5]), int.Parse(strArray[6]), (WeaponConfig) null, float.Parse(strArray[7]), false);
+      bullet.InitBullet(NetworkHQ.BossList[strArray[1]], int.Parse(strArray[8]), bool.Parse(strArray[4]), int.Parse(strArray[5]), int.Parse(strArray[6]), null, float.Parse(strArray[7]), false);
     else
     {
       bullet.InitBullet(gamePawn, int.Parse(strArray[8]), bool.Parse(strArray[4]), int.Parse(strArray[5]), int.Parse(strArray[6]), this.FindWeaponConfig(int.Parse(strArray[8])), (EWeapons) int.Parse(strArray[9]), float.Parse(strArray[7]), true);
       if (gamePawn.IsChampion)
         bullet.SetSpeedScalar(1.75f);
     }
-    if (int.Parse(strArray[6]) != 41)
-      return;
-    bullet.AttachParticleEffect("GhostBall_A", 0.0f, 0.0f, 0.0f);
+    if (int.Parse(strArray[6]) == 41)
+      bullet.AttachParticleEffect("GhostBall_A", 0.0f, 0.0f, 0.0f);
   }
 
   private WeaponConfig FindWeaponConfig(int index)
   {
     if (index == -1)
-      return (WeaponConfig) null;
+      return null;
     return CentralHQ.WeaponData[index];
   }
 
@@ -791,7 +790,7 @@ public class GameplayPacketHandler
     pickup.transform.position = position;
     pickup.UniqueID = strArray[6];
     pickup.InitialisePickup((EPickupType) int.Parse(strArray[5]), 3f);
-    if (int.Parse(strArray[5]) == 0)
+    if ((EPickupType) int.Parse(strArray[5]) == EPickupType.PickupHealth)
       pickup.SetSpread(float.Parse(strArray[3]), float.Parse(strArray[4]));
     NetworkHQ.NetworkPickups.Add(strArray[6], pickup);
   }
@@ -841,14 +840,14 @@ public class GameplayPacketHandler
   {
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
     this.OnStartRevive(packetParams);
-    NetworkHQ.instance.SendToClients(EGameplayPacketType.StartRevive, (object) strArray[0], (object) strArray[1]);
+    NetworkHQ.instance.SendToClients(EGameplayPacketType.StartRevive, strArray[0], strArray[1]);
   }
 
   private void OnClientReportStopRevive(string packetParams)
   {
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
     this.OnStopRevive(packetParams);
-    NetworkHQ.instance.SendToClients(EGameplayPacketType.EndRevive, (object) strArray[0], (object) strArray[1]);
+    NetworkHQ.instance.SendToClients(EGameplayPacketType.EndRevive, strArray[0], strArray[1]);
   }
 
   private void OnStartRevive(string packetParams)
@@ -871,11 +870,11 @@ public class GameplayPacketHandler
 
   private void UpdatePlayerPositionAndRotations(string packetParams)
   {
-    string[] strArray1 = packetParams.Split(',');
-    for (int index = 0; index < strArray1.Length; ++index)
+    string[] playerEntries = packetParams.Split(',');
+    for (int index = 0; index < playerEntries.Length; ++index)
     {
-      string[] strArray2 = strArray1[index].Split('|');
-      NetworkHQ.instance.SetPlayerSpeedAndRotation(int.Parse(strArray2[0]), float.Parse(strArray2[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(strArray2[2], System.Globalization.CultureInfo.InvariantCulture), 0);
+      string[] fields = playerEntries[index].Split('|');
+      NetworkHQ.instance.SetPlayerSpeedAndRotation(int.Parse(fields[0]), float.Parse(fields[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(fields[2], System.Globalization.CultureInfo.InvariantCulture), 0);
     }
   }
 
@@ -885,37 +884,37 @@ public class GameplayPacketHandler
 
   private void UpdateEnemyPositionAndRotations(string packetParams)
   {
-    string[] strArray1 = packetParams.Split(NetworkHQ.PacketDelimiter);
-    packetParams = strArray1[0];
-    string packetParams1 = string.Empty;
-    if (strArray1.Length == 2)
-      packetParams1 = strArray1[1];
-    string[] strArray2 = packetParams.Split(',');
-    for (int index = 0; index < strArray2.Length; ++index)
+    string[] sections = packetParams.Split(NetworkHQ.PacketDelimiter);
+    packetParams = sections[0];
+    string choppersData = string.Empty;
+    if (sections.Length == 2)
+      choppersData = sections[1];
+    string[] enemyEntries = packetParams.Split(',');
+    for (int index = 0; index < enemyEntries.Length; ++index)
     {
-      if (strArray2[index].Length > 6)
+      if (enemyEntries[index].Length > 6)
       {
-        string[] strArray3 = strArray2[index].Split('|');
-        NetworkHQ.instance.SetEnemyPositionAndRotation(strArray3[0], float.Parse(strArray3[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(strArray3[2], System.Globalization.CultureInfo.InvariantCulture), 0);
+        string[] fields = enemyEntries[index].Split('|');
+        NetworkHQ.instance.SetEnemyPositionAndRotation(fields[0], float.Parse(fields[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(fields[2], System.Globalization.CultureInfo.InvariantCulture), 0);
       }
     }
-    if (!(packetParams1 != string.Empty))
+    if (choppersData == string.Empty)
       return;
-    string[] strArray4 = packetParams1.Split(',');
-    for (int index = 0; index < strArray4.Length; ++index)
+    string[] chopperEntries = choppersData.Split(',');
+    for (int index = 0; index < chopperEntries.Length; ++index)
     {
-      string[] strArray3 = strArray4[index].Split('|');
-      if (NetworkHQ.ChopperList.ContainsKey(strArray3[0]))
+      string[] fields = chopperEntries[index].Split('|');
+      if (NetworkHQ.ChopperList.ContainsKey(fields[0]))
       {
-        NetworkHQ.ChopperList[strArray3[0]].SetNetworkPacket(float.Parse(strArray3[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(strArray3[2], System.Globalization.CultureInfo.InvariantCulture), 0);
-        NetworkHQ.ChopperList[strArray3[0]].SetNwRotation(float.Parse(strArray3[3], System.Globalization.CultureInfo.InvariantCulture));
+        NetworkHQ.ChopperList[fields[0]].SetNetworkPacket(float.Parse(fields[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(fields[2], System.Globalization.CultureInfo.InvariantCulture), 0);
+        NetworkHQ.ChopperList[fields[0]].SetNwRotation(float.Parse(fields[3], System.Globalization.CultureInfo.InvariantCulture));
       }
     }
   }
 
   private void SpawnBoss(string packetParams)
   {
-    Debug.Log((object) "<B>SPAWNING A BOSS</B>");
+    Debug.Log("<B>SPAWNING A BOSS</B>");
     string[] strArray = packetParams.Split(NetworkHQ.PacketDelimiter);
     switch (strArray[0])
     {

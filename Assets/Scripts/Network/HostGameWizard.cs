@@ -79,9 +79,9 @@ public class HostGameWizard : MonoBehaviour
 
 	private void Start()
 	{
-		this.lobbyType = 2;
+		this.lobbyType = (int)LobbyType.Public;
 		this.steamSDK = Steam.Instance;
-		this.hostOwner = (NetworkHost)global::UnityEngine.Object.Instantiate(global::UnityEngine.Resources.Load("Network/NetworkHost", typeof(NetworkHost)));
+		this.hostOwner = (NetworkHost)UnityEngine.Object.Instantiate(Resources.Load("Network/NetworkHost", typeof(NetworkHost)));
 		if (CentralHQ.SteamActiveLobby != SteamID.Invalid)
 		{
 			this.steamSDK.Matchmaking.LeaveLobby(CentralHQ.SteamActiveLobby);
@@ -89,33 +89,33 @@ public class HostGameWizard : MonoBehaviour
 		}
 		this._levelNames = new string[5, 4];
 		this.themeChoices = new string[5];
-		string languageForKey = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1300);
-		this.themeChoices[0] = languageForKey;
-		this._levelNames[0, 0] = languageForKey;
+		string themeName = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1300);
+		this.themeChoices[0] = themeName;
+		this._levelNames[0, 0] = themeName;
 		this._levelNames[0, 1] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1310);
 		this._levelNames[0, 2] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1320);
 		this._levelNames[0, 3] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1330);
-		languageForKey = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1360);
-		this.themeChoices[1] = languageForKey;
-		this._levelNames[1, 0] = languageForKey;
+		themeName = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1360);
+		this.themeChoices[1] = themeName;
+		this._levelNames[1, 0] = themeName;
 		this._levelNames[1, 1] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1370);
 		this._levelNames[1, 2] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1380);
 		this._levelNames[1, 3] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1390);
-		languageForKey = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1400);
-		this.themeChoices[2] = languageForKey;
-		this._levelNames[2, 0] = languageForKey + string.Empty;
+		themeName = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1400);
+		this.themeChoices[2] = themeName;
+		this._levelNames[2, 0] = themeName;
 		this._levelNames[2, 1] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1410);
 		this._levelNames[2, 2] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1420);
 		this._levelNames[2, 3] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1430);
-		languageForKey = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1440);
-		this.themeChoices[3] = languageForKey;
-		this._levelNames[3, 0] = languageForKey + string.Empty;
+		themeName = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1440);
+		this.themeChoices[3] = themeName;
+		this._levelNames[3, 0] = themeName;
 		this._levelNames[3, 1] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1450);
 		this._levelNames[3, 2] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1460);
 		this._levelNames[3, 3] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1470);
-		languageForKey = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1480);
-		this.themeChoices[4] = languageForKey;
-		this._levelNames[4, 0] = languageForKey + string.Empty;
+		themeName = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1480);
+		this.themeChoices[4] = themeName;
+		this._levelNames[4, 0] = themeName;
 		this._levelNames[4, 1] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1490);
 		this._levelNames[4, 2] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1500);
 		this._levelNames[4, 3] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1510);
@@ -123,7 +123,7 @@ public class HostGameWizard : MonoBehaviour
 		this._stageLabel.text = this._levelNames[this.themeIndex, this.stageIndex];
 		this.YES_TEXT = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 580);
 		this.NO_TEXT = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 600);
-		this._passwordLabel.text = ((this.passwordFlag != 1) ? this.NO_TEXT : this.YES_TEXT);
+		this._passwordLabel.text = (this.passwordFlag == 1 ? this.YES_TEXT : this.NO_TEXT);
 	}
 
 	private void ChangeSelection(int index)
@@ -135,7 +135,7 @@ public class HostGameWizard : MonoBehaviour
 			this.MenuOptions[this.menuIndex].ShowArrows(true);
 			this.MenuOptions[this.oldMenuIndex].ShowHighlight(false);
 			this.oldMenuIndex = index;
-			MasterAudio.PlaySound("menu_move", 1f, null, 0f, null, false);
+			MasterAudio.PlaySound("menu_move");
 		}
 	}
 
@@ -152,7 +152,7 @@ public class HostGameWizard : MonoBehaviour
 			}
 			this._themeLabel.text = this.themeChoices[this.themeIndex];
 			this._stageLabel.text = this._levelNames[this.themeIndex, this.stageIndex];
-			MasterAudio.PlaySound("menu_move", 1f, null, 0f, null, false);
+			MasterAudio.PlaySound("menu_move");
 			break;
 		case 2:
 			this.stageIndex += direction;
@@ -162,14 +162,14 @@ public class HostGameWizard : MonoBehaviour
 				this.stageIndex = this.stageChoices.Length - 1;
 			}
 			this._stageLabel.text = this._levelNames[this.themeIndex, this.stageIndex];
-			MasterAudio.PlaySound("menu_move", 1f, null, 0f, null, false);
+			MasterAudio.PlaySound("menu_move");
 			break;
 		case 3:
 			this.passwordFlag ^= 1;
-			this._passwordLabel.text = ((this.passwordFlag != 1) ? this.NO_TEXT : this.YES_TEXT);
+			this._passwordLabel.text = (this.passwordFlag == 1 ? this.YES_TEXT : this.NO_TEXT);
 			this._pwLabelHeader.gameObject.SetActive(this.passwordFlag == 1);
 			this._pwLabelInput.gameObject.SetActive(this.passwordFlag == 1);
-			MasterAudio.PlaySound("menu_move", 1f, null, 0f, null, false);
+			MasterAudio.PlaySound("menu_move");
 			break;
 		}
 	}
@@ -194,19 +194,13 @@ public class HostGameWizard : MonoBehaviour
 
 	private void ConfirmSelection(string key)
 	{
-		if (key != string.Empty)
+		if (key == "plus")
 		{
-			if (!(key == "plus"))
-			{
-				if (key == "minus")
-				{
-					this.ChangeOption(-1);
-				}
-			}
-			else
-			{
-				this.ChangeOption(1);
-			}
+			this.ChangeOption(1);
+		}
+		else if (key == "minus")
+		{
+			this.ChangeOption(-1);
 		}
 		if (this.menuIndex == 5)
 		{
@@ -221,26 +215,26 @@ public class HostGameWizard : MonoBehaviour
 	private void HostGame()
 	{
 		this._gameName.currentGameName = this._gameName.currentGameName.Trim();
-		bool flag = false;
-		string text = string.Empty;
+		bool bHasError = false;
+		string errorText = string.Empty;
 		if (this._gameName.currentGameName.Length == 0)
 		{
-			flag = true;
-			text = text + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1600) + "\n";
+			bHasError = true;
+			errorText = errorText + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1600) + "\n";
 		}
 		if (this.passwordFlag == 1 && this._pwLabelInput.currentGameName.Length == 0)
 		{
-			flag = true;
-			text += "Error: Password enabled, but no password has been set";
+			bHasError = true;
+			errorText += "Error: Password enabled, but no password has been set";
 		}
-		if (flag)
+		if (bHasError)
 		{
-			MasterAudio.PlaySound("menu_cancel", 1f, null, 0f, null, false);
-			this.DisplayError(text);
+			MasterAudio.PlaySound("menu_cancel");
+			this.DisplayError(errorText);
 		}
 		else
 		{
-			MasterAudio.PlaySound("menu_confirm", 1f, null, 0f, null, false);
+			MasterAudio.PlaySound("menu_confirm");
 			this.hostOwner.HostServer(this._gameName.currentGameName, this.themeIndex, this.stageIndex, this.difficultyIndex, (LobbyType)this.lobbyType, this.reservedSlots, this.passwordFlag == 1, this._pwLabelInput.currentGameName);
 		}
 	}
@@ -257,7 +251,7 @@ public class HostGameWizard : MonoBehaviour
 	{
 		if (this.menuIndex >= 0 && this.menuIndex <= 4)
 		{
-			MasterAudio.PlaySound("menu_apply", 1f, null, 0f, null, false);
+			MasterAudio.PlaySound("menu_apply");
 			if (this.menuIndex == 0)
 			{
 				this._gameName.StartEditing();
@@ -275,13 +269,9 @@ public class HostGameWizard : MonoBehaviour
 			this.MenuOptions[this.menuIndex].ShowArrows(true);
 			this.MenuOptions[this.menuIndex].ShowHighlight(true);
 		}
-		else
+		else if (this.menuIndex == 5)
 		{
-			int num = this.menuIndex;
-			if (num == 5)
-			{
-				this.HostGame();
-			}
+			this.HostGame();
 		}
 	}
 
@@ -308,7 +298,7 @@ public class HostGameWizard : MonoBehaviour
 			{
 				this.bChoiceActive = false;
 				this.bCanSelect = false;
-				MasterAudio.PlaySound("menu_apply", 1f, null, 0f, null, false);
+				MasterAudio.PlaySound("menu_apply");
 				this.MenuOptions[this.menuIndex].ShowArrows(false);
 				this.MenuOptions[this.menuIndex].ShowHighlight(true);
 			}
@@ -317,7 +307,7 @@ public class HostGameWizard : MonoBehaviour
 		{
 			if (InputManager.MenuAction(EMenuAction.Back))
 			{
-				MasterAudio.PlaySound("menu_cancel", 1f, null, 0f, null, false);
+				MasterAudio.PlaySound("menu_cancel");
 				Application.LoadLevel("NetworkEntryPoint");
 				return;
 			}
@@ -351,7 +341,7 @@ public class HostGameWizard : MonoBehaviour
 			this.MenuOptions[this.menuIndex].ShowHighlight(true);
 			this.MenuOptions[this.oldMenuIndex].ShowHighlight(false);
 			this.oldMenuIndex = this.menuIndex;
-			MasterAudio.PlaySound("menu_move", 1f, null, 0f, null, false);
+			MasterAudio.PlaySound("menu_move");
 		}
 	}
 }

@@ -27,23 +27,23 @@ public class LobbyPacketHandler
 				CommunityItem cItem = ResourcesManager.RequestCommunityItem(joinCharacter - 6);
 				NetworkHQ.instance.SendWorkshopPacketToHost(cItem);
 			}
-			global::UnityEngine.Object.Destroy(NetworkHQ.instance.ActiveJoinManager.gameObject);
+			UnityEngine.Object.Destroy(NetworkHQ.instance.ActiveJoinManager.gameObject);
 			break;
 		}
 		case ELobbyPacketType.PrepareWorkshopTransmission:
-			NetworkHQ.instance.PrepareWorkshopFiles(data.Split(new char[] { NetworkHQ.PacketDelimiter }));
+			NetworkHQ.instance.PrepareWorkshopFiles(data.Split(NetworkHQ.PacketDelimiter));
 			break;
 		case ELobbyPacketType.NoWorkshopFile:
 			NetworkHQ.instance.WorkshopFilesCompleteForUser();
 			break;
 		case ELobbyPacketType.FirstCommChat:
-			global::UnityEngine.Debug.LogError("First contact made by client...");
+			Debug.LogError("First contact made by client...");
 			if (NetworkHQ.IsHost && CentralHQ.ActiveTFHostData.bPassword && data != CentralHQ.ActiveTFHostData.HostPassword)
 			{
-				NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.IncorrectPassword, new object[0]);
+				NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.IncorrectPassword);
 				break;
 			}
-			NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.InitialCommunication, new object[0]);
+			NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.InitialCommunication);
 			break;
 		case ELobbyPacketType.IncorrectPassword:
 			if (NetworkHQ.IsJoiningGame)
@@ -58,21 +58,15 @@ public class LobbyPacketHandler
 			NetworkHQ.NetworkPlayerIndex = int.Parse(data);
 			break;
 		case ELobbyPacketType.ClientConfirmHostConnect:
-			global::UnityEngine.Debug.LogError("Received confirmation from Client");
+			Debug.LogError("Received confirmation from Client");
 			if (NetworkHQ.GameStarted)
 			{
-				NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.HostSyncGameID, new object[]
-				{
-					NetworkHQ.CurrentGameID
-				});
+				NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.HostSyncGameID, NetworkHQ.CurrentGameID);
 				GameDirector.instance.BroadcastOnlinePlayerJoin(senderID);
 			}
 			else
 			{
-				NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.HostSyncGameID, new object[]
-				{
-					NetworkHQ.CurrentGameID
-				});
+				NetworkHQ.instance.SendToUser(senderID, ELobbyPacketType.HostSyncGameID, NetworkHQ.CurrentGameID);
 				NetworkSteamLobby.instance.ConfirmJoin(senderID);
 			}
 			break;
@@ -110,37 +104,32 @@ public class LobbyPacketHandler
 
 	private void OnSyncGameID(string packetParams)
 	{
-		string[] array = packetParams.Split(new char[] { NetworkHQ.PacketDelimiter });
-		NetworkHQ.CurrentGameID = array[0];
-		global::UnityEngine.Debug.LogError("Received GameID: " + NetworkHQ.CurrentGameID);
+		string[] fields = packetParams.Split(NetworkHQ.PacketDelimiter);
+		NetworkHQ.CurrentGameID = fields[0];
+		Debug.LogError("Received GameID: " + NetworkHQ.CurrentGameID);
 	}
 
 	private void OnJoinManagerChoiceChanged(string packetParams)
 	{
-		string[] array = packetParams.Split(new char[] { NetworkHQ.PacketDelimiter });
-		int num = int.Parse(array[0]);
-		if (num == NetworkHQ.NetworkPlayerIndex)
+		string[] fields = packetParams.Split(NetworkHQ.PacketDelimiter);
+		int playerIndex = int.Parse(fields[0]);
+		if (playerIndex == NetworkHQ.NetworkPlayerIndex)
 		{
 			return;
 		}
-		string input = array[1];
-		int index = int.Parse(array[2]);
-		NetworkHQ.instance.ActiveJoinManager.NetworkChangeSelection(num, input, index);
+		string input = fields[1];
+		int index = int.Parse(fields[2]);
+		NetworkHQ.instance.ActiveJoinManager.NetworkChangeSelection(playerIndex, input, index);
 	}
 
 	private void OnReportJoinManagerChoiceChanged(string packetParams)
 	{
-		string[] array = packetParams.Split(new char[] { NetworkHQ.PacketDelimiter });
-		int num = int.Parse(array[0]);
-		string input = array[1];
-		int index = int.Parse(array[2]);
-		NetworkHQ.instance.ActiveJoinManager.NetworkChangeSelection(num, input, index);
-		NetworkHQ.instance.SendToClients(ELobbyPacketType.SelectionChoiceChanged, new object[]
-		{
-			num,
-			input,
-			index
-		});
+		string[] fields = packetParams.Split(NetworkHQ.PacketDelimiter);
+		int playerIndex = int.Parse(fields[0]);
+		string input = fields[1];
+		int index = int.Parse(fields[2]);
+		NetworkHQ.instance.ActiveJoinManager.NetworkChangeSelection(playerIndex, input, index);
+		NetworkHQ.instance.SendToClients(ELobbyPacketType.SelectionChoiceChanged, playerIndex, input, index);
 	}
 
 	private void ConfirmHotJoin()
@@ -154,11 +143,8 @@ public class LobbyPacketHandler
 			NetworkHQ.IsJoiningGame = false;
 			NetworkHQ.GameStarted = (CentralHQ.ActiveTFHostData.OnlineLobbyState == "InGame");
 			NetworkHQ.instance.SetHost(sender);
-			NetworkHQ.instance.SendToHost(ELobbyPacketType.ClientConfirmHostConnect, new object[]
-			{
-				this.steamSDK.User.GetSteamID()
-			});
-			NetworkLobbyController networkLobbyController = (NetworkLobbyController)global::UnityEngine.Object.FindObjectOfType(typeof(NetworkLobbyController));
+			NetworkHQ.instance.SendToHost(ELobbyPacketType.ClientConfirmHostConnect, this.steamSDK.User.GetSteamID());
+			NetworkLobbyController networkLobbyController = (NetworkLobbyController)UnityEngine.Object.FindObjectOfType(typeof(NetworkLobbyController));
 			if (networkLobbyController != null)
 			{
 				if (NetworkHQ.GameStarted)
@@ -177,6 +163,6 @@ public class LobbyPacketHandler
 	{
 		NetworkHQ.NetworkSteamLobby.Cleanup();
 		NetworkHQ.instance.SoftReset();
-		global::UnityEngine.Application.LoadLevel("NetworkGame");
+		Application.LoadLevel("NetworkGame");
 	}
 }

@@ -22,11 +22,11 @@ public class NetworkEntryPoint : MonoBehaviour
 	{
 		if (NetworkHQ.instance != null)
 		{
-			global::UnityEngine.Object.DestroyImmediate(NetworkHQ.instance);
+			UnityEngine.Object.DestroyImmediate(NetworkHQ.instance);
 		}
 		if (GameObject.Find("NetworkHQ") != null)
 		{
-			global::UnityEngine.Object.DestroyImmediate(GameObject.Find("NetworkHQ"));
+			UnityEngine.Object.DestroyImmediate(GameObject.Find("NetworkHQ"));
 		}
 		this.oldMenuIndex = 0;
 		this.MenuOptions[0].ShowHighlight(true);
@@ -39,7 +39,7 @@ public class NetworkEntryPoint : MonoBehaviour
 			this.menuIndex = index;
 			this.MenuOptions[this.menuIndex].ShowHighlight(true);
 			this.MenuOptions[this.oldMenuIndex].ShowHighlight(false);
-			MasterAudio.PlaySound("menu_move", 1f, null, 0f, null, false);
+			MasterAudio.PlaySound("menu_move");
 			this.oldMenuIndex = this.menuIndex;
 		}
 	}
@@ -58,7 +58,7 @@ public class NetworkEntryPoint : MonoBehaviour
 				this.LoadClientMenu();
 				break;
 			case 2:
-				MasterAudio.PlaySound("menu_cancel", 1f, null, 0f, null, false);
+				MasterAudio.PlaySound("menu_cancel");
 				this.LoadMainMenu();
 				break;
 			}
@@ -99,7 +99,7 @@ public class NetworkEntryPoint : MonoBehaviour
 			this.MenuOptions[this.menuIndex].ShowHighlight(true);
 			this.MenuOptions[this.oldMenuIndex].ShowHighlight(false);
 			this.oldMenuIndex = this.menuIndex;
-			MasterAudio.PlaySound("menu_move", 1f, null, 0f, null, false);
+			MasterAudio.PlaySound("menu_move");
 		}
 		if (CentralHQ.SystemInput.GetButtonDown("SelectOption") && !Application.isLoadingLevel)
 		{
@@ -107,11 +107,11 @@ public class NetworkEntryPoint : MonoBehaviour
 			switch (this.menuIndex)
 			{
 			case 0:
-				MasterAudio.PlaySound("menu_confirm", 1f, null, 0f, null, false);
+				MasterAudio.PlaySound("menu_confirm");
 				this.LoadHostMenu();
 				break;
 			case 1:
-				MasterAudio.PlaySound("menu_confirm", 1f, null, 0f, null, false);
+				MasterAudio.PlaySound("menu_confirm");
 				this.LoadClientMenu();
 				break;
 			case 2:
@@ -127,19 +127,19 @@ public class NetworkEntryPoint : MonoBehaviour
 
 	private void LoadHostMenu()
 	{
-		global::UnityEngine.Debug.LogError("Loading host level");
+		Debug.LogError("Loading host level");
 		Application.LoadLevel("NetworkHostGame");
 	}
 
 	private void LoadClientMenu()
 	{
-		global::UnityEngine.Debug.LogError("Loading Join Menu");
+		Debug.LogError("Loading Join Menu");
 		Application.LoadLevel("NetworkSearchGame");
 	}
 
 	private void LoadMainMenu()
 	{
-		global::UnityEngine.Debug.LogError("Back to main menu");
+		Debug.LogError("Back to main menu");
 		Application.LoadLevel("MainMenu");
 	}
 }

@@ -16,8 +16,8 @@ public class NetworkGameplayEventHandler : MonoBehaviour
 	private void Start()
 	{
 		this.steamSDK = Steam.Instance;
-		this.steamSDK.Matchmaking.LobbyChatUpdate += new CallbackEvent<CallbackStructures.LobbyChatUpdate>(this.HandleLobbyChatUpdate);
-		this.steamSDK.Matchmaking.LobbyChatMsg += new CallbackEvent<CallbackStructures.LobbyChatMsg>(this.HandleLobbyChatMsg);
+		this.steamSDK.Matchmaking.LobbyChatUpdate += this.HandleLobbyChatUpdate;
+		this.steamSDK.Matchmaking.LobbyChatMsg += this.HandleLobbyChatMsg;
 		this.activeLobby = CentralHQ.SteamActiveLobby;
 		this.hostUser = NetworkHQ.instance.GetHost();
 	}
@@ -77,7 +77,6 @@ public class NetworkGameplayEventHandler : MonoBehaviour
 		if (userIdChanged == this.hostUser)
 		{
 			this.LeaveLobby();
-			return;
 		}
 	}
 
@@ -90,23 +89,17 @@ public class NetworkGameplayEventHandler : MonoBehaviour
 		if (NetworkGameplayEventHandler.instance != null && NetworkGameplayEventHandler.instance != this)
 		{
 			NetworkGameplayEventHandler.instance.hostUser = NetworkHQ.instance.GetHost();
-			global::UnityEngine.Object.Destroy(base.gameObject);
+			UnityEngine.Object.Destroy(base.gameObject);
 		}
-		global::UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+		UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
 	}
 
 	private void OnDestroy()
 	{
-		try
+		if (this.steamSDK != null)
 		{
-			if (this.steamSDK != null)
-			{
-				this.steamSDK.Matchmaking.LobbyChatUpdate -= new CallbackEvent<CallbackStructures.LobbyChatUpdate>(this.HandleLobbyChatUpdate);
-				this.steamSDK.Matchmaking.LobbyChatMsg -= new CallbackEvent<CallbackStructures.LobbyChatMsg>(this.HandleLobbyChatMsg);
-			}
-		}
-		finally
-		{
+			this.steamSDK.Matchmaking.LobbyChatUpdate -= this.HandleLobbyChatUpdate;
+			this.steamSDK.Matchmaking.LobbyChatMsg -= this.HandleLobbyChatMsg;
 		}
 	}
 
@@ -115,8 +108,8 @@ public class NetworkGameplayEventHandler : MonoBehaviour
 		NetworkHQ.CurrentGameID = string.Empty;
 		NetworkHQ.InLobby = false;
 		this.steamSDK.Matchmaking.LeaveLobby(CentralHQ.SteamActiveLobby);
-		this.steamSDK.Matchmaking.LobbyChatUpdate -= new CallbackEvent<CallbackStructures.LobbyChatUpdate>(this.HandleLobbyChatUpdate);
-		this.steamSDK.Matchmaking.LobbyChatMsg -= new CallbackEvent<CallbackStructures.LobbyChatMsg>(this.HandleLobbyChatMsg);
+		this.steamSDK.Matchmaking.LobbyChatUpdate -= this.HandleLobbyChatUpdate;
+		this.steamSDK.Matchmaking.LobbyChatMsg -= this.HandleLobbyChatMsg;
 		Application.LoadLevel("NetworkSearchGame");
 	}
 }

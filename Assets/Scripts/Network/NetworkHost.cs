@@ -31,15 +31,15 @@ public class NetworkHost : NetworkManager
 
     #region Steamy
 
-    public void HostServer(string gameName, int theme, int stage, int diff, LobbyType lobbyType, int reserved, bool password, string pw)
+    public void HostServer(string gameName, int theme, int stage, int diff, LobbyType lobbyType, int reserved, bool bHasPassword, string password)
     {
         _gameName = gameName;
         _theme = theme;
         _stage = stage;
         _diff = diff;
         _reserved = reserved;
-        bPassword = password;
-        this.password = pw;
+        bPassword = bHasPassword;
+        this.password = password;
 
         _lobbyType = lobbyType;
 
@@ -98,16 +98,8 @@ public class NetworkHost : NetworkManager
 
     private void OnDestroy()
     {
-        try
-        {
-            steamSDK.Matchmaking.LobbyEnterResult -= HandleLobbyEnterResult;
-            steamSDK.Matchmaking.LobbyCreatedResult -= HandleLobbyCreatedResult;
-
-        }
-        finally
-        {
-            
-        }
+        steamSDK.Matchmaking.LobbyEnterResult -= HandleLobbyEnterResult;
+        steamSDK.Matchmaking.LobbyCreatedResult -= HandleLobbyCreatedResult;
     }
 
     private void SetStatus(string message)

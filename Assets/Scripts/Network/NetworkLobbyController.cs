@@ -126,8 +126,8 @@ public class NetworkLobbyController : MonoBehaviour
 
     void HandleLobbyEnterResult(CallbackStructures.LobbyEnter value, bool ioFailure)
     {
-        ChatRoomEnterResponse chetter = value.ChatRoomEnterResponse;
-        if (chetter == ChatRoomEnterResponse.Success)
+        ChatRoomEnterResponse response = value.ChatRoomEnterResponse;
+        if (response == ChatRoomEnterResponse.Success)
         {
             NetworkHQ.GameStarted = false;
             activeLobby = value.SteamIDLobby;
@@ -147,7 +147,7 @@ public class NetworkLobbyController : MonoBehaviour
             Debug.Log("error joining game");
             NetworkHQ.IsJoiningGame = false;
             JoiningGame = false;
-            DisplayErrorMessage(chetter);
+            DisplayErrorMessage(response);
         }
     }
 
@@ -544,7 +544,7 @@ public class NetworkLobbyController : MonoBehaviour
 
     private void PopulateLobbyDisplay(int page)
     {
-        int inOpIndex = 0;
+        int slotIndex = 0;
 
 
         ResultsPerPage = 4;
@@ -552,8 +552,8 @@ public class NetworkLobbyController : MonoBehaviour
         
         for (int i = (page * ResultsPerPage); i < _tfHostData.Count && i<(page*ResultsPerPage) + ResultsPerPage; i++)
         {
-            SetLobbySlot(i, inOpIndex);
-            inOpIndex++;
+            SetLobbySlot(i, slotIndex);
+            slotIndex++;
         }
         
     }

@@ -22,7 +22,7 @@ public class NetworkManager : MonoBehaviour
 		{
 			this.steamSDK.Matchmaking.LeaveLobby(CentralHQ.SteamActiveLobby);
 		}
-		global::UnityEngine.Debug.Log("Host Initialised");
+		Debug.Log("Host Initialised");
 	}
 
 	public static void SetHost()
