@@ -94,7 +94,6 @@ public class CameraScroller : MonoBehaviour
 	{
 		cameraPos          = pos;
 		truePosition       = pos;
-		cameraPos          = pos;
 		transform.position = pos;
 		bEndOfRound        = false;
 
@@ -491,8 +490,6 @@ public class CameraScroller : MonoBehaviour
 		}
 
 		transform.position = truePosition + screenShakeVector;
-
-		if ( !GameDirector.GameActive ) return;
 	}
 
 	private void ActivateChunks()
@@ -608,7 +605,7 @@ public class CameraScroller : MonoBehaviour
 
 			for ( int a = 0; a < _choppers.Count; a++ )
 			{
-				if ( _choppers[ a ].PawnState == 0 && _choppers[ a ].DamageRenderer != null )
+				if ( _choppers[ a ].PawnState == EPawnState.Alive && _choppers[ a ].DamageRenderer != null )
 				{
 					var pos = _choppers[ a ].DamageRenderer.bounds.center;
 					pos.z = transform.position.z;
@@ -678,7 +675,7 @@ public class CameraScroller : MonoBehaviour
 				float closestD = float.MaxValue;
 				for ( int a = 0; a < GameDirector.intervalManager.EnemyList.Count; a++ )
 				{
-					if ( GameDirector.intervalManager.EnemyList[ a ] != null && GameDirector.intervalManager.EnemyList[ a ].PawnState == 0 )
+					if ( GameDirector.intervalManager.EnemyList[ a ] != null && GameDirector.intervalManager.EnemyList[ a ].PawnState == EPawnState.Alive )
 					{
 						if ( Vector3.Distance( GameDirector.intervalManager.EnemyList[ a ].transform.position, transform.position ) < closestD )
 						{

@@ -30,9 +30,7 @@ public class GameDirector : MonoBehaviour
     {
         get
         {
-            string str = string.Empty;
-            str = ((int)(_missionDuration / 60f)).ToString() + ":" + ((int)(_missionDuration % 60f)).ToString();
-            return str;
+            return ((int)(_missionDuration / 60f)).ToString() + ":" + ((int)(_missionDuration % 60f)).ToString();
         }
     }
 	
@@ -85,7 +83,7 @@ public class GameDirector : MonoBehaviour
 
     public static float DifficultyScalar = 1.0f;
 
-    GameObject moPrefab;
+    GameObject _missionCompleteSplash;
     public static int CurrentEnemyCap = 20;
     public static bool NetworkRestart;
     
@@ -306,18 +304,7 @@ public class GameDirector : MonoBehaviour
 
     void OnDestroy()
     {
-        try
-        {
-            MissionFinished = false;
-            if (CentralHQ.IsOnlineGame)
-            {
-            }
-
-        }
-        finally
-        {
-
-        }
+        MissionFinished = false;
     }
 
     IEnumerator CheerChecker()
@@ -731,7 +718,7 @@ public class GameDirector : MonoBehaviour
 
     public void ShowMissionCompleteDisplay()
     {
-        if (moPrefab == null && !SpecialMode)
+        if (_missionCompleteSplash == null && !SpecialMode)
         {
             StartCoroutine(PlayCompleteDialogue());
         }
@@ -762,8 +749,8 @@ public class GameDirector : MonoBehaviour
         Time.timeScale = 1;
         yield return new WaitForSeconds(1.0f);
         
-        moPrefab = (GameObject)Instantiate(_missionCompletePrefab);
-        _missionSplash = moPrefab.GetComponent<MissionStatusSplash>();
+        _missionCompleteSplash = (GameObject)Instantiate(_missionCompletePrefab);
+        _missionSplash = _missionCompleteSplash.GetComponent<MissionStatusSplash>();
     }
 
     IEnumerator MissionCompleteSlam()
@@ -1045,7 +1032,7 @@ public class GameDirector : MonoBehaviour
 
     public void FinishGameSpawn()
     {
-        if ((int)CentralHQ.WorldStage == 0)
+        if (CentralHQ.WorldStage == EWorldStage.StageOne)
         {
             GameSettings.Achievements.bTrackingForCheevo12Healing = false;
         }
@@ -1140,8 +1127,7 @@ public class GameDirector : MonoBehaviour
             {
                 Debug.Log("Not a stage transition - Spawning players");
                 AlivePlayers = 0;
-                int playerCount = joinStates.Where(p => p == EJoinState.LockedIn).ToArray().Length;
-                PlayerCount = playerCount;
+                PlayerCount = joinStates.Where(p => p == EJoinState.LockedIn).ToArray().Length;
                 for (int i = 0; i < 4; i++)
                 {
                     CreateJoinPrompt(i);
@@ -1320,7 +1306,7 @@ public class GameDirector : MonoBehaviour
             ((BossOldRamishar)FindObjectOfType(typeof(BossOldRamishar))).ActivateBoss();
         }
 
-        if (CentralHQ.WorldTheme == ETheme.Coastal && (int)CentralHQ.WorldStage == 0)
+        if (CentralHQ.WorldTheme == ETheme.Coastal && CentralHQ.WorldStage == EWorldStage.StageOne)
         {
             for (int i = 1; i <= 3 && !_bSkipSequence; i++)
             {
@@ -1670,11 +1656,11 @@ public class GameDirector : MonoBehaviour
 
         float alphaKey = UnityEngine.Random.Range(1, 4);
 
-        tk2dSprite temp = (tk2dSprite)Instantiate(DebrisPrefab, new Vector3(keyPos.x * Tile.TILE_SIZE, keyPos.y * Tile.TILE_SIZE, zPos), Quaternion.identity);
+        tk2dSprite debris = (tk2dSprite)Instantiate(DebrisPrefab, new Vector3(keyPos.x * Tile.TILE_SIZE, keyPos.y * Tile.TILE_SIZE, zPos), Quaternion.identity);
 
-        temp.color = new Color(1f, 1f, 1f, alphaKey * 0.33f);
+        debris.color = new Color(1f, 1f, 1f, alphaKey * 0.33f);
 
-        temp.transform.parent = GameObject.Find("MapParent").transform;
+        debris.transform.parent = GameObject.Find("MapParent").transform;
        
         if (CentralHQ.IsOnlineGame && NetworkHQ.IsHost)
         {
@@ -1691,16 +1677,16 @@ public class GameDirector : MonoBehaviour
 
         DebrisMap.Add(keyPos, type);
         float zPos = (keyPos.y * Tile.TILE_SIZE - Tile.TILE_SIZE) * 0.05f + 0.27f;
-        tk2dSprite temp = (tk2dSprite)Instantiate(DebrisPrefab, new Vector3(keyPos.x * Tile.TILE_SIZE, keyPos.y * Tile.TILE_SIZE, zPos), Quaternion.identity);
+        tk2dSprite debris = (tk2dSprite)Instantiate(DebrisPrefab, new Vector3(keyPos.x * Tile.TILE_SIZE, keyPos.y * Tile.TILE_SIZE, zPos), Quaternion.identity);
 
-        temp.color = new Color(1f, 1f, 1f, alphaKey * 0.33f);
+        debris.color = new Color(1f, 1f, 1f, alphaKey * 0.33f);
 
-        temp.transform.parent = GameObject.Find("MapParent").transform;
+        debris.transform.parent = GameObject.Find("MapParent").transform;
     }
 
     public List<Vector2> GetSolidTiles(List<Vector2> input)
     {
-        input.RemoveAll(x => (_pathFinder.parentPathMap[(int)x.x, (int)x.y] & PathFinderFlag.Walkable) == (byte)0 || ((_pathFinder.parentPathMap[(int)x.x, (int)x.y] & PathFinderFlag.Wall) != 0));
+        input.RemoveAll(x => (_pathFinder.parentPathMap[(int)x.x, (int)x.y] & PathFinderFlag.Walkable) == 0 || ((_pathFinder.parentPathMap[(int)x.x, (int)x.y] & PathFinderFlag.Wall) != 0));
         return input;
     }
 
@@ -1715,7 +1701,7 @@ public class GameDirector : MonoBehaviour
                 if (i < 0 || j < 0 || j >= 568 || i >= 568)
                     continue;
 
-                if (currentTileMap[i, j] == LevelGeneratorV4.NeighborDirection.TilePlaced || (((int)currentTileMap[i, j] != 0) && ((currentTileMap[i, j] & LevelGeneratorV4.NeighborDirection.Wall) == 0)))
+                if (currentTileMap[i, j] == LevelGeneratorV4.NeighborDirection.TilePlaced || ((currentTileMap[i, j] != LevelGeneratorV4.NeighborDirection.None) && ((currentTileMap[i, j] & LevelGeneratorV4.NeighborDirection.Wall) == 0)))
                 {
                     targetKeys.Add(new Vector2(i, j));
                 }
@@ -2043,7 +2029,7 @@ public class GameDirector : MonoBehaviour
                     DifficultyScalar += 0.2f;
                 }
 
-                if (CentralHQ.GameConnectionType == EGameConnection.Online && NetworkHQ.IsHost && NetworkHQ.IsHost)
+                if (CentralHQ.GameConnectionType == EGameConnection.Online && NetworkHQ.IsHost)
                 {
                     steamSDK.Matchmaking.SetLobbyData(activeLobby, "LevelTheme", string.Empty + (int)CentralHQ.WorldTheme);
                     steamSDK.Matchmaking.SetLobbyData(activeLobby, "LevelStage", string.Empty + (int)CentralHQ.WorldStage);

@@ -15,7 +15,7 @@ public class GridSpace
     private int _indexX;
     private int _indexY;
     private Vector3 _indexPosition;
-    private GameObject obj; 
+    private GameObject _marker; 
 
     //influence stuff
     private Dictionary<InfluenceMap, float> _influenceModifications;
@@ -88,8 +88,8 @@ public class GridSpace
 
     public GameObject Marker
     {
-        get { return obj; }
-        set { obj = value; }
+        get { return _marker; }
+        set { _marker = value; }
     }
 
     public float NodeWeighting

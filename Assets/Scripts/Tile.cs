@@ -141,11 +141,9 @@ public class Tile : MonoBehaviour
 
     private IEnumerator FireTreatment(DamageData dData)
     {
-        int i = 0;
         AmmoConfig data = CentralHQ.AmmoData[dData.BulletConfig];
         float damage = data.DOTDamagePerTick;
-        GameObject go = null;
-        for (i = 0; i < data.DOTTickCount && _health > 0; i++)
+        for (int i = 0; i < data.DOTTickCount && _health > 0; i++)
         {
             ApplyDamage(damage * 0.25f);
             if (_health <= 0)
@@ -163,7 +161,7 @@ public class Tile : MonoBehaviour
                 {
                     damage *= data.DOTIncreaseScalar;
                 }
-                go = ParticleManager.SpawnParticle("FireballGun_Hit_A");
+                GameObject go = ParticleManager.SpawnParticle("FireballGun_Hit_A");
                 go.transform.position = transform.position;
                 yield return new WaitForSeconds(data.DOTTickDuration);
             }
@@ -895,8 +893,8 @@ public class Tile : MonoBehaviour
                         {
                             _radioSpawnTimer = 1f;
 
-                            int xCo = (int)((transform.position.x + 0.32f) / 0.64f);
-                            int yCo = (int)((transform.position.y + 0.32f) / 0.64f);
+                            int xCo = (int)((transform.position.x + TILE_SIZE / 2) / TILE_SIZE);
+                            int yCo = (int)((transform.position.y + TILE_SIZE / 2) / TILE_SIZE);
 
                             GameDirector.intervalManager.TeleportEnemy(xCo, yCo, false, 8f, 1, _radioActivator, false);
                         }
@@ -1080,8 +1078,8 @@ public class Tile : MonoBehaviour
             if (CentralHQ.OfflineOrOnlineAndHost)
             {
                 Vector2 checkPoint = Vector2.zero;
-                checkPoint.x = (int)(transform.position.x / 0.64f);
-                checkPoint.y = (int)(transform.position.y / 0.64f);
+                checkPoint.x = (int)(transform.position.x / TILE_SIZE);
+                checkPoint.y = (int)(transform.position.y / TILE_SIZE);
                 for (float i = checkPoint.x - 1; i <= checkPoint.x + 1; i++)
                 {
                     for (float j = checkPoint.y - 1; j <= checkPoint.y + 1; j++)
@@ -1148,7 +1146,7 @@ public class Tile : MonoBehaviour
         }
         if (damageData.DamageInstigator != null && damageData.DamageInstigator.IsPlayer)
         {
-            _lastPlayerDamager = damageData.DamageInstigator as GamePawn;
+            _lastPlayerDamager = damageData.DamageInstigator;
         }
 
         if (_health <= config.Health / 2f && !bDamaged)

@@ -144,40 +144,40 @@ public class IntervalManager : MonoBehaviour
     /// </summary>
     public void ForcePreSpawn(int configChoice)
     {
-        Enemy prefab = null;
+        Enemy enemy = null;
 
         switch (configChoice)
         {
             case 6:
-                prefab = (Enemy)Instantiate(this.PredatorPrefab);
+                enemy = (Enemy)Instantiate(this.PredatorPrefab);
                 break;
 
             case 14:
             case 15:
             case 16:
-                prefab = (Enemy)Instantiate(this.GhostPrefab);
+                enemy = (Enemy)Instantiate(this.GhostPrefab);
                 break;
 
             case 17:
             case 18:
             case 19:
-                prefab = (Enemy)Instantiate(this.ZombiePrefab);
+                enemy = (Enemy)Instantiate(this.ZombiePrefab);
                 break;
 
             case 25:
             case 26:
             case 27:
-                prefab = (Enemy)Instantiate(this.DronePrefab);
+                enemy = (Enemy)Instantiate(this.DronePrefab);
                 break;
 
 
             default:
-                prefab = (Enemy)Instantiate(this.BaseEnemyPrefab);
+                enemy = (Enemy)Instantiate(this.BaseEnemyPrefab);
                 break;
         }
 
-        prefab.SetConfigPreLoad(configChoice);
-        prefab.transform.position = Vector3.one * -500f;
+        enemy.SetConfigPreLoad(configChoice);
+        enemy.transform.position = Vector3.one * -500f;
 
 
 
@@ -213,16 +213,16 @@ public class IntervalManager : MonoBehaviour
             bLimitToLevel = GUILayout.Toggle(bLimitToLevel, "Limit to level spawns");
 
             GUILayout.BeginHorizontal();
-            int YCount = 0;
+            int enemyConfigIndex = 0;
             if (bLimitToLevel)
             {
-                foreach (EnemyPermissionData kvp in _levelSettings.EnemyPermissions)
+                foreach (EnemyPermissionData permission in _levelSettings.EnemyPermissions)
                 {
-                    if (kvp.EnemyAllowedInLevel)
+                    if (permission.EnemyAllowedInLevel)
                     {
-                        if (GUILayout.Button(CentralHQ.EnemyData[kvp.EnemyConfigID].EnemyName))
+                        if (GUILayout.Button(CentralHQ.EnemyData[permission.EnemyConfigID].EnemyName))
                         {
-                            ForceSpawn(kvp.EnemyConfigID);
+                            ForceSpawn(permission.EnemyConfigID);
                         }
 
                     }
@@ -241,9 +241,9 @@ public class IntervalManager : MonoBehaviour
                     }
                     if (GUILayout.Button(ec.EnemyName, GUILayout.Width(120)))
                     {
-                        ForceSpawn(YCount);
+                        ForceSpawn(enemyConfigIndex);
                     }
-                    YCount++;
+                    enemyConfigIndex++;
                 }
             }
             GUILayout.EndHorizontal();
@@ -420,10 +420,9 @@ public class IntervalManager : MonoBehaviour
 
     public void SpawnStalkerBoss(string forceStalkerName, string id, float x, float y)
     {
-        string stalkerToSpawn = forceStalkerName;
         this.stalkerCount++;
 
-        EnemyBoss stalker = (EnemyBoss)Instantiate(Resources.Load("Prefabs/Boss/" + stalkerToSpawn, typeof(EnemyBoss)));
+        EnemyBoss stalker = (EnemyBoss)Instantiate(Resources.Load("Prefabs/Boss/" + forceStalkerName, typeof(EnemyBoss)));
         stalker.UniqueID = id;
         NetworkHQ.BossList[stalker.UniqueID] = stalker;
         Vector3 spawnPos = new Vector3(x, y, 0f);
@@ -514,7 +513,7 @@ public class IntervalManager : MonoBehaviour
 
     public void SpawnGhostBoss()
     {
-        EnemyBoss gordon = (EnemyBoss)Instantiate(Resources.Load("Prefabs/Boss/Boss_OldRamishar", typeof(EnemyBoss)));
+        EnemyBoss ramishar = (EnemyBoss)Instantiate(Resources.Load("Prefabs/Boss/Boss_OldRamishar", typeof(EnemyBoss)));
 
         if (CentralHQ.GameConnectionType == EGameConnection.Online && NetworkHQ.IsHost)
         {
@@ -523,7 +522,7 @@ public class IntervalManager : MonoBehaviour
 
         Vector3 spawnPos = GameDirector.playerSpawnBase;
         spawnPos.z = (spawnPos.y * 0.05f) - 0.25f;
-        gordon.transform.position = spawnPos;
+        ramishar.transform.position = spawnPos;
     }
 
     public void SpawnArbyter()
@@ -607,11 +606,11 @@ public class IntervalManager : MonoBehaviour
             _levelSettings = GameDirector.GameplayMgr.GetStructureForCurrentLevel(false);
         }
 
-        foreach (EnemyPermissionData kvp in _levelSettings.EnemyPermissions)
+        foreach (EnemyPermissionData permission in _levelSettings.EnemyPermissions)
         {
-            if (kvp.EnemyAllowedInLevel)
+            if (permission.EnemyAllowedInLevel)
             {
-                _enemySpawnCaps[kvp.EnemyConfigID] = _enemyList.Where(p => p.PawnState == EPawnState.Alive && p.ConfigIndex == kvp.EnemyConfigID).Count();
+                _enemySpawnCaps[permission.EnemyConfigID] = _enemyList.Where(p => p.PawnState == EPawnState.Alive && p.ConfigIndex == permission.EnemyConfigID).Count();
             }
         }
     }
@@ -620,9 +619,9 @@ public class IntervalManager : MonoBehaviour
     {
         this._enemySpawnPool.Clear();
 
-        foreach (EnemyPermissionData kvp in _spawnPool)
+        foreach (EnemyPermissionData permission in _spawnPool)
         {
-            this._enemySpawnPool.Add(kvp.EnemyConfigID);
+            this._enemySpawnPool.Add(permission.EnemyConfigID);
         }
     }
 
@@ -630,13 +629,13 @@ public class IntervalManager : MonoBehaviour
     {
         this._enemySpawnPool.Clear();
 
-        foreach (EnemyPermissionData kvp in _spawnPool)
+        foreach (EnemyPermissionData permission in _spawnPool)
         {
-            if (Random.Range(0, 100) <= kvp.EnemyChanceToAddToPool)
+            if (Random.Range(0, 100) <= permission.EnemyChanceToAddToPool)
             {
-                if (_enemySpawnCaps[kvp.EnemyConfigID] < kvp.EnemyTypeSpawnCap)
+                if (_enemySpawnCaps[permission.EnemyConfigID] < permission.EnemyTypeSpawnCap)
                 {
-                    this._enemySpawnPool.Add(kvp.EnemyConfigID);
+                    this._enemySpawnPool.Add(permission.EnemyConfigID);
                 }
             }
         }
@@ -741,7 +740,7 @@ public class IntervalManager : MonoBehaviour
 		}
 
         specialTickerCount++;
-        if ((specialTickerCount % frequencyBoss == 0) || (incChamp && UnityEngine.Random.Range(0, 20) < transformThreshold))
+        if ((specialTickerCount % frequencyBoss == 0) || (incChamp && Random.Range(0, 20) < transformThreshold))
         {
             enemy.FlagAsChampion();
         }

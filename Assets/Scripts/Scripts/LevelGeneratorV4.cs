@@ -155,33 +155,33 @@ public class LevelGeneratorV4 : MonoBehaviour
 		string[] configLines = ((TextAsset)Resources.Load("Config/generatorConfig")).text.Split("\n"[0]);
 		UnityEngine.Object[] themeAssets = Resources.LoadAll("Prefabs/LevelGeneration/" + CentralHQ.WorldTheme, typeof(tk2dSprite));
 		PropPrefab = (Tile)Resources.Load("Prefabs/LevelGeneration/" + CentralHQ.WorldTheme + "/PropTile", typeof(Tile));
-		tilePrefab = themeAssets.First((UnityEngine.Object x) => x.name == "GENTile") as tk2dSprite;
-		innerTile = themeAssets.First((UnityEngine.Object x) => x.name == "tf_tile") as tk2dSprite;
-		outerTile = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_tile") as tk2dSprite;
-		corners[0] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_border_bot") as tk2dSprite;
-		corners[1] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_border_op") as tk2dSprite;
-		corners[2] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_border_left") as tk2dSprite;
-		corners[3] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_border_right") as tk2dSprite;
-		corners[4] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_corner_bl") as tk2dSprite;
-		corners[5] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_corner_bl_internal") as tk2dSprite;
-		corners[6] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_corner_br") as tk2dSprite;
-		corners[7] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_corner_br_internal") as tk2dSprite;
-		corners[8] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_corner_tl") as tk2dSprite;
-		corners[9] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_corner_tl_internal") as tk2dSprite;
-		corners[10] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_corner_tr") as tk2dSprite;
-		corners[11] = themeAssets.First((UnityEngine.Object x) => x.name == "tf_corner_tr_internal") as tk2dSprite;
-		outerCorners[0] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_border_bot") as tk2dSprite;
-		outerCorners[1] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_border_op") as tk2dSprite;
-		outerCorners[2] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_border_left") as tk2dSprite;
-		outerCorners[3] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_border_right") as tk2dSprite;
-		outerCorners[4] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_corner_bl") as tk2dSprite;
-		outerCorners[5] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_corner_bl_internal") as tk2dSprite;
-		outerCorners[6] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_corner_br") as tk2dSprite;
-		outerCorners[7] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_corner_br_internal") as tk2dSprite;
-		outerCorners[8] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_corner_tl") as tk2dSprite;
-		outerCorners[9] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_corner_tl_internal") as tk2dSprite;
-		outerCorners[10] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_corner_tr") as tk2dSprite;
-		outerCorners[11] = themeAssets.First((UnityEngine.Object x) => x.name == "outer_tf_corner_tr_internal") as tk2dSprite;
+		tilePrefab = themeAssets.First(x => x.name == "GENTile") as tk2dSprite;
+		innerTile = themeAssets.First(x => x.name == "tf_tile") as tk2dSprite;
+		outerTile = themeAssets.First(x => x.name == "outer_tf_tile") as tk2dSprite;
+		corners[0] = themeAssets.First(x => x.name == "tf_border_bot") as tk2dSprite;
+		corners[1] = themeAssets.First(x => x.name == "tf_border_op") as tk2dSprite;
+		corners[2] = themeAssets.First(x => x.name == "tf_border_left") as tk2dSprite;
+		corners[3] = themeAssets.First(x => x.name == "tf_border_right") as tk2dSprite;
+		corners[4] = themeAssets.First(x => x.name == "tf_corner_bl") as tk2dSprite;
+		corners[5] = themeAssets.First(x => x.name == "tf_corner_bl_internal") as tk2dSprite;
+		corners[6] = themeAssets.First(x => x.name == "tf_corner_br") as tk2dSprite;
+		corners[7] = themeAssets.First(x => x.name == "tf_corner_br_internal") as tk2dSprite;
+		corners[8] = themeAssets.First(x => x.name == "tf_corner_tl") as tk2dSprite;
+		corners[9] = themeAssets.First(x => x.name == "tf_corner_tl_internal") as tk2dSprite;
+		corners[10] = themeAssets.First(x => x.name == "tf_corner_tr") as tk2dSprite;
+		corners[11] = themeAssets.First(x => x.name == "tf_corner_tr_internal") as tk2dSprite;
+		outerCorners[0] = themeAssets.First(x => x.name == "outer_tf_border_bot") as tk2dSprite;
+		outerCorners[1] = themeAssets.First(x => x.name == "outer_tf_border_op") as tk2dSprite;
+		outerCorners[2] = themeAssets.First(x => x.name == "outer_tf_border_left") as tk2dSprite;
+		outerCorners[3] = themeAssets.First(x => x.name == "outer_tf_border_right") as tk2dSprite;
+		outerCorners[4] = themeAssets.First(x => x.name == "outer_tf_corner_bl") as tk2dSprite;
+		outerCorners[5] = themeAssets.First(x => x.name == "outer_tf_corner_bl_internal") as tk2dSprite;
+		outerCorners[6] = themeAssets.First(x => x.name == "outer_tf_corner_br") as tk2dSprite;
+		outerCorners[7] = themeAssets.First(x => x.name == "outer_tf_corner_br_internal") as tk2dSprite;
+		outerCorners[8] = themeAssets.First(x => x.name == "outer_tf_corner_tl") as tk2dSprite;
+		outerCorners[9] = themeAssets.First(x => x.name == "outer_tf_corner_tl_internal") as tk2dSprite;
+		outerCorners[10] = themeAssets.First(x => x.name == "outer_tf_corner_tr") as tk2dSprite;
+		outerCorners[11] = themeAssets.First(x => x.name == "outer_tf_corner_tr_internal") as tk2dSprite;
 		Resources.UnloadUnusedAssets();
 		if (_allGeneratorConfig != null)
 		{
@@ -279,8 +279,8 @@ public class LevelGeneratorV4 : MonoBehaviour
 		_secondarySpawnMap.Clear();
 		tileMap.Clear();
 		_roomChoices.Clear();
-		tileNeighborMap = new NeighborDirection[568, 568];
-		tilePathingMap = new PathFinderFlag[568, 568];
+		tileNeighborMap = new NeighborDirection[MaxMapSize, MaxMapSize];
+		tilePathingMap = new PathFinderFlag[MaxMapSize, MaxMapSize];
 	}
 
 	public void LetsGoPowerRangersDooDooDooDooDoo(EWorldStage stage, ETheme stageTheme)
@@ -326,7 +326,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 	{
 		if (LoadingText == null)
 		{
-			if ((bool)GameObject.Find("LoadingText"))
+			if (GameObject.Find("LoadingText"))
 			{
 				LoadingText = GameObject.Find("LoadingText").GetComponent<tk2dTextMesh>();
 			}
@@ -376,13 +376,13 @@ public class LevelGeneratorV4 : MonoBehaviour
 		_corridorTiles = new List<Vector2>(150);
 		ObjectiveManager.instance.PrepareForNewMap();
 		yield return new WaitForSeconds(0.1f);
-		int tiles = MaxMapSize / MapChunk.ChunkSize + 1;
-		_groundChunks = new MapChunk[tiles, tiles];
-		for (int x2 = 0; x2 < tiles; x2++)
+		int chunkCount = MaxMapSize / MapChunk.ChunkSize + 1;
+		_groundChunks = new MapChunk[chunkCount, chunkCount];
+		for (int x = 0; x < chunkCount; x++)
 		{
-			for (int y = 0; y < tiles; y++)
+			for (int y = 0; y < chunkCount; y++)
 			{
-				_groundChunks[x2, y] = new MapChunk();
+				_groundChunks[x, y] = new MapChunk();
 			}
 		}
 		ClearLevel();
@@ -394,7 +394,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 		roomCount = 0;
 		if (!bNetwork)
 		{
-			randomSeed = UnityEngine.Random.Range(int.MinValue, 2147483647);
+			randomSeed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
 			if (CentralHQ.WorldStage == EWorldStage.StageBoss)
 			{
 				switch (CentralHQ.WorldTheme)
@@ -445,8 +445,8 @@ public class LevelGeneratorV4 : MonoBehaviour
 			}
 		}
 		GameDirector.instance.SetBossNameAndSeed(UnityEngine.Random.seed);
-		tileNeighborMap = new NeighborDirection[568, 568];
-		tilePathingMap = new PathFinderFlag[568, 568];
+		tileNeighborMap = new NeighborDirection[MaxMapSize, MaxMapSize];
+		tilePathingMap = new PathFinderFlag[MaxMapSize, MaxMapSize];
 		bPlacingCore = true;
 		yield return StartCoroutine(GenerateLevel());
 		bPlacingCore = false;
@@ -457,8 +457,8 @@ public class LevelGeneratorV4 : MonoBehaviour
 		float timeEnd = Time.realtimeSinceStartup;
 		Debug.Log("Level of size " + tileCount + "/" + tileMax + " generated in " + (timeEnd - timeStart).ToString("0.00") + " seconds");
 		Debug.Log("Total Rooms: " + roomCount);
-		float pc = (float)tileCount / (float)tileMax;
-		float rpc = (float)recycleCount / (float)tileCount;
+		float pc = (float)tileCount / tileMax;
+		float rpc = (float)recycleCount / tileCount;
 		rpc *= 100f;
 		pc *= 100f;
 		Debug.Log(pc.ToString("0.00") + "% Level Generation");
@@ -484,7 +484,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 			yield return StartCoroutine(GenerateGhostWalls());
 			break;
 		}
-		GameDirector.SetSpawnBase(firstTilePlacedPosition * 0.64f);
+		GameDirector.SetSpawnBase(firstTilePlacedPosition * Tile.TILE_SIZE);
 		GameplayLevelStructure structureForCurrentLevel = GameDirector.GameplayMgr.GetStructureForCurrentLevel(GameDirector.DifficultyScalar > 1f);
 		for (int i = 0; i < structureForCurrentLevel.EnemyPermissions.Count; i++)
 		{
@@ -584,7 +584,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 		yield return StartCoroutine(PlayTheGenerationGameWithJimDavidson(true));
 		SetStatus("Signalling Mission Control...", 95);
 		GameDirector.GameCamera.SetChunks(_groundChunks, _roomCentres);
-		NetworkHQ.instance.SendToHost(EGameplayPacketType.ClientMapLoaded, new object[0]);
+		NetworkHQ.instance.SendToHost(EGameplayPacketType.ClientMapLoaded);
 		SetStatus("Waiting for HQ to give the green light...", 99);
 	}
 
@@ -652,10 +652,10 @@ public class LevelGeneratorV4 : MonoBehaviour
 	private void PlaceTile(int x, int y, bool bCorridor = false)
 	{
 		Vector2 item = new Vector2(x, y);
-		Vector3 spawnItem = new Vector3(x * 0.64f, y * 0.64f, 20f);
+		Vector3 spawnItem = new Vector3(x * Tile.TILE_SIZE, y * Tile.TILE_SIZE, 20f);
 		if (IsInBounds(x, y) && tileNeighborMap[x, y] != NeighborDirection.TilePlaced)
 		{
-			Vector3 worldPos = new Vector3(x, y, 0f) * 0.64f;
+			Vector3 worldPos = new Vector3(x, y, 0f) * Tile.TILE_SIZE;
 			worldPos.z = 20f;
 			tk2dSprite tile = (tk2dSprite)UnityEngine.Object.Instantiate(tilePrefab, worldPos, Quaternion.identity);
 			tile.transform.parent = mapParent.transform;
@@ -739,7 +739,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 	{
 		while (tileCount < tileMax)
 		{
-			SetStatus("Generating Core Level\n" + (int)((float)tileCount / (float)tileMax * 100f) + "%", 15);
+			SetStatus("Generating Core Level\n" + (int)((float)tileCount / tileMax * 100f) + "%", 15);
 			yield return new WaitForSeconds(0.0016f);
 		}
 	}
@@ -750,7 +750,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 		{
 			GameDirector.uniqueRoomsUsedInThisWorld = new List<int>();
 		}
-		tileMax = (int)((float)UnityEngine.Random.Range(config.MinTiles, config.MaxTiles) * 2.95f);
+		tileMax = (int)(UnityEngine.Random.Range(config.MinTiles, config.MaxTiles) * 2.95f);
 		pathMap = new Dictionary<Vector3, GridSpace>();
 		mapParent = new GameObject("MapParent");
 		GameDirector.MapParentReference = mapParent;
@@ -774,16 +774,15 @@ public class LevelGeneratorV4 : MonoBehaviour
 			_themeData = new ThemeConfig("Foundry", true);
 			break;
 		}
-		roomMap = new bool[568, 568];
-		_currentX = 568 / 4;
-		_currentY = 568 / 2;
+		roomMap = new bool[MaxMapSize, MaxMapSize];
+		_currentX = MaxMapSize / 4;
+		_currentY = MaxMapSize / 2;
 		int startX = _currentX;
 		int startY = _currentY;
 		EDirection direction = EDirection.Right;
 		corridorTick = UnityEngine.Random.Range(config.MinCorridorSteps, config.MaxCorridorSteps + 1);
 		startPos = new Vector2(startX, startY);
 		deadEndTick = UnityEngine.Random.Range(config.DeadEndMin, config.DeadEndMax + 1);
-		List<RoomData> roomData = new List<RoomData>();
 		tileMap = new List<Vector2>();
 		roomTiles.Clear();
 		objectiveTicker = 0;
@@ -803,7 +802,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 			if (roomTicker == 0)
 			{
 				roomPositions.Add(new Vector2(_currentX, _currentY));
-				roomTicker = (int)((float)UnityEngine.Random.Range(config.RoomPlacementMin, config.RoomPlacementMax + 1) * 2.95f);
+				roomTicker = (int)(UnityEngine.Random.Range(config.RoomPlacementMin, config.RoomPlacementMax + 1) * 2.95f);
 			}
 			if (bSpawnTile)
 			{
@@ -816,9 +815,9 @@ public class LevelGeneratorV4 : MonoBehaviour
 					PositionY = _currentY,
 					RoomSize = new Vector2(tileSetConfig.RoomWidth, tileSetConfig.RoomHeight)
 				};
-				for (int j = _currentX; (float)j < (float)_currentX + rd.RoomSize.x; j++)
+				for (int j = _currentX; j < _currentX + rd.RoomSize.x; j++)
 				{
-					for (int k = _currentY; (float)k < (float)_currentY + rd.RoomSize.y; k++)
+					for (int k = _currentY; k < _currentY + rd.RoomSize.y; k++)
 					{
 						roomMap[j, k] = true;
 					}
@@ -977,7 +976,6 @@ public class LevelGeneratorV4 : MonoBehaviour
 				}
 			}
 		}
-		int ind = 0;
 		List<Vector2> placedObjectives = new List<Vector2>();
 		Vector2 lastObjectivePosition = Vector2.zero;
 		List<Vector2> potentialObjectives = new List<Vector2>();
@@ -991,7 +989,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 		}
 		Debug.Log("Found " + potentialObjectives.Count + " potential tiles");
 		GameplayLevelStructure settings = GameDirector.GameplayMgr.GetStructureForCurrentLevel(false);
-		roomData = new List<RoomData>();
+		List<RoomData> roomData = new List<RoomData>();
 		float sTime = Time.time;
 		for (int i = 0; placedObjectives.Count < settings.MaxObjectives && i < potentialObjectives.Count; i++)
 		{
@@ -1029,41 +1027,41 @@ public class LevelGeneratorV4 : MonoBehaviour
 			List<Vector2> room = (from p in potentialObjectives
 				where CanPlaceObjective(p, ref placedObjectives)
 				select p).ToList();
-			Vector2 choice2 = Vector2.zero;
+			Vector2 objectivePos = Vector2.zero;
 			if (room.Count == 0)
 			{
 				List<Vector2> newRoom = (from p in potentialObjectives where Vector2.Distance(lastObjectivePosition, p) > config.TrueObjectiveMinDistance
 					select p).ToList();
 				if (newRoom.Count == 0)
 				{
-					choice2 = potentialObjectives[UnityEngine.Random.Range(0, potentialObjectives.Count)];
+					objectivePos = potentialObjectives[UnityEngine.Random.Range(0, potentialObjectives.Count)];
 				}
 				else
 				{
-					choice2 = newRoom[UnityEngine.Random.Range(0, newRoom.Count)];
+					objectivePos = newRoom[UnityEngine.Random.Range(0, newRoom.Count)];
 				}
 			}
 			else
 			{
-				choice2 = room.ElementAt(UnityEngine.Random.Range(0, room.Count));
+				objectivePos = room.ElementAt(UnityEngine.Random.Range(0, room.Count));
 			}
-			int ch = UnityEngine.Random.Range(0, _themeData.ThemeTiles[1].Count);
-			TileSetConfig tc2 = _themeData.ThemeTiles[1][ch];
-			if (!DoesRoomOverlap(choice2, new Vector2(tc2.RoomWidth, tc2.RoomHeight)))
+			int tileChoice = UnityEngine.Random.Range(0, _themeData.ThemeTiles[1].Count);
+			TileSetConfig objectiveTileSet = _themeData.ThemeTiles[1][tileChoice];
+			if (!DoesRoomOverlap(objectivePos, new Vector2(objectiveTileSet.RoomWidth, objectiveTileSet.RoomHeight)))
 			{
 				roomData.Add(new RoomData
 				{
 					IsObjectiveRoom = true,
-					PositionX = (int)choice2.x,
-					PositionY = (int)choice2.y,
-					RoomConfig = tc2,
-					RoomSize = new Vector2(tc2.RoomWidth, tc2.RoomHeight)
+					PositionX = (int)objectivePos.x,
+					PositionY = (int)objectivePos.y,
+					RoomConfig = objectiveTileSet,
+					RoomSize = new Vector2(objectiveTileSet.RoomWidth, objectiveTileSet.RoomHeight)
 				});
-				lastObjectivePosition = choice2;
-				MarkRoom(choice2, tc2.RoomWidth, tc2.RoomHeight);
-				placedObjectives.Add(choice2);
-				roomPositions.Remove(choice2);
-				potentialObjectives.Remove(choice2);
+				lastObjectivePosition = objectivePos;
+				MarkRoom(objectivePos, objectiveTileSet.RoomWidth, objectiveTileSet.RoomHeight);
+				placedObjectives.Add(objectivePos);
+				roomPositions.Remove(objectivePos);
+				potentialObjectives.Remove(objectivePos);
 			}
 		}
 
@@ -1072,29 +1070,29 @@ public class LevelGeneratorV4 : MonoBehaviour
 		List<int> rChoices = new List<int>();
 		while (rChoices.Count == 0)
 		{
-			for (int ii1 = 0; ii1 < config.RoomWeightings.Count; ii1++)
+			for (int sizeIndex = 0; sizeIndex < config.RoomWeightings.Count; sizeIndex++)
 			{
-				if (UnityEngine.Random.Range(0f, 1f) < config.RoomWeightings[ii1])
+				if (UnityEngine.Random.Range(0f, 1f) < config.RoomWeightings[sizeIndex])
 				{
-					rChoices.Add(ii1);
+					rChoices.Add(sizeIndex);
 				}
 			}
 		}
 		Debug.Log("There are " + roomPositions.Count + " total room markers");
 		for (int i = 0; i < roomPositions.Count; i++)
 		{
-			int ind1 = UnityEngine.Random.Range(0, rChoices.Count);
-			int choice3 = rChoices[ind1];
-			Vector2 size2 = config.RoomSizes[choice3];
-			if (!DoesRoomOverlap(roomPositions[i], size2))
+			int weightedChoice = UnityEngine.Random.Range(0, rChoices.Count);
+			int roomSizeIndex = rChoices[weightedChoice];
+			Vector2 roomSize = config.RoomSizes[roomSizeIndex];
+			if (!DoesRoomOverlap(roomPositions[i], roomSize))
 			{
 				roomData.Add(new RoomData
 				{
 					PositionX = (int)roomPositions[i].x,
 					PositionY = (int)roomPositions[i].y,
-					RoomSize = size2
+					RoomSize = roomSize
 				});
-				MarkRoom(roomPositions[i], (int)size2.x, (int)size2.y);
+				MarkRoom(roomPositions[i], (int)roomSize.x, (int)roomSize.y);
 			}
 		}
 
@@ -1108,15 +1106,15 @@ public class LevelGeneratorV4 : MonoBehaviour
 			}
 			if (_roomChoices.ContainsKey(roomData[i].RoomSize))
 			{
-				ind = UnityEngine.Random.Range(0, _roomChoices[roomData[i].RoomSize].Count);
-				string[] choice4 = _roomChoices[roomData[i].RoomSize][ind].Split("-"[0]);
-				LoadTile(roomData[i], _themeData.ThemeTiles[int.Parse(choice4[0])][int.Parse(choice4[1])]);
+				int choiceIndex = UnityEngine.Random.Range(0, _roomChoices[roomData[i].RoomSize].Count);
+				string[] tileSetKey = _roomChoices[roomData[i].RoomSize][choiceIndex].Split("-"[0]);
+				LoadTile(roomData[i], _themeData.ThemeTiles[int.Parse(tileSetKey[0])][int.Parse(tileSetKey[1])]);
 			}
 		}
 		yield return null;
 		for (int i = 0; i < _corridorTiles.Count; i++)
 		{
-			Vector3 sPos = new Vector3(_corridorTiles[i].x, _corridorTiles[i].y) * 0.64f;
+			Vector3 sPos = new Vector3(_corridorTiles[i].x, _corridorTiles[i].y) * Tile.TILE_SIZE;
 			PropConfig pp = _randomProps[UnityEngine.Random.Range(0, _randomProps.Count)];
 			int tileWidth = (int)((float)pp.PropTexture.width / 0.64f) + 1;
 			bool bSpawn = true;
@@ -1134,7 +1132,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 
 	private void ValidateEnemySpawns()
 	{
-		_enemySpawnMap.RemoveAll((Vector3 x) => (tileNeighborMap[(int)(x.x / 0.64f), (int)(x.y / 0.64f) + 1] & NeighborDirection.TilePlaced) == 0);
+		_enemySpawnMap.RemoveAll(x => (tileNeighborMap[(int)(x.x / Tile.TILE_SIZE), (int)(x.y / Tile.TILE_SIZE) + 1] & NeighborDirection.TilePlaced) == 0);
 	}
 
 	private bool CanPlaceObjective(Vector2 start, ref List<Vector2> options)
@@ -1174,9 +1172,9 @@ public class LevelGeneratorV4 : MonoBehaviour
 	private IEnumerator FillInvalidNeighbors(Dictionary<NeighborDirection, tk2dSprite> prefabMap, tk2dSprite prefab)
 	{
 		List<Vector2> modifiedTileList = new List<Vector2>();
-		for (int i = 0; i < 568; i++)
+		for (int i = 0; i < MaxMapSize; i++)
 		{
-			for (int j = 0; j < 568; j++)
+			for (int j = 0; j < MaxMapSize; j++)
 			{
 				NeighborDirection loopDirection = tileNeighborMap[i, j];
 				if (loopDirection != 0 && loopDirection != NeighborDirection.TilePlaced && !prefabMap.ContainsKey(loopDirection))
@@ -1196,18 +1194,18 @@ public class LevelGeneratorV4 : MonoBehaviour
 		for (int k = 0; k < modifiedTileList.Count; k++)
 		{
 			Vector2 loopTile = modifiedTileList[k];
-			int x2 = (int)loopTile.x;
+			int x = (int)loopTile.x;
 			int y = (int)loopTile.y;
-			NeighborDirection loopDirection = tileNeighborMap[x2, y];
+			NeighborDirection loopDirection = tileNeighborMap[x, y];
 			if (loopDirection != 0 && loopDirection != NeighborDirection.TilePlaced && !prefabMap.ContainsKey(loopDirection))
 			{
 				if (prefab == null)
 				{
-					PlaceTile(x2, y);
+					PlaceTile(x, y);
 				}
 				else
 				{
-					PlaceWallTile(x2, y, prefab);
+					PlaceWallTile(x, y, prefab);
 				}
 				AddNeighborIndicesToList(modifiedTileList, loopTile);
 			}
@@ -1229,9 +1227,9 @@ public class LevelGeneratorV4 : MonoBehaviour
 
 	private IEnumerator GenerateWallsWithPrefabMap(NeighborDirection[,] neighborMap, Dictionary<NeighborDirection, tk2dSprite> prefabMap)
 	{
-		for (int i = 0; i < 568; i++)
+		for (int i = 0; i < MaxMapSize; i++)
 		{
-			for (int j = 0; j < 568; j++)
+			for (int j = 0; j < MaxMapSize; j++)
 			{
 				NeighborDirection loopDirection = neighborMap[i, j];
 				if (loopDirection != 0 && loopDirection != NeighborDirection.TilePlaced)
@@ -1253,9 +1251,9 @@ public class LevelGeneratorV4 : MonoBehaviour
 
 	private IEnumerator GenerateWallsWithPrefab(NeighborDirection[,] neighborMap, tk2dSprite prefab)
 	{
-		for (int i = 0; i < 568; i++)
+		for (int i = 0; i < MaxMapSize; i++)
 		{
-			for (int j = 0; j < 568; j++)
+			for (int j = 0; j < MaxMapSize; j++)
 			{
 				NeighborDirection loopDirection = neighborMap[i, j];
 				if (loopDirection != 0 && loopDirection != NeighborDirection.TilePlaced)
@@ -1269,7 +1267,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 
 	private void PlaceWallTile(int x, int y, tk2dSprite prefab)
 	{
-		Vector3 position = new Vector3(x * 0.64f, y * 0.64f, 20f);
+		Vector3 position = new Vector3(x * Tile.TILE_SIZE, y * Tile.TILE_SIZE, 20f);
 		tk2dSprite wallTile = (tk2dSprite)UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity);
 		wallTile.transform.parent = mapParent.transform;
 		if (prefab == innerTile && CentralHQ.WorldTheme == ETheme.Jungle)
@@ -1283,8 +1281,7 @@ public class LevelGeneratorV4 : MonoBehaviour
 	private void LoadTile(RoomData roomData, TileSetConfig tConfig)
 	{
 		roomCount++;
-		_roomCentres.Add(new Vector2(roomData.PositionX + tConfig.RoomWidth / 2f, roomData.PositionY + tConfig.RoomHeight / 2f) * 0.64f);
-		PropConfig propConfig = null;
+		_roomCentres.Add(new Vector2(roomData.PositionX + tConfig.RoomWidth / 2f, roomData.PositionY + tConfig.RoomHeight / 2f) * Tile.TILE_SIZE);
 		Dictionary<string, bool> chancePlacements = new Dictionary<string, bool>();
 		int extendChance = 38;
 		for (int i = 0; i <= tConfig.RoomWidth; i++)
@@ -1326,25 +1323,24 @@ public class LevelGeneratorV4 : MonoBehaviour
 				}
 			}
 		}
-		Vector3 roomOrigin = new Vector3(roomData.PositionX, roomData.PositionY, 0f) * 0.64f;
-		Vector3 basePos = roomOrigin;
+		Vector3 basePos = new Vector3(roomData.PositionX, roomData.PositionY, 0f) * Tile.TILE_SIZE;
 		_tileConfig = tConfig;
 		for (int propIndex = 0; propIndex < _tileConfig.TileSet.Count; propIndex++)
 		{
 			Vector3 propPos = basePos;
-			propConfig = _themeData.PropChoices[_tileConfig.TileSet[propIndex]];
+			PropConfig propConfig = _themeData.PropChoices[_tileConfig.TileSet[propIndex]];
 			if (_tileConfig.TilePositions[propIndex].x >= 0f && _tileConfig.TilePositions[propIndex].y >= 0f)
 			{
 				if (propConfig.PropName == "enemyMarker")
 				{
 					propPos.x += (_tileConfig.TilePositions[propIndex].x - 1f) * 0.32f;
-					propPos.y -= (_tileConfig.TilePositions[propIndex].y + 1f - (float)(tConfig.RoomHeight * 2)) * 0.32f;
+					propPos.y -= (_tileConfig.TilePositions[propIndex].y + 1f - tConfig.RoomHeight * 2) * 0.32f;
 					_enemySpawnMap.Add(propPos);
 				}
 				else
 				{
 					propPos.x += (_tileConfig.TilePositions[propIndex].x - 1f) * 0.32f;
-					propPos.y -= (_tileConfig.TilePositions[propIndex].y + 1f - (float)(tConfig.RoomHeight * 2)) * 0.32f;
+					propPos.y -= (_tileConfig.TilePositions[propIndex].y + 1f - tConfig.RoomHeight * 2) * 0.32f;
 					bool bPlace = true;
 					if (propConfig.bChanceOfAppearing)
 					{
@@ -1381,8 +1377,8 @@ public class LevelGeneratorV4 : MonoBehaviour
 		cell.y = (int)(spawnPos.y / 0.32f);
 		Vector2 tilePos = _tileConfig.TilePositions[i];
 		Vector3 tilePos3 = new Vector3(tilePos.x, tilePos.y, 0f);
-		cell.x = (int)(spawnPos.x / 0.64f) + 1;
-		cell.y = (int)(spawnPos.y / 0.64f);
+		cell.x = (int)(spawnPos.x / Tile.TILE_SIZE) + 1;
+		cell.y = (int)(spawnPos.y / Tile.TILE_SIZE);
 
 		if (p.bWall || p.bObstacle)
 		{
@@ -1397,18 +1393,18 @@ public class LevelGeneratorV4 : MonoBehaviour
 			}
 			for (int j = 0; j < p.pathFinderCollisions.Count; j++)
 			{
-				cell.x = (int)(spawnPos.x / 0.64f) + 1;
-				cell.y = (int)(spawnPos.y / 0.64f);
+				cell.x = (int)(spawnPos.x / Tile.TILE_SIZE) + 1;
+				cell.y = (int)(spawnPos.y / Tile.TILE_SIZE);
 				cell.x += p.pathFinderCollisions[j].x;
 				cell.y -= p.pathFinderCollisions[j].y;
-				if (cell.x > 0f && cell.y > 0f && cell.x < 568f && cell.y < 568f)
+				if (cell.x > 0f && cell.y > 0f && cell.x < MaxMapSize && cell.y < MaxMapSize)
 				{
-					tilePathingMap[(int)cell.x, (int)cell.y] |= ((!p.bWall) ? PathFinderFlag.Obstacle : PathFinderFlag.Wall);
+					tilePathingMap[(int)cell.x, (int)cell.y] |= (p.bWall ? PathFinderFlag.Wall : PathFinderFlag.Obstacle);
 				}
 			}
 		}
-		cell.x = (int)(spawnPos.x / 0.64f);
-		cell.y = (int)(spawnPos.y / 0.64f);
+		cell.x = (int)(spawnPos.x / Tile.TILE_SIZE);
+		cell.y = (int)(spawnPos.y / Tile.TILE_SIZE);
 		if (p.bCover)
 		{
 			tilePathingMap[(int)cell.x, (int)cell.y] |= PathFinderFlag.Cover;
@@ -1425,9 +1421,8 @@ public class LevelGeneratorV4 : MonoBehaviour
 
 	private bool IsInBounds(int x, int y)
 	{
-		int limit = 568 - 5;
-		bool result = x >= 5 && y >= 5 && x < limit && y < limit;
-		return result;
+		int limit = MaxMapSize - 5;
+		return x >= 5 && y >= 5 && x < limit && y < limit;
 	}
 
 	private void MarkTileNeighborMap(int x, int y, bool bWall = false)
