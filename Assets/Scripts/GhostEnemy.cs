@@ -138,10 +138,7 @@ public class GhostEnemy : Enemy
                 UpdateDead();
                 break;
             case EPawnState.Alive:
-                if (CentralHQ.DebugZombie)
-                {
-                }
-                else
+                if (!CentralHQ.DebugZombie)
                 {
                     if (CentralHQ.GameConnectionType == EGameConnection.Online && !NetworkHQ.IsHost) return;
 

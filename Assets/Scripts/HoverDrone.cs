@@ -97,11 +97,11 @@ public class HoverDrone : Enemy
                     Vector3 diff = Parent.PlayerTarget.transform.position - transform.position;
                     diff = diff.normalized;
                     diff.y = -diff.y;
-                    float knockbackDir = Mathf.Atan2(diff.y, diff.x);
-                    knockbackDir *= 360 / (2 * Mathf.PI);
+                    float angleToTarget = Mathf.Atan2(diff.y, diff.x);
+                    angleToTarget *= 360 / (2 * Mathf.PI);
 
 
-                    aimDirection = (-knockbackDir) + 90;
+                    aimDirection = (-angleToTarget) + 90;
                     b.OverrideDirectionAngle(aimDirection - 90);
 
                     yield return new WaitForSeconds(weaponConfig.BurstInterval);
@@ -198,7 +198,7 @@ public class HoverDrone : Enemy
         }
         else
         {
-            angle += UnityEngine.Time.deltaTime * 45;
+            angle += Time.deltaTime * 45;
             
             float a = angle;
             

@@ -68,7 +68,7 @@ public class ZombieEnemy : Enemy
         _activeWeapon.Init(this);
 
         _activeWeapon.transform.parent = transform;
-        _activeWeapon.transform.localPosition = UnityEngine.Vector3.zero;
+        _activeWeapon.transform.localPosition = Vector3.zero;
 
         var animations = ResourcesManager.RequestDataAssetsForEnemy(config.AnimationPrefix.Trim());
         _initialSkinName = config.AnimationPrefix.Trim();
@@ -89,10 +89,10 @@ public class ZombieEnemy : Enemy
 
         var players = GameDirector.PlayerList.Where(p => p != null).ToArray();
 
-        _targetPlayer = players[UnityEngine.Random.Range(0, players.Length)];
+        _targetPlayer = players[Random.Range(0, players.Length)];
 
-        _accelScalar = config.AccelerationScalar * UnityEngine.Random.Range(0.8f, 1.2f);
-        _maxSpeed = config.MaxSpeed * UnityEngine.Random.Range(0.9f, 1.1f);
+        _accelScalar = config.AccelerationScalar * Random.Range(0.8f, 1.2f);
+        _maxSpeed = config.MaxSpeed * Random.Range(0.9f, 1.1f);
         
         if(CentralHQ.IsOnlineGame)
         {
@@ -115,7 +115,7 @@ public class ZombieEnemy : Enemy
                 break;
         }
 
-        rigidbody.velocity = UnityEngine.Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
         OnEnemyDeath(bFromNetwork);
 
@@ -129,10 +129,10 @@ public class ZombieEnemy : Enemy
             Destroy(specialBadge);
         }
 
-        rigidbody.velocity = UnityEngine.Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
-        curSpeed = UnityEngine.Vector3.zero;
-        targetSpeed = UnityEngine.Vector3.zero;
+        curSpeed = Vector3.zero;
+        targetSpeed = Vector3.zero;
 
         collider.enabled = false;
 
@@ -166,7 +166,7 @@ public class ZombieEnemy : Enemy
 
     protected override void UpdatePawn()
     {
-        _deltaTime = UnityEngine.Time.deltaTime * _deltaTimeModifier;
+        _deltaTime = Time.deltaTime * _deltaTimeModifier;
 
         switch (_pawnState)
         {
@@ -289,7 +289,7 @@ public class ZombieEnemy : Enemy
         }
     }
 
-    public override void Knockback(float knockBack, UnityEngine.Vector3 direction)
+    public override void Knockback(float knockBack, Vector3 direction)
     {
         //No Knockback!
     }
@@ -309,12 +309,12 @@ public class ZombieEnemy : Enemy
         if (_targetPlayer == null)
         {
             var players = GameDirector.PlayerList.Where(p => p != null).ToArray();
-            _targetPlayer = players[UnityEngine.Random.Range(0, players.Length)];
+            _targetPlayer = players[Random.Range(0, players.Length)];
         }
 
         Move();
 
-        _attackTimer -= UnityEngine.Time.deltaTime * (_enemySubsetType == EEnemySubset.Champion ? 2 : 1) * _deltaTimeModifier;
+        _attackTimer -= Time.deltaTime * (_enemySubsetType == EEnemySubset.Champion ? 2 : 1) * _deltaTimeModifier;
 
         if(CentralHQ.OfflineOrOnlineAndHost)
         {

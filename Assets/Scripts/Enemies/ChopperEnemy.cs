@@ -250,8 +250,8 @@ public class ChopperEnemy : Enemy {
 	{
 		yield return 0;
 
-		List<Vector2> singles = GameDirector.GameCamera.GetRoomsOverDistance(15, 40);
-		Vector2 pos = singles[UnityEngine.Random.Range(0, singles.Count)];
+		List<Vector2> roomCentres = GameDirector.GameCamera.GetRoomsOverDistance(15, 40);
+		Vector2 pos = roomCentres[UnityEngine.Random.Range(0, roomCentres.Count)];
 
 		bTravelling = true;
 		Vector3 targetPos = new Vector3(pos.x, pos.y);
@@ -379,10 +379,10 @@ public class ChopperEnemy : Enemy {
 			Vector3 diff = _targetPlayer.transform.position - base.transform.position;
 			diff = diff.normalized;
 			diff.y = -diff.y;
-			float dir = Mathf.Atan2(diff.y, diff.x);
-			dir *= Mathf.Rad2Deg;
-			aimDirection = (-dir + 90f);
-			_gunTransform.rotation = Quaternion.Euler(0f, 0, -dir + 90);
+			float angle = Mathf.Atan2(diff.y, diff.x);
+			angle *= Mathf.Rad2Deg;
+			aimDirection = (-angle + 90f);
+			_gunTransform.rotation = Quaternion.Euler(0f, 0, -angle + 90);
 
 			yield return 0;
 		}

@@ -103,10 +103,10 @@ public class DroneEnemy : Enemy {
 		_health = config.Health * GameDirector.DifficultyScalar * ((_enemySubsetType == EEnemySubset.Champion) ? 4f : 1f);
 		IsChampion = (_enemySubsetType == EEnemySubset.Champion);
 		
-		PlayerController[] array = GameDirector.PlayerList.Where(p=>p != null).ToArray();
-		if (array.Length > 0)
+		PlayerController[] players = GameDirector.PlayerList.Where(p=>p != null).ToArray();
+		if (players.Length > 0)
 		{
-			_targetPlayer = array[UnityEngine.Random.Range(0, array.Length)];
+			_targetPlayer = players[UnityEngine.Random.Range(0, players.Length)];
 		}
 		_accelScalar = config.AccelerationScalar * UnityEngine.Random.Range(0.8f, 1.2f);
 		_maxSpeed = config.MaxSpeed * UnityEngine.Random.Range(0.9f, 1.1f);
@@ -153,9 +153,9 @@ public class DroneEnemy : Enemy {
 		}
 		_targetSpeed = _targetPlayer.transform.position - base.transform.position;
 		_targetSpeed.Normalize();
-		float num = Vector3.Distance(_targetPlayer.transform.position, base.transform.position) - 2;
-		num /= 2;
-		_targetSpeed *= num;
+		float approachFactor = Vector3.Distance(_targetPlayer.transform.position, base.transform.position) - 2;
+		approachFactor /= 2;
+		_targetSpeed *= approachFactor;
 		_curSpeed = Vector2.Lerp(_curSpeed, _targetSpeed, Time.deltaTime);  
 
 		curSpeed = _curSpeed;

@@ -617,7 +617,7 @@ public abstract class GamePawn : MonoBehaviour
 								}
 							} else {
 								int dir = (int)spriteDirectionIndex;
-								torsoAnim = combatState + "_2" + "" + ( ( dir == 0 || dir == 4 ) ? string.Empty : " (" + CalcDir( dir ) + ")" );
+								torsoAnim = combatState + "_2" + ( ( dir == 0 || dir == 4 ) ? string.Empty : " (" + CalcDir( dir ) + ")" );
 							}
 							if ( combatState != null || combatState != string.Empty ) {
 								if ( combatState == "idle" || combatState == "run" ) {
@@ -643,7 +643,6 @@ public abstract class GamePawn : MonoBehaviour
 		if ( direction != (int)oldSpriteMoveDir ) {
 			oldSpriteMoveDir = direction;
 			StartCoroutine( SetAnimIter( direction, prefix ) );
-			return;
 		}
 	}
 	
@@ -739,21 +738,17 @@ public abstract class GamePawn : MonoBehaviour
 	}
 	
 	protected virtual void SetTorsoAnimation( string newAnim ) {
-		try {
-			if ( skelAnimator.state.Data.SkeletonData.FindAnimation( newAnim ) != null ) {
-				prevTorsoAnim = newAnim;
-				StartCoroutine( SetTorso() );
-				if ( bIsPlayer ) {
-					if ( !_bReloading )  {
-						_primaryWeapon.InitialiseTracking( skelAnimator, _boneToTrack, (int)spriteDirectionIndex, false );
-						_secondaryWeapon.InitialiseTracking( skelAnimator, _boneToTrack, (int)spriteDirectionIndex, false );
-					}
-				} else {
-					_activeWeapon.InitialiseTracking( skelAnimator, _boneToTrack, (int)spriteDirectionIndex, false );
+		if ( skelAnimator.state.Data.SkeletonData.FindAnimation( newAnim ) != null ) {
+			prevTorsoAnim = newAnim;
+			StartCoroutine( SetTorso() );
+			if ( bIsPlayer ) {
+				if ( !_bReloading )  {
+					_primaryWeapon.InitialiseTracking( skelAnimator, _boneToTrack, (int)spriteDirectionIndex, false );
+					_secondaryWeapon.InitialiseTracking( skelAnimator, _boneToTrack, (int)spriteDirectionIndex, false );
 				}
+			} else {
+				_activeWeapon.InitialiseTracking( skelAnimator, _boneToTrack, (int)spriteDirectionIndex, false );
 			}
-		} finally {
-			
 		}
 	}
 
@@ -778,7 +773,7 @@ public abstract class GamePawn : MonoBehaviour
 				curSpeed = vZero;
 				targetSpeed = vZero;
 				_rigidbody.velocity = vZero;
-			};
+			}
 			return;
 		}
 		
@@ -1018,8 +1013,6 @@ public abstract class GamePawn : MonoBehaviour
 		if ( !_bOnFire ) {
 			_bOnFire = true;
 			StartCoroutine( FireTreatment( damageData ) );
-		} else {
-			return;	
 		}
 	}
 	
@@ -1219,11 +1212,7 @@ public abstract class GamePawn : MonoBehaviour
 				waterHideCount--;
 				if ( waterHideCount <= 0 ) {
 					waterHideCount = 0;
-					try{
-						MasterAudio.StopSoundGroupOfTransform( transform, "water_walking_loop" );
-					} finally {
-						
-					}
+					MasterAudio.StopSoundGroupOfTransform( transform, "water_walking_loop" );
 					waterSound = null;
 					_movementScalar = 1;
 					feetAnimator.renderer.enabled = true;
@@ -1462,7 +1451,7 @@ public abstract class GamePawn : MonoBehaviour
 			if ( bScore && bCanDropCash ) {
 				if ( CashCollected > 0 ) {
 					bCanDropCash = false;
-					int amount = ( ( (int)( (float)CashCollected * 0.3f ) + 100 ) / 200 ) * 200;
+					int amount = ( ( (int)( CashCollected * 0.3f ) + 100 ) / 200 ) * 200;
 					if ( GameDirector.FriendlyFireEnabled ) {
 						bCanDropCash = true;	
 						amount = 200;
@@ -1583,17 +1572,17 @@ public abstract class GamePawn : MonoBehaviour
 				int killCount = GameSettings.Achievements.achievement6KillCount;
 				ManagedSteam.Steam.Instance.Stats.SetStat("TF_Total_Kills", killCount);
 				if ( ( GameSettings.DebugMode && ( killCount % 25 == 0 ) ) || killCount % 500 == 0 ) {
-					ManagedSteam.Steam.Instance.Stats.IndicateAchievementProgress("NEW_ACHIEVEMENT_1_6", (uint)killCount, 120584);	
+					ManagedSteam.Steam.Instance.Stats.IndicateAchievementProgress("NEW_ACHIEVEMENT_1_6", (uint)killCount, AchievementDefs.kWhatDayKillCount);	
 				}
 				if ( !GameSettings.Achievements.bTwoSecondsPassed && !GameSettings.Achievements.GetAchievement(eAchievementID.KNOCK_KNOCK)) {
 					
 					GameSettings.Achievements.SetAchievement(eAchievementID.KNOCK_KNOCK);
 				}
-				if (damageData.DamageInstigator.HeroIndex == 3) {
+				if (damageData.DamageInstigator.HeroIndex == (int)ECharacters.BionicCop) {
 					GameSettings.Achievements.achievement18BionicKillCount++;
 					killCount = GameSettings.Achievements.achievement18BionicKillCount;
 					if ( ( GameSettings.DebugMode && ( killCount % 25 == 0 ) ) || killCount % 500 == 0 ) {
-						ManagedSteam.Steam.Instance.Stats.IndicateAchievementProgress("NEW_ACHIEVEMENT_1_18",  (uint)killCount, 1987);	
+						ManagedSteam.Steam.Instance.Stats.IndicateAchievementProgress("NEW_ACHIEVEMENT_1_18",  (uint)killCount, AchievementDefs.kBionicKillsWithoutDying);	
 					}
 				}
 				damageData.DamageInstigator.UpdateWeaponKillCount(damageData);

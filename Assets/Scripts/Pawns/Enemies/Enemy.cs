@@ -598,67 +598,67 @@ public class Enemy : GamePawn {
         switch(config.TargettingMethod)
         {
             case ETargetMethod.Nearest:
-                float shortestDistance = float.MaxValue;
+                float bestValue = float.MaxValue;
                 for(int i = 0; i < visibleTargets.Length; i++)
                 {
-                    if(Vector3.Distance(transform.position, visibleTargets[i].transform.position) < shortestDistance)
+                    if(Vector3.Distance(transform.position, visibleTargets[i].transform.position) < bestValue)
                     {
-                        shortestDistance = Vector3.Distance(transform.position, visibleTargets[i].transform.position);
+                        bestValue = Vector3.Distance(transform.position, visibleTargets[i].transform.position);
                         _targetPlayer = visibleTargets[i];
                     }
                 }
                 break;
                 case ETargetMethod.LeastHealth:
-                    shortestDistance = float.MaxValue;
+                    bestValue = float.MaxValue;
                     for(int i = 0; i < visibleTargets.Length; i++)
                     {
-                        if(visibleTargets[i].Health < shortestDistance)
+                        if(visibleTargets[i].Health < bestValue)
                         {
-                            shortestDistance = visibleTargets[i].Health;
+                            bestValue = visibleTargets[i].Health;
                             _targetPlayer = visibleTargets[i];
                         }
                     }
                 break;
             case ETargetMethod.MostHealth:
-                shortestDistance = 0;
+                bestValue = 0;
                 for(int i = 0; i < visibleTargets.Length; i++)
                 {
-                    if(visibleTargets[i].Health > shortestDistance)
+                    if(visibleTargets[i].Health > bestValue)
                     {
-                        shortestDistance = visibleTargets[i].Health;
+                        bestValue = visibleTargets[i].Health;
                         _targetPlayer = visibleTargets[i];
                     }
                 }
                 break;
             case ETargetMethod.ShootingMost:
-                shortestDistance = 0;
+                bestValue = 0;
                 for(int i = 0; i < visibleTargets.Length; i++)
                 {
-                    if(visibleTargets[i].TargetShotsFired >= shortestDistance)
+                    if(visibleTargets[i].TargetShotsFired >= bestValue)
                     {
-                        shortestDistance = visibleTargets[i].TargetShotsFired;
+                        bestValue = visibleTargets[i].TargetShotsFired;
                         _targetPlayer = visibleTargets[i];
                     }
                 }
                 break;
             case ETargetMethod.HurtingMost:
-                shortestDistance = 0;
+                bestValue = 0;
                 for(int i = 0; i < visibleTargets.Length; i++)
                 {
-                    if(visibleTargets[i].TargetDamageDealt >= shortestDistance)
+                    if(visibleTargets[i].TargetDamageDealt >= bestValue)
                     {
-                        shortestDistance = visibleTargets[i].TargetDamageDealt;
+                        bestValue = visibleTargets[i].TargetDamageDealt;
                         _targetPlayer = visibleTargets[i];
                     }
                 }
                 break;
             case ETargetMethod.Furthest:
-                shortestDistance = 0;
+                bestValue = 0;
                 for(int i = 0; i < visibleTargets.Length; i++)
                 {
-                    if(Vector3.Distance(transform.position, visibleTargets[i].transform.position) > shortestDistance)
+                    if(Vector3.Distance(transform.position, visibleTargets[i].transform.position) > bestValue)
                     {
-                        shortestDistance = Vector3.Distance(transform.position, visibleTargets[i].transform.position);
+                        bestValue = Vector3.Distance(transform.position, visibleTargets[i].transform.position);
                         _targetPlayer = visibleTargets[i];
                     }
                 }
@@ -1046,7 +1046,7 @@ public class Enemy : GamePawn {
                         _actionProgressBar.gameObject.SetActive(false);
                         _attackTimer = Random.Range(4, 9);
                         
-                        int tileX = (int)((transform.position.x + 0.32f) / 0.64f), tileY = (int)((transform.position.y + 0.32f)/0.64f);
+                        int tileX = (int)((transform.position.x + (Tile.TILE_SIZE / 2)) / Tile.TILE_SIZE), tileY = (int)((transform.position.y + (Tile.TILE_SIZE / 2))/Tile.TILE_SIZE);
                         GameDirector.intervalManager.TeleportEnemy(
                             tileX,
                             tileY,
@@ -1382,7 +1382,7 @@ public class Enemy : GamePawn {
         eCol.PassConfig(this, CentralHQ.AmmoData[configIndex], configIndex, false);
         MasterAudio.PlaySound3DAtVector3AndForget("rpg_explode", transform.position);
         
-        if(configIndex != 43)
+        if(configIndex != (int)ERadiusEffects.ZombieA)
         {
             Destroy(gameObject);
         }
@@ -1548,7 +1548,7 @@ public class Enemy : GamePawn {
         DOTIncreasePerTick = dConfig.DOTIncreasePerTick;
         DOTIncreaseScalar = dConfig.DOTIncreaseScalar;
 
-        _baseDotTimer = (float)DOTTickDuration / DOTTickCount;
+        _baseDotTimer = DOTTickDuration / DOTTickCount;
         _dotTimer = _baseDotTimer;
     }
 
