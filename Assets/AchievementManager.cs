@@ -57,7 +57,7 @@ public class AchievementManager
     const string kSpecsHashTable = "specifics";
 
 	//stats
-    const string kAchievement16IDKillCountID = "ACHIEVEMENT_1_6_KILL_COUNT";
+    const string kAchievement6IDKillCountID = "ACHIEVEMENT_1_6_KILL_COUNT";
 	public const string kAchievement16IDKillionaireSpecialKills = "ACHIEVEMENT_1_16_KILL_COUNT";
     const String kAchievement18IDBionicKills = "ACHIEVEMENT_1_18_KILL_COUNT";
 
@@ -322,7 +322,7 @@ public class AchievementManager
 		_achievementsUnlocked = decodedJSON[kUnlocksHashTable] as Hashtable;
 		Hashtable dec_STatsHash = decodedJSON[kSpecsHashTable] as Hashtable;
 		
-		_achievement6KillCount = int.Parse(dec_STatsHash[kAchievement16IDKillCountID].ToString());
+		_achievement6KillCount = int.Parse(dec_STatsHash[kAchievement6IDKillCountID].ToString());
 		_achievement18BionicKillCount = int.Parse(dec_STatsHash[kAchievement18IDBionicKills].ToString());
 		 
 		//Update the achievements each load
@@ -346,7 +346,7 @@ public class AchievementManager
 		Hashtable tempTable = new Hashtable();
 		
 		Hashtable tempHash = new Hashtable();
-		tempHash.Add( kAchievement16IDKillCountID, _achievement6KillCount.ToString() );
+		tempHash.Add( kAchievement6IDKillCountID, _achievement6KillCount.ToString() );
 		tempHash.Add( kAchievement18IDBionicKills, _achievement18BionicKillCount.ToString() );
 		
 		if( _steamSDK != null){

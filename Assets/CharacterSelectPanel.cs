@@ -176,7 +176,7 @@ public class CharacterSelectPanel : MonoBehaviour
         {
             if (GameSettings.StoreItemData[i].Purchased)
             {
-                if (i == 3 || i == 15 || i == 20 || i == 22)
+                if (i == (int)EWeapons.Grenade || i == (int)EWeapons.Molotov || i == (int)EWeapons.GhostTrap || i == (int)EWeapons.SludgeGrenade)
                 {
                     _thrownChoices.Add(i);
                 }
@@ -341,7 +341,7 @@ public class CharacterSelectPanel : MonoBehaviour
             case "BConfirm":
             case "T":
                 _prevWeaponT = _weaponT;
-                _weaponT = weaponIndex == 0 ? 3 : weaponIndex;
+                _weaponT = weaponIndex == 0 ? (int)EWeapons.Grenade : weaponIndex;
                 WeaponSelectionSprite.SetSprite(_weaponSpriteNames[_weaponT]);
                 _wAArrow.gameObject.SetActive(false);
                 _wBArrow.gameObject.SetActive(false);
@@ -771,7 +771,7 @@ public class CharacterSelectPanel : MonoBehaviour
                     bCanSelect = true;
                 }
 
-                if ((CentralHQ.IsOnlineGame) && UserCancel() && CentralHQ.IsOnlineGame)
+                if (CentralHQ.IsOnlineGame && UserCancel())
                 {
                     NetworkReportChange("CharCancel", 0);
                     Steam.Instance.Matchmaking.LeaveLobby(CentralHQ.SteamActiveLobby);

@@ -70,10 +70,10 @@ public class LeaderboardController : MonoBehaviour {
 		_leaderboards.Add("Coop3", new LeaderboardHandle());
 		_leaderboards.Add("Coop4", new LeaderboardHandle());
 		
-		_leaderboardNames[0] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, (int)Lang_MenuItems.SINGLE_PLAYER);
-		_leaderboardNames[1] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, (int)Lang_MenuItems.CO_OP_SURVIVE_OR_DIE);
-		_leaderboardNames[2] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, (int)Lang_MenuItems.CO_OP_SIEGE_MODE_OR_DIE);
-		_leaderboardNames[3] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, (int)Lang_MenuItems.CO_OP_THIS_IS_THE_END);
+		_leaderboardNames[0] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, Lang_MenuItems.SINGLE_PLAYER);
+		_leaderboardNames[1] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, Lang_MenuItems.CO_OP_SURVIVE_OR_DIE);
+		_leaderboardNames[2] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, Lang_MenuItems.CO_OP_SIEGE_MODE_OR_DIE);
+		_leaderboardNames[3] = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, Lang_MenuItems.CO_OP_THIS_IS_THE_END);
 		
 		EntryPrefab = (LBEntry)Resources.Load("Prefabs/LBEntry", typeof(LBEntry));
 	}
@@ -115,7 +115,7 @@ public class LeaderboardController : MonoBehaviour {
 			}
 			else
 			{
-				string pageText = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, (int)Lang_MenuItems.PAGE);
+				string pageText = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, Lang_MenuItems.PAGE);
 				
 				pageText = pageText.Replace("[x]", currentPage.ToString());
 				pageText = pageText.Replace("[y]", maxPages.ToString ());

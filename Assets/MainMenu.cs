@@ -114,7 +114,6 @@ public class MainMenu : MonoBehaviour
             if (_systemInput.GetButtonDown("SelectOption")) //steam ui submit button
             {
                 QuitGame();
-                return;
             }
             else if (_systemInput.GetButtonDown("GoBackCancel"))
             {
@@ -174,8 +173,7 @@ public class MainMenu : MonoBehaviour
 
         if (_systemInput.GetButtonDown("SelectOption"))
 		{
-			int input = 0;
-			ConfirmChoice(input);
+			ConfirmChoice(0);
 		}
 
         if (_systemInput.GetButtonDown("GoBackCancel"))

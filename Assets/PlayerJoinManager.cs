@@ -125,7 +125,7 @@ public class PlayerJoinManager : MonoBehaviour
         {
             Debug.Log("Offline Game...");
             CentralHQ.WorldStage = EWorldStage.StageOne;
-            this._levelChoice = 0;
+            this._levelChoice = (int)ETheme.Coastal;
             CentralHQ.WorldTheme = ETheme.Coastal;
         }
     }
@@ -190,10 +190,10 @@ public class PlayerJoinManager : MonoBehaviour
     public void LockIn(int player)
     {
         this._joinStates[player] = EJoinState.LockedIn;
-        int v = this._joinStates.Where(p => p == EJoinState.LockedIn).ToArray().Length;
-        if (v == _activeCount)
+        int lockedIn = this._joinStates.Where(p => p == EJoinState.LockedIn).ToArray().Length;
+        if (lockedIn == _activeCount)
         {
-            _lockedInCount = v;
+            _lockedInCount = lockedIn;
 
             this.LobbyStatus.SetText(GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 
                 (NetworkHQ.IsHost && CentralHQ.IsOnlineGame) || !CentralHQ.IsOnlineGame ?  ELanguageMenu.Start : CLIENT_ALL_LOCKED_KEY

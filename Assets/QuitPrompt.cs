@@ -19,12 +19,10 @@ public class QuitPrompt : MonoBehaviour
 		{
 			callbackObject.SendMessage(callbackString);
 			Destroy(gameObject);
-			return;
 		}
         else if (CentralHQ.SystemInput.GetButtonDown("GoBackCancel"))
 		{
 			Destroy(gameObject);
-			return;
 		}
 	}
 }

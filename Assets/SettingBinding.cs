@@ -49,8 +49,8 @@ public class SettingBinding : MonoBehaviour {
         _spriteMappings.Add("Left Shift", "Shift");
         _spriteMappings.Add("Right Shift", "Shift");
         
-        ControllerMap gamepadValue = CentralHQ.AllPlayerInputs[this.gamepadIndex].controllers.maps.GetFirstMapInCategory(bGamepad ? ControllerType.Joystick : ControllerType.Keyboard, gamepadIndex, 2);
-        ControllerMap KBActualValue = gamepadIndex == 0 ? CentralHQ.AllPlayerInputs[this.gamepadIndex].controllers.maps.GetFirstMapInCategory(ControllerType.Mouse, gamepadIndex, 2) : null;
+        ControllerMap gamepadValue = CentralHQ.AllPlayerInputs[this.gamepadIndex].controllers.maps.GetFirstMapInCategory(bGamepad ? ControllerType.Joystick : ControllerType.Keyboard, gamepadIndex, BindingsManager.BINDING_CATEGORY);
+        ControllerMap KBActualValue = gamepadIndex == 0 ? CentralHQ.AllPlayerInputs[this.gamepadIndex].controllers.maps.GetFirstMapInCategory(ControllerType.Mouse, gamepadIndex, BindingsManager.BINDING_CATEGORY) : null;
         ActionElementMap targetMap = null;
 
         if (KBActualValue != null)

@@ -372,8 +372,8 @@ public class CentralHQ : MonoBehaviour {
 	}
 
 	public static Weapon FindWeaponByIndex(int weaponIndex) {
-		Weapon _key = WeaponCache.First(x => (int)(x.Value.ConfigID) == weaponIndex).Value;
-		return (Weapon)GameObject.Instantiate( _key );
+		Weapon template = WeaponCache.First(x => (int)(x.Value.ConfigID) == weaponIndex).Value;
+		return (Weapon)GameObject.Instantiate( template );
 	}
 	
 	

@@ -84,10 +84,10 @@ public class GameStats : MonoBehaviour
 			weaponStats.Clear();
 		}
 
-		byte[] decryptedData = GameSettings.CloudLoadFileBytes(STATS_FILENAME);
+		byte[] encryptedData = GameSettings.CloudLoadFileBytes(STATS_FILENAME);
 		string dataString = string.Empty;
 		
-		if(DecryptFile(decryptedData, out dataString))
+		if(DecryptFile(encryptedData, out dataString))
 		{
 			string[] arrayOfSettings = dataString.Split(new string[] {STAT_DELIMITER}, StringSplitOptions.None);
 			string[] detail;
@@ -118,7 +118,7 @@ public class GameStats : MonoBehaviour
 							if(statsSplit[j].Length > 20)
 							{
 								string[] weaponStat = statsSplit[j].Split('#');
-								weaponStats.Add((EWeapons)int.Parse(weaponStat[0]), new WeaponStats((string)weaponStat[1]));
+								weaponStats.Add((EWeapons)int.Parse(weaponStat[0]), new WeaponStats(weaponStat[1]));
 							}
 						}
 						

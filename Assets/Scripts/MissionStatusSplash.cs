@@ -79,7 +79,7 @@ public class MissionStatusSplash : MonoBehaviour {
 	void UnlockNextLevel() {
 		int theme = (int)CentralHQ.WorldTheme;
 		int stage = (int)CentralHQ.WorldStage;
-		if (stage < 3) {
+		if (stage < (int)EWorldStage.StageBoss) {
 			GameSettings.WorldlevelAvailableStatus[theme, stage + 1] = true;
 		} else {
 			GameSettings.WorldlevelAvailableStatus[(theme + 1) % 5, 0] = true;

@@ -92,7 +92,7 @@ public class NameChanger : MonoBehaviour
 			{
 				this.currentGameName = this.currentGameName.Substring(0, this.fieldSizeLimit);
 			}
-			this.myLabel.text = string.Empty + this.currentGameName + ((!this.bShowBlink) ? string.Empty : "|");
+			this.myLabel.text = this.currentGameName + (this.bShowBlink ? "|" : string.Empty);
 			if (this.bCanQuit && CentralHQ.SystemInput.GetButtonDown("SelectOption"))
 			{
 				this.myLabel.text = this.currentGameName;

@@ -69,18 +69,18 @@ public class ResourcesManager : MonoBehaviour
         
         if (Directory.Exists(Application.persistentDataPath + "/temp"))
         {
-            System.IO.Directory.Delete(Application.persistentDataPath + "/temp", true);
-            System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/temp");
+            Directory.Delete(Application.persistentDataPath + "/temp", true);
+            Directory.CreateDirectory(Application.persistentDataPath + "/temp");
         }
 
         if (!Directory.Exists(Application.dataPath + "/Workshop"))
         {
-            System.IO.Directory.CreateDirectory(Application.dataPath + "/Workshop");
+            Directory.CreateDirectory(Application.dataPath + "/Workshop");
                         
             for (int i = 0; i < _dirPaths.Count; i++)
             {
                 
-                System.IO.Directory.CreateDirectory(Application.dataPath + "/Workshop/" + _dirPaths[i]);
+                Directory.CreateDirectory(Application.dataPath + "/Workshop/" + _dirPaths[i]);
             }
         }
         else
@@ -102,7 +102,7 @@ public class ResourcesManager : MonoBehaviour
             if (directory.Name.Contains("New Character") == true)
             {
                 if (!Directory.Exists(MyHeroesPath + "/" + directory.Name))
-                    System.IO.Directory.Move(directory.FullName, MyHeroesPath + "/" + directory.Name);
+                    Directory.Move(directory.FullName, MyHeroesPath + "/" + directory.Name);
                 continue;
             }
             

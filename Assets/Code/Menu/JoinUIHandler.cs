@@ -268,7 +268,7 @@ public class JoinUIHandler : MonoBehaviour
         {
             if (GameSettings.StoreItemData[i].Purchased)
             {
-                if (i == 3 || i == 15 || i == 20)
+                if (i == (int)EWeapons.Grenade || i == (int)EWeapons.Molotov || i == (int)EWeapons.GhostTrap)
                 {
                     _thrownChoices.Add(i);
                 }
@@ -602,7 +602,7 @@ public class JoinUIHandler : MonoBehaviour
         }
         if (_playerInput.GetButtonDown("GoBackCancel"))
         {
-            if (m_CurrentJoinState == 0)
+            if (m_CurrentJoinState == EHotJoinState.CharSelect)
             {
                 //Cancel join state stuff.
                 if (!CentralHQ.IsOnlineGame)

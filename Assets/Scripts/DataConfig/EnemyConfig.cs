@@ -76,9 +76,8 @@ public class EnemyConfig {
     public string ExportEnemyData()
     {
         // Parse Enemy data.
-        string rval = string.Empty;
+        string rval = EnemyName;
 
-        rval        = EnemyName;
         rval       += "," + (int)SpawnEnvironment;
         rval       += "," + (int)AttackType;
         rval       += "," + (int)AlertBehaviour;

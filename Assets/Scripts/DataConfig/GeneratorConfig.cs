@@ -62,8 +62,7 @@ public class GeneratorConfig
 
     public string ExportGeneratorConfig()
     {
-        string returnString = string.Empty;
-        returnString  = Theme;
+        string returnString = Theme;
         returnString += "," + StepSize;
         returnString += "," + MinTiles;
         returnString += "," + MaxTiles;

@@ -79,7 +79,7 @@ public class ShopController : MonoBehaviour
 
 
 		bBrowsing = true;
-		GameSettings.StoreItemData[15].ItemPrice = 49000;
+		GameSettings.StoreItemData[(int)EWeapons.Molotov].ItemPrice = 49000;
 
 		CashDisplay.SetText(GameSettings.CashTotal.ToString(), false, 0.7f);
     }

@@ -131,7 +131,7 @@ public class WeaponSelectPanel : MonoBehaviour
 		{
 			if (GameSettings.StoreItemData[i].Purchased)
 			{
-				if (i == 3 || i == 15 || i == 20 || i == 22 ) _thrownChoices.Add(i);
+				if (i == (int)EWeapons.Grenade || i == (int)EWeapons.Molotov || i == (int)EWeapons.GhostTrap || i == (int)EWeapons.SludgeGrenade ) _thrownChoices.Add(i);
 				else _weaponChoices.Add(i);
 			}
 		}

@@ -44,13 +44,13 @@ public class WeaponSelectScreen : MonoBehaviour
     public void CheckStatus()
     {
         requiredCount--;
-        bool flag = true;
+        bool bAllPanelsClosed = true;
         for (int i = 0; i < 4; i++)
         {
             if (_panels[i].IsEnabled)
-                flag = false;
+                bAllPanelsClosed = false;
         }
-        if (flag)
+        if (bAllPanelsClosed)
         {
             MasterAudio.PlaySound("menu_cancel", 1f);
             Application.LoadLevel("MainMenu");
@@ -106,15 +106,15 @@ public class WeaponSelectScreen : MonoBehaviour
 
     private EJoinState[] GetStates()
     {
-        EJoinState[] flags = new EJoinState[4];
+        EJoinState[] states = new EJoinState[4];
         for (int i = 0; i < 4; i++)
         {
             if (_panels[i].IsEnabled)
-                flags[i] = EJoinState.LockedIn;
+                states[i] = EJoinState.LockedIn;
             else
-                flags[i] = EJoinState.Inactive;
+                states[i] = EJoinState.Inactive;
         }
-        return flags;
+        return states;
     }
 
     private void Update()

@@ -6,7 +6,7 @@ public class WorkshopItem : MonoBehaviour
 	public CommunityItem CommItem;
 	public tk2dTextMesh WorkshopTitle;
 	public GameObject WorkshopWarningIcons;
-	private WorkshopTable _workshopUIManager;
+	private WorkshopTable _ownerTable;
     
 	public MouseUI uiObject;
 	
@@ -14,7 +14,7 @@ public class WorkshopItem : MonoBehaviour
 	
 	public void SetInformation(WorkshopTable owner, CommunityItem item, int index)
 	{
-		_workshopUIManager = owner;
+		_ownerTable = owner;
 		CommItem = item;
 		
 		Debug.Log("Setting name as ["+CommItem.WorkshopTitle+"]");

@@ -18,7 +18,7 @@ public class WorkshopUIManager : MonoBehaviour
 	}
 
 	// Public Members:
-	public WorkshopUIManager.EWorkshopState _workshopState;
+	public EWorkshopState _workshopState;
 
 	// Private Members:
 	private Player _systemInput;
@@ -175,7 +175,7 @@ public class WorkshopUIManager : MonoBehaviour
 		yield return true;
 	}
 
-	private void SwitchState(WorkshopUIManager.EWorkshopState newState)
+	private void SwitchState(EWorkshopState newState)
 	{
 		if (_workshopState == EWorkshopState.Upload)
 		{ // We're switching away from Uploading
@@ -234,14 +234,14 @@ public class WorkshopUIManager : MonoBehaviour
 			PrevHero();
 			break;
 		case "Newchar":
-			SwitchState(WorkshopUIManager.EWorkshopState.HeroPick);
+			SwitchState(EWorkshopState.HeroPick);
 			break;
 		case "DownloadChar":
-			SwitchState(WorkshopUIManager.EWorkshopState.Download);
+			SwitchState(EWorkshopState.Download);
 			break;
 		case "Upload":
 			// Ommit the first screen; it'll lead to confusion.
-			SwitchState(WorkshopUIManager.EWorkshopState.UploadSelection);
+			SwitchState(EWorkshopState.UploadSelection);
 			break;
 		case "UploadFinal":
 			StartCoroutine(ShowMessagePrompt(String.Empty, GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 2180), -1));
@@ -313,12 +313,12 @@ public class WorkshopUIManager : MonoBehaviour
 			_heroDescription.text = importItem.WorkshopDescription;
 			
 			// Proceed with upload
-			SwitchState(WorkshopUIManager.EWorkshopState.Upload);
+			SwitchState(EWorkshopState.Upload);
 			StartCoroutine(ShowMenu(_uploadParent));
 		}
 		else
 		{
-			SwitchState(WorkshopUIManager.EWorkshopState.MainMenu);
+			SwitchState(EWorkshopState.MainMenu);
 			ExternalDisplayMessage(2170, 2202);
 			
 			Debug.LogError("Invalid number of files");
@@ -505,7 +505,7 @@ public class WorkshopUIManager : MonoBehaviour
 		
 		// Then re-build the database in readiness for a new character being added
 		ResourcesManager.Rebuild();
-		SwitchState(WorkshopUIManager.EWorkshopState.MainMenu);
+		SwitchState(EWorkshopState.MainMenu);
 		StartCoroutine(ShowMessagePrompt(message, messageBody, 5f, true));
 	}
 
@@ -664,7 +664,7 @@ public class WorkshopUIManager : MonoBehaviour
 		if (InputManager.MenuAction(EMenuAction.Back))
 		{
 			MasterAudio.PlaySound("menu_cancel");
-			SwitchState(WorkshopUIManager.EWorkshopState.MainMenu);
+			SwitchState(EWorkshopState.MainMenu);
 		}
 		 
 		prevLY = lY;

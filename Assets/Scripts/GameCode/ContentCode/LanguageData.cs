@@ -52,18 +52,18 @@ public class LanguageData
                 continue;
             }
 
-            var seperator = lines[i].Split(',');
-            string text = seperator[1];
-            if (seperator.Length > 2)
+            var fields = lines[i].Split(',');
+            string text = fields[1];
+            if (fields.Length > 2)
             {
                 text = string.Empty;
-                for (int j = 1; j < seperator.Length; j++)
+                for (int j = 1; j < fields.Length; j++)
                 {
-                    text += seperator[j] + ((j < seperator.Length - 1) ? "," : string.Empty);
+                    text += fields[j] + ((j < fields.Length - 1) ? "," : string.Empty);
                 }
             }
 
-            data.Add(int.Parse(seperator[0]), text);
+            data.Add(int.Parse(fields[0]), text);
         }
 
         return data;

@@ -61,21 +61,21 @@ public class LevelSelectManager : MonoBehaviour
 
         // WORLD 3 - VSR
         part1 = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1400);
-        _levelNames[2, 0] = "^cF00F" + part1 + string.Empty;
+        _levelNames[2, 0] = "^cF00F" + part1;
         _levelNames[2, 1] = "^cF00F" + part1 + " 2\n^cFFFF" + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1410);
         _levelNames[2, 2] = "^cF00F" + part1 + " 3\n^cFFFF" + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1420);
         _levelNames[2, 3] = "^cF00F" + part1 + " 4\n^cFFFF" + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1430);
 
         // WORLD 4 - NUCLEAR OUTDOORS
         part1 = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1440);
-        _levelNames[3, 0] = "^cF00F" + part1 + string.Empty;
+        _levelNames[3, 0] = "^cF00F" + part1;
         _levelNames[3, 1] = "^cF00F" + part1 + " 2\n^cFFFF" + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1450);
         _levelNames[3, 2] = "^cF00F" + part1 + " 3\n^cFFFF" + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1460);
         _levelNames[3, 3] = "^cF00F" + part1 + " 4\n^cFFFF" + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1470);
 
         // WORLD 5 - NUCLEAR INDOORS
         part1 = GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1480);
-        _levelNames[4, 0] = "^cF00F" + part1 + string.Empty;
+        _levelNames[4, 0] = "^cF00F" + part1;
         _levelNames[4, 1] = "^cF00F" + part1 + " 2\n^cFFFF" + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1490);
         _levelNames[4, 2] = "^cF00F" + part1 + " 3\n^cFFFF" + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1500);
         _levelNames[4, 3] = "^cF00F" + part1 + " 4\n^cFFFF" + GameSettings.Languages.GetLanguageForKey(ELanguageCategory.Menu, 1510);
@@ -142,7 +142,7 @@ public class LevelSelectManager : MonoBehaviour
         _currentLevelChoice += 1;
         bChangeDisplay = true;
 
-        if(_currentLevelChoice == 4)
+        if(_currentLevelChoice == MAX_LEVELS)
         {
             _currentLevelChoice = 0;
             _currentWorldChoice += 1;
